@@ -1,0 +1,985 @@
+using System;
+
+internal partial class MainCanvas : CanvasEx
+{
+	public void checkFunctionKey(int ms)
+	{
+		if (CanvasEx.m_sbaKey[11] == 1)
+		{
+			this.changeStop();
+		}
+		// GetKeyState(16) reads Shift. The middle button with Shift toggles stop; without Shift it
+		// toggles 3D further down.
+		if (this.m_iMouseM > 0 && Module1.GetKeyState(16) < 0)
+		{
+			this.m_iMouseM = 0;
+			this.changeStop();
+		}
+		if (CanvasEx.m_sbaKey[12] == 1)
+		{
+			this.downSpeed();
+		}
+		if (CanvasEx.m_sbaKey[13] == 1)
+		{
+			this.upSpeed();
+		}
+		// With Shift held, each wheel notch changes speed; without it, the notches zoom below.
+		while (Module1.GetKeyState(16) < 0 && this.m_iMouseWheel > 0)
+		{
+			this.m_iMouseWheel--;
+			this.downSpeed();
+		}
+		while (Module1.GetKeyState(16) < 0 && this.m_iMouseWheel < 0)
+		{
+			this.m_iMouseWheel++;
+			this.upSpeed();
+		}
+		if ((CanvasEx.m_sbaKey[14] & 3) != 0)
+		{
+			// renewBlockSize is retried until it returns nonzero or m_sba[5] reaches 2.
+			while (this.m_swa[2] > 1 && this.renewBlockSize(-1) == 0 && this.m_sba[5] < 2)
+			{
+			}
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[15] & 3) != 0)
+		{
+			while (this.renewBlockSize(1) == 0 && this.m_sba[5] < 2)
+			{
+			}
+			this.m_bRepaint = 1;
+		}
+		while (this.m_iMouseWheel > 0 && Module1.GetKeyState(16) >= 0)
+		{
+			this.m_iMouseWheel--;
+			// The zoom step grows with block size: a size of 40 steps by 6, and a size of 7 by 1.
+			while (this.m_swa[2] > 1 && this.renewBlockSize(-(this.m_swa[2] / 8 + 1)) == 0 && this.m_sba[5] < 2)
+			{
+			}
+			this.m_bRepaint = 1;
+		}
+		while (this.m_iMouseWheel < 0 && Module1.GetKeyState(16) >= 0)
+		{
+			this.m_iMouseWheel++;
+			while (this.renewBlockSize(this.m_swa[2] / 8 + 1) == 0 && this.m_sba[5] < 2)
+			{
+			}
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[6] & 3) != 0 && this.m_bRailTyp == 0)
+		{
+			// m_iVA moves in steps of 100 and never drops below 100.
+			this.m_iVA += 100;
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[7] & 3) != 0 && this.m_bRailTyp == 0)
+		{
+			if (this.m_iVA > 100)
+			{
+				this.m_iVA -= 100;
+			}
+			this.m_bRepaint = 1;
+		}
+		if (this.m_iTrainView > 0 || this.m_bTravelerView != 0 || this.m_bCarView != 0)
+		{
+			if ((CanvasEx.m_sbaKey[0] & 3) != 0)
+			{
+				this.m_iVV++;
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[1] & 3) != 0 && this.m_iVV > 2)
+			{
+				this.m_iVV--;
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[2] & 3) != 0)
+			{
+				this.m_iVH--;
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[3] & 3) != 0)
+			{
+				this.m_iVH++;
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[18] & 3) != 0)
+			{
+				// The old value is tested before the step, so m_iVR reaches 360 before it wraps to
+				// 0.
+				int num = this.m_iVR;
+				this.m_iVR++;
+				if (num >= 360)
+				{
+					this.m_iVR = 0;
+				}
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
+			{
+				int num2 = this.m_iVR;
+				this.m_iVR--;
+				if (num2 == 0)
+				{
+					this.m_iVR -= 360;
+				}
+				this.m_bRepaint = 1;
+			}
+		}
+		if (this.m_bDrive != 0)
+		{
+			this.m_iDriveBreak = 0;
+			if ((CanvasEx.m_sbaKey[0] & 3) != 0)
+			{
+				// The max speed changes by ms * pow_2(6 - m_sba[17]) * 3 per call and is floored
+				// at 0.
+				this.m_iDriveMaxSpeed += ms * pow_2(6 - this.m_sba[17]) * 3;
+			}
+			if ((CanvasEx.m_sbaKey[1] & 3) != 0)
+			{
+				this.m_iDriveMaxSpeed -= ms * pow_2(6 - this.m_sba[17]) * 3;
+				if (this.m_iDriveMaxSpeed < 0)
+				{
+					this.m_iDriveMaxSpeed = 0;
+				}
+			}
+			if (CanvasEx.m_swaKey[2] > 0)
+			{
+				// The handle moves by ms per call and is held within -800 to 800.
+				this.m_iDriveHandle += ms;
+				int iDriveHandle = (this.m_iDriveHandle >= 800) ? 800 : this.m_iDriveHandle;
+				this.m_iDriveHandle = iDriveHandle;
+			}
+			else if (CanvasEx.m_swaKey[3] > 0)
+			{
+				this.m_iDriveHandle -= ms;
+				int iDriveHandle2 = (this.m_iDriveHandle <= -800) ? -800 : this.m_iDriveHandle;
+				this.m_iDriveHandle = iDriveHandle2;
+			}
+			else
+			{
+				// With no steering key held, the handle returns toward 0 by at most ms, so it
+				// never overshoots past 0.
+				int num3 = (ms >= Math.Abs(this.m_iDriveHandle)) ? Math.Abs(this.m_iDriveHandle) : ms;
+				this.m_iDriveHandle -= num3 * Math.Sign(this.m_iDriveHandle);
+			}
+			// At full lock the brake is set to 1. Key 4 adds 2, so m_iDriveBreak ends at 0 to 3.
+			if (Math.Abs(this.m_iDriveHandle) == 800)
+			{
+				this.m_iDriveBreak = 1;
+			}
+			if ((CanvasEx.m_sbaKey[18] & 3) != 0)
+			{
+				int num4 = this.m_iVR;
+				this.m_iVR++;
+				if (num4 >= 360)
+				{
+					this.m_iVR = 0;
+				}
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
+			{
+				int num5 = this.m_iVR;
+				this.m_iVR--;
+				if (num5 == 0)
+				{
+					this.m_iVR -= 360;
+				}
+				this.m_bRepaint = 1;
+			}
+			if (CanvasEx.m_swaKey[4] > 0)
+			{
+				this.m_iDriveBreak += 2;
+			}
+		}
+		else
+		{
+			// Map rotation steps by 3 degrees, or by 45 when m_sba[5] is 2, and stays within 0 to
+			// 359.
+			int num6 = 3;
+			if (this.m_sba[5] == 2)
+			{
+				num6 = 45;
+			}
+			if ((CanvasEx.m_sbaKey[18] & 3) != 0)
+			{
+				this.m_swa[3] = (short)(this.m_swa[3] + num6);
+				if (this.m_swa[3] >= 360)
+				{
+					this.m_swa[3] -= 360;
+				}
+				this.m_bRepaint = 1;
+			}
+			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
+			{
+				this.m_swa[3] = (short)(this.m_swa[3] - num6);
+				if (this.m_swa[3] < 0)
+				{
+					this.m_swa[3] += 360;
+				}
+				this.m_bRepaint = 1;
+			}
+			if (CanvasEx.m_sbaKey[16] == 1)
+			{
+				this.change3D();
+			}
+			if (this.m_iMouseM > 0 && Module1.GetKeyState(16) >= 0)
+			{
+				this.m_iMouseM = 0;
+				this.change3D();
+			}
+		}
+	}
+
+	public void changePutFunc()
+	{
+		this.m_sba[19] = (sbyte)(this.m_sba[19] ^ 1);
+		this.m_bRepaint = 1;
+	}
+
+	public byte isPutFunc()
+	{
+		// The function bar is hidden while a train, form or bunki command is active.
+		return (byte)((this.m_sba[19] != 0 && this.m_bTrain == 0 && this.m_bFormCmd == 0 && this.m_bBunkiCmd == 0) ? 1 : 0);
+	}
+
+	public int getFuncAreaIndex()
+	{
+		// Returns -3 when the bar is hidden, -2 above the bar, and -1 past the 12 slots.
+		int result;
+		if (this.isPutFunc() == 0)
+		{
+			result = -3;
+		}
+		else
+		{
+			int num = TUBase.m_iMouseY - this.getFuncY();
+			if (num < 0)
+			{
+				result = -2;
+			}
+			else
+			{
+				int num2 = TUBase.m_iMouseX / this.getFuncWidth();
+				// The 12 slots are split evenly over the lines. With 2 lines, the second row
+				// starts at index 6.
+				num2 += num / this.getFuncHeight() * (12 / this.getFuncLines());
+				result = ((num2 < 12) ? num2 : -1);
+			}
+		}
+		return result;
+	}
+
+	public byte clickFuncArea()
+	{
+		return this.execFunctionKey(this.getFuncAreaIndex());
+	}
+
+	public void syousai()
+	{
+		while (this.m_swa[2] > 1 && this.renewBlockSize(-1) == 0 && this.m_sba[5] < 2)
+		{
+		}
+		this.m_bRepaint = 1;
+	}
+
+	public void kouiki()
+	{
+		while (this.renewBlockSize(1) == 0 && this.m_sba[5] < 2)
+		{
+		}
+		this.m_bRepaint = 1;
+	}
+
+	public void zaimu()
+	{
+		// Cycles m_sba[4] through 0 to 3.
+		this.m_sba[4] = (sbyte)(this.m_sba[4] + 1 & 3);
+		this.renewWndFundY();
+	}
+
+	public int getMapHeight()
+	{
+		return (this.isPutFunc() != 0) ? this.getFuncY() : this.getHeight();
+	}
+
+	public void renewWndFundY()
+	{
+		int num = this.m_sba[4] & 3;
+		if (this.m_sba[4] == 4)
+		{
+			num = 1;
+		}
+		// Each row is fontSize*13/6 high. With font 12 and num 2, the fund window sits 52 above
+		// the map bottom and the cost window 78 above it.
+		TUWnd.m_iaY[this.m_iWndFund] = this.getMapHeight() - this.getFontSize() * 13 / 6 * num;
+		TUWnd.m_iaY[this.m_iWndCost] = this.getMapHeight() - this.getFontSize() * 13 / 6 * (num + 1);
+	}
+
+	/// <summary>
+	/// Returns 0 for an index outside 0 to 11 and leaves the click unconsumed.
+	/// </summary>
+	public byte execFunctionKey(int i)
+	{
+		int num = 3;
+		if (this.m_sba[5] == 2)
+		{
+			num = 45;
+		}
+		switch (i)
+		{
+		case 0:
+			CanvasEx.m_sbaKey[5] = 1;
+			this.wm_timer_main(-1, 0);
+			break;
+		case 1:
+			this.changeStop();
+			break;
+		case 2:
+			this.downSpeed();
+			break;
+		case 3:
+			this.upSpeed();
+			break;
+		case 4:
+			this.syousai();
+			break;
+		case 5:
+			this.kouiki();
+			break;
+		case 6:
+			this.change3D();
+			break;
+		case 7:
+			this.zaimu();
+			this.repaint();
+			break;
+		case 8:
+			// Adding 360 before the modulo keeps the angle from going negative.
+			this.m_swa[3] = (short)((int)(this.m_swa[3] + num) % 360);
+			this.m_bRepaint = 1;
+			break;
+		case 9:
+			this.m_swa[3] = (short)((int)(this.m_swa[3] - num + 360) % 360);
+			this.m_bRepaint = 1;
+			break;
+		case 10:
+			this.m_iVA += 100;
+			this.m_bRepaint = 1;
+			break;
+		case 11:
+			this.m_iVA = ((100 > this.m_iVA - 100) ? 100 : (this.m_iVA - 100));
+			this.m_bRepaint = 1;
+			break;
+		default:
+			return 0;
+		}
+		// Marks the click as used so isMouseClickL reports nothing for it.
+		this.m_bMouseClick = 1;
+		return 1;
+	}
+
+	/// <summary>
+	/// Items are 0 for the composition, 1 to 3 for the colour bytes, 4 for OK and 5 for cancel.
+	/// Returns 1 to confirm, -1 to cancel, 0 otherwise.
+	/// </summary>
+	public int checkBuyTrainPrmKey()
+	{
+		if ((CanvasEx.m_sbaKey[0] & 3) != 0 && this.m_iBuyTrainP > 0)
+		{
+			TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+			this.m_iBuyTrainP--;
+			TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[1] & 3) != 0 && this.m_iBuyTrainP < 5)
+		{
+			TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+			this.m_iBuyTrainP++;
+			TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+			this.m_bRepaint = 1;
+		}
+		int num = TUWnd.m_iaY[this.m_iWndBuyTrainPrm];
+		int num2 = TUWnd.m_iaX[this.m_iWndBuyTrainPrm];
+		// Text row under the mouse; rows are fontSize*13/12 high after a top margin of fontSize/6.
+		int num3 = (TUBase.m_iMouseY - num - this.getFontSize() / 6) / (this.getFontSize() * 13 / 12);
+		if (this.m_bMouseMove != 0 && num2 < TUBase.m_iMouseX && TUBase.m_iMouseX < num2 + this.getFontSize() * 50 / 6)
+		{
+			if (num3 >= 0 && num3 < 4)
+			{
+				TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+				this.m_iBuyTrainP = num3;
+				TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+				this.m_bRepaint = 1;
+			}
+			else
+			{
+				num3 = TUWnd2.searchTextIndex(this.m_iWndBuyTrainPrm, TUBase.m_iMouseY, TUBase.m_iMouseX);
+				if (num3 == 4 || num3 == 5)
+				{
+					TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+					this.m_iBuyTrainP = num3;
+					TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
+					this.m_bRepaint = 1;
+				}
+			}
+		}
+		// Columns 4 and 7 of a row act as the left and right keys.
+		if (num3 >= 0 && num3 < 4 && (TUBase.m_iMouseL == 1 || (long)TUBase.m_iMouseL > 200L))
+		{
+			int num4 = (TUBase.m_iMouseX - num2 - this.getFontSize() / 6) / this.getFontSize();
+			if (num4 == 4)
+			{
+				CanvasEx.m_sbaKey[2] = 1;
+			}
+			if (num4 == 7)
+			{
+				CanvasEx.m_sbaKey[3] = 1;
+			}
+		}
+		int num5 = this.m_app.m_lvBuyTrain.m_pos;
+		int num6 = TrainSpec.getColor(num5);
+		// Item 1 maps to the byte at shift 16, item 3 to the byte at shift 0.
+		int num7 = (3 - this.m_iBuyTrainP) * 8;
+		num6 >>= num7;
+		num6 &= 255;
+		if ((CanvasEx.m_sbaKey[2] & 3) != 0)
+		{
+			if (this.m_iBuyTrainP == 0)
+			{
+				if (this.m_iBuyTrainCom > 0)
+				{
+					this.m_iBuyTrainCom--;
+				}
+			}
+			else if (this.m_iBuyTrainP < 4 && num6 > 0)
+			{
+				// The byte is only changed while it is inside 0 to 255, so the step never carries
+				// into a neighbouring byte.
+				TrainSpec.s_o[num5].m_color -= 1 << num7;
+			}
+			this.putBuyTrainPrm();
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[3] & 3) != 0)
+		{
+			if (this.m_iBuyTrainP == 0)
+			{
+				if (this.m_iBuyTrainCom < this.getMaxCompose() - 1)
+				{
+					this.m_iBuyTrainCom++;
+				}
+			}
+			else if (this.m_iBuyTrainP < 4 && num6 < 255)
+			{
+				TrainSpec.s_o[num5].m_color += 1 << num7;
+			}
+			this.m_bRepaint = 1;
+		}
+		int result;
+		if (CanvasEx.m_sbaKey[4] == 1 || (this.isMouseClickL() != 0 && this.m_iBuyTrainP == 4))
+		{
+			// Confirming while cancel is selected counts as cancel.
+			result = ((this.m_iBuyTrainP != 5) ? 1 : -1);
+		}
+		else if (CanvasEx.m_sbaKey[5] == 1 || TUBase.m_iMouseR == 1 || (this.isMouseClickL() != 0 && this.m_iBuyTrainP == 5))
+		{
+			result = -1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public int getDiaDatWndY()
+	{
+		return this.m_fontT.getHeight() * 5 + this.getFontSize();
+	}
+
+	public int getDiaWndSize()
+	{
+		return (this.getHeight() - this.getDiaDatWndY() - this.getFontSize()) / this.getFontSize();
+	}
+
+	/// <summary>
+	/// Confirm returns position + 1 and cancel returns -(position + 1), so 0 means no decision even
+	/// at position 0.
+	/// </summary>
+	public int checkDiaKey(int iWnd)
+	{
+		if ((CanvasEx.m_sbaKey[2] & 3) != 0)
+		{
+			this.m_iDiaPos -= this.m_iDiaPS;
+			// With a step above 1, the position is not moved below m_iDiaPF.
+			if (this.m_iDiaPS > 1 && this.m_iDiaPos < this.m_iDiaPF)
+			{
+				this.m_iDiaPos += this.m_iDiaPS;
+			}
+			// With a step of 1, going left from 0 wraps to the last entry.
+			if (this.m_iDiaPS == 1 && this.m_iDiaPos < 0)
+			{
+				this.m_iDiaPos = Sub.getDiaCount() - 1;
+			}
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[3] & 3) != 0)
+		{
+			this.m_iDiaPos += this.m_iDiaPS;
+			if (this.m_iDiaPF == -1 && this.m_iDiaPos == Sub.getDiaCount())
+			{
+				this.m_iDiaPos = 0;
+			}
+			if (this.m_iDiaPS > 1 && this.m_iDiaPF != -1 && this.m_iDiaPF <= this.m_iDiaPos - Sub.getDiaCount())
+			{
+				this.m_iDiaPos -= this.m_iDiaPS;
+			}
+			if (this.m_iDiaPF >= 0 && this.m_iDiaPF + Sub.getDiaCount() - 1 < this.m_iDiaPos)
+			{
+				this.m_iDiaPos -= this.m_iDiaPS;
+			}
+			this.m_bRepaint = 1;
+		}
+		if (this.m_bMouseMove != 0)
+		{
+			int diaPos_Mouse = this.getDiaPos_Mouse();
+			if (diaPos_Mouse >= 0)
+			{
+				int num = diaPos_Mouse - this.m_iDiaPos;
+				// The mouse offset is rounded toward zero to a multiple of the step.
+				num = num / this.m_iDiaPS * this.m_iDiaPS;
+				this.m_iDiaPos += num;
+				this.m_bRepaint = 1;
+			}
+		}
+		if (CanvasEx.m_sbaKey[1] == 1)
+		{
+			TUWnd2.cmdDown(iWnd);
+			this.m_bRepaint = 1;
+		}
+		if (CanvasEx.m_sbaKey[0] == 1)
+		{
+			TUWnd2.cmdUp(iWnd);
+			this.m_bRepaint = 1;
+		}
+		while (this.m_iMouseWheel > 0)
+		{
+			this.m_iMouseWheel--;
+			TUWnd2.cmdUp(iWnd);
+			this.m_bRepaint = 1;
+		}
+		while (this.m_iMouseWheel < 0)
+		{
+			this.m_iMouseWheel++;
+			TUWnd2.cmdDown(iWnd);
+			this.m_bRepaint = 1;
+		}
+		int result;
+		if (CanvasEx.m_sbaKey[4] == 1 || this.isMouseClickL() != 0)
+		{
+			if (this.isMouseClickL() != 0)
+			{
+				this.m_bMouseClick = 1;
+				// A click that moves the cursor is used up without confirming.
+				if (TUWnd2.cmdSet(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX) != 0)
+				{
+					this.m_bRepaint = 1;
+					return 0;
+				}
+			}
+			result = TUWnd2.m_ia2Pos[iWnd] + 1;
+		}
+		else if (CanvasEx.m_sbaKey[5] == 1 || TUBase.m_iMouseR == 1)
+		{
+			result = -TUWnd2.m_ia2Pos[iWnd] - 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public int getDiaPos_Mouse()
+	{
+		int num = (TUBase.m_iMouseY - this.getDiaY()) / this.m_iDiaSizeY;
+		int num2 = (TUBase.m_iMouseX - this.getDiaX()) / this.m_iDiaSizeX;
+		int result;
+		if (num2 < 0 || num2 >= Sub.getDiaColumn())
+		{
+			result = -1;
+		}
+		else if (num < 0 || num >= (int)this.m_sba[25])
+		{
+			result = -1;
+		}
+		else
+		{
+			// Returns row * columns + column, or -1 outside the grid or beyond m_sba[25] rows.
+			result = num * Sub.getDiaColumn() + num2;
+		}
+		return result;
+	}
+
+	public byte isMouseClickL()
+	{
+		// True only on release at the spot where the press began, and only if that click is not
+		// yet used.
+		return (byte)((TUBase.m_iMouseL == -1 && this.m_bMouseClick == 0 && this.m_iMouseLY == TUBase.m_iMouseY && this.m_iMouseLX == TUBase.m_iMouseX) ? 1 : 0);
+	}
+
+	public int checkWndKey(int iWnd)
+	{
+		if (CanvasEx.m_sbaKey[1] == 1)
+		{
+			TUWnd2.cmdDown(iWnd);
+			this.m_bRepaint = 1;
+		}
+		if (CanvasEx.m_sbaKey[0] == 1)
+		{
+			TUWnd2.cmdUp(iWnd);
+			this.m_bRepaint = 1;
+		}
+		if (this.m_bMouseMove != 0)
+		{
+			this.m_bMouseMove = 0;
+			if (TUWnd2.cmdSet(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX) != 0)
+			{
+				this.m_bRepaint = 1;
+			}
+		}
+		while (this.m_iMouseWheel > 0)
+		{
+			this.m_iMouseWheel--;
+			TUWnd2.cmdUp(iWnd);
+			this.m_bRepaint = 1;
+		}
+		while (this.m_iMouseWheel < 0)
+		{
+			this.m_iMouseWheel++;
+			TUWnd2.cmdDown(iWnd);
+			this.m_bRepaint = 1;
+		}
+		int result;
+		if (CanvasEx.m_sbaKey[4] == 1 || this.isMouseClickL() != 0)
+		{
+			if (this.isMouseClickL() != 0)
+			{
+				this.m_bMouseClick = 1;
+				if (TUWnd2.cmdSet(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX) != 0)
+				{
+					this.m_bRepaint = 1;
+					return 0;
+				}
+			}
+			this.m_bRepaint = 1;
+			result = TUWnd2.m_ia2Pos[iWnd] + 1;
+		}
+		else if (CanvasEx.m_sbaKey[5] == 1 || TUBase.m_iMouseR == 1)
+		{
+			this.m_bRepaint = 1;
+			result = -TUWnd2.m_ia2Pos[iWnd] - 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public int checkWndKey()
+	{
+		// Acts on the topmost window, the last one in m_vWnd.
+		return this.checkWndKey(this.m_vWnd.last());
+	}
+
+	public int checkYesNoKey(int iWnd, int bSub)
+	{
+		if (iWnd != 0 && (CanvasEx.m_sbaKey[0] & 3) != 0 || (CanvasEx.m_sbaKey[1] & 3) != 0)
+		{
+			// m_iYesNoY 0 means the yes/no pair has focus; -1 and -2 select text items 5 and 4 of
+			// iWnd.
+			if (this.m_iYesNoY == 0)
+			{
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+				// Dims the unselected answer while focus is on another item. 16777215 restores it
+				// when focus returns.
+				TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 6710886);
+			}
+			else
+			{
+				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
+			}
+			if ((CanvasEx.m_sbaKey[0] & 3) != 0)
+			{
+				if (this.m_iYesNoY > -2)
+				{
+					this.m_iYesNoY--;
+				}
+			}
+			else if (this.m_iYesNoY < 0)
+			{
+				this.m_iYesNoY++;
+			}
+			if (this.m_iYesNoY == 0)
+			{
+				TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+			}
+			else
+			{
+				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
+			}
+			this.m_bRepaint = 1;
+		}
+		if ((CanvasEx.m_sbaKey[2] & 3) != 0 || (CanvasEx.m_sbaKey[3] & 3) != 0)
+		{
+			if (this.m_iYesNoY == 0)
+			{
+				// Left and right only flip the answer while the pair has focus.
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+				TUWnd2.m_ia2Pos[this.m_iWndYesNo] = 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo];
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+			}
+			this.m_bRepaint = 1;
+		}
+		if (this.m_bMouseMove != 0)
+		{
+			this.m_bMouseMove = 0;
+			if (iWnd != 0)
+			{
+				if (this.m_iYesNoY < 0)
+				{
+					TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
+				}
+				else
+				{
+					TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+				}
+				int num = TUWnd2.searchTextIndex(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX);
+				if (num >= 4)
+				{
+					this.m_iYesNoY = num - 6;
+				}
+				else
+				{
+					this.m_iYesNoY = 0;
+					num = TUWnd2.searchTextIndex(this.m_iWndYesNo, TUBase.m_iMouseY, TUBase.m_iMouseX);
+					if (num == 0)
+					{
+						TUWnd2.m_ia2Pos[this.m_iWndYesNo] = 0;
+					}
+					if (num == 1)
+					{
+						TUWnd2.m_ia2Pos[this.m_iWndYesNo] = 1;
+					}
+				}
+				if (this.m_iYesNoY < 0)
+				{
+					TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
+				}
+				else
+				{
+					TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+				}
+				this.m_bRepaint = 1;
+			}
+			else if (TUWnd2.cmdSet(this.m_iWndYesNo, TUBase.m_iMouseY, TUBase.m_iMouseX) != 0)
+			{
+				this.m_bRepaint = 1;
+			}
+		}
+		int result;
+		if (CanvasEx.m_sbaKey[4] == 1 || this.isMouseClickL() != 0)
+		{
+			if (this.m_iYesNoY == 0)
+			{
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+			}
+			else
+			{
+				if (bSub == 0)
+				{
+					// With bSub 0, picking another item confirms at once with the current answer.
+					return TUWnd2.m_ia2Pos[this.m_iWndYesNo] + 1;
+				}
+				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 2);
+				if (TUWnd2.m_ia2Pos[this.m_iWndYesNo] != 0)
+				{
+					return 0;
+				}
+				TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+				this.m_iYesNoY = 0;
+			}
+			this.m_bYesNo = 0;
+			result = TUWnd2.m_ia2Pos[this.m_iWndYesNo] + 1;
+		}
+		else if (CanvasEx.m_sbaKey[5] == 1 || TUBase.m_iMouseR == 1)
+		{
+			if (this.m_iYesNoY == 0)
+			{
+				TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
+			}
+			else
+			{
+				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
+				TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+				if (bSub != 0)
+				{
+					this.m_iYesNoY = 0;
+				}
+			}
+			this.m_bYesNo = 0;
+			result = -TUWnd2.m_ia2Pos[this.m_iWndYesNo] - 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+
+	public void constructMorido(int fy, int fx, int ty, int tx)
+	{
+		int fz = (int)Map.getZ_RYX(fy, fx);
+		int num = (int)Map.getZ_RYX(ty, tx);
+		this.constructMorido_main(fz, fy, fx, num - fz, ty - fy, tx - fx);
+	}
+
+	public void constructMorido()
+	{
+		this.constructMorido_main(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_iNZ - this.m_iFZ, this.m_iNY - this.m_iFY, this.m_iNX - this.m_iFX);
+		this.constructRail();
+	}
+
+	/// <summary>
+	/// Builds an embankment by raising ground along two lines, one on each side of the path. The
+	/// side offset is the direction turned a quarter turn and scaled to about 24 units. Example: vy
+	/// = 0, vx = 240 gives a divisor of 10 and an offset of 24 in y and 0 in x.
+	/// </summary>
+	public void constructMorido_main(int fz, int fy, int fx, int vz, int vy, int vx)
+	{
+		int num = vx;
+		int num2 = -vy;
+		int num3 = (Math.Abs(vy) <= Math.Abs(vx)) ? Math.Abs(vx) : Math.Abs(vy);
+		int num4 = num3;
+		num /= num4 / 24;
+		num2 /= num4 / 24;
+		for (int i = 0; i < 2; i++)
+		{
+			int num5 = -1;
+			int num6 = -1;
+			for (int j = 0; j <= num3 / (int)this.m_swa[6]; j++)
+			{
+				// Height runs linearly from fz to fz + vz. The path is sampled every m_swa[6]
+				// units.
+				int z = fz + vz * j * (int)this.m_swa[6] / num3;
+				int num7 = fy + vy * j * (int)this.m_swa[6] / num3 + num;
+				int num8 = fx + vx * j * (int)this.m_swa[6] / num3 + num2;
+				int num9 = num7 / (int)this.m_swa[6];
+				int num10 = num8 / (int)this.m_swa[6];
+				// changeSeaLevel runs once per cell entered, and always at the last sample so the
+				// end point is never skipped.
+				if (num5 != num9 || num6 != num10 || j == num3 / (int)this.m_swa[6])
+				{
+					num5 = num9;
+					num6 = num10;
+					this.changeSeaLevel(z, num7, num8);
+				}
+			}
+			num = -num;
+			num2 = -num2;
+		}
+	}
+
+	public void constructTunnel()
+	{
+		int[] array = null;
+		// divisionMesh returns a flat list of z, y, x triples. Each pass joins one triple to the
+		// next, so the index moves by 3.
+		array = Sub.divisionMesh(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_iNZ, this.m_iNY, this.m_iNX);
+		int num = 0;
+		int num2 = 0;
+		while (num2 < array.Length - 3)
+		{
+			int num3 = array[num2];
+			int num4 = array[num2 + 1];
+			int num5 = array[num2 + 2];
+			int num6 = array[num2 + 3];
+			int num7 = array[num2 + 4];
+			int num8 = array[num2 + 5];
+			byte b = 0;
+			// Where the ground is less than 50 above the track at either end, the segment gets
+			// rail type 2; otherwise it is type 3.
+			if ((double)Map.getZ_RYX(num4, num5) < (double)((float)(num3 + 50)) || (double)Map.getZ_RYX(num7, num8) < (double)((float)(num6 + 50)))
+			{
+				// Going from type 3 back to type 2 marks four cells near the previous point with
+				// map type 52.
+				if (num != 0 && num != 2)
+				{
+					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 3] + num5 - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 3] + num5) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 3] + num5 - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 3] + num5) / 2 / Map.m_ms, 52);
+				}
+				num = 2;
+			}
+			else
+			{
+				// Going from type 2 to type 3 marks the four cells around this segment's midpoint
+				// after the rail is added.
+				if (num == 2)
+				{
+					b = 1;
+				}
+				num = 3;
+			}
+			this.addRail(num, this.m_iRailSpd, num3, num4, num5, num6, num7, num8);
+			if (b != 0)
+			{
+				this.setMapTyp((num4 + num7 - 1) / 2 / Map.m_ms, (num5 + num8 - 1) / 2 / Map.m_ms, 52);
+				this.setMapTyp((num4 + num7 - 1) / 2 / Map.m_ms, (num5 + num8) / 2 / Map.m_ms, 52);
+				this.setMapTyp((num4 + num7) / 2 / Map.m_ms, (num5 + num8 - 1) / 2 / Map.m_ms, 52);
+				this.setMapTyp((num4 + num7) / 2 / Map.m_ms, (num5 + num8) / 2 / Map.m_ms, 52);
+			}
+			num2 += 3;
+		}
+		int num9 = this.m_iNY - this.m_iFY;
+		int num10 = this.m_iNX - this.m_iFX;
+		// The end point becomes the next start, and the next target is pushed one more segment
+		// ahead along the same vector.
+		this.m_iFZ = this.m_iNZ;
+		this.m_iFY = this.m_iNY;
+		this.m_iFX = this.m_iNX;
+		this.m_sdwa[12] = this.m_iNZ + this.m_iNZ - this.m_iFZ;
+		this.m_sdwa[13] = this.m_iNY + num9;
+		this.m_sdwa[14] = this.m_iNX + num10;
+		this.m_sdwa[15] = this.m_sdwa[15] + num9;
+		this.m_sdwa[16] = this.m_sdwa[16] + num10;
+		// Targets are clamped to between m_swa[6] and the map size times m_swa[6] on each axis.
+		this.m_sdwa[13] = ((this.m_sdwa[13] >= Map.m_my * (int)this.m_swa[6]) ? (Map.m_my * (int)this.m_swa[6]) : this.m_sdwa[13]);
+		this.m_sdwa[14] = ((this.m_sdwa[14] >= Map.m_mx * (int)this.m_swa[6]) ? (Map.m_mx * (int)this.m_swa[6]) : this.m_sdwa[14]);
+		this.m_sdwa[13] = ((this.m_sdwa[13] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[13]);
+		this.m_sdwa[14] = ((this.m_sdwa[14] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[14]);
+		this.m_sdwa[15] = ((this.m_sdwa[15] >= Map.m_my * (int)this.m_swa[6]) ? (Map.m_my * (int)this.m_swa[6]) : this.m_sdwa[15]);
+		this.m_sdwa[16] = ((this.m_sdwa[16] >= Map.m_mx * (int)this.m_swa[6]) ? (Map.m_mx * (int)this.m_swa[6]) : this.m_sdwa[16]);
+		this.m_sdwa[15] = ((this.m_sdwa[15] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[15]);
+		this.m_sdwa[16] = ((this.m_sdwa[16] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[16]);
+		this.m_iPutRailFZ = this.m_iFZ;
+		this.m_iPutRailFY = this.m_iFY;
+		this.m_iPutRailFX = this.m_iFX;
+		this.m_iPutRailTZ = this.m_sdwa[12];
+		this.m_iPutRailTY = this.m_sdwa[13];
+		this.m_iPutRailTX = this.m_sdwa[14];
+		// The old scroll position is kept before the view moves by the step times m_swa[6] times
+		// 10.
+		this.m_lSCY = this.m_la[15];
+		this.m_lSCX = this.m_la[16];
+		this.m_la[15] += (long)(num9 * (int)this.m_swa[6] * 10);
+		this.m_la[16] += (long)(num10 * (int)this.m_swa[6] * 10);
+		// The cost is added to the running total in m_la[9] and taken from the fund.
+		this.m_la[9] += this.m_sqwCost;
+		this.addFund(-this.m_sqwCost);
+	}
+}

@@ -1,0 +1,1393 @@
+using TUFLASH;
+
+using TUnit;
+using TUnit.Plat;
+using TUnit.Plat.JK;
+
+using TUJApp;
+using TUJLib;
+using TUJLibImpl;
+using TUImpl;
+using DoJa = TUDoJa.com.nttdocomo.ui;
+
+#pragma warning disable 109
+
+internal partial class MainCanvas
+{
+	/// <summary>
+	/// Applies zoom step a to m_swa[2] and recomputes the dia layout and m_iBlockSize. Returns 1
+	/// when the block size changed, when zooming in is held at the minimum block size, or when
+	/// m_swa[2] is held at its 116 cap; otherwise 0.
+	/// </summary>
+	public byte renewBlockSize(int a)//byte
+	{
+		byte result;
+		// m_swa[0] is the divisor for the minimum block size below, so a zero value returns before
+		// any state changes.
+		if ((int)this.m_swa[0] == 0)
+		{
+			result = 0;
+		}
+		else
+		{
+			int num = this.getHeight() - this.TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
+			// Never fewer than 7 pixels per dia row, even when the window is too short for
+			// m_sba[25] rows.
+			if (7 > num / ((int)this.m_sba[25]))
+			{
+				this.m_iDiaSizeY = 7;
+			}
+			else
+			{
+				this.m_iDiaSizeY = num / ((int)this.m_sba[25]);
+			}
+			int num2 = this.getWidth() - this.getFontSizeSmall() * 3;
+			if (2 > num2 / (int)Sub.getDiaColumn())
+			{
+				this.m_iDiaSizeX = 2;
+			}
+			else
+			{
+				this.m_iDiaSizeX = num2 / (int)Sub.getDiaColumn();
+			}
+			int num3;
+			if (this.getHeight() < this.getWidth())
+			{
+				num3 = this.getHeight();
+			}
+			else
+			{
+				num3 = this.getWidth();
+			}
+			int num4 = num3;
+			// A zero-sized canvas leaves zoom and view untouched.
+			if (num4 == 0)
+			{
+				result = 0;
+			}
+			else
+			{
+				int iBlockSize = this.m_iBlockSize;
+				this.m_swa[2] += (short)a;
+				if ((int)this.m_swa[2] <= 1)
+				{
+					this.m_swa[2] = 1;
+				}
+				// The 116 cap applies only when m_sba[5] > 1; otherwise zoom grows without limit
+				// and the block size is held by the minimum instead.
+				if ((int)this.m_swa[2] > 116 && (int)this.m_sba[5] > 1)
+				{
+					this.m_swa[2] = 116;
+				}
+				int num5;
+				if (1 > num4 / (int)this.m_swa[0])
+				{
+					num5 = 1;
+				}
+				else
+				{
+					num5 = num4 / (int)this.m_swa[0];
+				}
+				int num6 = num5;
+				// The screen position of the cursor point is read before the size changes so the
+				// view centre can be shifted by the difference.
+				int mY = this.getSYfromRY(this.m_sdwa[13]);
+				int mX = this.getSXfromRX(this.m_sdwa[14]);
+				int num7;
+				// Block size is the larger of minside*8/zoom/10 and minside/m_swa[0]. For example,
+				// minside 240 and zoom 16 give 240*8/16/10 = 12.
+				if (num4 * 8 / (int)this.m_swa[2] / 10 > num6)
+				{
+					num7 = num4 * 8 / (int)this.m_swa[2] / 10;
+				}
+				else
+				{
+					num7 = num6;
+				}
+				this.m_iBlockSize = num7;
+				// The pixel drift of the cursor point, turned back into sub-units (m_swa[6] per
+				// cell), moves the view centre so the cursor point stays put on screen.
+				this.m_sdwa[15] += (this.getSYfromRY(this.m_sdwa[13]) - mY) * (int)this.m_swa[6] / this.m_iBlockSize;
+				this.m_sdwa[16] += (this.getSXfromRX(this.m_sdwa[14]) - mX) * (int)this.m_swa[6] / this.m_iBlockSize;
+				// m_la[15]/[16] hold the same centre times 1000; setPutArea reads them when
+				// m_sba[5] >= 2, so both pairs must be updated together.
+				this.m_la[15] = (long)this.m_sdwa[15] * 1000L;
+				this.m_la[16] = (long)this.m_sdwa[16] * 1000L;
+				if (a > 0)
+				{
+					this.clearGroundID();
+				}
+				if (iBlockSize == this.m_iBlockSize && (this.m_iBlockSize != num6 || a <= 0) && ((int)this.m_swa[2] != 116 || (int)this.m_sba[5] <= 1))
+				{
+					result = 0;
+				}
+				else
+				{
+					result = 1;
+				}
+			}
+		}
+		return result;
+	}
+	public void renewDiaPos()
+	{
+		this.m_iDiaPos = Sub.getDiaIndex();
+	}
+	/// <summary>
+	/// With force nonzero, this repeats until one destination has been removed. With force 0, it
+	/// tries once.
+	/// </summary>
+	public void renewDestination(byte force)
+	{
+		while (this.renewDestination_main() == 0)
+		{
+			if (force == 0)
+			{
+				break;
+			}
+		}
+	}
+	/// <summary>
+	/// Picks a random block and slot, and removes that destination only if no traveler or car still
+	/// uses it. Returns 1 on removal, 0 otherwise.
+	/// </summary>
+	public byte renewDestination_main()
+	{
+		int num = Sub.m_iBY * Sub.m_iBX;
+		int num2 = this.RND_get(num);
+		this.checkMapVal(num2);
+		int num3 = Block.getDestination(num2, this.RND_get(2));
+		byte result;
+		if (num3 < 0)
+		{
+			result = 0;
+		}
+		else
+		{
+			if (Traveler.isUseDestination(num3) != 0 || Car.isUseDestination(num3) != 0)
+			{
+				result = 0;
+			}
+			else
+			{
+				Destination.del(num3);
+				Block.delDestination(num3);
+				result = 1;
+			}
+		}
+		return result;
+	}
+	/// <summary>
+	/// Building index to block index, or -1 for a negative index. For example, m_bms 8, m_iBX 20,
+	/// building at (my 17, mx 35) gives 2*20 + 4 = 44.
+	/// </summary>
+	public int toBl_Bu(int bu)
+	{
+		int bl;
+		if (bu < 0)
+		{
+			bl = -1;
+		}
+		else
+		{
+			bl = Building.obj[bu].m_my / Map.m_bms * Sub.m_iBX + Building.obj[bu].m_mx / Map.m_bms;
+		}
+		return bl;
+	}
+	/// <summary>
+	/// Sends up to p people from house block i, with at most 4 rounds.
+	/// </summary>
+	public void departH(int i, int p)
+	{
+		int num2;
+		for (int i2 = 0; i2 < 4; ++i2)
+		{
+			if (p <= 0)
+			{
+				break;
+			}
+			int num = Block.getDestinationH(i);
+			// Values below -1 are a cooldown that counts up by one per call; the block sends
+			// nobody until it reaches -1, meaning no destination.
+			if (num < -1)
+			{
+				Block.setDestinationH(i, num + 1);
+				break;
+			}
+			else
+			{
+				if (num < 0)
+				{
+					num2 = Block.getDestinationIdxH(i);
+					// Kinds above 2 are only started in the first round.
+					if (i2 > 0 && num2 > 2)
+					{
+						break;
+					}
+					int num3;
+					if (num2 == 3)
+					{
+						num3 = this.rndHouse();
+						// House-to-house trips send about half: p=10 becomes 6.
+						p = p / 2 + 1;
+					}
+					else
+					{
+						num3 = this.rndOffice();
+					}
+					num = this.searchDestinationH(i, this.toBl_Bu(num3));
+					if (num < 0)
+					{
+						byte isPark;
+						if (num2 == 0 && Block.isHouse(i) != 0)
+						{
+							isPark = 1;
+						}
+						else
+						{
+							isPark = 0;
+						}
+						byte isFoodstore;
+						if (num2 == 1)
+						{
+							isFoodstore = 1;
+						}
+						else
+						{
+							isFoodstore = 0;
+						}
+						num = this.createDestination(this.rndHouse(i), num3, isFoodstore, isPark);
+						if (num < 0)
+						{
+							// On failure the negative result times 8 is stored as cooldown. For
+							// example, -1 becomes -8, which takes 7 calls to climb back to -1.
+							Block.setDestinationH(i, num * 8);
+							break;
+						}
+						Block.setDestinationH(i, num);
+					}
+				}
+				else
+				{
+					if (Destination.isValid(num) == 0)
+					{
+						Block.delDestination(i, num);
+						break;
+					}
+				}
+				// Trips not by train also send about half: p/2 + 1.
+				if (Destination.isTrain(num) == 0)
+				{
+					p = p / 2 + 1;
+				}
+				// createTraveler returns how many left; the remainder carries into the next round.
+				p -= this.createTraveler(num, p);
+			}
+		}
+	}
+	/// <summary>
+	/// Office-side mirror of departH, with 8 rounds. Here kind 3 targets offices, and parks apply
+	/// when the block is not a house block.
+	/// </summary>
+	public void departO(int i, int p)
+	{
+		int num2;
+		for (int i2 = 0; i2 < 8; ++i2)
+		{
+			if (p <= 0)
+			{
+				break;
+			}
+			int num = Block.getDestinationO(i);
+			if (num < -1)
+			{
+				Block.setDestinationO(i, num + 1);
+				break;
+			}
+			else
+			{
+				if (num < 0)
+				{
+					num2 = Block.getDestinationIdxO(i);
+					if (i2 > 0 && num2 > 2)
+					{
+						break;
+					}
+					int bi;
+					if (num2 == 3)
+					{
+						bi = this.rndOffice();
+						p = p / 2 + 1;
+					}
+					else
+					{
+						bi = this.rndHouse();
+					}
+					num = this.searchDestinationO(i, this.toBl_Bu(bi));
+					if (num < 0)
+					{
+						byte isPark;
+						if (num2 == 0 && Block.isHouse(i) == 0)
+						{
+							isPark = 1;
+						}
+						else
+						{
+							isPark = 0;
+						}
+						byte isFoodstore;
+						if (num2 == 1)
+						{
+							isFoodstore = 1;
+						}
+						else
+						{
+							isFoodstore = 0;
+						}
+						num = this.createDestination(this.rndOffice(i), bi, isFoodstore, isPark);
+						if (num < 0)
+						{
+							Block.setDestinationO(i, num * 8);
+							break;
+						}
+						Block.setDestinationO(i, num);
+					}
+				}
+				else
+				{
+					if (Destination.isValid(num) == 0)
+					{
+						Block.delDestination(i, num);
+						break;
+					}
+				}
+				if (Destination.isTrain(num) == 0)
+				{
+					p = p / 2 + 1;
+				}
+				p -= this.createTraveler(num, p);
+			}
+		}
+	}
+	/// <summary>
+	/// Returns the building on the first house cell of block i, with cells visited in the order
+	/// given by Sub.RND_getAry. Returns -1 when the block has no house cell.
+	/// </summary>
+	public int rndHouse(int bi)
+	{
+		int[] array = null;
+		int bms = Map.m_bms;
+		array = Sub.RND_getAry(bms * bms);
+		int bu = -1;
+		for (int i = 0; i < Map.m_bms * Map.m_bms; i++)
+		{
+			// Block row and column times m_bms give the block's top-left map cell; the array entry
+			// adds the offset inside the block.
+			int my = bi / Sub.m_iBX * Map.m_bms + array[i] / Map.m_bms;
+			int mx = bi % Sub.m_iBX * Map.m_bms + array[i] % Map.m_bms;
+			if (Map.isHouse(my, mx) != 0)
+			{
+				bu = Building.searchIndex_myx(my, mx);
+				break;
+			}
+		}
+		return bu;
+	}
+	public int rndHouse()
+	{
+		int bu = Building.nextHouse();
+		return bu;
+	}
+	public int rndOffice(int bi)
+	{
+		int[] array = null;
+		int bms = Map.m_bms;
+		array = Sub.RND_getAry(bms * bms);
+		int bu = -1;
+		for (int i = 0; i < Map.m_bms * Map.m_bms; i++)
+		{
+			int my = bi / Sub.m_iBX * Map.m_bms + array[i] / Map.m_bms;
+			int mx = bi % Sub.m_iBX * Map.m_bms + array[i] % Map.m_bms;
+			if (Map.isOffice(my, mx) != 0)
+			{
+				bu = Building.searchIndex_myx(my, mx);
+				break;
+			}
+		}
+		return bu;
+	}
+	public int rndOffice()
+	{
+		int bu = Building.nextOffice();
+		return bu;
+	}
+	/// <summary>
+	/// Types 28-39 are houses; getConstructionCost uses the same range.
+	/// </summary>
+	public byte isHouse(int t)
+	{
+		byte result;
+		if (t >= 28 && t <= 39)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+	public byte isOffice(int t)
+	{
+		byte result;
+		if (t >= 40 && t <= 51)
+		{
+			result = 1;
+		}
+		else
+		{
+			result = 0;
+		}
+		return result;
+	}
+	/// <summary>
+	/// Ticks run at 60 per second: 3600 ticks -&gt; 60000 ms.
+	/// </summary>
+	public long getMS(long c)
+	{
+		long result = c * 1000L / 60L;
+		return result;
+	}
+	public long getMS()
+	{
+		long result = this.getMS(this.m_la[0]);
+		return result;
+	}
+	public Calendar getCalendar()
+	{
+		if (this.g_calendar == null)
+		{
+			this.g_calendar = Calendar.getInstance();
+		}
+		Calendar result = this.g_calendar;
+		return result;
+	}
+	/// <summary>
+	/// Writes the clock and date windows and closes the day, month and business year when they roll
+	/// over. Returns 1 only on the year close after month 3.
+	/// </summary>
+	public byte putDT()
+	{
+		Calendar calendar = this.getCalendar();
+		calendar.setTimeInMillis(this.getMS());
+		this.TUWnd.setString(this.m_iWndTime, 0, this.getTimeChars_main(calendar));
+		// Year 1 is shown for the first year of the calendar's epoch.
+		this.IntToJString(this.g_wca9, 0, calendar.get(1) - 1969, 2, ' ');
+		this.g_wca9[2] = '年';
+		this.IntToJString(this.g_wca9, 3, calendar.get(2) + 1, 2, ' ');
+		this.g_wca9[5] = '月';
+		this.IntToJString(this.g_wca9, 6, calendar.get(3), 2, ' ');
+		this.g_wca9[8] = '日';
+		this.TUWnd.setString(this.m_iWndDate, 0, this.g_wca9);
+		if (this.m_iBeforeHour != calendar.get(4))
+		{
+			this.m_bRepaint = 1;
+		}
+		byte result = 0;
+		// m_iBeforeDay is 0 only before the first call, so the first call never charges upkeep.
+		if (this.m_iBeforeDay != 0 && this.m_iBeforeDay != calendar.get(3))
+		{
+			this.m_sdwa[3] = this.m_sdwa[0];
+			this.m_sdwa[0] = 0;
+			this.m_sdwa[9] = this.m_sdwa[6];
+			this.m_sdwa[6] = 0;
+			for (int i = 0; i < this.Train.size(); i++)
+			{
+				this.Train.m_IncomeD[i] = 0L;
+			}
+			// Daily upkeep: 20 per non-yard station, 2 per yard and 30 per StBuild. Each charge is
+			// also added to m_la[12].
+			this.addFund((long)(-(long)this.Station.countNoYard() * 20L));
+			this.m_la[12] += (long)this.Station.countNoYard() * 20L;
+			this.addFund((long)(-(long)this.Station.countYard() * 2L));
+			this.m_la[12] += (long)this.Station.countYard() * 2L;
+			this.addFund((long)(-(long)this.StBuild.count() * 30L));
+			this.m_la[12] += (long)this.StBuild.count() * 30L;
+		}
+		if (this.m_iBeforeMonth != 0 && this.m_iBeforeMonth != calendar.get(2) + 1)
+		{
+			for (int i = 0; i < this.Train.size(); i++)
+			{
+				if (this.Train.isValid(i) != 0)
+				{
+					// Monthly depreciation is the drop in value between this month and the next.
+					// It leaves the asset total and is added to m_la[12].
+					long num2 = this.Train.getValue(i, this.getYM()) - this.Train.getValue(i, this.getYM() + 1);
+					this.m_lAssetsT -= num2;
+					this.m_la[12] += num2;
+				}
+			}
+			for (int i = 0; i < this.Station.size(); i++)
+			{
+				if (this.Station.isValid(i) != 0)
+				{
+					long num5 = this.Station.getValue(i, this.getYM()) - this.Station.getValue(i, this.getYM() + 1);
+					this.m_la[5] -= num5;
+					this.m_la[12] += num5;
+				}
+			}
+			this.m_la[4] = this.m_lAssetsT;
+			this.m_la[6] = this.m_la[5];
+			this.m_la[8] = this.m_la[7];
+			this.m_la[10] = this.m_la[9];
+			this.m_sdwa[4] = this.m_sdwa[1];
+			this.m_sdwa[1] = 0;
+			this.m_sdwa[10] = this.m_sdwa[7];
+			this.m_sdwa[7] = 0;
+			for (int i = 0; i < this.Train.size(); i++)
+			{
+				this.Train.m_IncomeM[i] = 0L;
+			}
+			// A negative balance in m_la[1] costs 1% a month: -50000 charges 500.
+			if (this.m_la[1] < 0L)
+			{
+				this.m_la[12] += this.m_la[1] / 100L;
+				this.addFund(this.m_la[1] / 100L);
+			}
+			for (int i = 0; i < this.Station.size(); i++)
+			{
+				if (this.Station.isYard(i) == 0)
+				{
+					this.Station.m_PLM[i] = this.Station.m_PTM[i];
+					this.Station.m_PTM[i] = 0;
+				}
+			}
+			if (this.m_iBeforeMonth == 3)
+			{
+				this.m_sdwa[5] = this.m_sdwa[2];
+				this.m_sdwa[2] = 0;
+				this.m_sdwa[11] = this.m_sdwa[8];
+				this.m_sdwa[8] = 0;
+				for (int i = 0; i < this.Train.size(); i++)
+				{
+					this.Train.m_IncomeY[i] = 0L;
+				}
+				// Status and accounts are produced before m_la[11] and m_la[12] are cleared, so
+				// they see the whole year's totals.
+				long num6 = this.putStatus();
+				this.putAccount();
+				this.m_la[11] = 0L;
+				this.m_la[12] = 0L;
+				this.m_iAccountWait = 20000;
+				this.m_bCStatus = 1;
+				result = 1;
+				// Capital state 4 moves to 5 only when the year's status result is negative.
+				if (this.m_iCapitalState == 4 && num6 < 0L)
+				{
+					this.m_iCapitalState = 5;
+				}
+			}
+			if (this.m_iBeforeMonth == 5)
+			{
+				this.addFund(-this.m_la[13]);
+				this.setFund();
+			}
+		}
+		// The previous-period fields are written last; every rollover test above compares against
+		// the values from the previous call.
+		this.m_iBeforeSecond = calendar.get(6);
+		this.m_iBeforeMinute = calendar.get(5);
+		this.m_iBeforeHour = calendar.get(4);
+		this.m_iBeforeDay = calendar.get(3);
+		this.m_iBeforeMonth = calendar.get(2) + 1;
+		this.m_iBeforeYear = calendar.get(1) - 1969;
+		return result;
+	}
+	/// <summary>
+	/// Uses a fresh Calendar, so the shared one used by putDT is not disturbed.
+	/// </summary>
+	public void getTimeString(ref J_String a, long cnt)
+	{
+		Calendar calendar = null;
+		calendar = Calendar.getInstance();
+		long millisec = cnt * 1000L / 60L;
+		calendar.setTimeInMillis(millisec);
+		this.getTimeString_main(ref a, calendar);
+	}
+	public void getTimeString_main(ref J_String a, Calendar c)
+	{
+		// Width >= 25 shows tenths of a second, width >= 23 shows seconds, and anything narrower
+		// shows hh:mm.
+		int textWidth = this.getTextWidth();
+		if (textWidth >= 25)
+		{
+			this.createTimeString(ref a, c.get(4), c.get(5), c.get(6), c.get(7));
+		}
+		else
+		{
+			if (textWidth >= 23)
+			{
+				this.createTimeString(ref a, c.get(4), c.get(5), c.get(6));
+			}
+			else
+			{
+				this.createTimeString(ref a, c.get(4), c.get(5));
+			}
+		}
+	}
+	public char[] getTimeChars_main(Calendar c)
+	{
+		int textWidth = this.getTextWidth();
+		char[] result;
+		if (textWidth >= 25)
+		{
+			result = this.createTimeChars(c.get(4), c.get(5), c.get(6), c.get(7));
+		}
+		else
+		{
+			if (textWidth >= 23)
+			{
+				result = this.createTimeChars(c.get(4), c.get(5), c.get(6));
+			}
+			else
+			{
+				result = this.createTimeChars(c.get(4), c.get(5));
+			}
+		}
+		return result;
+	}
+	public void createTimeString(ref J_String a, int h, int m, int s, int ms)
+	{
+		J_String j_String = null;
+		this.createTimeString(ref j_String, h, m, s);
+		j_String += ".";
+		J_String s2 = default(J_String);
+		this.IntToJString(ref s2, ms / 100, 1, (sbyte)'0');
+		j_String += s2;
+		a = new J_String(j_String);
+	}
+	public void createTimeString(ref J_String a, int h, int m, int s)
+	{
+		J_String j_String = null;
+		this.createTimeString(ref j_String, h, m);
+		j_String += ":";
+		J_String s2 = default(J_String);
+		this.IntToJString(ref s2, s, 2, (sbyte)'0');
+		j_String += s2;
+		a = new J_String(j_String);
+	}
+	/// <summary>
+	/// Returns the shared buffer g_wca10 ("hh:mm:ss.t"). The next call overwrites it, so a caller
+	/// that keeps the text must copy it. ms 750 shows as 7.
+	/// </summary>
+	public char[] createTimeChars(int h, int m, int s, int ms)
+	{
+		this.IntToJString(this.g_wca10, 0, h, 2, '0');
+		this.g_wca10[2] = ':';
+		this.IntToJString(this.g_wca10, 3, m, 2, '0');
+		this.g_wca10[5] = ':';
+		this.IntToJString(this.g_wca10, 6, s, 2, '0');
+		this.g_wca10[8] = '.';
+		this.IntToJString(this.g_wca10, 9, ms / 100, 1, '0');
+		char[] result = this.g_wca10;
+		return result;
+	}
+	public char[] createTimeChars(int h, int m, int s)
+	{
+		this.IntToJString(this.g_wca8, 0, h, 2, '0');
+		this.g_wca8[2] = ':';
+		this.IntToJString(this.g_wca8, 3, m, 2, '0');
+		this.g_wca8[5] = ':';
+		this.IntToJString(this.g_wca8, 6, s, 2, '0');
+		char[] result = this.g_wca8;
+		return result;
+	}
+	public char[] createTimeChars(int h, int m)
+	{
+		this.IntToJString(this.g_wca5, 0, h, 2, '0');
+		this.g_wca5[2] = ':';
+		this.IntToJString(this.g_wca5, 3, m, 2, '0');
+		char[] result = this.g_wca5;
+		return result;
+	}
+	public void callPaint()
+	{
+		this.repaint();
+	}
+	/// <summary>
+	/// In state 21 the draw range is refreshed first. If renewPutArea declines, no repaint is
+	/// requested and m_bRenewPutArea stays set, so the rebuild is retried on a later call.
+	/// </summary>
+	public void prePaint()
+	{
+		this.m_bRepaint = 0;
+		if (this.m_iState != 21)
+		{
+			this.callPaint();
+		}
+		else
+		{
+			if (this.setPutArea() != 0)
+			{
+				this.m_bRenewPutArea = 1;
+			}
+			if (this.m_bRenewPutArea != 0)
+			{
+				if (this.renewPutArea() == 0)
+				{
+					return;
+				}
+			}
+			this.m_bWaitingPaint = 1;
+			this.callPaint();
+		}
+	}
+	/// <summary>
+	/// Computes the visible map range in chunks of 8 cells around the view centre. Returns 1 only
+	/// when that range changed.
+	/// </summary>
+	public byte setPutArea()
+	{
+		if (this.getWidth() == 0 || this.getHeight() == 0)
+		{
+			return 0;
+		}
+		// The zoom times 90 is stretched along the longer screen side. For example, zoom 10 on a
+		// 240x320 screen gives 900*320/240 = 1200.
+		int num = (int)(this.m_swa[2] * 90);
+		int num2 = (int)(this.m_swa[2] * 90);
+		if (this.getWidth() < this.getHeight())
+		{
+			num = num * this.getHeight() / this.getWidth();
+		}
+		else
+		{
+			num2 = num2 * this.getWidth() / this.getHeight();
+		}
+		int num3;
+		if (num > num2)
+		{
+			num3 = num;
+		}
+		else
+		{
+			num3 = num2;
+		}
+		// Radius in cells, widened by half when m_sba[5] is 4, narrowed by a quarter below 2, and
+		// never less than 8.
+		int num4 = num3 / (int)this.m_swa[6] + 1;
+		if ((int)this.m_sba[5] == 4)
+		{
+			num4 = num4 * 3 / 2;
+		}
+		else
+		{
+			if ((int)this.m_sba[5] < 2)
+			{
+				num4 = num4 * 3 / 4;
+			}
+		}
+		int num5;
+		if (num4 > 8)
+		{
+			num5 = num4;
+		}
+		else
+		{
+			num5 = 8;
+		}
+		num4 = num5;
+		int num6;
+		int num7;
+		if ((int)this.m_sba[5] < 2)
+		{
+			num6 = this.m_sdwa[15];
+			num7 = this.m_sdwa[16];
+		}
+		else
+		{
+			num6 = (int)(this.m_la[15] / 1000L);
+			num7 = (int)(this.m_la[16] / 1000L);
+		}
+		Put3D.setCYX(num6, num7);
+		int num8 = (num6 / (int)this.m_swa[6] - num4) / 8;
+		int num9 = (num7 / (int)this.m_swa[6] - num4) / 8;
+		int num10 = (num6 / (int)this.m_swa[6] + num4) / 8;
+		int num11 = (num7 / (int)this.m_swa[6] + num4) / 8;
+		byte result;
+		if (this.m_iPFY == num8 && this.m_iPFX == num9 && this.m_iPTY == num10 && this.m_iPTX == num11)
+		{
+			result = 0;
+		}
+		else
+		{
+			result = 1;
+		}
+		this.m_iPFY = num8;
+		this.m_iPFX = num9;
+		this.m_iPTY = num10;
+		this.m_iPTX = num11;
+		Map.m_rfy = this.getRYfromMY(this.m_iPFY * 8);
+		Map.m_rfx = this.getRXfromMX(this.m_iPFX * 8);
+		Map.m_rty = this.getRYfromMY(this.m_iPTY * 8 + 8) - 1;
+		Map.m_rtx = this.getRXfromMX(this.m_iPTX * 8 + 8) - 1;
+		// Radius in whole chunks, rounded up: 12 cells -> 2.
+		Put3D.setScope((num4 + 7) / 8);
+		return result;
+	}
+	/// <summary>
+	/// Does not rebuild while a paint is running or pending; returns 0 so the caller keeps the
+	/// request.
+	/// </summary>
+	public byte renewPutArea()
+	{
+		byte result;
+		if (this.m_bPaint != 0 || this.m_bWaitingPaint != 0)
+		{
+			result = 0;
+		}
+		else
+		{
+			this.renewPutArea_All();
+			this.m_bRenewPutArea = 0;
+			result = 1;
+		}
+		return result;
+	}
+	public void renewPutArea_All()
+	{
+		Rail.renewPutList();
+	}
+	public override void paint(Graphics g)
+	{
+		this.g_g = g;
+		this.execPaint(g);
+	}
+	public void execPaint(Graphics g)
+	{
+		if (this.m_iState >= 2)
+		{
+			if (MainCanvas.m_b2IME != 0)
+			{
+				this.m_bWaitingPaint = 0;
+			}
+			else
+			{
+				// A paint that arrives during another paint, or while m_bNextFrame is set, is only
+				// flagged for a later repaint.
+				if (this.m_bPaint == 1 || this.m_bNextFrame == 1)
+				{
+					this.m_bRepaint = 1;
+				}
+				else
+				{
+					this.m_bPaint = 1;
+					this.m_bRepaint = 0;
+					g.@lock();
+					// The shared drawing wrapper is bound to this Graphics and handed to the text
+					// and window objects before anything is drawn.
+					this.s_tug.m_g = g;
+					this.TUW_Text.m_tug = this.s_tug;
+					this.TUWnd.m_tug = this.TUW_Text.m_tug;
+					this.s_tug.setFont(this.getDJFont());
+					this.execPaint_main();
+					g.unlock(true);
+					this.m_dwPaintTime = Module1.timeGetTime();
+					this.m_bPaint = 0;
+					this.m_bWaitingPaint = 0;
+				}
+			}
+		}
+	}
+	/// <summary>
+	/// Screen y of map row y: its offset from the view centre (sub-units divided by m_swa[6]) in
+	/// blocks, measured from mid-screen.
+	/// </summary>
+	public int getCursorY(int y)
+	{
+		int result = (y - this.m_sdwa[15] / (int)this.m_swa[6]) * this.m_iBlockSize + this.getHeight() / 2;
+		return result;
+	}
+	public int getCursorX(int x)
+	{
+		int result = (x - this.m_sdwa[16] / (int)this.m_swa[6]) * this.m_iBlockSize + this.getWidth() / 2;
+		return result;
+	}
+	public void putCursorM(Graphics g)
+	{
+		if ((int)this.m_sba[5] < 2)
+		{
+			int py = this.getPYfromMY((int)this.m_swa[4]) - this.m_iBlockSize;
+			int sx = this.getSXfromMX((int)this.m_swa[5]);
+			this.s_tug.setColor(0);
+			g.drawRect(sx - 2, py - 2, this.m_iBlockSize + 4, this.m_iBlockSize + 4);
+			g.drawRect(sx, py, this.m_iBlockSize, this.m_iBlockSize);
+			this.s_tug.setColor(16777215);
+			g.drawRect(sx - 1, py - 1, this.m_iBlockSize + 2, this.m_iBlockSize + 2);
+		}
+		if (this.g_putCursorM == null)
+		{
+			this.g_putCursorM = new char[16];
+		}
+		int num = 0;
+		this.g_putCursorM[num] = '(';
+		num++;
+		num = this.IntToJString(this.g_putCursorM, num, (int)this.m_swa[5], 1, '0');
+		this.g_putCursorM[num] = ',';
+		num++;
+		num = this.IntToJString(this.g_putCursorM, num, (int)this.m_swa[4], 1, '0');
+		this.g_putCursorM[num] = ')';
+		num++;
+		// Right-aligns the "(x,y)" label, taking each character as half the font size wide.
+		this.TUWnd.m_iaX[this.m_iWndCoordinateM] = this.getWidth() - this.getFontSize() * num / 2;
+		this.TUWnd.m_iaY[this.m_iWndCoordinateM] = this.getCoordinateY();
+		this.TUWnd.setString(this.m_iWndCoordinateM, 0, this.g_putCursorM, 0, num);
+		this.TUWnd2.put(this.m_iWndCoordinateM);
+		// m_iFY == -1 means no start point has been fixed yet, so there is no selection to show.
+		if (this.m_iFY == -1)
+		{
+			return;
+		}
+		if ((int)this.m_sba[5] < 2)
+		{
+			int py = this.getPYfromMY(this.m_iFY) - this.m_iBlockSize;
+			int sx = this.getSXfromMX(this.m_iFX);
+			this.s_tug.setColor(0);
+			g.drawRect(sx - 1, py - 1, this.m_iBlockSize + 2, this.m_iBlockSize + 2);
+			this.s_tug.setColor(16776960);
+			g.drawRect(sx, py, this.m_iBlockSize, this.m_iBlockSize);
+		}
+		// The selection mode in m_iFT chooses the selectRegion code: 100 -> -1, 101 -> -2, 200 ->
+		// -10, 400 -> -20.
+		if (this.m_iFT == 100)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -1);
+		}
+		if (this.m_iFT == 101)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -2);
+		}
+		if (this.m_iFT == 200)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -10);
+		}
+		if (this.m_iFT == 400)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -20);
+		}
+		if (this.m_iFT == 500)
+		{
+			this.selectLine(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], 0);
+		}
+		if (this.m_iFT == 501)
+		{
+			this.selectLine(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], 1);
+		}
+	}
+	/// <summary>
+	/// m_iPutChar 2 hides the rail cursor entirely.
+	/// </summary>
+	public void putCursorR(Graphics g)
+	{
+		if (this.m_iPutChar == 2)
+		{
+			return;
+		}
+		if ((int)this.m_sba[5] < 2)
+		{
+			int py = this.getPYfromRY(this.m_sdwa[13]);
+			int sx = this.getSXfromRX(this.m_sdwa[14]);
+			this.s_tug.setColor(0);
+			g.drawRect(sx - 4, py - 4, 9, 9);
+			g.drawRect(sx - 2, py - 2, 5, 5);
+			this.s_tug.setColor(16777215);
+			g.drawRect(sx - 3, py - 3, 7, 7);
+			if ((int)this.m_sba[5] == 0)
+			{
+				this.s_tug.setColor(10092441);
+			}
+			g.drawLine(0, py, this.getWidth(), py);
+			g.drawLine(sx, 0, sx, this.getHeight());
+		}
+		if (this.m_iFY == -1)
+		{
+			this.putCoordinateR();
+			return;
+		}
+		if ((int)this.m_sba[5] < 2)
+		{
+			int py = this.getPYfromRY(this.m_iFY);
+			int sx = this.getSXfromRX(this.m_iFX);
+			this.s_tug.setColor(16711680);
+			g.drawRect(sx - 5, py - 5, 11, 11);
+			g.drawRect(sx - 3, py - 3, 7, 7);
+			this.s_tug.setColor(0);
+			g.drawRect(sx - 4, py - 4, 9, 9);
+		}
+		if (this.m_iFT == 0 || (this.m_iFT == 1 || this.m_iFT == 2))
+		{
+			this.extendRail(0, this.m_iFT);
+			this.setWndCost(this.m_sqwCost);
+		}
+		if (this.m_iFT == 50 || this.m_iFT == 60)
+		{
+			byte num;
+			if (this.m_iFZ <= 0 && this.m_sdwa[12] <= 0)
+			{
+				num = 0;
+			}
+			else
+			{
+				num = 1;
+			}
+			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], 255, num);
+		}
+		if (this.m_iFT == 100)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -1);
+		}
+		if (this.m_iFT == 101)
+		{
+			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -2);
+		}
+		if (this.m_iFT == 210)
+		{
+			this.selectRegionR(this.m_iFY, this.m_iFX, this.m_sdwa[13], this.m_sdwa[14]);
+		}
+		if (this.m_iFT == 300)
+		{
+			int num2 = 16776960;
+			// A cost of -1 draws the preview in red.
+			if (this.m_sqwCost == -1L)
+			{
+				num2 = 16711680;
+			}
+			this.putRail(this.m_iFZ + 1, this.m_iFY, this.m_iFX, this.m_sdwa[12] + 1, this.m_sdwa[13], this.m_sdwa[14], num2, 0);
+		}
+		if (this.m_iFT == 301)
+		{
+			int num3 = 255;
+			if (this.m_sqwCost == -1L)
+			{
+				num3 = 16711680;
+			}
+			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], num3, 0);
+		}
+		this.putCoordinateR();
+	}
+	/// <summary>
+	/// On screens narrower than 18 characters, the label is raised by (m_sba[4] &amp; 3) * 13/6
+	/// extra font heights above the base of one font height.
+	/// </summary>
+	public int getCoordinateY()
+	{
+		int num = 6;
+		if (this.getWidth() / this.getFontSize() < 18)
+		{
+			num += ((int)this.m_sba[4] & 3) * 13;
+		}
+		int result = this.getMapHeight() - this.getFontSize() * num / 6;
+		return result;
+	}
+	/// <summary>
+	/// Cells of type 2 and train cells cost nothing. Types 5 and 6 add 50 and 100 to the land
+	/// value, and buildings add their construction cost.
+	/// </summary>
+	public long getPrice(int my, int mx)
+	{
+		int mapTyp = this.getMapTyp(my, mx);
+		long landValue_myx = this.getLandValue_myx(my, mx);
+		long result;
+		if (mapTyp == 2)
+		{
+			result = 0L;
+		}
+		else
+		{
+			if (this.Map.isTrain(mapTyp) != 0)
+			{
+				result = 0L;
+			}
+			else
+			{
+				if (mapTyp == 4)
+				{
+					result = landValue_myx;
+				}
+				else
+				{
+					if (mapTyp == 5)
+					{
+						result = landValue_myx + 50L;
+					}
+					else
+					{
+						if (mapTyp == 6)
+						{
+							result = landValue_myx + 100L;
+						}
+						else
+						{
+							long constructionCost = this.getConstructionCost(mapTyp);
+							if (constructionCost >= 0L)
+							{
+								result = landValue_myx + constructionCost;
+							}
+							else
+							{
+								result = landValue_myx;
+							}
+						}
+					}
+				}
+			}
+		}
+		return result;
+	}
+	/// <summary>
+	/// House and office levels 0-11 (types 28-39 and 40-51) cost pow_2(level) * (level + 2) * 5000.
+	/// Any other type gives -1, meaning no building.
+	/// </summary>
+	public long getConstructionCost(int tp)
+	{
+		long result;
+		if (tp >= 28 && tp <= 39)
+		{
+			tp -= 28;
+			result = (long)this.pow_2(tp) * ((long)tp + 2L) * 5000L;
+		}
+		else
+		{
+			if (tp >= 40 && tp <= 51)
+			{
+				tp -= 40;
+				result = (long)this.pow_2(tp) * ((long)tp + 2L) * 5000L;
+			}
+			else
+			{
+				result = -1L;
+			}
+		}
+		return result;
+	}
+	/// <summary>
+	/// Walks the inclusive rectangle from (y,x) to (w,v) in either direction. With m_sba[5] &gt; 1
+	/// the hit cells are collected in m_iaUseMesh instead of drawn. Returns the plain land value,
+	/// while m_sqwCost gets the full price.
+	/// </summary>
+	public long selectRegion(int y, int x, int w, int v, int s)
+	{
+		this.m_iaMeshList = null;
+		if ((int)this.m_sba[5] > 1)
+		{
+			this.m_iaUseMesh = null;
+		}
+		this.m_sqwCost = 0L;
+		long num = 0L;
+		this.s_tug.setColor(6710886);
+		for (int i = y; ; i += this.getSign(w - y))
+		{
+			for (int j = x; ; j += this.getSign(v - x))
+			{
+				// s >= -1 covers purchasable land; s >= 0 also sets those cells to type s.
+				if (s >= -1)
+				{
+					if (this.isBuyLand(i, j) != 0)
+					{
+						if ((int)this.m_sba[5] > 1)
+						{
+							this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+						}
+						else
+						{
+							this.s_tug.m_g.drawRect(this.getSXfromMX(j), this.getPYfromMY(i) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+						}
+						this.m_sqwCost += this.getPrice(i, j);
+						num += this.getLandValue_myx(i, j);
+						if (s >= 0)
+						{
+							this.setMapTyp(i, j, s, 1);
+						}
+					}
+				}
+				else
+				{
+					// s -2 and -3 take type-2 cells at land value; -3 also turns them into type 3.
+					if (s > -10)
+					{
+						if (this.getMapTyp(i, j) == 2)
+						{
+							if ((int)this.m_sba[5] > 1)
+							{
+								this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+							}
+							else
+							{
+								this.s_tug.m_g.drawRect(this.getSXfromMX(j), this.getPYfromMY(i) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+							}
+							this.m_sqwCost += this.getLandValue_myx(i, j);
+							if (s == -3)
+							{
+								this.setMapTyp(i, j, 3, 1);
+							}
+						}
+					}
+					else
+					{
+						// s -10 takes type-7 cells at 20 each. Lower codes only list cells of
+						// types 1 and 3-6 in m_iaMeshList.
+						if (s == -10)
+						{
+							if (this.getMapTyp(i, j) == 7)
+							{
+								if ((int)this.m_sba[5] > 1)
+								{
+									this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+								}
+								else
+								{
+									this.s_tug.m_g.drawRect(this.getSXfromMX(j), this.getPYfromMY(i) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+								}
+								this.m_sqwCost += 20L;
+							}
+						}
+						else
+						{
+							int mapTyp = this.getMapTyp(i, j);
+							switch (mapTyp)
+							{
+							case 1:
+							case 3:
+							case 5:
+							case 4:
+							case 6:
+								this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, i, j);
+								if ((int)this.m_sba[5] > 1)
+								{
+									this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+								}
+								else
+								{
+									this.s_tug.m_g.drawRect(this.getSXfromMX(j), this.getPYfromMY(i) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+								}
+								break;
+							}
+						}
+					}
+				}
+				if (j == v)
+				{
+					break;
+				}
+			}
+			if (i == w)
+			{
+				break;
+			}
+		}
+		this.m_bRepaint = 1;
+		return num;
+	}
+	public void selectLine(int y, int x, int w, int v, int s)
+	{
+		this.m_iaMeshList = new int[0];
+		if ((int)this.m_sba[5] > 1)
+		{
+			this.m_iaUseMesh = null;
+		}
+		this.m_sqwCost = 0L;
+		this.s_tug.setColor(6710886);
+		int[] useMeshLine_m = Sub.getUseMeshLine_m(y, x, w, v);
+		// Coordinates come in (my, mx) pairs and are read from the last pair back.
+		for (int i = useMeshLine_m.Length - 2; i >= 0; i -= 2)
+		{
+			int my = useMeshLine_m[i];
+			int mx = useMeshLine_m[i + 1];
+			// s 0 costs road placement at getPrice; s 1 takes existing road cells at 100 each.
+			if (s == 0)
+			{
+				if (this.isSetRoad(my, mx) != 0)
+				{
+					this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, my, mx);
+					if ((int)this.m_sba[5] > 1)
+					{
+						this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
+					}
+					else
+					{
+						this.s_tug.m_g.drawRect(this.getSXfromMX(mx), this.getPYfromMY(my) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+					}
+					this.m_sqwCost += this.getPrice(my, mx);
+				}
+			}
+			else
+			{
+				if (s == 1)
+				{
+					if (this.Map.isRoad(my, mx) != 0)
+					{
+						this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, my, mx);
+						if ((int)this.m_sba[5] > 1)
+						{
+							this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
+						}
+						else
+						{
+							this.s_tug.m_g.drawRect(this.getSXfromMX(mx), this.getPYfromMY(my) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
+						}
+						this.m_sqwCost += 100L;
+					}
+				}
+			}
+		}
+		this.m_bRepaint = 1;
+	}
+	public void selectRegionR(int fy, int fx, int ty, int tx)
+	{
+		if ((int)this.m_sba[5] < 2)
+		{
+			this.s_tug.setColor(6710886);
+			fy = this.getPYfromRY(fy);
+			fx = this.getSXfromRX(fx);
+			ty = this.getPYfromRY(ty);
+			tx = this.getSXfromRX(tx);
+			// Swaps the corner when the drag runs up or left, so drawRect gets a non-negative
+			// width and height.
+			int w = ty - fy;
+			int w2 = tx - fx;
+			if (w < 0)
+			{
+				w = -w;
+				fy = ty;
+			}
+			if (w2 < 0)
+			{
+				w2 = -w2;
+				fx = tx;
+			}
+			this.s_tug.m_g.drawRect(fx, fy, w2, w);
+		}
+	}
+	public byte isBuyLand(int y, int x)
+	{
+		int mapTyp = this.getMapTyp(y, x);
+		byte result;
+		if (mapTyp == 2)
+		{
+			result = 0;
+		}
+		else
+		{
+			if (this.Map.isTrain(mapTyp) != 0)
+			{
+				result = 0;
+			}
+			else
+			{
+				result = 1;
+			}
+		}
+		return result;
+	}
+}
+#pragma warning restore 109
