@@ -1,4 +1,3 @@
-using com.nttdocomo.ui;
 
 
 internal partial class MainCanvas : CanvasEx {

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using nsio=System.IO;
-using nstu=TUBase;
 using nsj=j2me;
-using nsd=Doja;
 using nlg=System.Globalization;
 
 partial class MainCanvas:CanvasEx
@@ -15,7 +13,7 @@ partial class MainCanvas:CanvasEx
 	public unsafe void margeMap(int d,sbyte *fn)
 	{
 		nsj.DataInputStream	di=new nsj.DataInputStream(new nsj.FileInputStream(fn));
-		short[]	swa=nstu.TUJLib.TUFile_readSWORD(di,"m_swa.bin");
+		short[]	swa=TUJLib.TUFile_readSWORD(di,"m_swa.bin");
 		int	iOffsetX;
 		int	iOffsetZ;
 		// Offsets are taken from m_swa before extendMap runs, so they hold the old map size. That
@@ -29,7 +27,7 @@ partial class MainCanvas:CanvasEx
 			iOffsetZ=0;
 			extendMap(swa[0],0);
 		}
-		sbyte[]	aTyC=TUJLib.decompressSB(nstu.TUJLib.TUFile_readSBYTE(di,"Map-m_aTyC.bin"));
+		sbyte[]	aTyC=TUJLib.decompressSB(TUJLib.TUFile_readSBYTE(di,"Map-m_aTyC.bin"));
 		int	x;
 		int	y;
 		for(x=0;x<swa[0];x++){
@@ -39,7 +37,7 @@ partial class MainCanvas:CanvasEx
 				Map.setTyp(iOffsetX+x,iOffsetZ+y,aTyC[x*swa[1]+y]);
 			}
 		}
-		short[]	aSLv=TUJLib.decompressSW(nstu.TUJLib.TUFile_readSWORD(di,"Map-m_aSLC.bin"));
+		short[]	aSLv=TUJLib.decompressSW(TUJLib.TUFile_readSWORD(di,"Map-m_aSLC.bin"));
 		// Levels are kept per grid corner, so both bounds are inclusive and each column holds
 		// swa[1]+1 values. The last column of the current map and the first of the loaded one land
 		// on the same corner line.
@@ -64,12 +62,12 @@ partial class MainCanvas:CanvasEx
 		// example, an offset of 100 cells with m_swa[6]=256 gives 25600.
 		int iOffsetPX=iOffsetX*m_swa[6];
 		int iOffsetPZ=iOffsetZ*m_swa[6];
-		sbyte[]	sbaDia=nstu.TUJLib.TUFile_readSBYTE(di,"Bunki-m_sbaDia.bin");
-		short[]	z=nstu.TUJLib.TUFile_readSWORD(di,"Bunki-m_z.bin");
-		int[]	y2=nstu.TUJLib.TUFile_readSDWORD(di,"Bunki-m_y.bin");
-		int[]	x3=nstu.TUJLib.TUFile_readSDWORD(di,"Bunki-m_x.bin");
-		short[]	my1=nstu.TUJLib.TUFile_readSWORD(di,"Bunki-m_my.bin");
-		short[]	mx1=nstu.TUJLib.TUFile_readSWORD(di,"Bunki-m_mx.bin");
+		sbyte[]	sbaDia=TUJLib.TUFile_readSBYTE(di,"Bunki-m_sbaDia.bin");
+		short[]	z=TUJLib.TUFile_readSWORD(di,"Bunki-m_z.bin");
+		int[]	y2=TUJLib.TUFile_readSDWORD(di,"Bunki-m_y.bin");
+		int[]	x3=TUJLib.TUFile_readSDWORD(di,"Bunki-m_x.bin");
+		short[]	my1=TUJLib.TUFile_readSWORD(di,"Bunki-m_my.bin");
+		short[]	mx1=TUJLib.TUFile_readSWORD(di,"Bunki-m_mx.bin");
 		int	iBunkiSt=Bunki.size();
 		int	iBunkiLe=z.Length;
 		Bunki.resize(iBunkiSt+iBunkiLe);
@@ -89,13 +87,13 @@ partial class MainCanvas:CanvasEx
 			Bunki.m_my[iNo]=(short)(my1[i]+iOffsetX);
 			Bunki.m_mx[iNo]=(short)(mx1[i]+iOffsetZ);
 		}
-		short[]	iMy=nstu.TUJLib.TUFile_readSWORD(di,"Station-m_my.bin");
-		short[]	mx=nstu.TUJLib.TUFile_readSWORD(di,"Station-m_mx.bin");
-		int[]	PDH=nstu.TUJLib.TUFile_readSDWORD(di,"Station-m_PDH.bin");
-		int[]	PDO=nstu.TUJLib.TUFile_readSDWORD(di,"Station-m_PDO.bin");
-		int[]	PLM=nstu.TUJLib.TUFile_readSDWORD(di,"Station-m_PLM.bin");
-		int[]	PTM=nstu.TUJLib.TUFile_readSDWORD(di,"Station-m_PTM.bin");
-		sbyte[]	sName=nstu.TUJLib.TUFile_readSBYTE(di,"Station-m_sName.bin");
+		short[]	iMy=TUJLib.TUFile_readSWORD(di,"Station-m_my.bin");
+		short[]	mx=TUJLib.TUFile_readSWORD(di,"Station-m_mx.bin");
+		int[]	PDH=TUJLib.TUFile_readSDWORD(di,"Station-m_PDH.bin");
+		int[]	PDO=TUJLib.TUFile_readSDWORD(di,"Station-m_PDO.bin");
+		int[]	PLM=TUJLib.TUFile_readSDWORD(di,"Station-m_PLM.bin");
+		int[]	PTM=TUJLib.TUFile_readSDWORD(di,"Station-m_PTM.bin");
+		sbyte[]	sName=TUJLib.TUFile_readSBYTE(di,"Station-m_sName.bin");
 		int	iStationSt=Station.size();
 		int	iStationLe=iMy.Length;
 		Station.resize(iStationSt+iStationLe);
@@ -111,27 +109,27 @@ partial class MainCanvas:CanvasEx
 				Station.m_sName[iNo*18+y]=sName[i*18+y];
 			}
 		}
-		short[]	n=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_n.bin");
-		sbyte[]	rc=nstu.TUJLib.TUFile_readSBYTE(di,"Train-m_rc.bin");
-		short[]	rs=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_rs.bin");
-		short[]	re=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_re.bin");
-		short[]	nf=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_NF.bin");
-		int[]	np=nstu.TUJLib.TUFile_readSDWORD(di,"Train-m_NP.bin");
-		short[]	di2=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_di.bin");
-		int[]	sp=nstu.TUJLib.TUFile_readSDWORD(di,"Train-m_SP.bin");
-		sbyte[]	ac=nstu.TUJLib.TUFile_readSBYTE(di,"Train-m_ac.bin");
-		long[]	lLastMS=nstu.TUJLib.TUFile_readSQWORD(di,"Train-m_lLastMS.bin");
-		sbyte[]	typ=nstu.TUJLib.TUFile_readSBYTE(di,"Train-m_Typ.bin");
-		int[]	clr=nstu.TUJLib.TUFile_readSDWORD(di,"Train-m_Clr.bin");
-		sbyte[]	signal=nstu.TUJLib.TUFile_readSBYTE(di,"Train-m_Signal.bin");
-		long[]	inD=nstu.TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeD.bin");
-		long[]	inM=nstu.TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeM.bin");
-		long[]	inY=nstu.TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeY.bin");
-		short[]	diaIdx=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_DiaIdx.bin");
-		short[]	aDiaFo=nstu.TUJLib.TUFile_readSWORD(di,"Train-m_aDiaFo.bin");
-		int[]	aDiaAr=nstu.TUJLib.TUFile_readSDWORD(di,"Train-m_aDiaAr.bin");
-		int[]	aDiaLe=nstu.TUJLib.TUFile_readSDWORD(di,"Train-m_aDiaLe.bin");
-		sbyte[]	sName2=nstu.TUJLib.TUFile_readSBYTE(di,"Train-m_sName.bin");
+		short[]	n=TUJLib.TUFile_readSWORD(di,"Train-m_n.bin");
+		sbyte[]	rc=TUJLib.TUFile_readSBYTE(di,"Train-m_rc.bin");
+		short[]	rs=TUJLib.TUFile_readSWORD(di,"Train-m_rs.bin");
+		short[]	re=TUJLib.TUFile_readSWORD(di,"Train-m_re.bin");
+		short[]	nf=TUJLib.TUFile_readSWORD(di,"Train-m_NF.bin");
+		int[]	np=TUJLib.TUFile_readSDWORD(di,"Train-m_NP.bin");
+		short[]	di2=TUJLib.TUFile_readSWORD(di,"Train-m_di.bin");
+		int[]	sp=TUJLib.TUFile_readSDWORD(di,"Train-m_SP.bin");
+		sbyte[]	ac=TUJLib.TUFile_readSBYTE(di,"Train-m_ac.bin");
+		long[]	lLastMS=TUJLib.TUFile_readSQWORD(di,"Train-m_lLastMS.bin");
+		sbyte[]	typ=TUJLib.TUFile_readSBYTE(di,"Train-m_Typ.bin");
+		int[]	clr=TUJLib.TUFile_readSDWORD(di,"Train-m_Clr.bin");
+		sbyte[]	signal=TUJLib.TUFile_readSBYTE(di,"Train-m_Signal.bin");
+		long[]	inD=TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeD.bin");
+		long[]	inM=TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeM.bin");
+		long[]	inY=TUJLib.TUFile_readSQWORD(di,"Train-m_IncomeY.bin");
+		short[]	diaIdx=TUJLib.TUFile_readSWORD(di,"Train-m_DiaIdx.bin");
+		short[]	aDiaFo=TUJLib.TUFile_readSWORD(di,"Train-m_aDiaFo.bin");
+		int[]	aDiaAr=TUJLib.TUFile_readSDWORD(di,"Train-m_aDiaAr.bin");
+		int[]	aDiaLe=TUJLib.TUFile_readSDWORD(di,"Train-m_aDiaLe.bin");
+		sbyte[]	sName2=TUJLib.TUFile_readSBYTE(di,"Train-m_sName.bin");
 		int	iTrainSt=Train.size();
 		int	iTrainLe=n.Length;
 		Train.resize(iTrainSt+iTrainLe);
@@ -171,16 +169,16 @@ partial class MainCanvas:CanvasEx
 				Train.m_sName[iNoD*18+x]=sName2[i*18+x];
 			}
 		}
-		short[]	ac3=nstu.TUJLib.TUFile_readSWORD(di,"Train_rs-m_ac.bin");
-		int[]	ari=nstu.TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ari.bin");
-		int[]	arp=nstu.TUJLib.TUFile_readSDWORD(di,"Train_rs-m_arp.bin");
-		short[]	gym3=nstu.TUJLib.TUFile_readSWORD(di,"Train_rs-m_gym.bin");
+		short[]	ac3=TUJLib.TUFile_readSWORD(di,"Train_rs-m_ac.bin");
+		int[]	ari=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ari.bin");
+		int[]	arp=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_arp.bin");
+		short[]	gym3=TUJLib.TUFile_readSWORD(di,"Train_rs-m_gym.bin");
 		// Each array is read from one file and stored into a differently named field. The stored
 		// fields follow the file-name order az, ay, ax, so the local names do not match their
 		// contents.
-		int[]	ay=nstu.TUJLib.TUFile_readSDWORD(di,"Train_rs-m_az.bin");
-		int[]	ax2=nstu.TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ay.bin");
-		int[]	az=nstu.TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ax.bin");
+		int[]	ay=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_az.bin");
+		int[]	ax2=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ay.bin");
+		int[]	az=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ax.bin");
 		int	iTrainRSSt=Train_rs.size();
 		int	iTrainRSLe=gym3.Length;
 		Train_rs.resize(iTrainRSSt+iTrainRSLe);
@@ -202,18 +200,18 @@ partial class MainCanvas:CanvasEx
 				}
 			}
 		}
-		sbyte[]	typ2=nstu.TUJLib.TUFile_readSBYTE(di,"Rail-m_typ.bin");
-		sbyte[]	spd=nstu.TUJLib.TUFile_readSBYTE(di,"Rail-m_spd.bin");
-		short[]	iFZ=nstu.TUJLib.TUFile_readSWORD(di,"Rail-m_iFZ.bin");
-		int[]	iFY=nstu.TUJLib.TUFile_readSDWORD(di,"Rail-m_iFY.bin");
-		int[]	iFX=nstu.TUJLib.TUFile_readSDWORD(di,"Rail-m_iFX.bin");
-		short[]	iTZ=nstu.TUJLib.TUFile_readSWORD(di,"Rail-m_iTZ.bin");
-		int[]	iTY=nstu.TUJLib.TUFile_readSDWORD(di,"Rail-m_iTY.bin");
-		int[]	iTX=nstu.TUJLib.TUFile_readSDWORD(di,"Rail-m_iTX.bin");
-		short[]	iHS=nstu.TUJLib.TUFile_readSWORD(di,"Rail-m_iHS.bin");
-		short[]	iSS=nstu.TUJLib.TUFile_readSWORD(di,"Rail-m_iSS.bin");
-		short[]	iSE=nstu.TUJLib.TUFile_readSWORD(di,"Rail-m_iSE.bin");
-		sbyte[]	iRL=nstu.TUJLib.TUFile_readSBYTE(di,"Rail-m_iRL.bin");
+		sbyte[]	typ2=TUJLib.TUFile_readSBYTE(di,"Rail-m_typ.bin");
+		sbyte[]	spd=TUJLib.TUFile_readSBYTE(di,"Rail-m_spd.bin");
+		short[]	iFZ=TUJLib.TUFile_readSWORD(di,"Rail-m_iFZ.bin");
+		int[]	iFY=TUJLib.TUFile_readSDWORD(di,"Rail-m_iFY.bin");
+		int[]	iFX=TUJLib.TUFile_readSDWORD(di,"Rail-m_iFX.bin");
+		short[]	iTZ=TUJLib.TUFile_readSWORD(di,"Rail-m_iTZ.bin");
+		int[]	iTY=TUJLib.TUFile_readSDWORD(di,"Rail-m_iTY.bin");
+		int[]	iTX=TUJLib.TUFile_readSDWORD(di,"Rail-m_iTX.bin");
+		short[]	iHS=TUJLib.TUFile_readSWORD(di,"Rail-m_iHS.bin");
+		short[]	iSS=TUJLib.TUFile_readSWORD(di,"Rail-m_iSS.bin");
+		short[]	iSE=TUJLib.TUFile_readSWORD(di,"Rail-m_iSE.bin");
+		sbyte[]	iRL=TUJLib.TUFile_readSBYTE(di,"Rail-m_iRL.bin");
 		int	iRailSt=Rail.size();
 		int	iRailLe=typ2.Length;
 		Rail.resize(iRailSt+iRailLe);
@@ -235,9 +233,9 @@ partial class MainCanvas:CanvasEx
 			Rail.m_iSE[iNoD]=iSE[i];
 			Rail.m_iRL[iNoD]=iRL[i];
 		}
-		short[]	st=nstu.TUJLib.TUFile_readSWORD(di,"Form-m_st.bin");
-		sbyte[]	no=nstu.TUJLib.TUFile_readSBYTE(di,"Form-m_no.bin");
-		sbyte[]	m_DD=nstu.TUJLib.TUFile_readSBYTE(di,"Form-m_DD.bin");
+		short[]	st=TUJLib.TUFile_readSWORD(di,"Form-m_st.bin");
+		sbyte[]	no=TUJLib.TUFile_readSBYTE(di,"Form-m_no.bin");
+		sbyte[]	m_DD=TUJLib.TUFile_readSBYTE(di,"Form-m_DD.bin");
 		int	iFormSt=Form.size();
 		int	iFormLe=st.Length;
 		Form.resize(iFormSt+iFormLe);
@@ -249,16 +247,16 @@ partial class MainCanvas:CanvasEx
 				Form.m_DD[iNoD*Sub.getDiaCount()+x]=m_DD[i*Sub.getDiaCount()+x];
 			}
 		}
-		sbyte[]	typ3=nstu.TUJLib.TUFile_readSBYTE(di,"FoBuild-m_typ.bin");
-		short[]	fo=nstu.TUJLib.TUFile_readSWORD(di,"FoBuild-m_fo.bin");
-		int[]	ri=nstu.TUJLib.TUFile_readSDWORD(di,"FoBuild-m_ri.bin");
-		short[]	fz=nstu.TUJLib.TUFile_readSWORD(di,"FoBuild-m_fz.bin");
-		int[]	fy2=nstu.TUJLib.TUFile_readSDWORD(di,"FoBuild-m_fy.bin");
-		int[]	fx=nstu.TUJLib.TUFile_readSDWORD(di,"FoBuild-m_fx.bin");
-		short[]	tz=nstu.TUJLib.TUFile_readSWORD(di,"FoBuild-m_tz.bin");
-		int[]	ty=nstu.TUJLib.TUFile_readSDWORD(di,"FoBuild-m_ty.bin");
-		int[]	tx=nstu.TUJLib.TUFile_readSDWORD(di,"FoBuild-m_tx.bin");
-		short[]	gym=nstu.TUJLib.TUFile_readSWORD(di,"FoBuild-m_gym.bin");
+		sbyte[]	typ3=TUJLib.TUFile_readSBYTE(di,"FoBuild-m_typ.bin");
+		short[]	fo=TUJLib.TUFile_readSWORD(di,"FoBuild-m_fo.bin");
+		int[]	ri=TUJLib.TUFile_readSDWORD(di,"FoBuild-m_ri.bin");
+		short[]	fz=TUJLib.TUFile_readSWORD(di,"FoBuild-m_fz.bin");
+		int[]	fy2=TUJLib.TUFile_readSDWORD(di,"FoBuild-m_fy.bin");
+		int[]	fx=TUJLib.TUFile_readSDWORD(di,"FoBuild-m_fx.bin");
+		short[]	tz=TUJLib.TUFile_readSWORD(di,"FoBuild-m_tz.bin");
+		int[]	ty=TUJLib.TUFile_readSDWORD(di,"FoBuild-m_ty.bin");
+		int[]	tx=TUJLib.TUFile_readSDWORD(di,"FoBuild-m_tx.bin");
+		short[]	gym=TUJLib.TUFile_readSWORD(di,"FoBuild-m_gym.bin");
 		int	iFoBuildSt=FoBuild.size();
 		int	iFoBuildLe=typ3.Length;
 		FoBuild.resize(iFoBuildSt+iFoBuildLe);
@@ -276,10 +274,10 @@ partial class MainCanvas:CanvasEx
 			FoBuild.m_tx[iNoD]=(int)tx[i]+iOffsetPZ;
 			FoBuild.m_gym[iNoD]=gym[i];
 		}
-		short[]	st2=nstu.TUJLib.TUFile_readSWORD(di,"StBuild-m_st.bin");
-		short[]	my=nstu.TUJLib.TUFile_readSWORD(di,"StBuild-m_my.bin");
-		short[]	mx2=nstu.TUJLib.TUFile_readSWORD(di,"StBuild-m_mx.bin");
-		short[]	gym2=nstu.TUJLib.TUFile_readSWORD(di,"StBuild-m_gym.bin");
+		short[]	st2=TUJLib.TUFile_readSWORD(di,"StBuild-m_st.bin");
+		short[]	my=TUJLib.TUFile_readSWORD(di,"StBuild-m_my.bin");
+		short[]	mx2=TUJLib.TUFile_readSWORD(di,"StBuild-m_mx.bin");
+		short[]	gym2=TUJLib.TUFile_readSWORD(di,"StBuild-m_gym.bin");
 		int	iStBuildSt=StBuild.size();
 		int	iStBuildLe=st2.Length;
 		StBuild.resize(iStBuildSt+iStBuildLe);
@@ -290,7 +288,7 @@ partial class MainCanvas:CanvasEx
 			// cross-references.
 			StBuild.obj[iNoD]=new StBuild((int)(my[i]+iOffsetX),(int)(mx2[i]+iOffsetZ),(int)st2[i],(int)gym2[i]);
 		}
-		short[]	bi=nstu.TUJLib.TUFile_readSWORD(di,"Property-m_bi.bin");
+		short[]	bi=TUJLib.TUFile_readSWORD(di,"Property-m_bi.bin");
 		int	iPropertySt=Property.size();
 		int	iPropertyLe=bi.Length;
 		Property.resize(iPropertySt+iPropertyLe);
@@ -298,11 +296,11 @@ partial class MainCanvas:CanvasEx
 			int	iNoD=iPropertySt+i;
 			Property.m_bi[iNoD]=bi[i];
 		}
-		sbyte[]	type=nstu.TUJLib.TUFile_readSBYTE(di,"Building-m_type.bin");
-		short[]	iMy2=nstu.TUJLib.TUFile_readSWORD(di,"Building-m_my.bin");
-		short[]	mx3=nstu.TUJLib.TUFile_readSWORD(di,"Building-m_mx.bin");
-		sbyte[]	an3=nstu.TUJLib.TUFile_readSBYTE(di,"Building-m_an3.bin");
-		int[]	id=nstu.TUJLib.TUFile_readSDWORD(di,"Building-m_id.bin");
+		sbyte[]	type=TUJLib.TUFile_readSBYTE(di,"Building-m_type.bin");
+		short[]	iMy2=TUJLib.TUFile_readSWORD(di,"Building-m_my.bin");
+		short[]	mx3=TUJLib.TUFile_readSWORD(di,"Building-m_mx.bin");
+		sbyte[]	an3=TUJLib.TUFile_readSBYTE(di,"Building-m_an3.bin");
+		int[]	id=TUJLib.TUFile_readSDWORD(di,"Building-m_id.bin");
 		int	iBuildingSt=Building.size();
 		int	iBuildingLe=type.Length;
 		Building.resize(iBuildingSt+iBuildingLe);
@@ -315,7 +313,7 @@ partial class MainCanvas:CanvasEx
 			Building.obj[iNoD].m_an3=an3[i];
 			Building.m_id[iNoD]=id[i];
 		}
-		short[]	ti=nstu.TUJLib.TUFile_readSWORD(di,"Heisoku-m_ti.bin");
+		short[]	ti=TUJLib.TUFile_readSWORD(di,"Heisoku-m_ti.bin");
 		int	iHeisokuSt=Heisoku.size();
 		int	iHeisokuLe=ti.Length;
 		Heisoku.resize(iHeisokuSt+iHeisokuLe);
@@ -328,10 +326,10 @@ partial class MainCanvas:CanvasEx
 				Heisoku.m_ti[iNoD]+=(short)iTrainSt;
 			}
 		}
-		sbyte[]	t=nstu.TUJLib.TUFile_readSBYTE(di,"Antenna-m_t.bin");
-		short[]	z2=nstu.TUJLib.TUFile_readSWORD(di,"Antenna-m_z.bin");
-		int[]	y3=nstu.TUJLib.TUFile_readSDWORD(di,"Antenna-m_y.bin");
-		int[]	x4=nstu.TUJLib.TUFile_readSDWORD(di,"Antenna-m_x.bin");
+		sbyte[]	t=TUJLib.TUFile_readSBYTE(di,"Antenna-m_t.bin");
+		short[]	z2=TUJLib.TUFile_readSWORD(di,"Antenna-m_z.bin");
+		int[]	y3=TUJLib.TUFile_readSDWORD(di,"Antenna-m_y.bin");
+		int[]	x4=TUJLib.TUFile_readSDWORD(di,"Antenna-m_x.bin");
 		int	iAntennaSt=Antenna.size();
 		int	iAntennaLe=t.Length;
 		Antenna.resize(iAntennaSt+iAntennaLe);
@@ -342,7 +340,7 @@ partial class MainCanvas:CanvasEx
 			Antenna.m_y[iNoD]=(int)(y3[i]+iOffsetPX);
 			Antenna.m_x[iNoD]=(int)(x4[i]+iOffsetPZ);
 		}
-		sbyte[]	st3=nstu.TUJLib.TUFile_readSBYTE(di,"Signal-m_st.bin");
+		sbyte[]	st3=TUJLib.TUFile_readSBYTE(di,"Signal-m_st.bin");
 		int	iSignalSt=Signal.size();
 		int	iSignalLe=st3.Length;
 		Signal.resize(iSignalSt+iSignalLe);
@@ -350,11 +348,11 @@ partial class MainCanvas:CanvasEx
 			int	iNoD=iSignalSt+i;
 			Signal.m_st[iNoD]=st3[i];
 		}
-		short[]	sb=nstu.TUJLib.TUFile_readSWORD(di,"Road-m_sb.bin");
-		short[]	my2=nstu.TUJLib.TUFile_readSWORD(di,"Road-m_my.bin");
-		short[]	mx4=nstu.TUJLib.TUFile_readSWORD(di,"Road-m_mx.bin");
-		sbyte[]	vy=nstu.TUJLib.TUFile_readSBYTE(di,"Road-m_vy.bin");
-		sbyte[]	vx=nstu.TUJLib.TUFile_readSBYTE(di,"Road-m_vx.bin");
+		short[]	sb=TUJLib.TUFile_readSWORD(di,"Road-m_sb.bin");
+		short[]	my2=TUJLib.TUFile_readSWORD(di,"Road-m_my.bin");
+		short[]	mx4=TUJLib.TUFile_readSWORD(di,"Road-m_mx.bin");
+		sbyte[]	vy=TUJLib.TUFile_readSBYTE(di,"Road-m_vy.bin");
+		sbyte[]	vx=TUJLib.TUFile_readSBYTE(di,"Road-m_vx.bin");
 		int	iRoadExtendSt=RoadExtend.size();
 		int	iRoadExtendLe=sb.Length;
 		RoadExtend.resize(iRoadExtendSt+iRoadExtendLe);
@@ -366,11 +364,11 @@ partial class MainCanvas:CanvasEx
 			RoadExtend.m_vy[iNoD]=vy[i];
 			RoadExtend.m_vx[iNoD]=vx[i];
 		}
-		short[]	di3=nstu.TUJLib.TUFile_readSWORD(di,"Traveler-m_swDI.bin");
-		sbyte[]	dti=nstu.TUJLib.TUFile_readSBYTE(di,"Traveler-m_sbDTI.bin");
-		sbyte[]	tri=nstu.TUJLib.TUFile_readSBYTE(di,"Traveler-m_sbTRI.bin");
-		int[]	ft=nstu.TUJLib.TUFile_readSDWORD(di,"Traveler-m_sdwFT.bin");
-		short[]	np2=nstu.TUJLib.TUFile_readSWORD(di,"Traveler-m_swNP.bin");
+		short[]	di3=TUJLib.TUFile_readSWORD(di,"Traveler-m_swDI.bin");
+		sbyte[]	dti=TUJLib.TUFile_readSBYTE(di,"Traveler-m_sbDTI.bin");
+		sbyte[]	tri=TUJLib.TUFile_readSBYTE(di,"Traveler-m_sbTRI.bin");
+		int[]	ft=TUJLib.TUFile_readSDWORD(di,"Traveler-m_sdwFT.bin");
+		short[]	np2=TUJLib.TUFile_readSWORD(di,"Traveler-m_swNP.bin");
 		int	iTravelerSt=Traveler.size();
 		int	iTravelerLe=di3.Length;
 		Traveler.resize(iTravelerSt+iTravelerLe);
@@ -387,8 +385,8 @@ partial class MainCanvas:CanvasEx
 				Traveler.obj[iNoD].m_swDI=(short)(Traveler.obj[iNoD].m_swDI+Destination.size());
 			}
 		}
-		short[]	p=nstu.TUJLib.TUFile_readSWORD(di,"Destination-m_swaP.bin");
-		short[]	c=nstu.TUJLib.TUFile_readSWORD(di,"Destination-m_swaC.bin");
+		short[]	p=TUJLib.TUFile_readSWORD(di,"Destination-m_swaP.bin");
+		short[]	c=TUJLib.TUFile_readSWORD(di,"Destination-m_swaC.bin");
 		short[]	C=TUJLib.decompressSW(c);
 		int	iDestinationSt=Destination.size();
 		// Each destination is stored as four shorts in the order first-axis, second-axis,
@@ -408,9 +406,9 @@ partial class MainCanvas:CanvasEx
 				Destination.m_swaT[iNoD*8+x]=(short)(C[i*8+x]+Transfer.size());
 			}
 		}
-		sbyte[]	typ4=nstu.TUJLib.TUFile_readSBYTE(di,"Transfer-m_typ.bin");
-		short[]	swaP=nstu.TUJLib.TUFile_readSWORD(di,"Transfer-m_swaP.bin");
-		short[]	swaC=nstu.TUJLib.TUFile_readSWORD(di,"Transfer-m_swaC.bin");
+		sbyte[]	typ4=TUJLib.TUFile_readSBYTE(di,"Transfer-m_typ.bin");
+		short[]	swaP=TUJLib.TUFile_readSWORD(di,"Transfer-m_swaP.bin");
+		short[]	swaC=TUJLib.TUFile_readSWORD(di,"Transfer-m_swaC.bin");
 		short[]	swaR=TUJLib.decompressSW(swaC);
 		int	iTransferSt=Transfer.size();
 		int	iTransferLe=typ4.Length;
@@ -437,7 +435,7 @@ partial class MainCanvas:CanvasEx
 				}
 			}
 		}
-		short[]	sw=nstu.TUJLib.TUFile_readSWORD(di,"Route-m_sw.bin");
+		short[]	sw=TUJLib.TUFile_readSWORD(di,"Route-m_sw.bin");
 		int	iRouteSt=Route.size();
 		// Each route takes five shorts: two endpoints in cell coordinates, then a fifth value that
 		// is copied without change.
@@ -451,10 +449,10 @@ partial class MainCanvas:CanvasEx
 			Route.m_sw[iNoD*5+3]=(short)(sw[i*5+3]+iOffsetZ);
 			Route.m_sw[iNoD*5+4]=sw[i*5+4];
 		}
-		short[]	my3=nstu.TUJLib.TUFile_readSWORD(di,"Crossing-m_my.bin");
-		short[]	mx5=nstu.TUJLib.TUFile_readSWORD(di,"Crossing-m_mx.bin");
-		short[]	aNI=nstu.TUJLib.TUFile_readSWORD(di,"Crossing-m_aNI.bin");
-		short[]	aNT=nstu.TUJLib.TUFile_readSWORD(di,"Crossing-m_aNT.bin");
+		short[]	my3=TUJLib.TUFile_readSWORD(di,"Crossing-m_my.bin");
+		short[]	mx5=TUJLib.TUFile_readSWORD(di,"Crossing-m_mx.bin");
+		short[]	aNI=TUJLib.TUFile_readSWORD(di,"Crossing-m_aNI.bin");
+		short[]	aNT=TUJLib.TUFile_readSWORD(di,"Crossing-m_aNT.bin");
 		int	iCrossingSt=Crossing.size();
 		int	iCrossingLe=my3.Length;
 		Crossing.resize(iCrossingSt+iCrossingLe);
@@ -469,16 +467,16 @@ partial class MainCanvas:CanvasEx
 				Crossing.m_aNT[iNoD*4+x]=aNT[i*4+x];
 			}
 		}
-		short[]	di4=nstu.TUJLib.TUFile_readSWORD(di,"Car-m_swDI.bin");
-		sbyte[]	dti2=nstu.TUJLib.TUFile_readSBYTE(di,"Car-m_sbDTI.bin");
-		sbyte[]	tri2=nstu.TUJLib.TUFile_readSBYTE(di,"Car-m_sbTRI.bin");
-		short[]	np3=nstu.TUJLib.TUFile_readSWORD(di,"Car-m_swNP.bin");
-		int[]	fy3=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_fy.bin");
-		int[]	fx2=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_fx.bin");
-		int[]	ty2=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_ty.bin");
-		int[]	tx2=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_tx.bin");
-		int[]	SP=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_SP.bin");
-		int[]	RP=nstu.TUJLib.TUFile_readSDWORD(di,"Car-m_RP.bin");
+		short[]	di4=TUJLib.TUFile_readSWORD(di,"Car-m_swDI.bin");
+		sbyte[]	dti2=TUJLib.TUFile_readSBYTE(di,"Car-m_sbDTI.bin");
+		sbyte[]	tri2=TUJLib.TUFile_readSBYTE(di,"Car-m_sbTRI.bin");
+		short[]	np3=TUJLib.TUFile_readSWORD(di,"Car-m_swNP.bin");
+		int[]	fy3=TUJLib.TUFile_readSDWORD(di,"Car-m_fy.bin");
+		int[]	fx2=TUJLib.TUFile_readSDWORD(di,"Car-m_fx.bin");
+		int[]	ty2=TUJLib.TUFile_readSDWORD(di,"Car-m_ty.bin");
+		int[]	tx2=TUJLib.TUFile_readSDWORD(di,"Car-m_tx.bin");
+		int[]	SP=TUJLib.TUFile_readSDWORD(di,"Car-m_SP.bin");
+		int[]	RP=TUJLib.TUFile_readSDWORD(di,"Car-m_RP.bin");
 		int	iCarSt=Car.size();
 		int	iCarLe=di4.Length;
 		Car.resize(iCarSt+iCarLe);

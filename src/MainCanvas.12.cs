@@ -1,4 +1,3 @@
-using TUJLib;
 using System.Runtime.CompilerServices;
 
 partial class MainCanvas : CanvasEx

@@ -1,6 +1,3 @@
-using TUBase;
-using TUJava;
-using TUDoJa;
 using System;
 
 /// <summary>地図編集画面を管理するキャンバス</summary>

@@ -100,7 +100,7 @@ partial class MainCanvas : CanvasEx
 					//線路への接続
 					for(a=0; a<Sub.getDiaCount() ; a=a+1 )
 					{
-						Form.m_DD[i*Sub.getDiaCount()+a]=(Byte)3;
+						Form.m_DD[i*Sub.getDiaCount()+a]=(SByte)3;
 					}
 	
 	
@@ -1309,5 +1309,53 @@ if( m_sba[5] > 1) return;
 			r=-2;
 		}
 		return r;
+	}
+	public int getMapTyp(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public long getLandValue(int v)
+	{
+		throw new NotImplementedException();
+	}
+	public long getLandValue_byx(int by, int bx)
+	{
+		throw new NotImplementedException();
+	}
+	public long getLandValue_myx(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getMapVal_byx(int by, int bx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getMapVal_myx(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getNeiMapValMax_byx(int by, int bx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getNeiMapValMax_myx(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getRoadNeighbor(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public int[] getArrowVYX()
+	{
+		throw new NotImplementedException();
+	}
+	public void setPrimitiveBuilding(byte b)
+	{
+		throw new NotImplementedException();
+	}
+	public void putMap3D()
+	{
+		throw new NotImplementedException();
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using tudj;
+using j2me;
 
 
 partial class MainCanvas : CanvasEx{
@@ -753,4 +753,24 @@ partial class MainCanvas : CanvasEx{
         }catch(Exception){}
         return i;
     }
+	public void putStationState(int w, int st)
+	{
+		throw new NotImplementedException();
+	}
+	public void putFormState()
+	{
+		throw new NotImplementedException();
+	}
+	public void putTrainPrm()
+	{
+		throw new NotImplementedException();
+	}
+	public DataInputStream openSavedataInput(int n)
+	{
+		throw new NotImplementedException();
+	}
+	public DataOutputStream openSavedataOutput(int n)
+	{
+		throw new NotImplementedException();
+	}
 }

@@ -1,7 +1,6 @@
 using System;
-using tudj;
 using javax.microedition.io;
-using java.io;
+using j2me;
 
 internal partial class MainCanvas : CanvasEx
 {
@@ -1105,6 +1104,11 @@ internal partial class MainCanvas : CanvasEx
 		m_la[1] = l;
 		setFund();
 		return;
+	}
+
+	public void setFund()
+	{
+		throw new NotImplementedException();
 	}
 	
 	public int getEquityRatio()

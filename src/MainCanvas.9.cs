@@ -1,4 +1,5 @@
 using System;
+using nsj = j2me;
 
 internal partial class MainCanvas:CanvasEx{
 
@@ -1006,6 +1007,28 @@ public unsafe int getFrameTMS(){
 	int rt=getFrameTMS((long)(Module1.timeGetTime()*3));
 	return rt;
 }
-
-
+	public byte boot()
+	{
+		throw new NotImplementedException();
+	}
+	public byte wm_destroy()
+	{
+		throw new NotImplementedException();
+	}
+	public int wm_timer_main(int millisec, int iF)
+	{
+		throw new NotImplementedException();
+	}
+	public void setWndCost(long l)
+	{
+		throw new NotImplementedException();
+	}
+	public void setWndFormDia()
+	{
+		throw new NotImplementedException();
+	}
+	public void setWndBunkiDia()
+	{
+		throw new NotImplementedException();
+	}
 }

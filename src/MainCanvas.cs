@@ -1,3 +1,4 @@
+using nsj = j2me;
 using nsb = System.SByte;
 using nsc = System.Char;
 using nsd = System.Double;
@@ -130,7 +131,7 @@ internal partial class MainCanvas : CanvasEx
     public int m_iAccountWait;
     public int m_iFileSize;
 
-    public byte m_bRepaint;
+    public sbyte m_bRepaint;
     public int m_bPaint;
     public int m_bNextFrame;
     public int m_bWaitNF;
@@ -270,7 +271,7 @@ internal partial class MainCanvas : CanvasEx
     public byte m_bPutSBMP;
     public byte m_bPutSXMLR;
     public byte m_bPutSXMLW;
-    public byte m_bPutTrainStC;
+    public sbyte m_bPutTrainStC;
     public int m_iPutTrainStC;
     public int m_iSumHouseLv;
     public int m_iSumOfficeLv;
@@ -279,7 +280,7 @@ internal partial class MainCanvas : CanvasEx
     public long m_lSCY;
     public long m_lSCX;
     public long m_lMCZ;
-    public byte m_bWM_TIMER;
+    public sbyte m_bWM_TIMER;
     public uint m_dwPaintTime;
     public int m_iCapitalState;
     public byte m_bAnyKey;
@@ -414,7 +415,6 @@ internal partial class MainCanvas : CanvasEx
     public sbyte[] LoginPass;
     public sbyte[] Plugin;
 
-    public static readonly J_String m_sIME = new J_String ();
 
     public override unsafe void processIMEEvent (sbyte* s) {
         m_sIME.op_Assign (s);
@@ -430,6 +430,39 @@ internal partial class MainCanvas : CanvasEx
         m_fontS = DJFont.getFont (1880097024, 4, 5);
         m_fontT = DJFont.getFont (1880097792, 4, 5);
         return 1;
+    }
+    public DJFont getDJFont () {
+        return m_fontM;
+    }
+    public nsi getFontSize () {
+        return m_fontM.getHeight ();
+    }
+    public nsi getFontSizeSmall () {
+        return m_fontS.getHeight ();
+    }
+    public nsi getFontSizeBig () {
+        return m_fontT.getHeight ();
+    }
+    public void setFontSmall () {
+        s_tug.setFont (m_fontS);
+    }
+    public void setFontStandard () {
+        s_tug.setFont (m_fontM);
+    }
+    /// <summary>
+    /// How many half-width characters fit across the screen.
+    /// </summary>
+    public nsi getTextWidth () {
+        return getWidth () * 2 / getFontSize ();
+    }
+    public nsi getClrR (nsi c) {
+        return c >> 16 & 255;
+    }
+    public nsi getClrG (nsi c) {
+        return c >> 8 & 255;
+    }
+    public nsi getClrB (nsi c) {
+        return c & 255;
     }
     //文字列操作
     public nsi m_strlen (sbyte[] a) {
@@ -642,6 +675,22 @@ internal partial class MainCanvas : CanvasEx
         return result;
     }
 
+    public void IntToJString (ref J_String s, nsi n, nsi p, nsb c) {
+        nsc[] wca = new nsc[p + 12];
+        s = new J_String (wca, 0, IntToJString (wca, 0, n, p, (nsc) c));
+    }
+
+    /// <summary>
+    /// Writes n as p hex digits or more, upper case, left-padded with c.
+    /// </summary>
+    public void IntToHex (ref J_String s, nsi n, nsi p, nsb c) {
+        string h = n.ToString ("X");
+        while (h.Length < p) {
+            h = (nsc) c + h;
+        }
+        s = new J_String (h);
+    }
+
     /// <summary>
     /// Formats n with a comma every three digits, right-aligned in p columns with spaces. o is the
     /// printed width: 1234567 has 7 digits plus 2 commas, so p 12 gives three spaces then
@@ -678,6 +727,13 @@ internal partial class MainCanvas : CanvasEx
             m--;
         }
         return wca;
+    }
+
+    public void LongToFundJString (ref J_String s, nsl n, nsi p) {
+        nsi w = getKeta (n);
+        w = w + (w - 1) / 3 + (n < 0 ? 1 : 0);
+        nsc[] wca = LongToFundJString (new nsc[w > p ? w : p], n, p);
+        s = new J_String (wca);
     }
 
     public string LongToFundString (nsl n, nsi p) {
@@ -848,7 +904,7 @@ internal partial class MainCanvas : CanvasEx
         return s;
     }
     public static unsafe nsi openFile (nsb* fn, nsb* filter) {
-        nsi result = openFile (fn, filter, 260u, 0u, 0);
+        nsi result = Module1.openFile (fn, filter, 260u, 0u, 0);
         return result;
     }
 

@@ -1,3 +1,4 @@
+using System;
 internal partial class MainCanvas : CanvasEx
 {
     public void changeSeaLevel(int z,int y,int x){
@@ -806,4 +807,24 @@ internal partial class MainCanvas : CanvasEx
 
         }
     }
+	public int addRail(int typ, int spd, int fz, int fy, int fx, int tz, int ty, int tx)
+	{
+		throw new NotImplementedException();
+	}
+	public int addRail(int typ, int spd, int fy, int fx, int ty, int tx)
+	{
+		throw new NotImplementedException();
+	}
+	public int extendRail(int d, int ft)
+	{
+		throw new NotImplementedException();
+	}
+	public long getRailCost(long len, int spd)
+	{
+		throw new NotImplementedException();
+	}
+	public int createTraveler(int n, int p)
+	{
+		throw new NotImplementedException();
+	}
 }

@@ -1,14 +1,6 @@
-using TUFLASH;
+using System;
 
-using TUnit;
-using TUnit.Plat;
-using TUnit.Plat.JK;
 
-using TUJApp;
-using TUJLib;
-using TUJLibImpl;
-using TUImpl;
-using DoJa = TUDoJa.com.nttdocomo.ui;
 
 #pragma warning disable 109
 
@@ -30,7 +22,7 @@ internal partial class MainCanvas
 		}
 		else
 		{
-			int num = this.getHeight() - this.TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
+			int num = this.getHeight() - TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
 			// Never fewer than 7 pixels per dia row, even when the window is too short for
 			// m_sba[25] rows.
 			if (7 > num / ((int)this.m_sba[25]))
@@ -480,7 +472,7 @@ internal partial class MainCanvas
 	{
 		Calendar calendar = this.getCalendar();
 		calendar.setTimeInMillis(this.getMS());
-		this.TUWnd.setString(this.m_iWndTime, 0, this.getTimeChars_main(calendar));
+		TUWnd.setString(this.m_iWndTime, 0, this.getTimeChars_main(calendar));
 		// Year 1 is shown for the first year of the calendar's epoch.
 		this.IntToJString(this.g_wca9, 0, calendar.get(1) - 1969, 2, ' ');
 		this.g_wca9[2] = '年';
@@ -488,7 +480,7 @@ internal partial class MainCanvas
 		this.g_wca9[5] = '月';
 		this.IntToJString(this.g_wca9, 6, calendar.get(3), 2, ' ');
 		this.g_wca9[8] = '日';
-		this.TUWnd.setString(this.m_iWndDate, 0, this.g_wca9);
+		TUWnd.setString(this.m_iWndDate, 0, this.g_wca9);
 		if (this.m_iBeforeHour != calendar.get(4))
 		{
 			this.m_bRepaint = 1;
@@ -501,37 +493,37 @@ internal partial class MainCanvas
 			this.m_sdwa[0] = 0;
 			this.m_sdwa[9] = this.m_sdwa[6];
 			this.m_sdwa[6] = 0;
-			for (int i = 0; i < this.Train.size(); i++)
+			for (int i = 0; i < Train.size(); i++)
 			{
-				this.Train.m_IncomeD[i] = 0L;
+				Train.m_IncomeD[i] = 0L;
 			}
 			// Daily upkeep: 20 per non-yard station, 2 per yard and 30 per StBuild. Each charge is
 			// also added to m_la[12].
-			this.addFund((long)(-(long)this.Station.countNoYard() * 20L));
-			this.m_la[12] += (long)this.Station.countNoYard() * 20L;
-			this.addFund((long)(-(long)this.Station.countYard() * 2L));
-			this.m_la[12] += (long)this.Station.countYard() * 2L;
-			this.addFund((long)(-(long)this.StBuild.count() * 30L));
-			this.m_la[12] += (long)this.StBuild.count() * 30L;
+			this.addFund((long)(-(long)Station.countNoYard() * 20L));
+			this.m_la[12] += (long)Station.countNoYard() * 20L;
+			this.addFund((long)(-(long)Station.countYard() * 2L));
+			this.m_la[12] += (long)Station.countYard() * 2L;
+			this.addFund((long)(-(long)StBuild.count() * 30L));
+			this.m_la[12] += (long)StBuild.count() * 30L;
 		}
 		if (this.m_iBeforeMonth != 0 && this.m_iBeforeMonth != calendar.get(2) + 1)
 		{
-			for (int i = 0; i < this.Train.size(); i++)
+			for (int i = 0; i < Train.size(); i++)
 			{
-				if (this.Train.isValid(i) != 0)
+				if (Train.isValid(i) != 0)
 				{
 					// Monthly depreciation is the drop in value between this month and the next.
 					// It leaves the asset total and is added to m_la[12].
-					long num2 = this.Train.getValue(i, this.getYM()) - this.Train.getValue(i, this.getYM() + 1);
+					long num2 = Train.getValue(i, this.getYM()) - Train.getValue(i, this.getYM() + 1);
 					this.m_lAssetsT -= num2;
 					this.m_la[12] += num2;
 				}
 			}
-			for (int i = 0; i < this.Station.size(); i++)
+			for (int i = 0; i < Station.size(); i++)
 			{
-				if (this.Station.isValid(i) != 0)
+				if (Station.isValid(i) != 0)
 				{
-					long num5 = this.Station.getValue(i, this.getYM()) - this.Station.getValue(i, this.getYM() + 1);
+					long num5 = Station.getValue(i, this.getYM()) - Station.getValue(i, this.getYM() + 1);
 					this.m_la[5] -= num5;
 					this.m_la[12] += num5;
 				}
@@ -544,9 +536,9 @@ internal partial class MainCanvas
 			this.m_sdwa[1] = 0;
 			this.m_sdwa[10] = this.m_sdwa[7];
 			this.m_sdwa[7] = 0;
-			for (int i = 0; i < this.Train.size(); i++)
+			for (int i = 0; i < Train.size(); i++)
 			{
-				this.Train.m_IncomeM[i] = 0L;
+				Train.m_IncomeM[i] = 0L;
 			}
 			// A negative balance in m_la[1] costs 1% a month: -50000 charges 500.
 			if (this.m_la[1] < 0L)
@@ -554,12 +546,12 @@ internal partial class MainCanvas
 				this.m_la[12] += this.m_la[1] / 100L;
 				this.addFund(this.m_la[1] / 100L);
 			}
-			for (int i = 0; i < this.Station.size(); i++)
+			for (int i = 0; i < Station.size(); i++)
 			{
-				if (this.Station.isYard(i) == 0)
+				if (Station.isYard(i) == 0)
 				{
-					this.Station.m_PLM[i] = this.Station.m_PTM[i];
-					this.Station.m_PTM[i] = 0;
+					Station.m_PLM[i] = Station.m_PTM[i];
+					Station.m_PTM[i] = 0;
 				}
 			}
 			if (this.m_iBeforeMonth == 3)
@@ -568,9 +560,9 @@ internal partial class MainCanvas
 				this.m_sdwa[2] = 0;
 				this.m_sdwa[11] = this.m_sdwa[8];
 				this.m_sdwa[8] = 0;
-				for (int i = 0; i < this.Train.size(); i++)
+				for (int i = 0; i < Train.size(); i++)
 				{
-					this.Train.m_IncomeY[i] = 0L;
+					Train.m_IncomeY[i] = 0L;
 				}
 				// Status and accounts are produced before m_la[11] and m_la[12] are cleared, so
 				// they see the whole year's totals.
@@ -675,6 +667,10 @@ internal partial class MainCanvas
 		this.IntToJString(ref s2, s, 2, (sbyte)'0');
 		j_String += s2;
 		a = new J_String(j_String);
+	}
+	public void createTimeString(ref J_String a, int h, int m)
+	{
+		a = new J_String(this.createTimeChars(h, m));
 	}
 	/// <summary>
 	/// Returns the shared buffer g_wca10 ("hh:mm:ss.t"). The next call overwrites it, so a caller
@@ -887,11 +883,11 @@ internal partial class MainCanvas
 					// The shared drawing wrapper is bound to this Graphics and handed to the text
 					// and window objects before anything is drawn.
 					this.s_tug.m_g = g;
-					this.TUW_Text.m_tug = this.s_tug;
-					this.TUWnd.m_tug = this.TUW_Text.m_tug;
+					TUW_Text.m_tug = this.s_tug;
+					TUWnd.m_tug = TUW_Text.m_tug;
 					this.s_tug.setFont(this.getDJFont());
 					this.execPaint_main();
-					g.unlock(true);
+					g.unlock(1);
 					this.m_dwPaintTime = Module1.timeGetTime();
 					this.m_bPaint = 0;
 					this.m_bWaitingPaint = 0;
@@ -939,10 +935,10 @@ internal partial class MainCanvas
 		this.g_putCursorM[num] = ')';
 		num++;
 		// Right-aligns the "(x,y)" label, taking each character as half the font size wide.
-		this.TUWnd.m_iaX[this.m_iWndCoordinateM] = this.getWidth() - this.getFontSize() * num / 2;
-		this.TUWnd.m_iaY[this.m_iWndCoordinateM] = this.getCoordinateY();
-		this.TUWnd.setString(this.m_iWndCoordinateM, 0, this.g_putCursorM, 0, num);
-		this.TUWnd2.put(this.m_iWndCoordinateM);
+		TUWnd.m_iaX[this.m_iWndCoordinateM] = this.getWidth() - this.getFontSize() * num / 2;
+		TUWnd.m_iaY[this.m_iWndCoordinateM] = this.getCoordinateY();
+		TUWnd.setString(this.m_iWndCoordinateM, 0, this.g_putCursorM, 0, num);
+		TUWnd2.put(this.m_iWndCoordinateM);
 		// m_iFY == -1 means no start point has been fixed yet, so there is no selection to show.
 		if (this.m_iFY == -1)
 		{
@@ -1104,7 +1100,7 @@ internal partial class MainCanvas
 		}
 		else
 		{
-			if (this.Map.isTrain(mapTyp) != 0)
+			if (Map.isTrain(mapTyp) != 0)
 			{
 				result = 0L;
 			}
@@ -1196,7 +1192,7 @@ internal partial class MainCanvas
 					{
 						if ((int)this.m_sba[5] > 1)
 						{
-							this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+							this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 						}
 						else
 						{
@@ -1219,7 +1215,7 @@ internal partial class MainCanvas
 						{
 							if ((int)this.m_sba[5] > 1)
 							{
-								this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+								this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 							}
 							else
 							{
@@ -1242,7 +1238,7 @@ internal partial class MainCanvas
 							{
 								if ((int)this.m_sba[5] > 1)
 								{
-									this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+									this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 								}
 								else
 								{
@@ -1261,10 +1257,10 @@ internal partial class MainCanvas
 							case 5:
 							case 4:
 							case 6:
-								this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, i, j);
+								this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, i, j);
 								if ((int)this.m_sba[5] > 1)
 								{
-									this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, i, j);
+									this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 								}
 								else
 								{
@@ -1308,10 +1304,10 @@ internal partial class MainCanvas
 			{
 				if (this.isSetRoad(my, mx) != 0)
 				{
-					this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, my, mx);
+					this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, my, mx);
 					if ((int)this.m_sba[5] > 1)
 					{
-						this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
+						this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
 					}
 					else
 					{
@@ -1324,12 +1320,12 @@ internal partial class MainCanvas
 			{
 				if (s == 1)
 				{
-					if (this.Map.isRoad(my, mx) != 0)
+					if (Map.isRoad(my, mx) != 0)
 					{
-						this.m_iaMeshList = this.TUJLib.arrayadd(this.m_iaMeshList, my, mx);
+						this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, my, mx);
 						if ((int)this.m_sba[5] > 1)
 						{
-							this.m_iaUseMesh = this.TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
+							this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
 						}
 						else
 						{
@@ -1378,7 +1374,7 @@ internal partial class MainCanvas
 		}
 		else
 		{
-			if (this.Map.isTrain(mapTyp) != 0)
+			if (Map.isTrain(mapTyp) != 0)
 			{
 				result = 0;
 			}
@@ -1388,6 +1384,94 @@ internal partial class MainCanvas
 			}
 		}
 		return result;
+	}
+	public void execPaint_main()
+	{
+		throw new NotImplementedException();
+	}
+	public int getSYfromMY(int my)
+	{
+		throw new NotImplementedException();
+	}
+	public int getSYfromRY(int ry)
+	{
+		throw new NotImplementedException();
+	}
+	public int getPYfromMY(int my)
+	{
+		throw new NotImplementedException();
+	}
+	public int getPYfromRY(int ry)
+	{
+		throw new NotImplementedException();
+	}
+	public int getSXfromMX(int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getSXfromRX(int rx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getMYfromSY(int sy)
+	{
+		throw new NotImplementedException();
+	}
+	public int getMYfromPY(int py)
+	{
+		throw new NotImplementedException();
+	}
+	public int getMXfromSX(int sx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getRYfromSY(int sy)
+	{
+		throw new NotImplementedException();
+	}
+	public int getRXfromSX(int sx)
+	{
+		throw new NotImplementedException();
+	}
+	public int getRYfromMY(int my)
+	{
+		throw new NotImplementedException();
+	}
+	public int getRXfromMX(int mx)
+	{
+		throw new NotImplementedException();
+	}
+	public void putCoordinateR()
+	{
+		throw new NotImplementedException();
+	}
+	public void nextFrame(int cnt, int f)
+	{
+		throw new NotImplementedException();
+	}
+	public void changeStop()
+	{
+		throw new NotImplementedException();
+	}
+	public void upSpeed()
+	{
+		throw new NotImplementedException();
+	}
+	public void downSpeed()
+	{
+		throw new NotImplementedException();
+	}
+	public int getDiaRecordTime()
+	{
+		throw new NotImplementedException();
+	}
+	public long putStatus()
+	{
+		throw new NotImplementedException();
+	}
+	public void putAccount()
+	{
+		throw new NotImplementedException();
 	}
 }
 #pragma warning restore 109

@@ -1,3 +1,4 @@
+using nsj = j2me;
 internal class TU3DBase : JObject
 {
 	/// <summary>
@@ -25,16 +26,16 @@ internal class TU3DBase : JObject
 
 	public TU3DBase(string res, int y, int x)
 	{
-		create(nstu.TUJLib.readResourceFloatJag(res + "/vertex.tsv"), nstu.TUJLib.readResourceIntJag(res + "/texcoord.tsv"),
-				nstu.TUJLib.readResourceIntAry(res + "/light.txt"), y, x);
+		create(TUJLib.readResourceFloatJag(res + "/vertex.tsv"), TUJLib.readResourceIntJag(res + "/texcoord.tsv"),
+				TUJLib.readResourceIntAry(res + "/light.txt"), y, x);
 	}
 
 	public TU3DBase(string res, int no)
 	{
 		try
 		{
-			create(nstu.TUJLib.readResourceFloatJag(res + "/vertex.tsv"), nstu.TUJLib.readResourceIntJag(res + "/texcoord.tsv"),
-					nstu.TUJLib.readResourceIntAry(res + "/light.txt"), 0, 0);
+			create(TUJLib.readResourceFloatJag(res + "/vertex.tsv"), TUJLib.readResourceIntJag(res + "/texcoord.tsv"),
+					TUJLib.readResourceIntAry(res + "/light.txt"), 0, 0);
 			try
 			{
 				m_tex = new TUTexture("resource:///" + res + "/texture.bmp");
@@ -44,9 +45,9 @@ internal class TU3DBase : JObject
 				throw new nsj.IOException();
 			}
 		}
-		catch (nsj.Exception)
+		catch (System.Exception)
 		{
-			create(nstu.TUJLib.readResourceFloatJag(res + "/vertex.tsv"), nstu.TUJLib.readResourceIntAry(res + "/color.tsv"), no);
+			create(TUJLib.readResourceFloatJag(res + "/vertex.tsv"), TUJLib.readResourceIntAry(res + "/color.tsv"), no);
 		}
 	}
 

@@ -1,6 +1,4 @@
-using java;
 
-using com;
 
 internal class ixnevel : IApplication
 {

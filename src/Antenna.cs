@@ -1,0 +1,39 @@
+using System;
+
+//──────────────────────────────────────
+
+// 地上子（線路上の点 (m_z,m_y,m_x)、線路単位）
+class Antenna : JObject
+{
+	public static sbyte[] m_t = null;		// 種類 負なら無効（空き）
+	public static short[] m_z = null;
+	public static int[] m_y = null;
+	public static int[] m_x = null;
+
+	public static int size()
+	{
+		return (m_t == null) ? 0 : m_t.Length;
+	}
+
+	/// <summary>
+	/// Keeps the first min(n, old size) entries; new entries are free (m_t -1).
+	/// </summary>
+	public static void resize(int n)
+	{
+		m_t = Rail.resizeSB(m_t, n, -1);
+		m_z = Rail.resizeSW(m_z, n);
+		m_y = Rail.resizeSDW(m_y, n);
+		m_x = Rail.resizeSDW(m_x, n);
+	}
+
+	public static byte isValid(int i)
+	{
+		return (i >= 0 && i < size() && m_t[i] >= 0) ? (byte)1 : (byte)0;
+	}
+
+	// 高架か
+	public static byte isElevated(int i)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+
+//──────────────────────────────────────
+
+// 番線（ホームの停車設定）。FoBuild.m_fo から指される。
+class Form : JObject
+{
+	public static short[] m_st = null;		// 駅 @see Station。負なら無効（空き）
+	public static sbyte[] m_no = null;		// 番線の番号
+	public static sbyte[] m_DD = null;		// [i*Sub.getDiaCount()+枠] 停車設定
+
+	public static int size()
+	{
+		return (m_st == null) ? 0 : m_st.Length;
+	}
+
+	/// <summary>
+	/// Keeps the first min(n, old size) entries; new entries are free (m_st -1) with all dia
+	/// slots 0.
+	/// </summary>
+	public static void resize(int n)
+	{
+		int o = size();
+		m_st = Rail.resizeSW(m_st, n);
+		m_no = Rail.resizeSB(m_no, n, 0);
+		m_DD = Rail.resizeSB(m_DD, n * Sub.getDiaCount(), 0);
+		for (int i = o; i < n; i++)
+			m_st[i] = -1;
+	}
+
+	// 読込直後: 欠けた配列を補う
+	public static void init_ary()
+	{
+		int n = size();
+		if (m_st == null) m_st = new short[0];
+		if (m_no == null || m_no.Length != n) m_no = Rail.resizeSB(m_no, n, 0);
+		if (m_DD == null || m_DD.Length != n * Sub.getDiaCount()) m_DD = Rail.resizeSB(m_DD, n * Sub.getDiaCount(), 0);
+	}
+
+	// 線路上の点 (y,x) の番線の一覧
+	public static int[] searchIndex(int y, int x)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// モデルクラスの基底。
+/// </summary>
+internal class JObject
+{
+}

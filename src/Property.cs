@@ -1,0 +1,50 @@
+using System;
+
+//──────────────────────────────────────
+
+// 持ち物 (自社の建物)。m_bi は Building の番号、空きは -1。
+internal class Property : JObject
+{
+	public static short[] m_bi = new short[0];
+
+	public static int size()
+	{
+		return m_bi.Length;
+	}
+
+	// 増えたところは -1
+	public static void resize(int n)
+	{
+		short[] no = new short[n];
+		int l = 0;
+		if (m_bi != null)
+			l = (n < m_bi.Length) ? n : m_bi.Length;
+		int i;
+		for (i = 0; i < l; i++)
+			no[i] = m_bi[i];
+		for (i = l; i < n; i++)
+			no[i] = -1;
+		m_bi = no;
+	}
+
+	// 建物 bi を加える。空きを使い、なければ1つ増やす。
+	public static int add(int bi)
+	{
+		int i;
+		for (i = 0; i < size(); i++)
+			if (m_bi[i] < 0)
+				break;
+		if (i == size())
+			resize(i + 1);
+		m_bi[i] = (short)bi;
+		return i;
+	}
+
+	// 建物 bi を外す
+	public static void remove(int bi)
+	{
+		for (int i = size() - 1; i >= 0; i--)
+			if (m_bi[i] == bi)
+				m_bi[i] = -1;
+	}
+}

@@ -1,0 +1,210 @@
+using System;
+
+//──────────────────────────────────────
+
+// 駅（名前、位置のマス (m_y,m_x)、待ち客、月ごとの人数）
+class Station : JObject
+{
+	public const int NAME_LEN = 18;			// 名前のバイト数（Shift_JIS、0 で終わる）
+
+	public static int m_max = 0;			// 最大数
+
+	public static short[] m_y = null;		// [my] 負なら無効（空き）
+	public static short[] m_x = null;		// [mx]
+	public static int[] m_PDH = null;		// 住宅側の需要
+	public static int[] m_PDO = null;		// 会社側の需要
+	public static int[] m_PLM = null;		// 先月の乗車人数
+	public static int[] m_PTM = null;		// 今月の乗車人数
+	public static sbyte[] m_sName = null;	// [i*NAME_LEN+n] 名前
+
+	// 駅ごとの待ち客（Traveler の番号）。保存しない @see Traveler.renewStationWaitingRide
+	public static int[][] m_iaWaiting = null;
+
+	public static int size()
+	{
+		return (m_y == null) ? 0 : m_y.Length;
+	}
+
+	/// <summary>
+	/// Keeps the first min(n, old size) entries; new entries are free (m_y -1) with empty names,
+	/// zero counts and nobody waiting.
+	/// </summary>
+	public static void resize(int n)
+	{
+		int o = size();
+		m_y = Rail.resizeSW(m_y, n);
+		m_x = Rail.resizeSW(m_x, n);
+		m_PDH = Rail.resizeSDW(m_PDH, n);
+		m_PDO = Rail.resizeSDW(m_PDO, n);
+		m_PLM = Rail.resizeSDW(m_PLM, n);
+		m_PTM = Rail.resizeSDW(m_PTM, n);
+		m_sName = Rail.resizeSB(m_sName, n * NAME_LEN, 0);
+		for (int i = o; i < n; i++)
+		{
+			m_y[i] = -1;
+			m_x[i] = -1;
+		}
+		resizeWaiting(n);
+	}
+
+	static void resizeWaiting(int n)
+	{
+		int[][] w = new int[n][];
+		int j = 0;
+		if (m_iaWaiting != null)
+		{
+			j = (n < m_iaWaiting.Length) ? n : m_iaWaiting.Length;
+			JSystem.arraycopy(m_iaWaiting, 0, w, 0, j);
+		}
+		for (int i = j; i < n; i++)
+			w[i] = new int[0];
+		m_iaWaiting = w;
+	}
+
+	public static byte isValid(int i)
+	{
+		return (i >= 0 && i < size() && m_y[i] >= 0) ? (byte)1 : (byte)0;
+	}
+
+	// 車庫だけの駅か
+	public static byte isYard(int i)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int countYard()
+	{
+		int cnt = 0;
+		for (int i = 0; i < size(); i++)
+			if (isValid(i) != 0 && isYard(i) != 0)
+				cnt++;
+		return cnt;
+	}
+	public static int countNoYard()
+	{
+		int cnt = 0;
+		for (int i = 0; i < size(); i++)
+			if (isValid(i) != 0 && isYard(i) == 0)
+				cnt++;
+		return cnt;
+	}
+
+	// 名前
+	public static J_String getName(int i)
+	{
+		int n = 0;
+		while (n < NAME_LEN && m_sName[i * NAME_LEN + n] != 0)
+			n++;
+		return new J_String(m_sName, i * NAME_LEN, n);
+	}
+	public static char[] getNameCA(int i)
+	{
+		return getName(i)._toString().ToCharArray();
+	}
+
+	// [線路単位] 駅のマスの角（乗り換えの歩き区間と同じ点）
+	public static int[] getRYX(int i)
+	{
+		int[] r = new int[2];
+		r[0] = m_y[i] * Map.m_ms;
+		r[1] = m_x[i] * Map.m_ms;
+		return r;
+	}
+	public static long getRYXq(int i)
+	{
+		return TUJLib.toLong(m_y[i] * Map.m_ms, m_x[i] * Map.m_ms);
+	}
+
+	//──────────────────────────────────────
+	// 待ち客
+
+	public static void clearWaitingRide()
+	{
+		m_iaWaiting = null;
+		resizeWaiting(size());
+	}
+	// 駅 si に Traveler ti を待たせる
+	public static void addWaitingRide(int si, int ti)
+	{
+		int[] a = m_iaWaiting[si];
+		int[] b = new int[a.Length + 1];
+		JSystem.arraycopy(a, 0, b, 0, a.Length);
+		b[a.Length] = ti;
+		m_iaWaiting[si] = b;
+	}
+	// 駅 si の待ち客から Traveler ti を外す
+	public static void delWaitingRide(int si, int ti)
+	{
+		int[] a = m_iaWaiting[si];
+		for (int i = 0; i < a.Length; i++)
+		{
+			if (a[i] != ti) continue;
+			int[] b = new int[a.Length - 1];
+			JSystem.arraycopy(a, 0, b, 0, i);
+			JSystem.arraycopy(a, i + 1, b, i, a.Length - i - 1);
+			m_iaWaiting[si] = b;
+			return;
+		}
+	}
+	// 駅 i で待っている人数
+	public static int getWaitingNum(int i)
+	{
+		int n = 0;
+		int[] a = m_iaWaiting[i];
+		for (int j = 0; j < a.Length; j++)
+		{
+			if (Traveler.isValid(a[j]) != 0)
+				n += Traveler.obj[a[j]].m_swNP;
+		}
+		return n;
+	}
+
+	//──────────────────────────────────────
+
+	// 駅舎を (my,mx) に建てる。si が負なら新しい駅。StBuild の番号、失敗なら -1
+	public static int addStBuild(byte yard, int my, int mx, int si, int ym)
+	{
+		throw new NotImplementedException();
+	}
+
+	// (my,mx) の駅舎を外す。外した StBuild の番号
+	public static int removeStBuild(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+
+	// マス (my,mx) の駅の一覧
+	public static int[] searchStIndex_myx(int my, int mx)
+	{
+		throw new NotImplementedException();
+	}
+	// myx = {my, mx} @see Sub.RtoM
+	public static int[] searchStIndex_myx(int[] myx)
+	{
+		return searchStIndex_myx(myx[0], myx[1]);
+	}
+	// マス (my,mx) の最初の駅。無ければ -1
+	public static int searchStIndex_myx_0(int my, int mx)
+	{
+		int[] a = searchStIndex_myx(my, mx);
+		return (a.Length == 0) ? -1 : a[0];
+	}
+
+	// マス (my,mx) から range 以内の駅
+	public static int[] getStList(int my, int mx, int range)
+	{
+		throw new NotImplementedException();
+	}
+
+	// 年月 ym での駅の資産価値
+	public static long getValue(int i, int ym)
+	{
+		throw new NotImplementedException();
+	}
+
+	// 読込後: 駅が使うマスを作り直す
+	public static void renewMesh()
+	{
+		throw new NotImplementedException();
+	}
+}

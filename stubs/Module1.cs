@@ -1,0 +1,317 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+
+// Stands in for the Win32/CRT/OpenGL imports that the C++/CLI program reached through its
+// Module1 (windows.h, mmsystem.h, wingdi.h, gl.h, glu.h, stdlib.h, string.h):
+//  - gl* and glu* are real bindings to Mesa's libGL.so.1 and libGLU.so.1 with the C signatures;
+//  - the file calls (CreateFileA, GetFileSize, CloseHandle) run over a FileStream kept in a
+//    handle table, timeGetTime/Sleep over Environment.TickCount/Thread.Sleep, GetKeyState over
+//    the WinForms modifier keys, atoi/strchr as in the C library;
+//  - the WGL calls (wglMakeCurrent, wglGetCurrentDC, SwapBuffers, g_hRC) are to be mapped to GLX,
+//    and the window message and GDI drawing calls to WinForms/System.Drawing; until then they
+//    throw NotImplementedException.
+internal unsafe class Module1
+{
+	//========
+	// OpenGL (libGL.so.1)
+	//========
+	[DllImport("libGL.so.1")] public static extern void glEnable(uint cap);
+	[DllImport("libGL.so.1")] public static extern void glDisable(uint cap);
+	[DllImport("libGL.so.1")] public static extern void glCullFace(uint mode);
+	[DllImport("libGL.so.1")] public static extern void glClearColor(float red, float green, float blue, float alpha);
+	[DllImport("libGL.so.1")] public static extern void glClearDepth(double depth);
+	[DllImport("libGL.so.1")] public static extern void glClearStencil(int s);
+	[DllImport("libGL.so.1")] public static extern void glClear(uint mask);
+	[DllImport("libGL.so.1")] public static extern void glFlush();
+	[DllImport("libGL.so.1")] public static extern void glLoadIdentity();
+	[DllImport("libGL.so.1")] public static extern void glMatrixMode(uint mode);
+	[DllImport("libGL.so.1")] public static extern void glOrtho(double left, double right, double bottom, double top, double zNear, double zFar);
+	[DllImport("libGL.so.1")] public static extern void glPushMatrix();
+	[DllImport("libGL.so.1")] public static extern void glPopMatrix();
+	[DllImport("libGL.so.1")] public static extern void glTranslatef(float x, float y, float z);
+	[DllImport("libGL.so.1")] public static extern void glRotatef(float angle, float x, float y, float z);
+	[DllImport("libGL.so.1")] public static extern void glScalef(float x, float y, float z);
+	[DllImport("libGL.so.1")] public static extern void glNormal3f(float nx, float ny, float nz);
+	[DllImport("libGL.so.1")] public static extern void glColor3f(float red, float green, float blue);
+	[DllImport("libGL.so.1")] public static extern void glAlphaFunc(uint func, float reference);
+	[DllImport("libGL.so.1")] public static extern void glBlendFunc(uint sfactor, uint dfactor);
+	[DllImport("libGL.so.1")] public static extern void glMaterialfv(uint face, uint pname, float[] param);
+	[DllImport("libGL.so.1")] public static extern void glBindTexture(uint target, uint texture);
+	[DllImport("libGL.so.1")] public static extern void glTexParameteri(uint target, uint pname, int param);
+	[DllImport("libGL.so.1")] public static extern void glDeleteLists(uint list, int range);
+
+	//========
+	// GLU (libGLU.so.1)
+	//========
+	[DllImport("libGLU.so.1")] public static extern void gluPerspective(double fovy, double aspect, double zNear, double zFar);
+
+	//========
+	// WGL (to be mapped to GLX)
+	//========
+	// The rendering context made current with Activity.s_gl.m_hDC (HGLRC).
+	public static void* g_hRC;
+
+	public static int wglMakeCurrent(HDC__* hdc, void* hglrc)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static HDC__* wglGetCurrentDC()
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int SwapBuffers(HDC__* hdc)
+	{
+		throw new NotImplementedException();
+	}
+
+	//========
+	// Files (kernel32)
+	//========
+	private const uint GENERIC_READ = 0x80000000U;
+	private const uint GENERIC_WRITE = 0x40000000U;
+	private const uint INVALID_FILE_SIZE = 0xFFFFFFFFU;
+
+	// Handle n (1, 2, ...) is the stream in slot n-1; a closed slot is null and reused.
+	private static FileStream[] s_fsaFile = new FileStream[0];
+
+	private static void* invalidHandle()
+	{
+		return (void*)(-1);
+	}
+
+	private static FileStream getFile(void* h)
+	{
+		long i = (long)h - 1;
+		if ((i < 0) || (i >= s_fsaFile.Length))
+			return null;
+		return s_fsaFile[i];
+	}
+
+	/// <summary>
+	/// lpSecurityAttributes and hTemplateFile are taken as ints because the callers pass 0.
+	/// Returns INVALID_HANDLE_VALUE ((void*)-1) when the file cannot be opened.
+	/// </summary>
+	public static void* CreateFileA(sbyte* lpFileName, uint dwDesiredAccess, uint dwShareMode,
+			int lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, int hTemplateFile)
+	{
+		FileAccess fa;
+		if (((dwDesiredAccess & GENERIC_READ) != 0) && ((dwDesiredAccess & GENERIC_WRITE) != 0))
+			fa = FileAccess.ReadWrite;
+		else if ((dwDesiredAccess & GENERIC_WRITE) != 0)
+			fa = FileAccess.Write;
+		else
+			fa = FileAccess.Read;
+
+		FileMode fm;
+		// CREATE_NEW 1, CREATE_ALWAYS 2, OPEN_EXISTING 3, OPEN_ALWAYS 4, TRUNCATE_EXISTING 5
+		switch (dwCreationDisposition)
+		{
+			case 1: fm = FileMode.CreateNew; break;
+			case 2: fm = FileMode.Create; break;
+			case 3: fm = FileMode.Open; break;
+			case 4: fm = FileMode.OpenOrCreate; break;
+			case 5: fm = FileMode.Truncate; break;
+			default: return invalidHandle();
+		}
+
+		// FILE_SHARE_READ 1, FILE_SHARE_WRITE 2 and FILE_SHARE_DELETE 4 have FileShare's values.
+		FileShare fs = (FileShare)(dwShareMode & 7);
+
+		FileStream st;
+		try
+		{
+			st = new FileStream(new string(lpFileName), fm, fa, fs);
+		}
+		catch (IOException)
+		{
+			return invalidHandle();
+		}
+		catch (UnauthorizedAccessException)
+		{
+			return invalidHandle();
+		}
+		catch (ArgumentException)
+		{
+			return invalidHandle();
+		}
+		catch (NotSupportedException)
+		{
+			return invalidHandle();
+		}
+
+		int i;
+		for (i = 0; i < s_fsaFile.Length; i++)
+		{
+			if (s_fsaFile[i] == null)
+				break;
+		}
+		if (i == s_fsaFile.Length)
+		{
+			FileStream[] fsa = new FileStream[i + 1];
+			Array.Copy(s_fsaFile, fsa, i);
+			s_fsaFile = fsa;
+		}
+		s_fsaFile[i] = st;
+		return (void*)(i + 1);
+	}
+
+	/// <summary>
+	/// Low 32 bits of the size; lpFileSizeHigh is taken as an int because the callers pass 0.
+	/// </summary>
+	public static uint GetFileSize(void* hFile, int lpFileSizeHigh)
+	{
+		FileStream st = getFile(hFile);
+		if (st == null)
+			return INVALID_FILE_SIZE;
+		return (uint)(st.Length & 0xFFFFFFFFL);
+	}
+
+	public static int CloseHandle(void* hObject)
+	{
+		FileStream st = getFile(hObject);
+		if (st == null)
+			return 0;
+		st.Close();
+		s_fsaFile[(long)hObject - 1] = null;
+		return 1;
+	}
+
+	//========
+	// Keys, timing, messages (user32, winmm, kernel32)
+	//========
+	/// <summary>
+	/// The high bit (a negative result) is set while the key is down. Only VK_SHIFT (16),
+	/// VK_CONTROL (17) and VK_MENU (18) are known here.
+	/// </summary>
+	public static short GetKeyState(int nVirtKey)
+	{
+		Keys k;
+		if (nVirtKey == 16)
+			k = Keys.Shift;
+		else if (nVirtKey == 17)
+			k = Keys.Control;
+		else if (nVirtKey == 18)
+			k = Keys.Alt;
+		else
+			throw new NotImplementedException();
+		return ((Control.ModifierKeys & k) != 0) ? unchecked((short)0x8000) : (short)0;
+	}
+
+	/// <summary>Milliseconds since the system started, wrapping like the Win32 DWORD.</summary>
+	public static uint timeGetTime()
+	{
+		return unchecked((uint)Environment.TickCount);
+	}
+
+	public static void Sleep(uint dwMilliseconds)
+	{
+		Thread.Sleep((int)dwMilliseconds);
+	}
+
+	public static int SendMessage(void* hWnd, uint Msg, uint wParam, int lParam)
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// The open-file dialog (GetOpenFileNameA): filter is the "name\0pattern\0...\0\0" list;
+	/// the chosen path is written to fn, a buffer of size bytes. Returns 1 when a file was chosen.
+	/// </summary>
+	public static int openFile(sbyte* fn, sbyte* filter, uint size, uint flags, int hwndOwner)
+	{
+		throw new NotImplementedException();
+	}
+
+	//========
+	// GDI (gdi32)
+	//========
+	public static HPEN__* CreatePen(int iStyle, int cWidth, uint color)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static void* SelectObject(HDC__* hdc, void* h)
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>lppt is taken as an int because the callers pass 0.</summary>
+	public static int MoveToEx(HDC__* hdc, int x, int y, int lppt)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int LineTo(HDC__* hdc, int x, int y)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static HDC__* CreateCompatibleDC(HDC__* hdc)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int DeleteDC(HDC__* hdc)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int DeleteObject(void* ho)
+	{
+		throw new NotImplementedException();
+	}
+
+	public static int StretchBlt(HDC__* hdcDest, int xDest, int yDest, int wDest, int hDest,
+			HDC__* hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, uint rop)
+	{
+		throw new NotImplementedException();
+	}
+
+	//========
+	// C library
+	//========
+	/// <summary>As C atoi: leading white space, an optional sign, then decimal digits.</summary>
+	public static int atoi(sbyte* s)
+	{
+		while ((*s == ' ') || ((*s >= '\t') && (*s <= '\r')))
+			s++;
+		int sign = 1;
+		if (*s == '-')
+		{
+			sign = -1;
+			s++;
+		}
+		else if (*s == '+')
+		{
+			s++;
+		}
+		int v = 0;
+		while ((*s >= '0') && (*s <= '9'))
+		{
+			v = unchecked(v * 10 + (*s - '0'));
+			s++;
+		}
+		return unchecked(sign * v);
+	}
+
+	/// <summary>
+	/// As C strchr: the first c in s, or null; the terminating zero counts as part of the string.
+	/// </summary>
+	public static sbyte* strchr(sbyte* s, int c)
+	{
+		sbyte ch = unchecked((sbyte)c);
+		while (true)
+		{
+			if (*s == ch)
+				return s;
+			if (*s == 0)
+				return null;
+			s++;
+		}
+	}
+}
