@@ -14,11 +14,14 @@ internal class Activity : System.Windows.Forms.Form
     public Timer m_timer = new Timer();
     public TextBox m_tbIME;
     public CanvasEx m_cIME;
+    public bool m_bDestroy;
 
     public unsafe Activity(string[] args)
     {
         s_o = this;
         Text = "ixnevel";
+        StartPosition = FormStartPosition.Manual;
+        Location = new System.Drawing.Point(0, 0);
         ClientSize = new System.Drawing.Size(800, 600);
         KeyPreview = true;
         s_hWnd = (void*)Handle;
@@ -205,10 +208,29 @@ internal class Activity : System.Windows.Forms.Form
         Focus();
     }
 
+    /// <summary>
+    /// Closing the window is the close key (9) of the running screen, which decides to end.
+    /// </summary>
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
+        if (!m_bDestroy && e.CloseReason == CloseReason.UserClosing)
+        {
+            e.Cancel = true;
+            CanvasEx.s_sbaKeyIn[9] = 2;
+            return;
+        }
         m_timer.Stop();
         base.OnFormClosing(e);
+    }
+
+    /// <summary>
+    /// WM_DESTROY: the program ends.
+    /// </summary>
+    public void destroy()
+    {
+        m_bDestroy = true;
+        m_timer.Stop();
+        Close();
     }
 
     [System.STAThread]

@@ -14,9 +14,12 @@ internal class Graphics
 
     public Graphics() { }
 
-    public Graphics(System.Windows.Forms.Control ctl)
+    public unsafe Graphics(System.Windows.Forms.Control ctl)
     {
         m_ctl = ctl;
+        Module1.DC dc = new Module1.DC();
+        dc.m_g = this;
+        m_hDC = (HDC__*)Module1.addGDI(dc);
     }
 
     /// <summary>

@@ -23,6 +23,8 @@ internal partial class MainCanvas : CanvasEx {
 		m_bMouseMove = 1;
 	}
 	public override void wm_LButtonDown() {
+		m_iMouseLY = TUBase.m_iMouseY;
+		m_iMouseLX = TUBase.m_iMouseX;
 		clickFuncArea();
 		return;
 	}

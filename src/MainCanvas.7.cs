@@ -765,12 +765,23 @@ partial class MainCanvas : CanvasEx{
 	{
 		throw new NotImplementedException();
 	}
+	/// <summary>
+	/// Save data n is the file savedataN.bin beside the program.
+	/// </summary>
+	public string getSavedataPath(int n)
+	{
+		return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(MainCanvas).Assembly.Location), "savedata" + n + ".bin");
+	}
 	public DataInputStream openSavedataInput(int n)
 	{
-		throw new NotImplementedException();
+		try {
+			return new DataInputStream(new InputStream(System.IO.File.OpenRead(getSavedataPath(n))));
+		} catch (System.IO.IOException) {
+			throw new IOException();
+		}
 	}
 	public DataOutputStream openSavedataOutput(int n)
 	{
-		throw new NotImplementedException();
+		return new DataOutputStream(System.IO.File.Create(getSavedataPath(n)));
 	}
 }

@@ -1007,17 +1007,85 @@ public unsafe int getFrameTMS(){
 	int rt=getFrameTMS((long)(Module1.timeGetTime()*3));
 	return rt;
 }
+	/// <summary>
+	/// Sets the defaults, makes the windows and shows the title menu. Returns 0 while the canvas
+	/// has no size yet.
+	/// </summary>
 	public byte boot()
 	{
-		throw new NotImplementedException();
+		if (initFont() == 0)
+			return 0;
+		m_sba[3] = 1;
+		m_sba[17] = 5;
+		m_sba[19] = 1;
+		m_sba[22] = 30;
+		m_sba[23] = 1;
+		m_sba[25] = 8;
+		m_swa[2] = 8;
+		m_iFY = -1;
+		m_iWndTitleMenu = TUWnd2.add(getHeight() / 3, getWidth() / 3, 0, 0, 0xffffff);
+		TUWnd.setString(m_iWndTitleMenu, 0, "はじめから");
+		m_iWndTitleHajime = TUWnd2.add(getHeight() / 3 + getFontSize(), getWidth() / 3 + getFontSize() * 2, 0, 0, 0xffffff);
+		TUWnd.setString(m_iWndTitleHajime, 0, "シナリオ");
+		TUWnd.setString(m_iWndTitleHajime, 1, "自由に作る");
+		TUWnd.setString(m_iWndTitleHajime, 2, "更地から");
+		wm_size();
+		startCmdWnd(m_iWndTitleMenu);
+		return 1;
 	}
+	/// <summary>
+	/// Keeps the settings; the program may then end.
+	/// </summary>
 	public byte wm_destroy()
 	{
-		throw new NotImplementedException();
+		saveStat();
+		return 1;
 	}
+	/// <summary>
+	/// One tick of the running screen: keys, then the work of the state. millisec -1 only handles
+	/// the keys already set (a click on the function buttons).
+	/// </summary>
 	public int wm_timer_main(int millisec, int iF)
 	{
-		throw new NotImplementedException();
+		if (millisec >= 0)
+			scanKey(millisec);
+		if (m_iState == 2)
+			checkTitleKey();
+		if (m_bRepaint != 0)
+			prePaint();
+		// A press counts its held time up from 1; a release (-1) is seen for one tick.
+		if (TUBase.m_iMouseL == -1) {
+			TUBase.m_iMouseL = 0;
+			m_bMouseClick = 0;
+		} else if (TUBase.m_iMouseL > 0) {
+			TUBase.m_iMouseL = TUBase.m_iMouseL + Math.Max(1, millisec);
+		}
+		if (TUBase.m_iMouseR == 1)
+			TUBase.m_iMouseR = 2;
+		m_bMouseMove = 0;
+		m_bWM_TIMER = 0;
+		return getNextWait() / 3;
+	}
+	/// <summary>
+	/// The title menu: its first entry opens m_iWndTitleHajime, whose entries start a game; ESC on
+	/// the menu ends the program.
+	/// </summary>
+	public void checkTitleKey()
+	{
+		int w = m_vWnd.last();
+		int c = checkWndKey(w);
+		if (w == m_iWndTitleMenu) {
+			if (c == 1)
+				startCmdWnd(m_iWndTitleHajime);
+			else if (c < 0 && wm_destroy() != 0)
+				terminate();
+		} else if (c > 0) {
+			startScenario(c == 1 ? 1 : 0);
+			m_vWnd.pop();
+			endCmdWnd();
+		} else if (c < 0) {
+			endCmdWnd();
+		}
 	}
 	public void setWndCost(long l)
 	{

@@ -1385,9 +1385,23 @@ internal partial class MainCanvas
 		}
 		return result;
 	}
+	/// <summary>
+	/// Draws the screen of the state: the command windows in their order and the function buttons.
+	/// </summary>
 	public void execPaint_main()
 	{
-		throw new NotImplementedException();
+		this.s_tug.setColor(0x223344);
+		this.g_g.fillRect(0, 0, this.getWidth(), this.getHeight());
+		for (int i = 0; i < this.m_vWnd.m_ia.Length; i++)
+		{
+			TUWnd2.put(this.m_vWnd.m_ia[i]);
+		}
+		if (this.isPutFunc() != 0)
+		{
+			this.setFontSmall();
+			TUBtnMgr.put(this.s_tug);
+			this.setFontStandard();
+		}
 	}
 	public int getSYfromMY(int my)
 	{

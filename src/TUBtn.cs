@@ -16,7 +16,8 @@ internal class TUBtn
         tug.m_g.fillRect(m_iX, m_iY, m_iW, m_iH);
         tug.setColor(0x999999);
         tug.m_g.drawRect(m_iX, m_iY, m_iW - 1, m_iH - 1);
-        tug.drawString(m_sKey, m_iX + 2, m_iY + m_iH / 2, 0xffff66);
-        tug.drawString(m_sName, m_iX + 2 + tug.getStringWidth(m_sKey + " "), m_iY + m_iH / 2, 0xffffff);
+        int y = m_iY + (m_iH + tug.m_font.getHeight()) / 2;
+        tug.drawString(m_sKey, m_iX + 2, y, 0xffff66);
+        tug.drawString(m_sName, m_iX + 2 + tug.getStringWidth(m_sKey + " "), y, 0xffffff);
     }
 }

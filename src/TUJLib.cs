@@ -527,18 +527,22 @@ internal class TUJLib
 	// "resource:///NAME" も "NAME" も exe の横の res/NAME を読む。タブ(か空白)区切りの文字、
 	// 空行は飛ばす。無ければ・読めなければ j2me.IOException
 
-	static string[][] readResourceTable(string name)
+	/// <summary>
+	/// The file of resource "resource:///NAME" (or "NAME"): res/NAME beside the program.
+	/// </summary>
+	public static string getResPath(string name)
 	{
 		string n = name;
 		if (n.StartsWith("resource:///"))
 			n = n.Substring("resource:///".Length);
-		string path = n;
-		if (!System.IO.Path.IsPathRooted(n))
-		{
-			path = System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(TUJLib).Assembly.Location), "res"), n);
-			if (!System.IO.File.Exists(path))
-				path = System.IO.Path.Combine(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "res"), n);
-		}
+		if (System.IO.Path.IsPathRooted(n))
+			return n;
+		return System.IO.Path.Combine(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(TUJLib).Assembly.Location), "res"), n);
+	}
+
+	static string[][] readResourceTable(string name)
+	{
+		string path = getResPath(name);
 		string[] lines;
 		try
 		{

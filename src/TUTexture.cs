@@ -22,7 +22,7 @@ internal class TUTexture : JObject
 		Bitmap bmp = null;
 		try
 		{
-			bmp = new Bitmap(toPath(name));
+			bmp = new Bitmap(TUJLib.getResPath(name));
 		}
 		catch (ArgumentException)
 		{
@@ -47,17 +47,5 @@ internal class TUTexture : JObject
 		{
 			bmp.Dispose();
 		}
-	}
-
-	/// <summary>
-	/// "resource:///NAME" を実行ファイルの横の res/NAME にする。それ以外はそのままのパス。
-	/// </summary>
-	public static string toPath(string name)
-	{
-		string hed = "resource:///";
-		if (name.StartsWith(hed, StringComparison.Ordinal))
-			return Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res"),
-					name.Substring(hed.Length));
-		return name;
 	}
 }

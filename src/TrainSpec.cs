@@ -42,7 +42,7 @@ class TrainSpec : JObject
 	// 表を読む
 	public static void load()
 	{
-		string[] lines = System.IO.File.ReadAllLines(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "res", "trainspec.tsv"));
+		string[] lines = System.IO.File.ReadAllLines(TUJLib.getResPath("trainspec.tsv"));
 		TrainSpec[] a = new TrainSpec[lines.Length];
 		int n = 0;
 		for (int i = 0; i < lines.Length; i++)

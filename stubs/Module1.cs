@@ -10,9 +10,10 @@ using System.Windows.Forms;
 //  - the file calls (CreateFileA, GetFileSize, CloseHandle) run over a FileStream kept in a
 //    handle table, timeGetTime/Sleep over Environment.TickCount/Thread.Sleep, GetKeyState over
 //    the WinForms modifier keys, atoi/strchr as in the C library;
-//  - the WGL calls (wglMakeCurrent, wglGetCurrentDC, SwapBuffers, g_hRC) are to be mapped to GLX,
-//    and the window message and GDI drawing calls to WinForms/System.Drawing; until then they
-//    throw NotImplementedException.
+//  - SendMessage(WM_DESTROY) closes the game's window; the GDI pen, line and bitmap calls draw
+//    with System.Drawing;
+//  - the WGL calls (wglMakeCurrent, wglGetCurrentDC, SwapBuffers, g_hRC) are to be mapped to GLX;
+//    until then they throw NotImplementedException.
 internal unsafe class Module1
 {
 	//========
@@ -213,9 +214,12 @@ internal unsafe class Module1
 		Thread.Sleep((int)dwMilliseconds);
 	}
 
+	/// <summary>Only WM_DESTROY (2) is known: it closes the game's window.</summary>
 	public static int SendMessage(void* hWnd, uint Msg, uint wParam, int lParam)
 	{
-		throw new NotImplementedException();
+		if (Msg == 2 && Activity.s_o != null)
+			Activity.s_o.destroy();
+		return 0;
 	}
 
 	/// <summary>
@@ -228,48 +232,117 @@ internal unsafe class Module1
 	}
 
 	//========
-	// GDI (gdi32)
+	// GDI (gdi32) over System.Drawing. Handles are indexes (from 1) into s_oaGDI: a DC, a Pen or a
+	// Bitmap. A DC draws on the back buffer of a Graphics, or on the bitmap selected into it.
 	//========
-	public static HPEN__* CreatePen(int iStyle, int cWidth, uint color)
+	internal class DC
 	{
-		throw new NotImplementedException();
+		public Graphics m_g;
+		public System.Drawing.Bitmap m_bmp;
+		public System.Drawing.Pen m_pen = System.Drawing.Pens.Black;
+		public int m_iX;
+		public int m_iY;
+
+		public System.Drawing.Graphics getGraphics()
+		{
+			return m_g != null ? m_g.m_g : System.Drawing.Graphics.FromImage(m_bmp);
+		}
 	}
 
+	private static object[] s_oaGDI = new object[0];
+
+	public static void* addGDI(object o)
+	{
+		int i;
+		for (i = 0; i < s_oaGDI.Length; i++)
+			if (s_oaGDI[i] == null)
+				break;
+		if (i == s_oaGDI.Length)
+			Array.Resize(ref s_oaGDI, i + 1);
+		s_oaGDI[i] = o;
+		return (void*)(i + 1);
+	}
+
+	public static object getGDI(void* h)
+	{
+		return s_oaGDI[(long)h - 1];
+	}
+
+	public static HPEN__* CreatePen(int iStyle, int cWidth, uint color)
+	{
+		// COLORREF is 0x00BBGGRR.
+		return (HPEN__*)addGDI(new System.Drawing.Pen(System.Drawing.Color.FromArgb(255,
+			(int)(color & 255), (int)(color >> 8 & 255), (int)(color >> 16 & 255)), cWidth));
+	}
+
+	/// <summary>Selects a pen or a bitmap into the DC and returns the one it replaces.</summary>
 	public static void* SelectObject(HDC__* hdc, void* h)
 	{
-		throw new NotImplementedException();
+		DC dc = (DC)getGDI(hdc);
+		object o = getGDI(h);
+		void* old = null;
+		if (o is System.Drawing.Pen)
+		{
+			old = find(dc.m_pen);
+			dc.m_pen = (System.Drawing.Pen)o;
+		}
+		else
+		{
+			old = find(dc.m_bmp);
+			dc.m_bmp = (System.Drawing.Bitmap)o;
+		}
+		return old;
+	}
+
+	private static void* find(object o)
+	{
+		int i = Array.IndexOf(s_oaGDI, o);
+		return i < 0 ? addGDI(o) : (void*)(i + 1);
 	}
 
 	/// <summary>lppt is taken as an int because the callers pass 0.</summary>
 	public static int MoveToEx(HDC__* hdc, int x, int y, int lppt)
 	{
-		throw new NotImplementedException();
+		DC dc = (DC)getGDI(hdc);
+		dc.m_iX = x;
+		dc.m_iY = y;
+		return 1;
 	}
 
 	public static int LineTo(HDC__* hdc, int x, int y)
 	{
-		throw new NotImplementedException();
+		DC dc = (DC)getGDI(hdc);
+		dc.getGraphics().DrawLine(dc.m_pen, dc.m_iX, dc.m_iY, x, y);
+		dc.m_iX = x;
+		dc.m_iY = y;
+		return 1;
 	}
 
 	public static HDC__* CreateCompatibleDC(HDC__* hdc)
 	{
-		throw new NotImplementedException();
+		return (HDC__*)addGDI(new DC());
 	}
 
 	public static int DeleteDC(HDC__* hdc)
 	{
-		throw new NotImplementedException();
+		s_oaGDI[(long)hdc - 1] = null;
+		return 1;
 	}
 
 	public static int DeleteObject(void* ho)
 	{
-		throw new NotImplementedException();
+		s_oaGDI[(long)ho - 1] = null;
+		return 1;
 	}
 
+	/// <summary>Only SRCCOPY is known: the source part is stretched onto the destination.</summary>
 	public static int StretchBlt(HDC__* hdcDest, int xDest, int yDest, int wDest, int hDest,
 			HDC__* hdcSrc, int xSrc, int ySrc, int wSrc, int hSrc, uint rop)
 	{
-		throw new NotImplementedException();
+		DC src = (DC)getGDI(hdcSrc);
+		((DC)getGDI(hdcDest)).getGraphics().DrawImage(src.m_bmp, new System.Drawing.Rectangle(xDest, yDest, wDest, hDest),
+			new System.Drawing.Rectangle(xSrc, ySrc, wSrc, hSrc), System.Drawing.GraphicsUnit.Pixel);
+		return 1;
 	}
 
 	//========
