@@ -1023,6 +1023,21 @@ public unsafe int getFrameTMS(){
 		m_sba[25] = 8;
 		m_swa[2] = 8;
 		m_iFY = -1;
+		// The 3D bookkeeping of the 49 x 49 draw blocks, which map changes clear.
+		m_iaDraw = new int[2401];
+		m_graDraw = new Group[2401];
+		m_iaGroundID = new int[2401];
+		m_uiaGroundP_DL = new uint[2401];
+		m_baGroundP_DL = new byte[2401];
+		m_uiDrawDL = new uint[2401];
+		m_praGroundP = new Primitive[2401];
+		m_praGroundN = new Primitive[2401];
+		for (int i = 0; i < 2401; i++) {
+			m_praGroundP[i] = new Primitive(4, 2048, 64);
+			m_praGroundN[i] = new Primitive(4, 2560, 64);
+		}
+		clearGroundID();
+		m_iWndCoordinateM = TUWnd2.add(0, 0, 0, 0, -1);
 		m_iWndTitleMenu = TUWnd2.add(getHeight() / 3, getWidth() / 3, 0, 0, 0xffffff);
 		TUWnd.setString(m_iWndTitleMenu, 0, "はじめから");
 		m_iWndTitleHajime = TUWnd2.add(getHeight() / 3 + getFontSize(), getWidth() / 3 + getFontSize() * 2, 0, 0, 0xffffff);
@@ -1051,6 +1066,16 @@ public unsafe int getFrameTMS(){
 			scanKey(millisec);
 		if (m_iState == 2)
 			checkTitleKey();
+		if (m_iState == 18) {
+			createMap(Sub.m_iBY, Sub.m_iBX);
+			startGame();
+		} else if (m_iState == 21) {
+			checkFunctionKey(millisec);
+			if (m_bCursorR != 0)
+				checkCursorKeyR(millisec);
+			else
+				checkCursorKeyM(millisec);
+		}
 		if (m_bRepaint != 0)
 			prePaint();
 		// A press counts its held time up from 1; a release (-1) is seen for one tick.
@@ -1065,6 +1090,22 @@ public unsafe int getFrameTMS(){
 		m_bMouseMove = 0;
 		m_bWM_TIMER = 0;
 		return getNextWait() / 3;
+	}
+	/// <summary>
+	/// The generated map becomes the running game, seen in the 2D view from its middle.
+	/// </summary>
+	public void startGame()
+	{
+		m_swa[4] = (short)(m_swa[0] / 2);
+		m_swa[5] = (short)(m_swa[1] / 2);
+		m_sdwa[13] = m_swa[4] * m_swa[6];
+		m_sdwa[14] = m_swa[5] * m_swa[6];
+		to2D();
+		m_bCursorM = 1;
+		m_iState = 21;
+		renewBlockSize(0);
+		m_bRenewPutArea = 1;
+		m_bRepaint = 1;
 	}
 	/// <summary>
 	/// The title menu: its first entry opens m_iWndTitleHajime, whose entries start a game; ESC on

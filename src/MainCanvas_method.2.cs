@@ -1392,6 +1392,18 @@ internal partial class MainCanvas
 	{
 		this.s_tug.setColor(0x223344);
 		this.g_g.fillRect(0, 0, this.getWidth(), this.getHeight());
+		if (this.m_iState == 21)
+		{
+			this.putMap(this.g_g);
+			if (this.m_bCursorR != 0)
+			{
+				this.putCursorR(this.g_g);
+			}
+			else
+			{
+				this.putCursorM(this.g_g);
+			}
+		}
 		for (int i = 0; i < this.m_vWnd.m_ia.Length; i++)
 		{
 			TUWnd2.put(this.m_vWnd.m_ia[i]);
@@ -1403,57 +1415,63 @@ internal partial class MainCanvas
 			this.setFontStandard();
 		}
 	}
+	/// <summary>
+	/// Screen positions: SY counts up from the bottom, PY down from the top, SX from the left. The
+	/// view centre m_sdwa[15], m_sdwa[16] (fine units, m_swa[6] a cell) sits mid-screen, a cell is
+	/// m_iBlockSize pixels, and rows grow upward. SY and PY of a cell are its lower edge.
+	/// </summary>
 	public int getSYfromMY(int my)
 	{
-		throw new NotImplementedException();
+		return this.getSYfromRY(my * this.m_swa[6]);
 	}
 	public int getSYfromRY(int ry)
 	{
-		throw new NotImplementedException();
+		// Rounded up, so the first pixel of a cell maps back to that cell.
+		return (int)Math.Ceiling((double)(ry - this.m_sdwa[15]) * this.m_iBlockSize / this.m_swa[6]) + this.getHeight() / 2;
 	}
 	public int getPYfromMY(int my)
 	{
-		throw new NotImplementedException();
+		return this.getHeight() - this.getSYfromMY(my) - 1;
 	}
 	public int getPYfromRY(int ry)
 	{
-		throw new NotImplementedException();
+		return this.getHeight() - this.getSYfromRY(ry) - 1;
 	}
 	public int getSXfromMX(int mx)
 	{
-		throw new NotImplementedException();
+		return this.getSXfromRX(mx * this.m_swa[6]);
 	}
 	public int getSXfromRX(int rx)
 	{
-		throw new NotImplementedException();
+		return (int)Math.Ceiling((double)(rx - this.m_sdwa[16]) * this.m_iBlockSize / this.m_swa[6]) + this.getWidth() / 2;
 	}
 	public int getMYfromSY(int sy)
 	{
-		throw new NotImplementedException();
+		return (int)Math.Floor((double)this.getRYfromSY(sy) / this.m_swa[6]);
 	}
 	public int getMYfromPY(int py)
 	{
-		throw new NotImplementedException();
+		return this.getMYfromSY(this.getHeight() - py - 1);
 	}
 	public int getMXfromSX(int sx)
 	{
-		throw new NotImplementedException();
+		return (int)Math.Floor((double)this.getRXfromSX(sx) / this.m_swa[6]);
 	}
 	public int getRYfromSY(int sy)
 	{
-		throw new NotImplementedException();
+		return this.m_sdwa[15] + (int)Math.Floor((double)(sy - this.getHeight() / 2) * this.m_swa[6] / this.m_iBlockSize);
 	}
 	public int getRXfromSX(int sx)
 	{
-		throw new NotImplementedException();
+		return this.m_sdwa[16] + (int)Math.Floor((double)(sx - this.getWidth() / 2) * this.m_swa[6] / this.m_iBlockSize);
 	}
 	public int getRYfromMY(int my)
 	{
-		throw new NotImplementedException();
+		return my * this.m_swa[6];
 	}
 	public int getRXfromMX(int mx)
 	{
-		throw new NotImplementedException();
+		return mx * this.m_swa[6];
 	}
 	public void putCoordinateR()
 	{
