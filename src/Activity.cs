@@ -15,6 +15,7 @@ internal class Activity : System.Windows.Forms.Form
     public TextBox m_tbIME;
     public CanvasEx m_cIME;
     public bool m_bDestroy;
+    public GLView m_glView;
 
     public unsafe Activity(string[] args)
     {
@@ -27,6 +28,7 @@ internal class Activity : System.Windows.Forms.Form
         s_hWnd = (void*)Handle;
         s_g = new Graphics(this);
         s_gl = new Graphics_GL();
+        initGL();
         TUBase.s_iWidth = ClientSize.Width;
         TUBase.s_iHeight = ClientSize.Height;
         ixnevel.s_o = new ixnevel();
@@ -36,6 +38,57 @@ internal class Activity : System.Windows.Forms.Form
         m_timer.Interval = 50;
         m_timer.Tick += onTimer;
         m_timer.Start();
+    }
+
+    /// <summary>
+    /// 3D を描く子コントロールを窓いっぱいに置き（初めは隠す）、s_gl.m_hDC をそれに結ぶ。
+    /// GL のコンテキスト g_hRC はプロセスに1つで、窓を作り直しても使い続ける。
+    /// </summary>
+    unsafe void initGL()
+    {
+        m_glView = new GLView();
+        // 隠れている間は並べ直されないので、初めから窓の大きさにしておく（GL の描画先の大きさになる）
+        m_glView.Size = ClientSize;
+        Controls.Add(m_glView);
+        s_gl.m_ctl = m_glView;
+        Module1.DC dc = new Module1.DC();
+        dc.m_g = s_gl;
+        s_gl.m_hDC = (HDC__*)Module1.addGDI(dc);
+        if (Module1.g_hRC == null)
+            Module1.g_hRC = Module1.wglCreateContext(s_gl.m_hDC);
+    }
+
+    /// <summary>
+    /// 3D の間は true: GL の子コントロールを見せ、画面は s_gl に描く。false で 2D (s_g) に戻す。
+    /// </summary>
+    public void setGL(bool b)
+    {
+        m_glView.Visible = b;
+    }
+
+    /// <summary>
+    /// GLX で描く子コントロール。WinForms は背景を塗らない。マウスは窓 (Activity) へ渡す。
+    /// </summary>
+    public class GLView : Control
+    {
+        public GLView()
+        {
+            SetStyle(ControlStyles.Opaque | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
+            Dock = DockStyle.Fill;
+            Visible = false;
+        }
+
+        protected override unsafe void OnResize(System.EventArgs e)
+        {
+            base.OnResize(e);
+            if (Module1.wglGetCurrentDC() == s_gl.m_hDC)
+                Module1.glViewport(0, 0, ClientSize.Width, ClientSize.Height);
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e) { s_o.OnMouseDown(e); }
+        protected override void OnMouseUp(MouseEventArgs e) { s_o.OnMouseUp(e); }
+        protected override void OnMouseMove(MouseEventArgs e) { s_o.OnMouseMove(e); }
+        protected override void OnMouseWheel(MouseEventArgs e) { s_o.OnMouseWheel(e); }
     }
 
     /// <summary>
@@ -83,7 +136,7 @@ internal class Activity : System.Windows.Forms.Form
     protected override void OnPaint(PaintEventArgs e)
     {
         if (TUScreen.s_vCurrent != null)
-            TUScreen.s_vCurrent.paint(s_g);
+            TUScreen.s_vCurrent.paint(m_glView.Visible ? s_gl : s_g);
     }
 
     protected override void OnResize(System.EventArgs e)

@@ -2,7 +2,7 @@ using System;
 
 //──────────────────────────────────────
 
-// 地上子（線路上の点 (m_z,m_y,m_x)、線路単位）
+// 地上子（線路上の点 (m_z,m_y,m_x)、線路単位）。信号と一緒に置かれ (m_t 3 @see MainCanvas.setSignal)、その点は閉塞の境目 @see Heisoku
 class Antenna : JObject
 {
 	public static sbyte[] m_t = null;		// 種類 負なら無効（空き）
@@ -31,9 +31,13 @@ class Antenna : JObject
 		return (i >= 0 && i < size() && m_t[i] >= 0) ? (byte)1 : (byte)0;
 	}
 
-	// 高架か
+	// 高架の線路の上にあるか
 	public static byte isElevated(int i)
 	{
-		throw new NotImplementedException();
+		int[] a = Rail.getAll_RZYX(m_z[i], m_y[i], m_x[i]);
+		for (int k = 0; k < a.Length; k++)
+			if (Rail.isElevated(a[k]) != 0)
+				return 1;
+		return 0;
 	}
 }

@@ -6,11 +6,13 @@ using System;
 internal class Block : JObject
 {
 	// 保存するもの (Block-m_sbC / m_swC / m_swLVC)
-	public static sbyte[] m_sbC = new sbyte[0];
+	public static sbyte[] m_sbC = new sbyte[0];	// 今の行き先の枠: 家から bit0-2、会社から bit3-5
 	public static short[] m_swC = new short[0];
 	public static short[] m_swLVC = new short[0];	// 地価の値 (MainCanvas.setMapVal_byx の v、ビットは orLandValue)
 
-	// 行き先 (Destination の番号)。1ブロック8つ、bi*8+i。空きは -1。読み込み後は Destination.renewBlockDestiantion で作る
+	// 行き先 (Destination の番号)。1ブロック8つ、bi*8+i。空きは -1、-2 以下は作りそこねた後の待ち。
+	// 枠 i の種類 (departH/departO): 0 公園, 1 店, 3 家どうし (会社からは会社どうし), 2・4..7 通勤。
+	// 読み込み後は Destination.renewBlockDestiantion で作る
 	public static short[] m_swaDH = new short[0];	// 家から
 	public static short[] m_swaDO = new short[0];	// 会社から
 
@@ -92,58 +94,82 @@ internal class Block : JObject
 		}
 	}
 
-	// ブロック bi の行き先 (k 0:家から 1:会社から)
+	// ブロック bi の今の枠の行き先 (k 0:家から 1:会社から)
 	public static int getDestination(int bi, int k)
 	{
-		throw new NotImplementedException();
+		if (k == 0)
+			return m_swaDH[bi * 8 + getDestinationIdxH(bi)];
+		return m_swaDO[bi * 8 + getDestinationIdxO(bi)];
 	}
 
-	// 家から出るときの今の行き先。-1 はなし、-2 以下は待ち
+	// 家から出るとき: 次の枠へ進み、その行き先を返す。-1 はなし、-2 以下は待ち
 	public static int getDestinationH(int bi)
 	{
-		throw new NotImplementedException();
+		m_sbC[bi] = (sbyte)((m_sbC[bi] & 0x38) | ((m_sbC[bi] + 1) & 7));
+		return m_swaDH[bi * 8 + getDestinationIdxH(bi)];
 	}
+	// 今の枠に入れる
 	public static void setDestinationH(int bi, int v)
 	{
-		throw new NotImplementedException();
+		m_swaDH[bi * 8 + getDestinationIdxH(bi)] = (short)v;
 	}
-	// 今の行き先の枠の番号 (0 公園, 1 店, 3 家どうし ...)
+	// 今の枠の番号
 	public static int getDestinationIdxH(int bi)
 	{
-		throw new NotImplementedException();
+		return m_sbC[bi] & 7;
 	}
 	public static int getDestinationO(int bi)
 	{
-		throw new NotImplementedException();
+		m_sbC[bi] = (sbyte)((m_sbC[bi] & 7) | ((m_sbC[bi] + 8) & 0x38));
+		return m_swaDO[bi * 8 + getDestinationIdxO(bi)];
 	}
 	public static void setDestinationO(int bi, int v)
 	{
-		throw new NotImplementedException();
+		m_swaDO[bi * 8 + getDestinationIdxO(bi)] = (short)v;
 	}
 	public static int getDestinationIdxO(int bi)
 	{
-		throw new NotImplementedException();
+		return (m_sbC[bi] >> 3) & 7;
 	}
 
-	// 家のブロックか
+	// 家のブロックか (家の点が会社の点より多い)
 	public static byte isHouse(int bi)
 	{
-		throw new NotImplementedException();
+		return (m_swaHP[bi] > m_swaOP[bi]) ? (byte)1 : (byte)0;
 	}
 
-	// 家・会社に入る人の過不足。負なら足りない
+	// 家・会社から出る人の行き先の過不足: 行き先のある枠 +1、作りそこねて待ちの枠 -1。
+	// 負なら出かけられない人が多い (renewPassenger がその建物を空き地に戻す)
 	public static int getHIn(int by, int bx)
 	{
-		throw new NotImplementedException();
+		return countIn(m_swaDH, by * Sub.m_iBX + bx);
 	}
 	public static int getOIn(int by, int bx)
 	{
-		throw new NotImplementedException();
+		return countIn(m_swaDO, by * Sub.m_iBX + bx);
+	}
+	private static int countIn(short[] a, int bi)
+	{
+		int n = 0;
+		for (int i = bi * 8 + 7; i >= bi * 8; i--)
+		{
+			if (a[i] >= 0)
+				n++;
+			else if (a[i] < -1)
+				n--;
+		}
+		return n;
 	}
 
-	// 毎回の戻し (renewPassenger の最初)
+	// 毎回の戻し (renewPassenger の最初): なくなった行き先、別のブロックから出る行き先に変わった枠を空きに戻す
 	public static void restore()
 	{
-		throw new NotImplementedException();
+		for (int i = m_swaDH.Length - 1; i >= 0; i--)
+		{
+			if (m_swaDH[i] >= 0 && Destination.getBI(m_swaDH[i], 0) != i / 8)
+				m_swaDH[i] = -1;
+			if (m_swaDO[i] >= 0 && Destination.getBI(m_swaDO[i], 0) != i / 8)
+				m_swaDO[i] = -1;
+		}
 	}
 }

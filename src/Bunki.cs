@@ -69,10 +69,27 @@ class Bunki : JObject
 		return (i < m_max) ? i : -1;
 	}
 
-	// 分岐器を置く。d は分岐の向き
+	/// <summary>
+	/// Puts a point at (z,y,x), every dia slot set to branch 0. d is the branch's direction in
+	/// degrees (x axis 0, y 90); the point's cell is the one half a cell that way, so a point on a
+	/// cell border belongs to the cell its branch runs into. -1 when there is no free number.
+	/// </summary>
 	public static int add(int z, int y, int x, float d)
 	{
-		throw new NotImplementedException();
+		int i = addIndex();
+		if (i < 0)
+			return -1;
+		if (i == size())
+			resize(i + 1);
+		int dc = Sub.getDiaCount();
+		for (int k = 0; k < dc; k++)
+			m_sbaDia[i * dc + k] = 0;
+		m_z[i] = (short)z;
+		m_y[i] = y;
+		m_x[i] = x;
+		m_my[i] = (short)((y + (int)(FastMath.sin(d) * Map.m_ms / 2)) / Map.m_ms);
+		m_mx[i] = (short)((x + (int)(FastMath.cos(d) * Map.m_ms / 2)) / Map.m_ms);
+		return i;
 	}
 
 	// 点 (z,y,x) にある分岐器。無ければ -1
@@ -87,9 +104,37 @@ class Bunki : JObject
 		return -1;
 	}
 
-	// ダイヤ枠 di の開通方向を線路と信号に反映する
+	/// <summary>
+	/// Sets every signal for dia slot di: stop (0) when a train is in the block it leads into,
+	/// else proceed (5). Each point's setting for the slot (0 straightest, 1 the other branch) goes
+	/// to Rail.m_iRL at the trunk rail's end, and the signal into the branch not set shows stop.
+	/// </summary>
 	public static void renewSignal(int di)
 	{
-		throw new NotImplementedException();
+		int i;
+		for (i = 0; i < Rail.size(); i++)
+		{
+			if (Rail.m_typ[i] < 0) continue;
+			sbyte st = (Heisoku.m_ti[Rail.m_iHS[i]] >= 0) ? (sbyte)0 : (sbyte)5;
+			if (Rail.m_iSS[i] >= 0) Signal.m_st[Rail.m_iSS[i]] = st;
+			if (Rail.m_iSE[i] >= 0) Signal.m_st[Rail.m_iSE[i]] = st;
+		}
+		int dc = Sub.getDiaCount();
+		for (i = 0; i < size(); i++)
+		{
+			if (isValid(i) == 0) continue;
+			int b = m_sbaDia[i * dc + di] & 1;
+			int[] ra = Rail.searchRailEnd(m_z[i], m_y[i], m_x[i]);
+			for (int k = 0; k < ra.Length; k++)
+			{
+				if (Rail.getConnect(ra[k], 1) < 0) continue;
+				int r = ra[k] & Rail.MASK;
+				int bit = ((ra[k] & Rail.DIR) == 0) ? 1 : 2;
+				Rail.m_iRL[r] = (sbyte)((b != 0) ? (Rail.m_iRL[r] | bit) : (Rail.m_iRL[r] & ~bit));
+				int s = Rail.getSignal(Rail.getConnect(ra[k], 1 - b));
+				if (s >= 0)
+					Signal.m_st[s] = 0;
+			}
+		}
 	}
 }

@@ -2,7 +2,8 @@ using System;
 
 //──────────────────────────────────────
 
-// ホーム・車庫（線路 m_ri 上の区間 (m_fz,m_fy,m_fx)-(m_tz,m_ty,m_tx)、線路単位）
+// ホーム・車庫。線路 m_ri の端から端まで (m_fz,m_fy,m_fx)-(m_tz,m_ty,m_tx)（線路単位）を占める
+// （ホームの端で線路を分ける @see Heisoku.addFoBuild）。
 class FoBuild : JObject
 {
 	public static sbyte[] m_typ = null;		// 0 ホーム / 1 車庫。負なら無効（空き）
@@ -109,21 +110,56 @@ class FoBuild : JObject
 		return Rail.interpolateZ(m_fz[i], m_fy[i], m_fx[i], m_tz[i], m_ty[i], m_tx[i], y, x);
 	}
 
-	// ホーム i が使うマス (my,mx) の組
+	// ホーム i が使うマス (my,mx) の組（線路と同じ幅）
 	public static int[] getUseMesh(int i)
 	{
-		throw new NotImplementedException();
+		return Sub.getUseMeshRail(m_fy[i], m_fx[i], m_ty[i], m_tx[i], Rail.WIDTH);
 	}
 
-	// マス (my,mx) を使うホーム（z が lo..hi）
+	// マス (my,mx) を使うホーム（z の範囲が lo..hi にかかるもの）
 	public static int[] getAllM_main(int my, int mx, int lo, int hi)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (isValid(i) == 0) continue;
+			if (Math.Max(m_fz[i], m_tz[i]) < lo || Math.Min(m_fz[i], m_tz[i]) > hi) continue;
+			if (Rail.isUseMesh(m_fy[i], m_fx[i], m_ty[i], m_tx[i], my, mx) != 0)
+				r = TUJLib.agv(r, i);
+		}
+		return r;
 	}
 
-	// ホーム i の建設費
+	// ホーム i の建設費: 長さ（線路単位）×100、車庫は長さだけ @see MainCanvas.renewCostForm
 	public static long getCost(int i)
 	{
-		throw new NotImplementedException();
+		long l = TUJLib.getLength(m_fz[i], m_fy[i], m_fx[i], m_tz[i], m_ty[i], m_tx[i]);
+		return (isYard(i) != 0) ? l : l * 100;
+	}
+
+	// 番線 fo のホーム（typ 0 ホーム / 1 車庫）を空きに作る。線路は setRail で決める
+	internal static int add(int typ, int fo, int gym)
+	{
+		int i;
+		for (i = 0; i < size(); i++)
+			if (isValid(i) == 0)
+				break;
+		if (i == size())
+			resize(i + 1);
+		m_typ[i] = (sbyte)typ;
+		m_fo[i] = (short)fo;
+		m_gym[i] = (short)gym;
+		return i;
+	}
+	// ホーム i を線路 ri の端から端までにする
+	internal static void setRail(int i, int ri)
+	{
+		m_ri[i] = ri;
+		m_fz[i] = Rail.m_iFZ[ri];
+		m_fy[i] = Rail.m_iFY[ri];
+		m_fx[i] = Rail.m_iFX[ri];
+		m_tz[i] = Rail.m_iTZ[ri];
+		m_ty[i] = Rail.m_iTY[ri];
+		m_tx[i] = Rail.m_iTX[ri];
 	}
 }

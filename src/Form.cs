@@ -37,9 +37,38 @@ class Form : JObject
 		if (m_DD == null || m_DD.Length != n * Sub.getDiaCount()) m_DD = Rail.resizeSB(m_DD, n * Sub.getDiaCount(), 0);
 	}
 
-	// 線路上の点 (y,x) の番線の一覧
+	// 線路上の点 (y,x) を含むホームの番線の一覧
 	public static int[] searchIndex(int y, int x)
 	{
-		throw new NotImplementedException();
+		int[] a = FoBuild.getAll_RYX(y, x);
+		int[] r = new int[0];
+		for (int i = 0; i < a.Length; i++)
+		{
+			int fo = FoBuild.m_fo[a[i]];
+			int j;
+			for (j = 0; j < r.Length && r[j] != fo; j++) ;
+			if (j == r.Length)
+				r = TUJLib.agv(r, fo);
+		}
+		return r;
+	}
+
+	// 駅 si に番線を足す。番号はその駅の番線の数 + 1、停車設定は全部 0
+	internal static int add(int si)
+	{
+		int i, n = 1;
+		for (i = 0; i < size(); i++)
+			if (m_st[i] == si)
+				n++;
+		for (i = 0; i < size(); i++)
+			if (m_st[i] < 0)
+				break;
+		if (i == size())
+			resize(i + 1);
+		m_st[i] = (short)si;
+		m_no[i] = (sbyte)n;
+		for (int k = 0; k < Sub.getDiaCount(); k++)
+			m_DD[i * Sub.getDiaCount() + k] = 0;
+		return i;
 	}
 }

@@ -1310,41 +1310,54 @@ if( m_sba[5] > 1) return;
 		}
 		return r;
 	}
+	// セルの種類。地図の外は -1
 	public int getMapTyp(int my, int mx)
 	{
-		throw new NotImplementedException();
+		return Map.getTyp(my, mx);
 	}
+	// 地価の値 v (Block.m_swLVC) の1セルの値段 [円]。v=0 で 1000、(v+1)^2 で上がる
 	public long getLandValue(int v)
 	{
-		throw new NotImplementedException();
+		return (long)(v + 1) * (v + 1) * 1000L;
 	}
 	public long getLandValue_byx(int by, int bx)
 	{
-		throw new NotImplementedException();
+		return getLandValue(getMapVal_byx(by, bx));
 	}
 	public long getLandValue_myx(int my, int mx)
 	{
-		throw new NotImplementedException();
+		return getLandValue_byx(my / Map.m_bms, mx / Map.m_bms);
 	}
+	// ブロックの地価の値。奇数は checkMapVal で整える印 (setMapValBit_byx)。地図の外は 0
 	public int getMapVal_byx(int by, int bx)
 	{
-		throw new NotImplementedException();
+		if (by < 0 || by >= Sub.m_iBY || bx < 0 || bx >= Sub.m_iBX)
+			return 0;
+		return Block.m_swLVC[by * Sub.m_iBX + bx];
 	}
 	public int getMapVal_myx(int my, int mx)
 	{
-		throw new NotImplementedException();
+		return getMapVal_byx(my / Map.m_bms, mx / Map.m_bms);
 	}
+	// 上下左右のブロックの地価の値の一番大きいもの
 	public int getNeiMapValMax_byx(int by, int bx)
 	{
-		throw new NotImplementedException();
+		int r = 0;
+		for (int d4 = 0; d4 < 4; d4++)
+			r = Math.Max(r, getMapVal_byx(by + getVY4(d4), bx + getVX4(d4)));
+		return r;
 	}
 	public int getNeiMapValMax_myx(int my, int mx)
 	{
-		throw new NotImplementedException();
+		return getNeiMapValMax_byx(my / Map.m_bms, mx / Map.m_bms);
 	}
+	// 前後左右の道の数 (0..4)
 	public int getRoadNeighbor(int my, int mx)
 	{
-		throw new NotImplementedException();
+		int r = 0;
+		for (int d4 = 0; d4 < 4; d4++)
+			r += isRoad(my + getVY4(d4), mx + getVX4(d4));
+		return r;
 	}
 	public int[] getArrowVYX()
 	{

@@ -387,8 +387,8 @@ internal partial class MainCanvas : CanvasEx
 	public void removeFoBuild_setIdx_main(int my, int mx)
 	{
 		int[] a = null;
-		// Only type 7 meshes are reset, and only when no facility building remains in them.
-		if (getMapTyp(my, mx) != 7)
+		// Only train meshes (7-9) are reset, to plain track once no facility remains in them.
+		if (Map.isTrain(getMapTyp(my, mx)) == 0)
 		{
 			return;
 		}
@@ -1106,9 +1106,19 @@ internal partial class MainCanvas : CanvasEx
 		return;
 	}
 
+	/// <summary>
+	/// Writes the fund window: the fund, the equity ratio, and the previous and current profit,
+	/// income and expense of the day, month or business year that m_sba[15] picks.
+	/// </summary>
 	public void setFund()
 	{
-		throw new NotImplementedException();
+		int k = m_sba[15];
+		TUWnd.setString(m_iWndFund, 1, LongToFundString(m_la[1], 11));
+		TUWnd.setString(m_iWndFund, 3, IntToString(getEquityRatio(), 10, " ") + "%");
+		TUWnd.setString(m_iWndFund, 5, LongToFundString((long)m_sdwa[3 + k] - m_sdwa[9 + k], 11));
+		TUWnd.setString(m_iWndFund, 7, LongToFundString((long)m_sdwa[k] - m_sdwa[6 + k], 11));
+		TUWnd.setString(m_iWndFund, 9, LongToFundString(m_sdwa[k], 11));
+		TUWnd.setString(m_iWndFund, 11, LongToFundString(m_sdwa[6 + k], 11));
 	}
 	
 	public int getEquityRatio()

@@ -1038,6 +1038,19 @@ public unsafe int getFrameTMS(){
 		}
 		clearGroundID();
 		m_iWndCoordinateM = TUWnd2.add(0, 0, 0, 0, -1);
+		m_iWndFund = TUWnd2.add(0, 0, 0, 0, 0xffffff);
+		TUWnd.setString(m_iWndFund, 0, "資金");
+		TUWnd.setString(m_iWndFund, 2, "資本比率");
+		putBalanceName();
+		m_iWndCost = TUWnd2.add(0, 0, 0, 0, 0xffffff);
+		TUWnd.setString(m_iWndCost, 0, "費用");
+		for (int i = 0; i < 12; i++) {
+			TUWnd.getText(m_iWndFund, i).m_iRow = i / 2;
+			TUWnd.getText(m_iWndFund, i).m_iCol = i % 2 * 8;
+		}
+		TUWnd.getText(m_iWndCost, 1).m_iRow = 0;
+		TUWnd.getText(m_iWndCost, 1).m_iCol = 8;
+		setFund();
 		m_iWndTitleMenu = TUWnd2.add(getHeight() / 3, getWidth() / 3, 0, 0, 0xffffff);
 		TUWnd.setString(m_iWndTitleMenu, 0, "はじめから");
 		m_iWndTitleHajime = TUWnd2.add(getHeight() / 3 + getFontSize(), getWidth() / 3 + getFontSize() * 2, 0, 0, 0xffffff);
@@ -1067,6 +1080,8 @@ public unsafe int getFrameTMS(){
 		if (m_iState == 2)
 			checkTitleKey();
 		if (m_iState == 18) {
+			// Each new game gets its own map: the generator is seeded from the clock.
+			RND_type = (int)(Module1.timeGetTime() % 4096);
 			createMap(Sub.m_iBY, Sub.m_iBX);
 			startGame();
 		} else if (m_iState == 21) {
@@ -1130,7 +1145,7 @@ public unsafe int getFrameTMS(){
 	}
 	public void setWndCost(long l)
 	{
-		throw new NotImplementedException();
+		TUWnd.setString(m_iWndCost, 1, LongToFundString(l, 11));
 	}
 	public void setWndFormDia()
 	{

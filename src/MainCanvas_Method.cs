@@ -807,21 +807,93 @@ internal partial class MainCanvas : CanvasEx
 
         }
     }
+	/// <summary>
+	/// Lays one rail of type typ (0 ground, 1 elevated, 2 cutting, 3 tunnel) and speed class spd
+	/// from (fz,fy,fx) to (tz,ty,tx). Rails it starts or ends in the middle of are split there so
+	/// that it connects. The land it uses is bought (a cutting turns it into type 10, a tunnel
+	/// takes none). Returns the rail number.
+	/// </summary>
 	public int addRail(int typ, int spd, int fz, int fy, int fx, int tz, int ty, int tx)
 	{
-		throw new NotImplementedException();
+		Rail.division(fz, fy, fx);
+		Rail.division(tz, ty, tx);
+		int i = Rail.newIndex();
+		Rail.m_typ[i] = (sbyte)typ;
+		Rail.m_spd[i] = (sbyte)spd;
+		Rail.m_iFZ[i] = (short)fz;
+		Rail.m_iFY[i] = fy;
+		Rail.m_iFX[i] = fx;
+		Rail.m_iTZ[i] = (short)tz;
+		Rail.m_iTY[i] = ty;
+		Rail.m_iTX[i] = tx;
+		Rail.m_iSS[i] = -1;
+		Rail.m_iSE[i] = -1;
+		Rail.m_iRL[i] = 0;
+		if (typ != 3)
+			buyTochi(Sub.getUseMeshRail(fy, fx, ty, tx, Rail.WIDTH), (byte)((typ == 2) ? 1 : 0));
+		Heisoku.renew();
+		return i;
 	}
+	// 両端の高さは地面
 	public int addRail(int typ, int spd, int fy, int fx, int ty, int tx)
 	{
-		throw new NotImplementedException();
+		return addRail(typ, spd, (int)Map.getZ_RYX(fy, fx), fy, fx, (int)Map.getZ_RYX(ty, tx), ty, tx);
 	}
+	/// <summary>
+	/// Track from the start (m_iFZ, m_iFY, m_iFX) to the cursor (m_sdwa[12..14]) in speed class
+	/// m_iRailSpd; ft 0 on the ground, 1 elevated (Rail.ELEV above the ground; a start with no rail
+	/// is raised too), 2 on an embankment (constructMorido has shaped the ground). The end goes
+	/// to m_iNZ, m_iNY, m_iNX. d 0 draws the preview and sets m_sqwCost to track plus land, -1
+	/// when it cannot be laid (no length, a turn over 45 degrees from the one rail at the start,
+	/// or a station building in the way). d 1 lays it (addRail buys the land) and moves the start
+	/// to the end. Returns the track cost, or 0 when d 1 could not lay it.
+	/// </summary>
 	public int extendRail(int d, int ft)
 	{
-		throw new NotImplementedException();
+		int fz = m_iFZ;
+		m_iNZ = m_sdwa[12];
+		m_iNY = m_sdwa[13];
+		m_iNX = m_sdwa[14];
+		if (ft == 1)
+		{
+			m_iNZ += Rail.ELEV;
+			if (Rail.getAll_RZYX(fz, m_iFY, m_iFX).Length == 0)
+				fz = (int)Map.getZ_RYX(m_iFY, m_iFX) + Rail.ELEV;
+		}
+		int len = TUJLib.getLength(fz, m_iFY, m_iFX, m_iNZ, m_iNY, m_iNX);
+		int a = getDiffAngle(fz, m_iFY, m_iFX, m_iNY - m_iFY, m_iNX - m_iFX) % 180;
+		// 種類ごとの倍率: 地上 1、高架 3、盛土 2
+		long c = getRailCost(len * 100L, m_iRailSpd) * ((ft == 1) ? 3 : ft + 1);
+		if (len == 0 || (a > 45 && a < 135))
+			c = -1;
+		long land = 0;
+		int[] um = Sub.getUseMeshRail(m_iFY, m_iFX, m_iNY, m_iNX, Rail.WIDTH);
+		for (int i = 0; i < um.Length; i += 2)
+		{
+			int t = getMapTyp(um[i], um[i + 1]);
+			if (t == 27)
+				c = -1;
+			else if (Map.isRoad(t) == 0)
+				land += getPrice(um[i], um[i + 1]);
+		}
+		if (d == 0)
+		{
+			m_sqwCost = (c < 0) ? -1 : c + land;
+			putRail(fz, m_iFY, m_iFX, m_iNZ, m_iNY, m_iNX, (c < 0) ? 0xFF0000 : 0xFFFF00, (byte)((ft == 1) ? 1 : 0));
+			return (int)c;
+		}
+		if (c < 0)
+			return 0;
+		addRail((ft == 1) ? 1 : 0, m_iRailSpd, fz, m_iFY, m_iFX, m_iNZ, m_iNY, m_iNX);
+		m_iFZ = m_iNZ;
+		m_iFY = m_iNY;
+		m_iFX = m_iNX;
+		return (int)c;
 	}
+	// 長さ len [cm] の線路を速度区分 spd で敷く費用: 100m (1マス) で spd×1000
 	public long getRailCost(long len, int spd)
 	{
-		throw new NotImplementedException();
+		return len * spd / 10;
 	}
 	public int createTraveler(int n, int p)
 	{

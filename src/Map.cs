@@ -5,11 +5,13 @@ using System;
 // 地図
 // セル (my,mx) は m_my × m_mx 個。1セルは m_ms 細単位 (ry,rx)。ブロックは m_bms × m_bms セル。
 // 種類 m_aTyp[my*m_mx+mx]、高さ(セルの角) m_aSLv[y*(m_mx+1)+x] (y 0..m_my, x 0..m_mx)。
+// 高さの単位は細単位 (1 細単位 = 1m)。平地は 80 (createMapMain は 80 より下げず、createScenarioMap は 80 の所に駅を置く)。
 //
 // 種類の値
-//   4 草むら(傾斜)  5 平地  6 林  7 線路  8 ホーム  9 ヤード  10 堀割
+//   0,1 水  2 自社の土地  3 空き地  4 草むら(傾斜・田の跡)  5 田 (2×2 でひとまとまり)  6 林
+//   7 線路  8 ホーム  9 ヤード  10 堀割
 //   11..26 道路 (11 + 隣の道のビット: 1 +x, 2 +y, 4 -x, 8 -y)
-//   27 駅舎  28..39 家  40..51 会社
+//   27 駅舎  28..39 家  40..51 会社  52 トンネルの口
 internal class Map : JObject
 {
 	public static int m_my = 0;				// セル数 y
@@ -32,7 +34,7 @@ internal class Map : JObject
 	public static sbyte[] m_aTyC;
 	public static short[] m_aSLC;
 
-	// 初期化。s は m_swa[7] (カーソルの刻み)。地図そのものには使わない。
+	// 初期化。高さはすべて平地 80。s は m_swa[7] (カーソルの刻み)。地図そのものには使わない。
 	public static void init(int my, int mx, int ms, int s)
 	{
 		m_my = my;
@@ -41,6 +43,8 @@ internal class Map : JObject
 		m_pux = (mx + 7) / 8;
 		m_aTyp = new sbyte[my * mx];
 		m_aSLv = new short[(my + 1) * (mx + 1)];
+		for (int i = m_aSLv.Length - 1; i >= 0; i--)
+			m_aSLv[i] = 80;
 	}
 
 	// 地図を y に w セル、x に v セル広げる。元の内容は左下 (0,0) 側に残る。新しいところは 0。
@@ -135,7 +139,7 @@ internal class Map : JObject
 		return z0 * (1f - fy) + z1 * fy;
 	}
 
-	// 周りの8つの角のうち一番高いもの
+	// 周りの8つの角のうち一番高いもの (地図の外の角は見ない)
 	public static int getNeighborHigh(int y, int x)
 	{
 		int h = int.MinValue;
@@ -182,7 +186,7 @@ internal class Map : JObject
 	}
 
 	// 道路の隣のビット。道路 (11..26) でなければ -1
-	private static int getRoadBit(int my, int mx)
+	public static int getRoadBit(int my, int mx)
 	{
 		int t = getTyp(my, mx);
 		if (t < 11 || t > 26)
@@ -233,15 +237,46 @@ internal class Map : JObject
 		return -1;
 	}
 
-	// 道路セル (my,mx) に辺 d4 (Car.getD4) から入ったときの次の位置 (TUJLib.toLong(ry,rx))
-	public static long getRoadNextRYX(int my, int mx, int d4)
+	// セル (my,mx) の辺 d4 の中点 (TUJLib.toLong(ry,rx))
+	public static long getEdgeRYX(int my, int mx, int d4)
 	{
-		throw new NotImplementedException();
+		int h = m_ms / 2;
+		return TUJLib.toLong(my * m_ms + h + Sub.getVY4(d4) * h, mx * m_ms + h + Sub.getVX4(d4) * h);
 	}
 
-	// 道路セル (my,mx) から目標セル (ty,tx) へ向かう次の位置 (TUJLib.toLong(ry,rx))
+	// 隣のビット b の道に向き d4 で入ったときに出る向き: まっすぐ、だめなら戻る向き以外のつながり。
+	// どちらもなければ -1 (行き止まり)
+	public static int getRoadTurn(int b, int d4)
+	{
+		if ((b >> d4 & 1) != 0)
+			return d4;
+		for (int d = 0; d < 4; d++)
+			if ((b >> d & 1) != 0 && d != ((d4 + 2) & 3))
+				return d;
+		return -1;
+	}
+
+	// 道路セル (my,mx) に向き d4 (Car.getD4) で入ったときの次の位置 (出る辺の中点)。
+	// 行き止まりは入ってきた辺、種類にビットのない道 (ホーム) はまっすぐ。
+	public static long getRoadNextRYX(int my, int mx, int d4)
+	{
+		int b = getRoadBit(my, mx);
+		if (b >= 0)
+		{
+			int d = getRoadTurn(b, d4);
+			d4 = (d >= 0) ? d : ((d4 + 2) & 3);
+		}
+		return getEdgeRYX(my, mx, d4);
+	}
+
+	// 道路セル (my,mx) から隣の目標セル (ty,tx) へ向かう次の位置 (2つのセルの間の辺の中点)
 	public static long getRoadRTYX(int my, int mx, int ty, int tx)
 	{
-		throw new NotImplementedException();
+		int d4;
+		if (ty != my)
+			d4 = (ty > my) ? 1 : 3;
+		else
+			d4 = (tx > mx) ? 0 : 2;
+		return getEdgeRYX(my, mx, d4);
 	}
 }

@@ -110,7 +110,7 @@ internal class Primitive : DrawableObject3D
 	/// <summary>m_texture を GL のテクスチャとして結び付ける。</summary>
 	public void _BindTexture()
 	{
-		throw new System.NotImplementedException();
+		m_texture.bind();
 	}
 
 	/// <summary>

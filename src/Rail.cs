@@ -3,15 +3,18 @@ using System;
 //──────────────────────────────────────
 
 // 線路（区間）
-// 1本ごとに from (m_iFZ,m_iFY,m_iFX) から to (m_iTZ,m_iTY,m_iTX) まで。座標は線路単位（1マス = Map.m_ms）。
+// 1本ごとに from (m_iFZ,m_iFY,m_iFX) から to (m_iTZ,m_iTY,m_iTX) まで。座標は線路単位（1m、1マス = Map.m_ms）。
 // 線路番号 rn の bit 30 は向き: 0 なら from→to、1 なら to→from（putSignal2D が両端について呼ぶ）。
+// 線路どうしは端の点 (z,y,x) が同じならつながる。途中で交わるだけのもの（高さの差が ELEV/2 未満）は交差。
 class Rail : JObject
 {
 	public const int DIR = 0x40000000;		// 向きフラグ
 	public const int MASK = 0x3fffffff;		// 線路番号
+	public const int WIDTH = 19;			// 線路・ホームが使うマスを決める幅 @see Sub.getUseMeshRail
+	public const int ELEV = 10;				// 高架の高さ。高さの差がこの半分未満なら同じ高さ
 
-	public static sbyte[] m_typ = null;		// 種類 負なら無効（空き）
-	public static sbyte[] m_spd = null;		// 速度区分 @see MainCanvas.getRailColor_spd
+	public static sbyte[] m_typ = null;		// 種類 0 地上 / 1 高架 / 2 堀割 / 3 トンネル。負なら無効（空き）
+	public static sbyte[] m_spd = null;		// 速度区分（10km/h 単位の制限速度） @see MainCanvas.getRailColor_spd
 	public static short[] m_iFZ = null;		// from z
 	public static int[] m_iFY = null;		// from y
 	public static int[] m_iFX = null;		// from x
@@ -21,7 +24,7 @@ class Rail : JObject
 	public static short[] m_iHS = null;		// 閉塞 @see Heisoku
 	public static short[] m_iSS = null;		// from 側の信号 @see Signal
 	public static short[] m_iSE = null;		// to 側の信号 @see Signal
-	public static sbyte[] m_iRL = null;
+	public static sbyte[] m_iRL = null;		// 分岐器の開通方向 bit0 to 側の端 / bit1 from 側の端 @see Bunki.renewSignal
 
 	// 描画用の一覧（12個で1件: el, spd, hs, fz, fy, fx, tz, ty, tx, ...）。null なら作り直し
 	public static int[] m_iaPutList = null;
@@ -85,10 +88,10 @@ class Rail : JObject
 		return (i >= 0 && i < size() && m_typ[i] >= 0) ? (byte)1 : (byte)0;
 	}
 
-	// 高架か
+	// 高架か（種類 1）
 	public static byte isElevated(int rn)
 	{
-		throw new NotImplementedException();
+		return (m_typ[rn & MASK] == 1) ? (byte)1 : (byte)0;
 	}
 
 	public static int getSpd(int rn)
@@ -102,7 +105,12 @@ class Rail : JObject
 		m_iaPutList = null;
 	}
 
-	// [線路単位] 向き rn の始点 y / x
+	// [線路単位] 向き rn の始点 z / y / x
+	static int getStartRZ(int rn)
+	{
+		int i = rn & MASK;
+		return ((rn & DIR) == 0) ? m_iFZ[i] : m_iTZ[i];
+	}
 	static int getStartRY(int rn)
 	{
 		int i = rn & MASK;
@@ -226,91 +234,353 @@ class Rail : JObject
 		return r;
 	}
 
-	// [cm] 長さ
+	// [cm] 長さ（線路単位は 1m）。列車の線路上の位置 Train_rs.m_arp もこの単位
 	public static int length_cm(int rn)
 	{
-		throw new NotImplementedException();
+		int i = rn & MASK;
+		double z = m_iTZ[i] - m_iFZ[i], y = m_iTY[i] - m_iFY[i], x = m_iTX[i] - m_iFX[i];
+		return (int)(Math.Sqrt(z * z + y * y + x * x) * 100.0);
 	}
 
-	// 点 (z,y,x) の各線路へ進める向き (vy,vx) の組
+	// 線路 i の端が点 (z,y,x) なら、そこから出ていく向きの線路番号。でなければ -1
+	internal static int getLeave(int i, int z, int y, int x)
+	{
+		if (m_iFZ[i] == z && m_iFY[i] == y && m_iFX[i] == x)
+			return i;
+		if (m_iTZ[i] == z && m_iTY[i] == y && m_iTX[i] == x)
+			return i | DIR;
+		return -1;
+	}
+
+	// 線路 rn の2つの向き (vy,vx) の組（列車を置く向きの候補）
 	public static int[] getAllDVYX(int rn)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[4];
+		r[0] = getVectorY(rn & MASK);
+		r[1] = getVectorX(rn & MASK);
+		r[2] = -r[0];
+		r[3] = -r[1];
+		return r;
 	}
+	// 点 (z,y,x) から出ていく各線路の向き (vy,vx) の組
 	public static int[] getAllDVYX(int z, int y, int x)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0) continue;
+			int d = getLeave(i, z, y, x);
+			if (d >= 0)
+				r = TUJLib.arrayadd(r, getVectorY(d), getVectorX(d));
+		}
+		return r;
 	}
 
-	// 向き (w,v) と線路 rn の角度の差
+	// [度 0..359] 向き (w,v) の角度から線路 rn の角度を引いたもの
 	public static int diffAngleYX360(int w, int v, int rn)
 	{
-		throw new NotImplementedException();
+		return (TUJLib.getAngleYX360(w, v) - TUJLib.getAngleYX360(getVectorY(rn), getVectorX(rn)) + 360) % 360;
 	}
 
-	// マス (my,mx) を使う線路（z が lo..hi）
+	// マス (my,mx) を使う線路（z の範囲が lo..hi にかかるもの）。トンネルも含む
 	public static int[] getAllM(int my, int mx, int lo, int hi)
 	{
-		throw new NotImplementedException();
+		return searchM(my, mx, lo, hi, -1, 1);
 	}
+	// マスを地上で使う線路（トンネルを除く）
 	public static int[] getAllM_main(int my, int mx, int lo, int hi)
 	{
-		throw new NotImplementedException();
+		return searchM(my, mx, lo, hi, -1, 0);
 	}
+	// マスを使う線路のうち、高架か (be 1) そうでないか (be 0) が be のもの
 	public static int[] getAllM(int my, int mx, byte be)
 	{
-		throw new NotImplementedException();
+		return searchM(my, mx, -32768, 32767, be, 1);
+	}
+	static int[] searchM(int my, int mx, int lo, int hi, int be, byte tunnel)
+	{
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0) continue;
+			if (tunnel == 0 && m_typ[i] == 3) continue;
+			if (be >= 0 && isElevated(i) != be) continue;
+			if (Math.Max(m_iFZ[i], m_iTZ[i]) < lo || Math.Min(m_iFZ[i], m_iTZ[i]) > hi) continue;
+			if (isUseMesh(m_iFY[i], m_iFX[i], m_iTY[i], m_iTX[i], my, mx) != 0)
+				r = TUJLib.agv(r, i);
+		}
+		return r;
+	}
+	// 区間 (fy,fx)-(ty,tx) が幅 WIDTH でマス (my,mx) を使うか
+	internal static byte isUseMesh(int fy, int fx, int ty, int tx, int my, int mx)
+	{
+		if (my < Math.Min(fy, ty) / Map.m_ms - 1 || my > Math.Max(fy, ty) / Map.m_ms + 1) return 0;
+		if (mx < Math.Min(fx, tx) / Map.m_ms - 1 || mx > Math.Max(fx, tx) / Map.m_ms + 1) return 0;
+		return (TUJLib.searchIndex2(Sub.getUseMeshRail(fy, fx, ty, tx, WIDTH), my, mx) >= 0) ? (byte)1 : (byte)0;
 	}
 
-	// 線路 rn とマス (my,mx) で交差する線路
+	// 区間 (z1,y1,x1)-(z2,y2,x2) の内側で線路 i と同じ高さで交わる点の、区間上の位置 (0..1)。無ければ -1
+	static double getCrossT(int z1, int y1, int x1, int z2, int y2, int x2, int i)
+	{
+		long ay = y2 - y1, ax = x2 - x1;
+		long by = m_iTY[i] - m_iFY[i], bx = m_iTX[i] - m_iFX[i];
+		long d = ay * bx - ax * by;
+		if (d == 0) return -1;
+		long cy = m_iFY[i] - y1, cx = m_iFX[i] - x1;
+		double t = (double)(cy * bx - cx * by) / d;
+		double u = (double)(cy * ax - cx * ay) / d;
+		if (t <= 0 || t >= 1 || u < 0 || u > 1) return -1;
+		double dz = z1 + (z2 - z1) * t - (m_iFZ[i] + (m_iTZ[i] - m_iFZ[i]) * u);
+		return (Math.Abs(dz) < ELEV / 2) ? t : -1;
+	}
+
+	// 線路 rn とマス (my,mx) の中で交差する線路
 	public static int[] getCrossM(int rn, int my, int mx)
 	{
-		throw new NotImplementedException();
+		int i = rn & MASK;
+		int[] r = new int[0];
+		for (int j = 0; j < size(); j++)
+		{
+			if (m_typ[j] < 0 || j == i) continue;
+			double t = getCrossT(m_iFZ[i], m_iFY[i], m_iFX[i], m_iTZ[i], m_iTY[i], m_iTX[i], j);
+			if (t < 0) continue;
+			if ((int)(m_iFY[i] + (m_iTY[i] - m_iFY[i]) * t) / Map.m_ms == my
+					&& (int)(m_iFX[i] + (m_iTX[i] - m_iFX[i]) * t) / Map.m_ms == mx)
+				r = TUJLib.agv(r, j);
+		}
+		return r;
 	}
 
 	// 区間 (z1,y1,x1)-(z2,y2,x2) と交差する線路。無ければ null
 	public static int[] getAll_CrossZYX(int z1, int y1, int x1, int z2, int y2, int x2)
 	{
-		throw new NotImplementedException();
+		int[] r = null;
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0) continue;
+			if (getCrossT(z1, y1, x1, z2, y2, x2, i) > 0)
+				r = TUJLib.agv(r, i);
+		}
+		return r;
 	}
 
+	// 両端とも区間 (fy,fx)-(ty,tx) の上にある線路（高架かが be のもの）
 	public static int[] getAllR(int fy, int fx, int ty, int tx, byte be)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0 || isElevated(i) != be) continue;
+			if (isOnSegment(fy, fx, ty, tx, m_iFY[i], m_iFX[i]) != 0 && isOnSegment(fy, fx, ty, tx, m_iTY[i], m_iTX[i]) != 0)
+				r = TUJLib.agv(r, i);
+		}
+		return r;
 	}
+	// 点 (y,x) を通る線路（高架かが be のもの）
 	public static int[] getAllR(int y, int x, byte be)
 	{
-		throw new NotImplementedException();
+		int[] a = getAll_RYX(y, x);
+		int[] r = new int[0];
+		for (int i = 0; i < a.Length; i++)
+			if (isElevated(a[i]) == be)
+				r = TUJLib.agv(r, a[i]);
+		return r;
 	}
 
-	// 点 (z,y,x) で終わる線路（[1],[2] に向き付き線路番号）
+	// 点 (z,y,x) で終わる向きの線路番号の一覧（分岐器なら3本）
 	public static int[] searchRailEnd(int z, int y, int x)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0) continue;
+			int d = getLeave(i, z, y, x);
+			if (d >= 0)
+				r = TUJLib.agv(r, d ^ DIR);
+		}
+		return r;
 	}
 
-	// 向き rn の先につながる線路（分岐 b）。無ければ負
+	/// <summary>
+	/// The rail a train on rn runs onto at rn's end: the b-th of the rails leaving that point
+	/// forward (less than 90 degrees from rn), straightest first. Negative when there is none, so
+	/// getConnect(rn, 1) >= 0 only where rn runs into the trunk side of a point.
+	/// </summary>
 	public static int getConnect(int rn, int b)
 	{
-		throw new NotImplementedException();
+		int e = rn ^ DIR;
+		int z = getStartRZ(e), y = getStartRY(e), x = getStartRX(e);
+		int[] c = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0 || i == (rn & MASK)) continue;
+			int d = getLeave(i, z, y, x);
+			if (d >= 0 && getCos(rn, d) > 0)
+				c = TUJLib.agv(c, d);
+		}
+		// 真っ直ぐな順で b 番目（同じなら番号順）
+		for (int a = 0; a < c.Length; a++)
+		{
+			int k = 0;
+			for (int o = 0; o < c.Length; o++)
+				if (getCos(rn, c[o]) > getCos(rn, c[a]) || (getCos(rn, c[o]) == getCos(rn, c[a]) && o < a))
+					k++;
+			if (k == b)
+				return c[a];
+		}
+		return -1;
+	}
+	// 向き rn と向き d のなす角の余弦
+	static double getCos(int rn, int d)
+	{
+		double ay = getVectorY(rn), ax = getVectorX(rn), by = getVectorY(d), bx = getVectorX(d);
+		return (ay * by + ax * bx) / Math.Sqrt((ay * ay + ax * ax) * (by * by + bx * bx));
+	}
+	// 開通方向 (m_iRL) どおりに進んだ先。その方向が無ければ一番真っ直ぐな先
+	public static int getConnect(int rn)
+	{
+		int r = getConnect(rn, (m_iRL[rn & MASK] >> (((rn & DIR) == 0) ? 0 : 1)) & 1);
+		return (r >= 0) ? r : getConnect(rn, 0);
 	}
 
-	// 点 (z,y,x) で線路を分割する
+	// 空いている番号。無ければ増やす
+	internal static int newIndex()
+	{
+		int n = size();
+		for (int i = 0; i < n; i++)
+			if (m_typ[i] < 0)
+				return i;
+		resize(n + 1);
+		return n;
+	}
+
+	// 両端が (fz,fy,fx) と (tz,ty,tx)（向きは問わない）の線路。無ければ -1
+	internal static int searchRail(int fz, int fy, int fx, int tz, int ty, int tx)
+	{
+		for (int i = 0; i < size(); i++)
+		{
+			if (m_typ[i] < 0) continue;
+			int d = getLeave(i, fz, fy, fx);
+			if (d >= 0 && getLeave(i, tz, ty, tx) == (d ^ DIR))
+				return i;
+		}
+		return -1;
+	}
+
+	/// <summary>
+	/// Splits every rail that passes through (z,y,x) without ending there into two that meet at
+	/// the point. The from part keeps the number; its platform, to-side signal, route bit and the
+	/// bogies on the to part (Train_rs, position = distance from the start of the directed rail)
+	/// follow the new piece.
+	/// </summary>
 	public static void division(int z, int y, int x)
 	{
-		throw new NotImplementedException();
+		int n = size();
+		for (int i = 0; i < n; i++)
+		{
+			if (m_typ[i] < 0 || isOnRail(i, y, x) == 0 || getZ(i, y, x) != z) continue;
+			if (getLeave(i, z, y, x) >= 0) continue;
+			int j = newIndex();
+			m_typ[j] = m_typ[i];
+			m_spd[j] = m_spd[i];
+			m_iHS[j] = m_iHS[i];
+			m_iFZ[j] = (short)z;
+			m_iFY[j] = y;
+			m_iFX[j] = x;
+			m_iTZ[j] = m_iTZ[i];
+			m_iTY[j] = m_iTY[i];
+			m_iTX[j] = m_iTX[i];
+			m_iSS[j] = -1;
+			m_iSE[j] = m_iSE[i];
+			m_iRL[j] = (sbyte)(m_iRL[i] & 1);
+			m_iSE[i] = -1;
+			m_iRL[i] = (sbyte)(m_iRL[i] & 2);
+			m_iTZ[i] = (short)z;
+			m_iTY[i] = y;
+			m_iTX[i] = x;
+			int f = FoBuild.searchIndex_rail(i);
+			if (f >= 0)
+			{
+				FoBuild.setRail(f, i);
+				FoBuild.setRail(FoBuild.add(FoBuild.m_typ[f], FoBuild.m_fo[f], FoBuild.m_gym[f]), j);
+			}
+			for (int t = 0; t < Train_rs.size() * 2; t++)
+			{
+				if ((Train_rs.m_ari[t] & MASK) != i) continue;
+				int d = Train_rs.m_ari[t] & DIR;
+				if (isOnRail(j, Train_rs.m_ay[t], Train_rs.m_ax[t]) != 0 && (Train_rs.m_ay[t] != y || Train_rs.m_ax[t] != x))
+				{
+					Train_rs.m_ari[t] = (Train_rs.m_ari[t] & ~MASK) | j;
+					if (d == 0)
+						Train_rs.m_arp[t] -= length_cm(i);
+				}
+				else if (d != 0)
+					Train_rs.m_arp[t] -= length_cm(j);
+			}
+		}
+		m_iaPutList = null;
 	}
 
-	// 読込後: ホームの線路位置を作り直す
+	/// <summary>
+	/// After loading: every platform is set again on the rail that runs exactly between its ends,
+	/// splitting rails at platform ends where needed.
+	/// </summary>
 	public static void renewFormRIRP()
 	{
-		throw new NotImplementedException();
+		int f;
+		for (f = 0; f < FoBuild.size(); f++)
+			FoBuild.m_ri[f] = -1;
+		for (f = 0; f < FoBuild.size(); f++)
+		{
+			if (FoBuild.isValid(f) == 0) continue;
+			division(FoBuild.m_fz[f], FoBuild.m_fy[f], FoBuild.m_fx[f]);
+			division(FoBuild.m_tz[f], FoBuild.m_ty[f], FoBuild.m_tx[f]);
+		}
+		for (f = 0; f < FoBuild.size(); f++)
+			if (FoBuild.isValid(f) != 0)
+				FoBuild.m_ri[f] = searchRail(FoBuild.m_fz[f], FoBuild.m_fy[f], FoBuild.m_fx[f], FoBuild.m_tz[f], FoBuild.m_ty[f], FoBuild.m_tx[f]);
 	}
 
-	// 表示範囲 Map.m_rfy..m_rty, m_rfx..m_rtx の描画一覧を作る
+	/// <summary>
+	/// Lists the rails whose extent meets the draw range Map.m_rfy..m_rty, m_rfx..m_rtx, 12 ints
+	/// each: el, spd, hs, fz, fy, fx, tz, ty, tx, rail number, type, 0. Rails not elevated come
+	/// first, so the painter can stop at the first record with el 1.
+	/// </summary>
 	public static void renewPutList()
 	{
-		throw new NotImplementedException();
+		int n = 0, e, i;
+		for (e = 0; e < 2; e++)
+			for (i = 0; i < size(); i++)
+				n += isPut(i, e);
+		int[] a = new int[n * 12];
+		n = 0;
+		for (e = 0; e < 2; e++)
+		{
+			for (i = 0; i < size(); i++)
+			{
+				if (isPut(i, e) == 0) continue;
+				a[n] = e;
+				a[n + 1] = m_spd[i];
+				a[n + 2] = m_iHS[i];
+				a[n + 3] = m_iFZ[i];
+				a[n + 4] = m_iFY[i];
+				a[n + 5] = m_iFX[i];
+				a[n + 6] = m_iTZ[i];
+				a[n + 7] = m_iTY[i];
+				a[n + 8] = m_iTX[i];
+				a[n + 9] = i;
+				a[n + 10] = m_typ[i];
+				n += 12;
+			}
+		}
+		m_iaPutList = a;
+	}
+	static byte isPut(int i, int e)
+	{
+		if (m_typ[i] < 0 || isElevated(i) != e) return 0;
+		if (Math.Max(m_iFY[i], m_iTY[i]) < Map.m_rfy || Math.Min(m_iFY[i], m_iTY[i]) > Map.m_rty) return 0;
+		if (Math.Max(m_iFX[i], m_iTX[i]) < Map.m_rfx || Math.Min(m_iFX[i], m_iTX[i]) > Map.m_rtx) return 0;
+		return 1;
 	}
 
 	//──────────────────────────────────────

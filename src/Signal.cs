@@ -1,6 +1,7 @@
 //──────────────────────────────────────
 
-// 信号。Rail.m_iSS / m_iSE から指される。
+// 信号。Rail.m_iSS / m_iSE から指される（線路の端にあり、その線路へ入る列車に対するもの）。
+// 地上子と一緒に置かれ @see Heisoku.addSignalAntennaHeisoku、現示は Bunki.renewSignal が決める。
 class Signal : JObject
 {
 	public static sbyte[] m_st = null;		// 現示 0 停止 / 1 注意 / 5 進行

@@ -61,7 +61,7 @@ class StBuild : BaseBuild
 	// 駅舎1つの建設費
 	public static long getCost()
 	{
-		throw new NotImplementedException();
+		return 100000L;
 	}
 
 	// ブロック (by,bx) から bs ブロック分の駅舎（3D 表示用）

@@ -20,6 +20,9 @@ class Station : JObject
 	// 駅ごとの待ち客（Traveler の番号）。保存しない @see Traveler.renewStationWaitingRide
 	public static int[][] m_iaWaiting = null;
 
+	// 駅ごとに使うマス（ホームのマスと駅舎のマスの my,mx の並び）。保存しない。null なら作り直す @see renewMesh
+	public static int[][] m_ia2Mesh = null;
+
 	public static int size()
 	{
 		return (m_y == null) ? 0 : m_y.Length;
@@ -45,6 +48,7 @@ class Station : JObject
 			m_x[i] = -1;
 		}
 		resizeWaiting(n);
+		m_ia2Mesh = null;
 	}
 
 	static void resizeWaiting(int n)
@@ -66,10 +70,17 @@ class Station : JObject
 		return (i >= 0 && i < size() && m_y[i] >= 0) ? (byte)1 : (byte)0;
 	}
 
-	// 車庫だけの駅か
+	// 車庫だけの駅か（駅舎もホームも無い）
 	public static byte isYard(int i)
 	{
-		throw new NotImplementedException();
+		int k;
+		for (k = 0; k < StBuild.size(); k++)
+			if (StBuild.isValid(k) != 0 && StBuild.obj[k].m_st == i)
+				return 0;
+		for (k = 0; k < FoBuild.size(); k++)
+			if (FoBuild.isValid(k) != 0 && FoBuild.isYard(k) == 0 && Form.m_st[FoBuild.m_fo[k]] == i)
+				return 0;
+		return 1;
 	}
 
 	public static int countYard()
@@ -161,22 +172,91 @@ class Station : JObject
 
 	//──────────────────────────────────────
 
+	// 駅を (my,mx) に作る。名前は「駅」か（yard なら）「車庫」に番号。作れなければ -1
+	internal static int add(byte yard, int my, int mx)
+	{
+		int i;
+		for (i = 0; i < size(); i++)
+			if (isValid(i) == 0)
+				break;
+		if (i == size())
+		{
+			if (i >= m_max)
+				return -1;
+			resize(i + 1);
+		}
+		m_y[i] = (short)my;
+		m_x[i] = (short)mx;
+		m_PDH[i] = 0;
+		m_PDO[i] = 0;
+		m_PLM[i] = 0;
+		m_PTM[i] = 0;
+		m_iaWaiting[i] = new int[0];
+		sbyte[] b = new J_String(((yard != 0) ? "車庫" : "駅") + (i + 1)).getBytes();
+		for (int n = 0; n < NAME_LEN; n++)
+			m_sName[i * NAME_LEN + n] = (n < b.Length && n < NAME_LEN - 1) ? b[n] : (sbyte)0;
+		m_ia2Mesh = null;
+		return i;
+	}
+
+	// 駅 i に駅舎も番線も無くなっていたら空きにする
+	internal static void checkRemove(int i)
+	{
+		int k;
+		for (k = 0; k < StBuild.size(); k++)
+			if (StBuild.isValid(k) != 0 && StBuild.obj[k].m_st == i)
+				return;
+		for (k = 0; k < Form.size(); k++)
+			if (Form.m_st[k] == i)
+				return;
+		m_y[i] = -1;
+		m_x[i] = -1;
+		m_ia2Mesh = null;
+	}
+
 	// 駅舎を (my,mx) に建てる。si が負なら新しい駅。StBuild の番号、失敗なら -1
 	public static int addStBuild(byte yard, int my, int mx, int si, int ym)
 	{
-		throw new NotImplementedException();
+		if (si < 0)
+			si = add(yard, my, mx);
+		if (si < 0)
+			return -1;
+		int i;
+		for (i = 0; i < StBuild.size(); i++)
+			if (StBuild.isValid(i) == 0)
+				break;
+		if (i == StBuild.size())
+			StBuild.resize(i + 1);
+		StBuild.obj[i] = new StBuild(my, mx, si, ym);
+		m_ia2Mesh = null;
+		return i;
 	}
 
-	// (my,mx) の駅舎を外す。外した StBuild の番号
+	// (my,mx) の駅舎を外す（駅舎も番線も無くなった駅も外す）。外した StBuild の番号、無ければ -1
 	public static int removeStBuild(int my, int mx)
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < StBuild.size(); i++)
+		{
+			if (StBuild.isValid(i) == 0 || StBuild.obj[i].m_my != my || StBuild.obj[i].m_mx != mx) continue;
+			int si = StBuild.obj[i].m_st;
+			StBuild.obj[i].m_st = -1;
+			checkRemove(si);
+			m_ia2Mesh = null;
+			return i;
+		}
+		return -1;
 	}
 
-	// マス (my,mx) の駅の一覧
+	// マス (my,mx) を使う駅の一覧
 	public static int[] searchStIndex_myx(int my, int mx)
 	{
-		throw new NotImplementedException();
+		if (m_ia2Mesh == null)
+			renewMesh();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+			if (isValid(i) != 0 && TUJLib.searchIndex2(m_ia2Mesh[i], my, mx) >= 0)
+				r = TUJLib.agv(r, i);
+		return r;
 	}
 	// myx = {my, mx} @see Sub.RtoM
 	public static int[] searchStIndex_myx(int[] myx)
@@ -190,21 +270,65 @@ class Station : JObject
 		return (a.Length == 0) ? -1 : a[0];
 	}
 
-	// マス (my,mx) から range 以内の駅
+	// マス (my,mx) から range マス以内の駅（車庫を除く）。近い順
 	public static int[] getStList(int my, int mx, int range)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		for (int i = 0; i < size(); i++)
+		{
+			if (isValid(i) == 0 || isYard(i) != 0 || getDist2(i, my, mx) > range * range) continue;
+			int n = r.Length;
+			r = TUJLib.agv(r, i);
+			for (; n > 0 && getDist2(r[n - 1], my, mx) > getDist2(i, my, mx); n--)
+				r[n] = r[n - 1];
+			r[n] = i;
+		}
+		return r;
+	}
+	static int getDist2(int i, int my, int mx)
+	{
+		return (m_y[i] - my) * (m_y[i] - my) + (m_x[i] - mx) * (m_x[i] - mx);
 	}
 
-	// 年月 ym での駅の資産価値
+	// 年月 ym での駅の資産価値: 駅舎とホームの建設費を 50年 (600か月) で定額に減らしたものの和
 	public static long getValue(int i, int ym)
 	{
-		throw new NotImplementedException();
+		long v = 0;
+		int k;
+		for (k = 0; k < StBuild.size(); k++)
+			if (StBuild.isValid(k) != 0 && StBuild.obj[k].m_st == i)
+				v += getValue(StBuild.getCost(), ym - StBuild.obj[k].m_gym);
+		for (k = 0; k < FoBuild.size(); k++)
+			if (FoBuild.isValid(k) != 0 && Form.m_st[FoBuild.m_fo[k]] == i)
+				v += getValue(FoBuild.getCost(k), ym - FoBuild.m_gym[k]);
+		return v;
+	}
+	static long getValue(long cost, int age)
+	{
+		if (age < 0) age = 0;
+		if (age > 600) age = 600;
+		return cost * (600 - age) / 600;
 	}
 
-	// 読込後: 駅が使うマスを作り直す
+	// 駅が使うマスを作り直す
 	public static void renewMesh()
 	{
-		throw new NotImplementedException();
+		int[][] m = new int[size()][];
+		int i;
+		for (i = 0; i < m.Length; i++)
+			m[i] = new int[0];
+		for (i = 0; i < FoBuild.size(); i++)
+		{
+			if (FoBuild.isValid(i) == 0) continue;
+			int s = Form.m_st[FoBuild.m_fo[i]];
+			m[s] = TUJLib.arrayadd(m[s], FoBuild.getUseMesh(i));
+		}
+		for (i = 0; i < StBuild.size(); i++)
+		{
+			if (StBuild.isValid(i) == 0) continue;
+			int s = StBuild.obj[i].m_st;
+			m[s] = TUJLib.arrayadd(m[s], StBuild.obj[i].m_my, StBuild.obj[i].m_mx);
+		}
+		m_ia2Mesh = m;
 	}
 }

@@ -121,27 +121,68 @@ internal class Sub : JObject
 	}
 
 	//──────────────── 長さ・メッシュ
-	// [um] (fy,fx) から (ty,tx) までの長さ
+	// [um] (fy,fx) から (ty,tx) までの長さ。細単位は 1m なので 1000000 倍
 	public static long getLength_um(int fy, int fx, int ty, int tx)
 	{
-		throw new NotImplementedException();
+		double y = ty - fy;
+		double x = tx - fx;
+		return (long)(Math.Sqrt(y * y + x * x) * 1000000.0);
 	}
 
-	// (fz,fy,fx)-(tz,ty,tx) をメッシュごとに分けた z,y,x の並び
+	// (fz,fy,fx)-(tz,ty,tx) を1メッシュ (Map.m_ms) 以下の等しい長さに分けた点 z,y,x の並び (両端を含む)
 	public static int[] divisionMesh(int fz, int fy, int fx, int tz, int ty, int tx)
 	{
-		throw new NotImplementedException();
+		int l = Math.Max(Math.Abs(ty - fy), Math.Abs(tx - fx));
+		int n = (l + Map.m_ms - 1) / Map.m_ms;
+		if (n < 1)
+			n = 1;
+		int[] r = new int[(n + 1) * 3];
+		for (int i = 0; i <= n; i++)
+		{
+			r[i * 3] = fz + (tz - fz) * i / n;
+			r[i * 3 + 1] = fy + (ty - fy) * i / n;
+			r[i * 3 + 2] = fx + (tx - fx) * i / n;
+		}
+		return r;
 	}
 
-	// 線路 (fy,fx)-(ty,tx) が幅 w で使うメッシュの my,mx の並び
+	// 線路 (fy,fx)-(ty,tx) (細単位) から w 以内にかかるメッシュの my,mx の並び (重なりなし)
 	public static int[] getUseMeshRail(int fy, int fx, int ty, int tx, int w)
 	{
-		throw new NotImplementedException();
+		int[] r = new int[0];
+		int l = Math.Max(Math.Abs(ty - fy), Math.Abs(tx - fx));
+		int n = l / (w + 1) + 1;
+		for (int i = 0; i <= n; i++)
+		{
+			int ry = fy + (ty - fy) * i / n;
+			int rx = fx + (tx - fx) * i / n;
+			for (int my = (ry - w) / Map.m_ms; my <= (ry + w) / Map.m_ms; my++)
+				for (int mx = (rx - w) / Map.m_ms; mx <= (rx + w) / Map.m_ms; mx++)
+					if (Map.isMYX(my, mx) != 0 && TUJLib.searchIndex2(r, my, mx) < 0)
+						r = TUJLib.arrayadd(r, my, mx);
+		}
+		return r;
 	}
 
-	// セル (y,x) から (w,v) へ引いた線が通るメッシュの my,mx の並び
+	// セル (y,x) から (w,v) へ引いた線が通るセルの my,mx の並び。前後左右につながる (道がつながるように)
 	public static int[] getUseMeshLine_m(int y, int x, int w, int v)
 	{
-		throw new NotImplementedException();
+		int ly = Math.Abs(w - y);
+		int lx = Math.Abs(v - x);
+		int[] r = new int[(ly + lx + 1) * 2];
+		int a = 0, b = 0;
+		for (int i = 0; ; i++)
+		{
+			r[i * 2] = y + (w - y < 0 ? -a : a);
+			r[i * 2 + 1] = x + (v - x < 0 ? -b : b);
+			if (a == ly && b == lx)
+				break;
+			// 理想の線に近いほうへ1つ進む
+			if (b == lx || (a < ly && (2 * a + 1) * lx < (2 * b + 1) * ly))
+				a++;
+			else
+				b++;
+		}
+		return r;
 	}
 }

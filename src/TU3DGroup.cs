@@ -3,6 +3,8 @@
 // 要素の位置は原点 (m_iX, m_iY, m_iZ) からの相対。描くときにディスプレイリスト m_uiDL を作る。
 internal class TU3DGroup : JObject
 {
+	private const uint GL_COMPILE = 0x1300;
+
 	public int m_iX, m_iY, m_iZ;			// 原点
 	public TUTexture m_tex;					// テクスチャ
 	public uint m_uiDL;						// ディスプレイリスト（0:無し）
@@ -71,10 +73,64 @@ internal class TU3DGroup : JObject
 		}
 	}
 
-	/// <summary>原点に置いて描く。描いたら 1。</summary>
+	/// <summary>
+	/// 原点に置いて描く。描いたら 1。初めてのとき（deleteDList の後も）要素をディスプレイリストに
+	/// まとめ、あとはそのリストを呼ぶ。
+	/// </summary>
 	public byte render(Graphics3D g3)
 	{
-		throw new System.NotImplementedException();
+		if (m_uiDL == 0)
+		{
+			if (m_tex != null)
+				m_tex.bind();
+			m_uiDL = Module1.glGenLists(1);
+			Module1.glNewList(m_uiDL, GL_COMPILE);
+			Transform tr = new Transform();
+			tr.m_fRotate = new float[] { 0, 0, 0, 1 };
+			for (int i = 0; i < m_iNum; i++)
+			{
+				tr.m_fTranslateX = m_iaX[i];
+				tr.m_fTranslateY = m_iaY[i];
+				tr.m_fTranslateZ = m_faZ[i];
+				tr.m_fRotate[0] = m_iaAngle[i];
+				// 法線を持つ行（light の値が 0 以外）は m_ba が 1 なら光を当て、持たない行は当てない
+				renderElement(g3, m_t3a[i], 0, -3, m_ba[i], tr);
+				renderElement(g3, m_t3a[i], 0, 0, 0, tr);
+				renderElement(g3, m_t3a[i], 2, -3, 0, tr);
+				renderElement(g3, m_t3a[i], 2, 0, 0, tr);
+			}
+			Module1.glEndList();
+		}
+		Module1.glPushMatrix();
+		Module1.glTranslatef(m_iX, m_iY, m_iZ);
+		Module1.glCallList(m_uiDL);
+		Module1.glPopMatrix();
+		return 1;
+	}
+
+	/// <summary>
+	/// t3 の行のうち法線番号 no（-3 は 0 以外すべて）のものを、ty 0 なら帯を分けた三角形、2 なら線として
+	/// 描く。nor が 1 なら面ごとの法線を付ける。色・テクスチャ座標は t3 が持っていれば付ける。
+	/// </summary>
+	private void renderElement(Graphics3D g3, TU3D t3, int ty, int no, byte nor, Transform tr)
+	{
+		int[] va = t3.getVertexArrayi(ty, no);
+		if (va == null)
+			return;
+		int vn = (ty == 0) ? 3 : 2;
+		PrimitiveEx p = new PrimitiveEx(vn, (nor != 0 ? 512 : 0) | (t3.m_cl != null ? 2048 : 0)
+				| (t3.m_tc != null ? 12288 : 0), va.Length / (vn * 3));
+		System.Array.Copy(va, p.m_vertex, va.Length);
+		if (t3.m_cl != null)
+			System.Array.Copy(t3.getColorArray(ty, no), p.m_color, p.m_color.Length);
+		if (t3.m_tc != null)
+		{
+			System.Array.Copy(t3.getTexCoordArray(ty, no), p.m_texcoord, p.m_texcoord.Length);
+			p.m_texture = m_tex;
+		}
+		if (nor != 0)
+			TU3D.createNormalArrayFace(p);
+		g3.renderObject3D(p, tr);
 	}
 
 	private static byte[] resize(byte[] a, int n)

@@ -6,9 +6,14 @@ using System.Runtime.InteropServices;
 
 // テクスチャ画像
 // "resource:///NAME" は実行ファイルの横の res/NAME を読む。
-// 画素は m_ia に上の行から 0xAARRGGBB で持つ。GL へ送るのは Primitive._BindTexture。
+// 画素は m_ia に上の行から 0xAARRGGBB で持つ。bind が初めて呼ばれたとき GL のテクスチャにする。
 internal class TUTexture : JObject
 {
+	private const uint GL_TEXTURE_2D = 0x0DE1;
+	private const int GL_RGBA = 0x1908;
+	private const uint GL_BGRA = 0x80E1;
+	private const uint GL_UNSIGNED_BYTE = 0x1401;
+
 	public int m_iWidth;					// 幅
 	public int m_iHeight;					// 高さ
 	public int[] m_ia;						// 画素 0xAARRGGBB、上の行から
@@ -47,5 +52,26 @@ internal class TUTexture : JObject
 		{
 			bmp.Dispose();
 		}
+	}
+
+	/// <summary>
+	/// GL のテクスチャとして結び付ける。初めてなら画素を送る（上の行が t=0 なので、
+	/// テクスチャ座標は画像の上からの画素数を高さで割った値のままでよい）。
+	/// ディスプレイリストを作る間に初めて呼ぶと送る処理までリストに入るので、その前に呼んでおく。
+	/// </summary>
+	public unsafe void bind()
+	{
+		if (m_uiTex != 0)
+		{
+			Module1.glBindTexture(GL_TEXTURE_2D, m_uiTex);
+			return;
+		}
+		uint t;
+		Module1.glGenTextures(1, &t);
+		m_uiTex = t;
+		Module1.glBindTexture(GL_TEXTURE_2D, t);
+		// 0xAARRGGBB の int はメモリ上 B, G, R, A の順
+		fixed (int* p = m_ia)
+			Module1.glTexImage2D(GL_TEXTURE_2D, 0, GL_RGBA, m_iWidth, m_iHeight, 0, GL_BGRA, GL_UNSIGNED_BYTE, p);
 	}
 }

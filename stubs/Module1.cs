@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,8 +13,9 @@ using System.Windows.Forms;
 //    the WinForms modifier keys, atoi/strchr as in the C library;
 //  - SendMessage(WM_DESTROY) closes the game's window; the GDI pen, line and bitmap calls draw
 //    with System.Drawing;
-//  - the WGL calls (wglMakeCurrent, wglGetCurrentDC, SwapBuffers, g_hRC) are to be mapped to GLX;
-//    until then they throw NotImplementedException.
+//  - the WGL calls (wglCreateContext, wglMakeCurrent, wglGetCurrentDC, SwapBuffers, g_hRC) run on
+//    GLX in the X display of Mono's WinForms; the GL window's HDC is a DC whose Graphics
+//    (Activity.s_gl) has the GL child control as m_ctl.
 internal unsafe class Module1
 {
 	//========
@@ -43,6 +45,22 @@ internal unsafe class Module1
 	[DllImport("libGL.so.1")] public static extern void glBindTexture(uint target, uint texture);
 	[DllImport("libGL.so.1")] public static extern void glTexParameteri(uint target, uint pname, int param);
 	[DllImport("libGL.so.1")] public static extern void glDeleteLists(uint list, int range);
+	[DllImport("libGL.so.1")] public static extern uint glGenLists(int range);
+	[DllImport("libGL.so.1")] public static extern void glNewList(uint list, uint mode);
+	[DllImport("libGL.so.1")] public static extern void glEndList();
+	[DllImport("libGL.so.1")] public static extern void glCallList(uint list);
+	[DllImport("libGL.so.1")] public static extern void glColor4f(float red, float green, float blue, float alpha);
+	[DllImport("libGL.so.1")] public static extern void glEnableClientState(uint array);
+	[DllImport("libGL.so.1")] public static extern void glDisableClientState(uint array);
+	[DllImport("libGL.so.1")] public static extern void glVertexPointer(int size, uint type, int stride, float* pointer);
+	[DllImport("libGL.so.1")] public static extern void glNormalPointer(uint type, int stride, float* pointer);
+	[DllImport("libGL.so.1")] public static extern void glTexCoordPointer(int size, uint type, int stride, float* pointer);
+	[DllImport("libGL.so.1")] public static extern void glColorPointer(int size, uint type, int stride, float* pointer);
+	[DllImport("libGL.so.1")] public static extern void glDrawArrays(uint mode, int first, int count);
+	[DllImport("libGL.so.1")] public static extern void glGenTextures(int n, uint* textures);
+	[DllImport("libGL.so.1")] public static extern void glTexImage2D(uint target, int level, int internalformat, int width, int height, int border, uint format, uint type, int* pixels);
+	[DllImport("libGL.so.1")] public static extern void glPixelTransferi(uint pname, int param);
+	[DllImport("libGL.so.1")] public static extern void glViewport(int x, int y, int width, int height);
 
 	//========
 	// GLU (libGLU.so.1)
@@ -50,24 +68,58 @@ internal unsafe class Module1
 	[DllImport("libGLU.so.1")] public static extern void gluPerspective(double fovy, double aspect, double zNear, double zFar);
 
 	//========
-	// WGL (to be mapped to GLX)
+	// WGL over GLX (libGL.so.1, libX11.so.6). HGLRC is the GLXContext; the X window of an HDC is
+	// the Handle of its Graphics' control; the display is the one WinForms draws with.
 	//========
+	[DllImport("libGL.so.1")] private static extern IntPtr glXCreateContext(IntPtr dpy, IntPtr vis, IntPtr shareList, int direct);
+	[DllImport("libGL.so.1")] private static extern int glXMakeCurrent(IntPtr dpy, IntPtr drawable, IntPtr ctx);
+	[DllImport("libGL.so.1")] private static extern void glXSwapBuffers(IntPtr dpy, IntPtr drawable);
+	[DllImport("libX11.so.6")] private static extern int XDefaultScreen(IntPtr dpy);
+	[DllImport("libX11.so.6")] private static extern IntPtr XDefaultVisual(IntPtr dpy, int screen);
+	[DllImport("libX11.so.6")] private static extern long XVisualIDFromVisual(IntPtr visual);
+	[DllImport("libX11.so.6")] private static extern IntPtr XGetVisualInfo(IntPtr dpy, long mask, long[] vinfo, out int n);
+
 	// The rendering context made current with Activity.s_gl.m_hDC (HGLRC).
 	public static void* g_hRC;
+	private static HDC__* s_hdcCurrent;
+	private static IntPtr s_ipDisplay;
 
+	private static IntPtr getWindow(HDC__* hdc)
+	{
+		return ((DC)getGDI(hdc)).m_g.m_ctl.Handle;
+	}
+
+	/// <summary>
+	/// A direct GLX context with the visual that WinForms gives its windows (the screen's default),
+	/// as SetPixelFormat + wglCreateContext would give one for the window of hdc.
+	/// </summary>
+	public static void* wglCreateContext(HDC__* hdc)
+	{
+		s_ipDisplay = (IntPtr)typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11")
+			.GetField("DisplayHandle", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		// XVisualInfo の2番目の欄 visualid で探す（VisualIDMask = 1）
+		long[] vi = new long[8];
+		vi[1] = XVisualIDFromVisual(XDefaultVisual(s_ipDisplay, XDefaultScreen(s_ipDisplay)));
+		int n;
+		return (void*)glXCreateContext(s_ipDisplay, XGetVisualInfo(s_ipDisplay, 1, vi, out n), IntPtr.Zero, 1);
+	}
+
+	/// <summary>hglrc が null なら今のコンテキストを外す。成功で 1。</summary>
 	public static int wglMakeCurrent(HDC__* hdc, void* hglrc)
 	{
-		throw new NotImplementedException();
+		s_hdcCurrent = (hglrc == null) ? null : hdc;
+		return glXMakeCurrent(s_ipDisplay, (hglrc == null) ? IntPtr.Zero : getWindow(hdc), (IntPtr)hglrc);
 	}
 
 	public static HDC__* wglGetCurrentDC()
 	{
-		throw new NotImplementedException();
+		return s_hdcCurrent;
 	}
 
 	public static int SwapBuffers(HDC__* hdc)
 	{
-		throw new NotImplementedException();
+		glXSwapBuffers(s_ipDisplay, getWindow(hdc));
+		return 1;
 	}
 
 	//========
