@@ -753,17 +753,139 @@ partial class MainCanvas : CanvasEx{
         }catch(Exception){}
         return i;
     }
+	/// <summary>
+	/// The name of station st goes to window w, its waiting people and its riders of this and the
+	/// last month to m_iWndStationState.
+	/// </summary>
 	public void putStationState(int w, int st)
 	{
-		throw new NotImplementedException();
+		TUWnd.setString(w, 0, Station.getName(st));
+		TUWnd.setString(m_iWndStationState, 1, IntToString(Station.getWaitingNum(st), 7, " ") + "人");
+		TUWnd.setString(m_iWndStationState, 3, IntToString(Station.m_PTM[st], 7, " ") + "人");
+		TUWnd.setString(m_iWndStationState, 5, IntToString(Station.m_PLM[st], 7, " ") + "人");
 	}
+	/// <summary>
+	/// Platform m_iIdx: its number, its setting in the dia slot now, and the train stopping there.
+	/// </summary>
 	public void putFormState()
 	{
-		throw new NotImplementedException();
+		int c = Form.m_DD[m_iIdx * Sub.getDiaCount() + Sub.getDiaIndex()] & 0x1f;
+		TUWnd.setString(m_iWndFormState, 1, IntToString(Form.m_no[m_iIdx], 2, " ") + "番線");
+		TUWnd.setString(m_iWndFormState, 3, (c > 7) ? "" : TUWnd.getText(m_iWndFormDia, c).m_s);
+		TUWnd.setString(m_iWndFormState, 5, "");
+		for (int i = 0; i < Train.size(); i++)
+			if (Train.isArrange(i) != 0 && Train.m_NF[i] == m_iIdx && Train.m_SP[i] < 0)
+				TUWnd.setString(m_iWndFormState, 5, IntToString(Train.m_n[i], 3, "0") + " " + Train.getNameFromNo(Train.m_n[i], 18));
 	}
+	/// <summary>
+	/// Train m_iTrainIdx: number and name, type and cars, state, speed, passengers, income of the
+	/// day, month and business year, and its value now.
+	/// </summary>
 	public void putTrainPrm()
 	{
-		throw new NotImplementedException();
+		int ti = m_iTrainIdx;
+		int w = m_iWndTrainPrm;
+		string s;
+		TUWnd.setString(w, 1, IntToString(Train.m_n[ti], 3, "0") + " " + Train.getNameFromNo(Train.m_n[ti], 18));
+		TUWnd.setString(w, 3, TrainSpec.s_o[Train.m_Typ[ti]].m_sName + " " + Train.obj[ti].m_rc + "両");
+		if (Train.isArrange(ti) == 0)
+			s = "未配置";
+		else if (Train.m_SP[ti] < 0)
+			s = Station.getName(Form.m_st[Train.m_NF[ti]])._toString() + " 停車中";
+		else if (Train.m_SP[ti] == 0 && Train.m_Signal[ti] != 0)
+			s = "信号待ち";
+		else
+			s = "走行中";
+		if (Train.isArrange(ti) != 0 && Train.isTestRun(ti) != 0)
+			s = s + " 試運転";
+		TUWnd.setString(w, 5, s);
+		// m_SP は [um/カウント]、60 カウントで1秒
+		TUWnd.setString(w, 7, IntToString((int)(((long)Math.Max(0, Train.m_SP[ti]) * 216 + 500000) / 1000000), 3, " ") + "km/h");
+		TUWnd.setString(w, 9, IntToString(Train.getTakeP(ti), 5, " ") + "/" + TrainSpec.s_o[Train.m_Typ[ti]].m_capacity * Train.obj[ti].m_rc + "人");
+		TUWnd.setString(w, 11, LongToFundString(Train.m_IncomeD[ti], 11));
+		TUWnd.setString(w, 13, LongToFundString(Train.m_IncomeM[ti], 11));
+		TUWnd.setString(w, 15, LongToFundString(Train.m_IncomeY[ti], 11));
+		TUWnd.setString(w, 17, LongToFundString(Train.getValue(ti, getYM()), 11));
+	}
+	/// <summary>
+	/// Makes the windows of trains, stations, platforms and the dia (boot calls it): labels in the
+	/// even entries, values (written by putTrainPrm, putStationState, putFormState,
+	/// putBuyTrainPrm) beside them.
+	/// </summary>
+	public void createTrainWnd()
+	{
+		int fs = getFontSize();
+		int i;
+		string[] s = { "列車", "種類", "状態", "速度", "乗客", "本日収入", "今月収入", "今期収入", "資産価値" };
+		m_iWndTrainPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		for (i = 0; i < s.Length; i++) {
+			TUWnd.setString(m_iWndTrainPrm, i * 2, s[i]);
+			TUWnd.getText(m_iWndTrainPrm, i * 2).m_iRow = i;
+			TUWnd.getText(m_iWndTrainPrm, i * 2 + 1).m_iRow = i;
+			TUWnd.getText(m_iWndTrainPrm, i * 2 + 1).m_iCol = 10;
+		}
+		m_iWndTrainStateC = TUWnd2.add(0, 0, 0, 0, 0xffffff);
+		m_iWndStationName = TUWnd2.add(fs * 3, 0, 0, 0, 0xffffff);
+		m_iWndStationNameS = TUWnd2.add(fs * 3, 0, 0, 0, 0xffffff);
+		s = new string[] { "待ち客", "今月の乗車", "先月の乗車" };
+		m_iWndStationState = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		for (i = 0; i < s.Length; i++) {
+			TUWnd.setString(m_iWndStationState, i * 2, s[i]);
+			TUWnd.getText(m_iWndStationState, i * 2).m_iRow = i;
+			TUWnd.getText(m_iWndStationState, i * 2 + 1).m_iRow = i;
+			TUWnd.getText(m_iWndStationState, i * 2 + 1).m_iCol = 10;
+		}
+		s = new string[] { "番線", "設定", "停車中" };
+		m_iWndFormState = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		for (i = 0; i < s.Length; i++) {
+			TUWnd.setString(m_iWndFormState, i * 2, s[i]);
+			TUWnd.getText(m_iWndFormState, i * 2).m_iRow = i;
+			TUWnd.getText(m_iWndFormState, i * 2 + 1).m_iRow = i;
+			TUWnd.getText(m_iWndFormState, i * 2 + 1).m_iCol = 8;
+		}
+		// 番線の設定の名前と色は putDiaData の色分けと同じ順
+		s = new string[] { "停車", "通過", "通表", "行先", "入線", "出線", "着発", "入換" };
+		int[] c = { 0x00FF00, 0xFF00FF, 0x00FFFF, 0xFFFFCC, 0xFFFF00, 0xFFAA00, 0xFF5500, 0xFF0000 };
+		m_iWndFormDia = TUWnd2.add(fs * 3, getWidth() / 2, 0, 0, 0xffffff);
+		for (i = 0; i < s.Length; i++) {
+			TUWnd.setString(m_iWndFormDia, i, s[i]);
+			TUWnd.setTextFC(m_iWndFormDia, i, c[i]);
+		}
+		m_iWndBunkiDia = TUWnd2.add(fs * 3, getWidth() / 2, 0, 0, 0xffffff);
+		TUWnd.setString(m_iWndBunkiDia, 0, "直進");
+		TUWnd.setString(m_iWndBunkiDia, 1, "分岐");
+		// ダイヤの表は画面の下半分（putDiaMain, renewBlockSize）。時刻はその上の右
+		m_iWndDiaM = TUWnd2.add(getHeight() / 2, 0, 0, 0, -1);
+		m_iWndDiaTime = TUWnd2.add(getHeight() / 2 - fs * 3 / 2, getWidth() - fs * 7, 0, 0, 0xffffff);
+		TUWnd.getText(m_iWndDiaTime, 1).m_iCol = 5;
+		TUWnd.getText(m_iWndDiaTime, 2).m_iCol = 6;
+		for (i = 0; i < 3; i++)
+			TUWnd.getText(m_iWndDiaTime, i).m_iRow = 0;
+		// 列車の購入: 0 両数, 1〜3 色の赤緑青, 4 決定, 5 取消（checkBuyTrainPrmKey の順）。
+		// 値は 4 文字目と 7 文字目の「－」「＋」のあいだ、6 は色見本、11 は値段
+		s = new string[] { "両数", "赤", "緑", "青", "決定", "取消" };
+		m_iWndBuyTrainPrm = TUWnd2.add(fs * 3, fs, 0, 0, 0xffffff);
+		for (i = 0; i < s.Length; i++) {
+			TUWnd.setString(m_iWndBuyTrainPrm, i, s[i]);
+			TUWnd.getText(m_iWndBuyTrainPrm, i).m_iRow = (i < 4) ? i : 5;
+			TUWnd.getText(m_iWndBuyTrainPrm, i).m_iCol = (i == 5) ? 6 : 0;
+		}
+		TUWnd.setString(m_iWndBuyTrainPrm, 6, "　　");
+		TUWnd.getText(m_iWndBuyTrainPrm, 6).m_iRow = 4;
+		for (i = 0; i < 4; i++) {
+			TUWnd.getText(m_iWndBuyTrainPrm, 7 + i).m_iRow = i;
+			TUWnd.getText(m_iWndBuyTrainPrm, 7 + i).m_iCol = 10;
+		}
+		TUWnd.getText(m_iWndBuyTrainPrm, 11).m_iRow = 4;
+		TUWnd.getText(m_iWndBuyTrainPrm, 11).m_iCol = 6;
+		for (i = 0; i < 4; i++) {
+			TUWnd.setString(m_iWndBuyTrainPrm, 12 + i * 2, "－");
+			TUWnd.getText(m_iWndBuyTrainPrm, 12 + i * 2).m_iRow = i;
+			TUWnd.getText(m_iWndBuyTrainPrm, 12 + i * 2).m_iCol = 8;
+			TUWnd.setString(m_iWndBuyTrainPrm, 13 + i * 2, "＋");
+			TUWnd.getText(m_iWndBuyTrainPrm, 13 + i * 2).m_iRow = i;
+			TUWnd.getText(m_iWndBuyTrainPrm, 13 + i * 2).m_iCol = 14;
+		}
 	}
 	/// <summary>
 	/// Save data n is the file savedataN.bin beside the program.

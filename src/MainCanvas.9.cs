@@ -1015,13 +1015,14 @@ public unsafe int getFrameTMS(){
 	{
 		if (initFont() == 0)
 			return 0;
-		m_sba[3] = 1;
+		m_sba[3] = 9;
+		m_sba[4] = 1;
 		m_sba[17] = 5;
 		m_sba[19] = 1;
 		m_sba[22] = 30;
 		m_sba[23] = 1;
 		m_sba[25] = 8;
-		m_swa[2] = 8;
+		m_swa[2] = 24;
 		m_iFY = -1;
 		// The 3D bookkeeping of the 49 x 49 draw blocks, which map changes clear.
 		m_iaDraw = new int[2401];
@@ -1038,6 +1039,9 @@ public unsafe int getFrameTMS(){
 		}
 		clearGroundID();
 		m_iWndCoordinateM = TUWnd2.add(0, 0, 0, 0, -1);
+		m_iWndDate = TUWnd2.add(0, 0, 0, 0, -1);
+		m_iWndTime = TUWnd2.add(getFontSize() * 5 / 4, 0, 0, 0, -1);
+		m_iWndMsg = TUWnd2.add(getFontSize() * 3, 0, 0, 0, 0xffffff);
 		m_iWndFund = TUWnd2.add(0, 0, 0, 0, 0xffffff);
 		TUWnd.setString(m_iWndFund, 0, "資金");
 		TUWnd.setString(m_iWndFund, 2, "資本比率");
@@ -1057,6 +1061,7 @@ public unsafe int getFrameTMS(){
 		TUWnd.setString(m_iWndTitleHajime, 0, "シナリオ");
 		TUWnd.setString(m_iWndTitleHajime, 1, "自由に作る");
 		TUWnd.setString(m_iWndTitleHajime, 2, "更地から");
+		createTrainWnd();
 		wm_size();
 		startCmdWnd(m_iWndTitleMenu);
 		return 1;
@@ -1090,6 +1095,8 @@ public unsafe int getFrameTMS(){
 				checkCursorKeyR(millisec);
 			else
 				checkCursorKeyM(millisec);
+			if (iF > 0)
+				callNextFrame(iF);
 		}
 		if (m_bRepaint != 0)
 			prePaint();
@@ -1118,6 +1125,8 @@ public unsafe int getFrameTMS(){
 		to2D();
 		m_bCursorM = 1;
 		m_iState = 21;
+		putDT();
+		renewWndFundY();
 		renewBlockSize(0);
 		m_bRenewPutArea = 1;
 		m_bRepaint = 1;
@@ -1147,12 +1156,29 @@ public unsafe int getFrameTMS(){
 	{
 		TUWnd.setString(m_iWndCost, 1, LongToFundString(l, 11));
 	}
+	/// <summary>
+	/// Selects in m_iWndFormDia the setting that platform m_iIdx has in dia slot m_iDiaPos (call it
+	/// after startCmd, which selects the first entry).
+	/// </summary>
 	public void setWndFormDia()
 	{
-		throw new NotImplementedException();
+		int c = Form.m_DD[m_iIdx * Sub.getDiaCount() + m_iDiaPos] & 0x1f;
+		if (TUWnd2.isCmd(m_iWndFormDia) != 0)
+			TUWnd.swapTextColor(m_iWndFormDia, TUWnd2.m_ia2Pos[m_iWndFormDia]);
+		TUWnd2.m_ia2Pos[m_iWndFormDia] = (c > 7) ? 0 : c;
+		if (TUWnd2.isCmd(m_iWndFormDia) != 0)
+			TUWnd.swapTextColor(m_iWndFormDia, TUWnd2.m_ia2Pos[m_iWndFormDia]);
 	}
+	/// <summary>
+	/// Selects in m_iWndBunkiDia the branch that point m_iIdx takes in dia slot m_iDiaPos.
+	/// </summary>
 	public void setWndBunkiDia()
 	{
-		throw new NotImplementedException();
+		int c = Bunki.m_sbaDia[m_iIdx * Sub.getDiaCount() + m_iDiaPos] & 1;
+		if (TUWnd2.isCmd(m_iWndBunkiDia) != 0)
+			TUWnd.swapTextColor(m_iWndBunkiDia, TUWnd2.m_ia2Pos[m_iWndBunkiDia]);
+		TUWnd2.m_ia2Pos[m_iWndBunkiDia] = c;
+		if (TUWnd2.isCmd(m_iWndBunkiDia) != 0)
+			TUWnd.swapTextColor(m_iWndBunkiDia, c);
 	}
 }

@@ -1403,6 +1403,16 @@ internal partial class MainCanvas
 			{
 				this.putCursorM(this.g_g);
 			}
+			TUWnd2.put(this.m_iWndDate);
+			TUWnd2.put(this.m_iWndTime);
+			if ((this.m_sba[4] & 3) != 0)
+			{
+				TUWnd2.put(this.m_iWndFund);
+			}
+			if (this.m_iMsgWait > 0)
+			{
+				TUWnd2.put(this.m_iWndMsg);
+			}
 		}
 		for (int i = 0; i < this.m_vWnd.m_ia.Length; i++)
 		{
@@ -1477,25 +1487,66 @@ internal partial class MainCanvas
 	{
 		throw new NotImplementedException();
 	}
+	/// <summary>
+	/// Advances the game by cnt counts (60 a second) unless time is stopped (m_sba[2]): the trains
+	/// in steps that end at their events, then the travelers, cars and the clock; each new hour the
+	/// city develops; the screen is drawn anew.
+	/// </summary>
 	public void nextFrame(int cnt, int f)
 	{
-		throw new NotImplementedException();
+		if (this.m_sba[2] != 0)
+		{
+			return;
+		}
+		this.m_bNextFrame = 1;
+		this.m_bRepaint = 1;
+		while (cnt > 0)
+		{
+			int n = this.advanceTrain_nextCount(cnt);
+			cnt -= n;
+			Traveler.advance(n);
+			Car.advance(n);
+			int h = this.m_iBeforeHour;
+			this.putDT();
+			if (h != this.m_iBeforeHour)
+			{
+				this.develop();
+				this.renewDestination(0);
+			}
+		}
+		this.m_bNextFrame = 0;
 	}
+	/// <summary>
+	/// Stops or restarts time (m_sba[2]).
+	/// </summary>
 	public void changeStop()
 	{
-		throw new NotImplementedException();
+		this.m_sba[2] = (sbyte)(this.m_sba[2] ^ 1);
+		this.m_bRepaint = 1;
 	}
 	public void upSpeed()
 	{
-		throw new NotImplementedException();
+		if (this.m_sba[3] < this.getMaxSpeed())
+		{
+			this.m_sba[3]++;
+		}
+		this.m_bRepaint = 1;
 	}
 	public void downSpeed()
 	{
-		throw new NotImplementedException();
+		if (this.m_sba[3] > 1)
+		{
+			this.m_sba[3]--;
+		}
+		this.m_bRepaint = 1;
 	}
+	/// <summary>
+	/// The time a train's dia record keeps: counts since midnight (60 a second, as Sub.getDiaIndex
+	/// reads m_la[0]).
+	/// </summary>
 	public int getDiaRecordTime()
 	{
-		throw new NotImplementedException();
+		return (int)(this.m_la[0] % 5184000L);
 	}
 	public long putStatus()
 	{

@@ -3,7 +3,8 @@
 
 // 列車の種類の表。exe の横の res/trainspec.tsv から読む
 // 1行1種類, タブ区切り: 名前, 価格(1両), 色(0xRRGGBB), 最高速度(km/h), 加速度, 減速度, 1両の長さ, 定員(1両)
-// 加速度・減速度は Train.m_SP の単位で1カウントあたり。'#' で始まる行と空行は読まない
+// 加速度・減速度は Train.m_SP の単位 [um/カウント] で1カウントあたり（60 カウントで1秒。1km/h/s は約 77）。
+// '#' で始まる行と空行は読まない
 class TrainSpec : JObject
 {
 	public static TrainSpec[] s_o = null;
@@ -27,16 +28,20 @@ class TrainSpec : JObject
 		return s_o[typ].m_price;
 	}
 
-	// 種類 typ を色 c で塗ったテクスチャを作る
+	// 種類 typ を色 c で塗ったテクスチャを作る（res/train.bmp の大きさで一色。絵は無い）
 	public static TUTexture getTexture(int typ, int c)
 	{
-		throw new System.NotImplementedException();
+		TUTexture t = new TUTexture("resource:///train.bmp");
+		for (int i = 0; i < t.m_ia.Length; i++)
+			t.m_ia[i] = (int)(0xff000000 | (uint)c);
+		return t;
 	}
 
-	// 種類 typ の3Dモデルにテクスチャを付ける
+	// 種類 typ の車両をこれから描くテクスチャとして tex を GL に結び付ける。b 1 なら光源計算をする（法線のある描き方）
 	public static void setTexture(int typ, TUTexture tex, byte b)
 	{
-		throw new System.NotImplementedException();
+		tex.bind();
+		TUOGL.setLighting(b);
 	}
 
 	// 表を読む

@@ -1,14 +1,14 @@
 
 //──────────────────────────────────────
 
-// 車両1両ごとのレール上の位置。配列は1両につき前後2個ずつ（m_gym だけ1個）
+// 車両1両ごとのレール上の位置。配列は1両につき前後2個ずつ（m_gym だけ1個）。[tsi*2] が前、[tsi*2+1] が後ろの台車
 class Train_rs : JObject
 {
 	public static short[] m_ac = null;		// [tsi*2] 前の車両, [tsi*2+1] 次の車両。-1 はなし
-	public static int[] m_ari = null;		// [tsi*2] 前後の台車がいるレール（下位14ビットがレール番号）
-	public static int[] m_arp = null;		// [tsi*2] レール上の位置
-	public static short[] m_gym = null;
-	public static int[] m_az = null;		// [tsi*2] 前後の台車の座標
+	public static int[] m_ari = null;		// [tsi*2] 前後の台車がいるレール（進む向き。Rail.MASK が番号, Rail.DIR が向き）。未配置は -1
+	public static int[] m_arp = null;		// [tsi*2] レール上の位置（向きの始点から [cm]）
+	public static short[] m_gym = null;		// 買った年月 @see MainCanvas.getYM。負なら空き
+	public static int[] m_az = null;		// [tsi*2] 前後の台車の座標（線路単位 1m）
 	public static int[] m_ay = null;
 	public static int[] m_ax = null;
 
@@ -36,9 +36,13 @@ class Train_rs : JObject
 			JSystem.arraycopy(m_ay, 0, nay, 0, j * 2);
 			JSystem.arraycopy(m_ax, 0, nax, 0, j * 2);
 		}
-		// つながりは「なし」で始める
-		for (int k = j * 2; k < n * 2; k++)
-			nac[k] = -1;
+		// つながりは「なし」、空き（m_gym が負）で始める
+		for (int k = j; k < n; k++)
+		{
+			nac[k * 2] = -1;
+			nac[k * 2 + 1] = -1;
+			ngym[k] = -1;
+		}
 		m_ac = nac;
 		m_ari = nari;
 		m_arp = narp;
