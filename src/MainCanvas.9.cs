@@ -1114,14 +1114,11 @@ public unsafe int getFrameTMS(){
 		return getNextWait() / 3;
 	}
 	/// <summary>
-	/// The generated map becomes the running game, seen in the 2D view from its middle.
+	/// The generated map becomes the running game, seen in the 2D view around the cursor that
+	/// createMapMain put at the town centre.
 	/// </summary>
 	public void startGame()
 	{
-		m_swa[4] = (short)(m_swa[0] / 2);
-		m_swa[5] = (short)(m_swa[1] / 2);
-		m_sdwa[13] = m_swa[4] * m_swa[6];
-		m_sdwa[14] = m_swa[5] * m_swa[6];
 		to2D();
 		m_bCursorM = 1;
 		m_iState = 21;

@@ -139,7 +139,7 @@ internal class Map : JObject
 		return z0 * (1f - fy) + z1 * fy;
 	}
 
-	// 周りの8つの角のうち一番高いもの (地図の外の角は見ない)
+	// 上下左右の4つの角のうち一番高いもの (地図の外の角は見ない)
 	public static int getNeighborHigh(int y, int x)
 	{
 		int h = int.MinValue;
@@ -147,7 +147,7 @@ internal class Map : JObject
 		{
 			for (int dx = -1; dx <= 1; dx++)
 			{
-				if (dy == 0 && dx == 0)
+				if (dy == dx || dy == -dx)
 					continue;
 				if (isSYX(y + dy, x + dx) == 0)
 					continue;

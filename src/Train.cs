@@ -966,7 +966,7 @@ class Train : JObject
 	}
 
 	// 線路の上の点 (ry, rx) から向き (vy, vx) へ置く（最後の車両の後ろの台車がその点）。置けなければ未配置のまま。
-	// 先頭がホームの上なら停車から、でなければすぐ発車する。ダイヤの記録は試運転から
+	// 置くとすぐ発車する（先頭のいるホームでは止まらない）。ダイヤの記録は試運転から
 	public static void setRail(int ti, int ry, int rx, int vy, int vx)
 	{
 		setNonPlacement(ti);
@@ -1004,10 +1004,10 @@ class Train : JObject
 		m_DiaIdx[ti] = 0;
 		m_aDiaAr[ti * m_diamax] = -1;
 		renewHeisoku(ti);
-		if (FoBuild.searchIndex_rail(Train_rs.m_ari[obj[ti].m_rs * 2]) >= 0)
-			arrive(ti);
-		else
-			depart(ti);
+		int f = FoBuild.searchIndex_rail(Train_rs.m_ari[obj[ti].m_rs * 2]);
+		if (f >= 0)
+			m_NF[ti] = FoBuild.m_fo[f];
+		depart(ti);
 	}
 
 	public static int size()

@@ -161,4 +161,34 @@ public class MapTests
         Block.restore();
         Assert.Equal(-1, Block.m_swaDO[3]);
     }
+
+    [Fact]
+    public void Screen_and_map_coordinates_round_trip_with_rows_growing_upward()
+    {
+        MainCanvas mc = small();
+        mc.renewBlockSize(0);
+        mc.m_sdwa[15] = 1234;
+        mc.m_sdwa[16] = 987;
+        for (int m = 0; m < 24; m++)
+        {
+            Assert.Equal(m, mc.getMYfromSY(mc.getSYfromMY(m)));
+            Assert.Equal(m, mc.getMYfromPY(mc.getPYfromMY(m)));
+            Assert.Equal(m, mc.getMXfromSX(mc.getSXfromMX(m)));
+        }
+        Assert.True(mc.getPYfromMY(5) < mc.getPYfromMY(4));
+        Assert.Equal(mc.getHeight() / 2, mc.getSYfromRY(1234));
+    }
+
+    [Fact]
+    public void Different_seeds_make_different_maps()
+    {
+        MainCanvas mc = small();
+        mc.setMapSize(256, 256);
+        mc.RND_type = 1;
+        mc.createMap(Sub.m_iBY, Sub.m_iBX);
+        sbyte[] a = (sbyte[])Map.m_aTyp.Clone();
+        mc.RND_type = 2;
+        mc.createMap(Sub.m_iBY, Sub.m_iBX);
+        Assert.NotEqual(a, Map.m_aTyp);
+    }
 }
