@@ -1046,6 +1046,10 @@ public unsafe int getFrameTMS(){
 		TUWnd.setString(m_iWndFund, 0, "資金");
 		TUWnd.setString(m_iWndFund, 2, "資本比率");
 		putBalanceName();
+		m_iWndCoordinateR = TUWnd2.add(0, 0, 0, 0, -1);
+		m_iWndCoordinateH = TUWnd2.add(0, 0, 0, 0, -1);
+		m_iWndAssets = createTableWnd(new string[] { "資産", "資金", "今期収益", "今期費用", "今期利益", "資本比率" });
+		m_iWndAccount = createTableWnd(new string[] { "運行費", "維持・償却・利息", "車両", "駅", "土地", "線路" });
 		m_iWndCost = TUWnd2.add(0, 0, 0, 0, 0xffffff);
 		TUWnd.setString(m_iWndCost, 0, "費用");
 		for (int i = 0; i < 12; i++) {
@@ -1112,6 +1116,20 @@ public unsafe int getFrameTMS(){
 		m_bMouseMove = 0;
 		m_bWM_TIMER = 0;
 		return getNextWait() / 3;
+	}
+	/// <summary>
+	/// A window of labels, each with its value beside it (texts 2i and 2i+1), in the middle.
+	/// </summary>
+	public int createTableWnd(string[] sa)
+	{
+		int w = TUWnd2.add(getHeight() / 4, getWidth() / 4, 0, 0, 0xffffff);
+		for (int i = 0; i < sa.Length; i++) {
+			TUWnd.setString(w, i * 2, sa[i]);
+			TUWnd.getText(w, i * 2).m_iRow = i;
+			TUWnd.getText(w, i * 2 + 1).m_iRow = i;
+			TUWnd.getText(w, i * 2 + 1).m_iCol = 18;
+		}
+		return w;
 	}
 	/// <summary>
 	/// The generated map becomes the running game, seen in the 2D view around the cursor that

@@ -1413,6 +1413,10 @@ internal partial class MainCanvas
 			{
 				TUWnd2.put(this.m_iWndMsg);
 			}
+			if (this.m_bCStatus != 0)
+			{
+				TUWnd2.put(this.m_bAccount != 0 ? this.m_iWndAccount : this.m_iWndAssets);
+			}
 		}
 		for (int i = 0; i < this.m_vWnd.m_ia.Length; i++)
 		{
@@ -1483,9 +1487,21 @@ internal partial class MainCanvas
 	{
 		return mx * this.m_swa[6];
 	}
+	/// <summary>
+	/// Puts the rail cursor's position "(x,y)" in fine units and its height at the coordinate place.
+	/// </summary>
 	public void putCoordinateR()
 	{
-		throw new NotImplementedException();
+		string s = "(" + this.m_sdwa[14] + "," + this.m_sdwa[13] + ")";
+		TUWnd.m_iaX[this.m_iWndCoordinateR] = this.getWidth() - this.getFontSize() * s.Length / 2;
+		TUWnd.m_iaY[this.m_iWndCoordinateR] = this.getCoordinateY();
+		TUWnd.setString(this.m_iWndCoordinateR, 0, s);
+		TUWnd2.put(this.m_iWndCoordinateR);
+		s = "高さ" + this.m_sdwa[12];
+		TUWnd.m_iaX[this.m_iWndCoordinateH] = this.getWidth() - this.getFontSize() * (s.Length + 2) / 2;
+		TUWnd.m_iaY[this.m_iWndCoordinateH] = this.getCoordinateY() - this.getFontSize();
+		TUWnd.setString(this.m_iWndCoordinateH, 0, s);
+		TUWnd2.put(this.m_iWndCoordinateH);
 	}
 	/// <summary>
 	/// Advances the game by cnt counts (60 a second) unless time is stopped (m_sba[2]): the trains
@@ -1548,13 +1564,34 @@ internal partial class MainCanvas
 	{
 		return (int)(this.m_la[0] % 5184000L);
 	}
+	/// <summary>
+	/// The business year's status: assets, fund, the year's income, expense and result, and the
+	/// capital state. Returns the result (income less expense).
+	/// </summary>
 	public long putStatus()
 	{
-		throw new NotImplementedException();
+		long r = (long)this.m_sdwa[5] - this.m_sdwa[11];
+		this.m_iCapitalState = this.getCapitalState();
+		TUWnd.setString(this.m_iWndAssets, 1, this.LongToFundString(this.getAssets(), 13));
+		TUWnd.setString(this.m_iWndAssets, 3, this.LongToFundString(this.m_la[1], 13));
+		TUWnd.setString(this.m_iWndAssets, 5, this.LongToFundString(this.m_sdwa[5], 13));
+		TUWnd.setString(this.m_iWndAssets, 7, this.LongToFundString(this.m_sdwa[11], 13));
+		TUWnd.setString(this.m_iWndAssets, 9, this.LongToFundString(r, 13));
+		TUWnd.setString(this.m_iWndAssets, 11, this.IntToString(this.getEquityRatio(), 12, " ") + "%");
+		return r;
 	}
+	/// <summary>
+	/// The business year's account: running costs, upkeep, depreciation and interest (m_la[12]),
+	/// land and track bought, and the assets by kind.
+	/// </summary>
 	public void putAccount()
 	{
-		throw new NotImplementedException();
+		TUWnd.setString(this.m_iWndAccount, 1, this.LongToFundString(this.m_la[2], 13));
+		TUWnd.setString(this.m_iWndAccount, 3, this.LongToFundString(this.m_la[12], 13));
+		TUWnd.setString(this.m_iWndAccount, 5, this.LongToFundString(this.m_la[4], 13));
+		TUWnd.setString(this.m_iWndAccount, 7, this.LongToFundString(this.m_la[6], 13));
+		TUWnd.setString(this.m_iWndAccount, 9, this.LongToFundString(this.m_la[8], 13));
+		TUWnd.setString(this.m_iWndAccount, 11, this.LongToFundString(this.m_la[10], 13));
 	}
 }
 #pragma warning restore 109

@@ -1,0 +1,65 @@
+using Xunit;
+
+public class LoopTests
+{
+    const long DAY = 60L * 60 * 60 * 24;
+
+    static MainCanvas game()
+    {
+        Game.start();
+        MainCanvas mc = MainCanvas.s_o;
+        mc.startScenario(0);
+        for (int i = 0; i < 5 && mc.m_iState != 21; i++)
+            Game.tick();
+        return mc;
+    }
+
+    [Fact]
+    public void The_clock_runs_F1_stops_and_restarts_it_and_F3_F2_change_the_speed()
+    {
+        MainCanvas mc = game();
+        long t = mc.m_la[0];
+        Game.tick();
+        Game.tick();
+        Assert.True(mc.m_la[0] > t);
+        Game.key(11);
+        t = mc.m_la[0];
+        Game.tick();
+        Assert.Equal(t, mc.m_la[0]);
+        Game.key(11);
+        Game.tick();
+        Assert.True(mc.m_la[0] > t);
+        int s = mc.m_sba[3];
+        Game.key(13);
+        Assert.Equal(s + 1, mc.m_sba[3]);
+        Game.key(12);
+        Game.key(12);
+        Assert.Equal(s - 1, mc.m_sba[3]);
+    }
+
+    [Fact]
+    public void Day_and_month_closes_book_upkeep_and_interest_and_the_year_closes_after_March()
+    {
+        MainCanvas mc = game();
+        mc.m_la[0] = DAY * 30;              // 31 January
+        mc.putDT();
+        mc.setFund(-50000);
+        mc.m_sdwa[0] = 700;
+        mc.m_la[0] = DAY * 31;              // 1 February: the day and the month close
+        Assert.Equal(0, mc.putDT());
+        Assert.Equal(700, mc.m_sdwa[3]);
+        Assert.Equal(-50000 - 500, mc.m_la[1]);
+        Assert.Equal("前日利益           ", TUWnd.getText(mc.m_iWndFund, 4).m_s);
+        Assert.Equal("   -50,500", TUWnd.getText(mc.m_iWndFund, 1).m_s.Substring(1));
+        mc.m_la[0] = DAY * 89;              // 31 March, then 1 April: the business year closes
+        mc.putDT();
+        mc.setFund(0);
+        mc.m_sdwa[2] = 9000;
+        mc.m_sdwa[8] = 1000;
+        mc.m_la[0] = DAY * 90;
+        Assert.Equal(1, mc.putDT());
+        Assert.Equal(1, mc.m_bCStatus);
+        Assert.Equal("8,000", TUWnd.getText(mc.m_iWndAssets, 9).m_s.Trim());
+        Assert.Equal(0, mc.m_sdwa[2]);
+    }
+}
