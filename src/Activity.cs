@@ -199,8 +199,9 @@ internal class Activity : System.Windows.Forms.Form
             case Keys.Right: return 3;
             case Keys.Enter: case Keys.Space: return 4;
             case Keys.Escape: case Keys.Back: return 5;
-            case Keys.OemMinus: case Keys.Subtract: return 6;
-            case Keys.Oemplus: case Keys.Add: return 7;
+            // F10 高空 / F11 低空: 目の高さ m_iVA を上げ下げするキー
+            case Keys.OemMinus: case Keys.Subtract: case Keys.F10: return 6;
+            case Keys.Oemplus: case Keys.Add: case Keys.F11: return 7;
             case Keys.PageUp: return 14;
             case Keys.PageDown: return 15;
         }

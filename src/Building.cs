@@ -277,4 +277,33 @@ internal class Building : BaseBuild
 		for (int i = 0; i < src.Length; i++)
 			obj[i].m_an3 = src[i];
 	}
+	// 書き出し
+	public static sbyte[] getAry_type()
+	{
+		sbyte[] r = new sbyte[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = obj[i].m_type;
+		return r;
+	}
+	public static short[] getAry_my()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = obj[i].m_my;
+		return r;
+	}
+	public static short[] getAry_mx()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = obj[i].m_mx;
+		return r;
+	}
+	public static sbyte[] getAry_an3()
+	{
+		sbyte[] r = new sbyte[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = obj[i].m_an3;
+		return r;
+	}
 }

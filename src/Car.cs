@@ -107,9 +107,8 @@ class Car : JObject
 				// 目的地リミット
 				int my = obj_i.getMY();
 				int mx = obj_i.getMX();
-				// Stops the vehicle once its cell leaves the map; the x bound is tested against
-				// Map.m_my as well, so both axes are limited by the same value.
-				if (my < 0 || my >= Map.m_my || mx < 0 || mx >= Map.m_my)
+				// Stops the vehicle once its cell leaves the map (y below Map.m_my, x below Map.m_mx).
+				if (my < 0 || my >= Map.m_my || mx < 0 || mx >= Map.m_mx)
 				{
 					obj_i.delDestination();
 					break;

@@ -120,26 +120,48 @@ class Destination : JObject
 		return (ri < 0) ? -1 : ri * 5 + 2;
 	}
 
-	// 経路 tri を通るのにかかる時間
+	// 経路 tri を通るのにかかる時間 [カウント]。人は車 (Car.advance) と同じく1カウントに m_timesc*40 um 進む。
+	// 経路 (Route) でなければ 0
 	public static int getScheduledSpeedRoute(int di, int dti, int tri)
 	{
-		throw new System.NotImplementedException();
+		int ri = getRouteIndex(di, dti, tri);
+		if (ri < 0)
+			return 0;
+		long l = Sub.getLength_um(Route.m_sw[ri * 5], Route.m_sw[ri * 5 + 1], Route.m_sw[ri * 5 + 2], Route.m_sw[ri * 5 + 3]) * Map.m_ms;
+		return (int)(l / (Traveler.m_timesc * 40L));
 	}
 
-	// 経路 tri 上で c だけ進んだ位置
-	public static int[] getRYX(int di, int dti, int tri, int c)
-	{
-		throw new System.NotImplementedException();
-	}
-
-	public static long getRYXq(int di, int dti, int tri, int c)
-	{
-		throw new System.NotImplementedException();
-	}
-
+	// [線路単位] 経路 tri を c カウント歩いた位置 (y, x)。経路のセルの角を結ぶ (駅の位置 Station.getRYX と同じ点)。
+	// c は 0 から経路の時間までに収める。経路でなければ null
 	public static float[] getRYXf(int di, int dti, int tri, int c)
 	{
-		throw new System.NotImplementedException();
+		int ri = getRouteIndex(di, dti, tri);
+		if (ri < 0)
+			return null;
+		int sc = getScheduledSpeedRoute(di, dti, tri);
+		float f = (c <= 0 || sc == 0) ? 0f : (c >= sc) ? 1f : (float)c / sc;
+		float[] r = new float[2];
+		r[0] = (Route.m_sw[ri * 5] + (Route.m_sw[ri * 5 + 2] - Route.m_sw[ri * 5]) * f) * Map.m_ms;
+		r[1] = (Route.m_sw[ri * 5 + 1] + (Route.m_sw[ri * 5 + 3] - Route.m_sw[ri * 5 + 1]) * f) * Map.m_ms;
+		return r;
+	}
+
+	public static int[] getRYX(int di, int dti, int tri, int c)
+	{
+		float[] f = getRYXf(di, dti, tri, c);
+		if (f == null)
+			return null;
+		int[] r = new int[2];
+		r[0] = (int)f[0];
+		r[1] = (int)f[1];
+		return r;
+	}
+
+	// getRYX を TUJLib.toLong にしたもの。経路でなければ -1
+	public static long getRYXq(int di, int dti, int tri, int c)
+	{
+		int[] r = getRYX(di, dti, tri, c);
+		return (r == null) ? -1L : TUJLib.toLong(r[0], r[1]);
 	}
 
 	// 経路欄の駅。駅でなければ -1
@@ -221,10 +243,25 @@ class Destination : JObject
 		return (di >= 0 && di < size() && m_swaP[di * 4] >= 0) ? (byte)1 : (byte)0;
 	}
 
-	// 読み込み後, ブロックの行き先一覧を作り直す
+	// 読み込み後, ブロックの行き先の枠を作り直す (枠は保存しない)。行き先は出発地のブロックの,
+	// 出発地が家なら Block.m_swaDH, でなければ m_swaDO の空いた最初の枠へ。空きがなければ入れない
 	public static void renewBlockDestiantion()
 	{
-		throw new System.NotImplementedException();
+		for (int i = 0; i < size(); i++)
+		{
+			if (isValid(i) == 0)
+				continue;
+			short[] a = (Map.isHouse(getTypeStart(i)) != 0) ? Block.m_swaDH : Block.m_swaDO;
+			int b = getBI(i, 0) * 8;
+			for (int k = b; k < b + 8; k++)
+			{
+				if (a[k] == -1)
+				{
+					a[k] = (short)i;
+					break;
+				}
+			}
+		}
 	}
 
 	// まだ行き先に入っていない乗り継ぎを削除する

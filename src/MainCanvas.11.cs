@@ -145,7 +145,9 @@ partial class MainCanvas:CanvasEx
 			Train.obj[iNoD].m_rs=(short)(rs[i]+Train_rs.size());
 			Train.m_n[iNoD]=(short)(n[i]+iTrainNo);
 			Train.m_re[iNoD]=(short)(re[i]+Train_rs.size());
-			Train.m_NF[iNoD]=nf[i];
+			// The platform it stands at is rebased with Form.size() (before the Form block grows);
+			// -1 and -2 (not yet stopped, not placed) stay.
+			Train.m_NF[iNoD]=(short)(nf[i]<0?nf[i]:nf[i]+Form.size());
 			Train.m_NP[iNoD]=np[i];
 			Train.m_di[iNoD]=di2[i];
 			Train.m_SP[iNoD]=sp[i];
@@ -226,11 +228,12 @@ partial class MainCanvas:CanvasEx
 			Rail.m_iTY[iNoD]=(int)(iTY[i]+iOffsetPX);
 			Rail.m_iTX[iNoD]=(int)(iTX[i]+iOffsetPZ);
 			// Heisoku.size() is read before that block is appended, so it equals iHeisokuSt. The
-			// same holds for Destination.size() below for Traveler, and for Transfer.size() and
-			// Route.size() used ahead of their own blocks.
+			// same holds for Signal.size() for the signals at both ends (-1, none, stays), for
+			// Destination.size() below for Traveler, and for Transfer.size() and Route.size() used
+			// ahead of their own blocks.
 			Rail.m_iHS[iNoD]=(short)(iHS[i]+Heisoku.size());
-			Rail.m_iSS[iNoD]=iSS[i];
-			Rail.m_iSE[iNoD]=iSE[i];
+			Rail.m_iSS[iNoD]=(short)(iSS[i]<0?iSS[i]:iSS[i]+Signal.size());
+			Rail.m_iSE[iNoD]=(short)(iSE[i]<0?iSE[i]:iSE[i]+Signal.size());
 			Rail.m_iRL[iNoD]=iRL[i];
 		}
 		short[]	st=TUJLib.TUFile_readSWORD(di,"Form-m_st.bin");
@@ -241,7 +244,8 @@ partial class MainCanvas:CanvasEx
 		Form.resize(iFormSt+iFormLe);
 		for(i=0;i<iFormLe;i++){
 			int	iNoD=iFormSt+i;
-			Form.m_st[iNoD]=st[i];
+			// A platform belongs to its merged station; a free slot (negative) stays free.
+			Form.m_st[iNoD]=(short)(st[i]<0?st[i]:st[i]+iStationSt);
 			Form.m_no[iNoD]=no[i];
 			for(x=0;x<Sub.getDiaCount();x++){
 				Form.m_DD[iNoD*Sub.getDiaCount()+x]=m_DD[i*Sub.getDiaCount()+x];
@@ -284,9 +288,8 @@ partial class MainCanvas:CanvasEx
 		for(i=0;i<iStBuildLe;i++){
 			int	iNoD=iStBuildSt+i;
 			// StBuild is built from cell coordinates, so it uses the cell offset rather than the
-			// position offset. The station index st is not rebased, unlike the other
-			// cross-references.
-			StBuild.obj[iNoD]=new StBuild((int)(my[i]+iOffsetX),(int)(mx2[i]+iOffsetZ),(int)st2[i],(int)gym2[i]);
+			// position offset. Its station is rebased like the platforms'; a free slot stays free.
+			StBuild.obj[iNoD]=new StBuild((int)(my[i]+iOffsetX),(int)(mx2[i]+iOffsetZ),st2[i]<0?st2[i]:st2[i]+iStationSt,(int)gym2[i]);
 		}
 		short[]	bi=TUJLib.TUFile_readSWORD(di,"Property-m_bi.bin");
 		int	iPropertySt=Property.size();
@@ -401,9 +404,9 @@ partial class MainCanvas:CanvasEx
 			Destination.m_swaP[iNoD*4+2]=(short)(p[i*4+2]+iOffsetX);
 			Destination.m_swaP[iNoD*4+3]=(short)(p[i*4+3]+iOffsetZ);
 			for(x=0;x<8;x++){
-				// All eight transfer slots are rebased without a sign check. This differs from the
-				// other links in this method, which skip negative values.
-				Destination.m_swaT[iNoD*8+x]=(short)(C[i*8+x]+Transfer.size());
+				// The eight transfer slots are rebased onto the appended transfers; a negative one
+				// (the end of the list) stays, as the other links in this method.
+				Destination.m_swaT[iNoD*8+x]=(short)(C[i*8+x]<0?C[i*8+x]:C[i*8+x]+Transfer.size());
 			}
 		}
 		sbyte[]	typ4=TUJLib.TUFile_readSBYTE(di,"Transfer-m_typ.bin");
@@ -461,9 +464,9 @@ partial class MainCanvas:CanvasEx
 			Crossing.m_my[iNoD]=(short)(my3[i]+iOffsetX);
 			Crossing.m_mx[iNoD]=(short)(mx5[i]+iOffsetZ);
 			for(x=0;x<4;x++){
-				// All four neighbour slots are rebased onto the appended crossings, with no check
-				// for negative values.
-				Crossing.m_aNI[iNoD*4+x]=(short)(aNI[i*4+x]+iCrossingSt);
+				// The four neighbour slots are rebased onto the appended crossings; -1 (no
+				// neighbour that way) stays.
+				Crossing.m_aNI[iNoD*4+x]=(short)(aNI[i*4+x]<0?aNI[i*4+x]:aNI[i*4+x]+iCrossingSt);
 				Crossing.m_aNT[iNoD*4+x]=aNT[i*4+x];
 			}
 		}
@@ -476,7 +479,8 @@ partial class MainCanvas:CanvasEx
 		int[]	ty2=TUJLib.TUFile_readSDWORD(di,"Car-m_ty.bin");
 		int[]	tx2=TUJLib.TUFile_readSDWORD(di,"Car-m_tx.bin");
 		int[]	SP=TUJLib.TUFile_readSDWORD(di,"Car-m_SP.bin");
-		int[]	RP=TUJLib.TUFile_readSDWORD(di,"Car-m_RP.bin");
+		// m_RP is a long, saved as one
+		long[]	RP=TUJLib.TUFile_readSQWORD(di,"Car-m_RP.bin");
 		int	iCarSt=Car.size();
 		int	iCarLe=di4.Length;
 		Car.resize(iCarSt+iCarLe);

@@ -1359,16 +1359,193 @@ if( m_sba[5] > 1) return;
 			r += isRoad(my + getVY4(d4), mx + getVX4(d4));
 		return r;
 	}
+	// 線路を描く矢印の向き (m_iArrowY, m_iArrowX) を長さ 50 にしたもの (vy, vx)。drawArrow は 50 で割って半マスにする
 	public int[] getArrowVYX()
 	{
-		throw new NotImplementedException();
+		int[] r = new int[2];
+		double l = Math.Sqrt((double)m_iArrowY * m_iArrowY + (double)m_iArrowX * m_iArrowX);
+		if (l > 0)
+		{
+			r[0] = (int)Math.Round(m_iArrowY * 50 / l);
+			r[1] = (int)Math.Round(m_iArrowX * 50 / l);
+		}
+		return r;
 	}
+	// 3D の建物などを法線つき (b 1: 光を当てる) か無し (0) にする。Put3D のブロックはディスプレイリストを
+	// 消して捨て、描くときに b の描き方で作り直される（m_iPut3DCreate）
 	public void setPrimitiveBuilding(byte b)
 	{
-		throw new NotImplementedException();
+		m_bBuNorNow = b;
+		Put3D[][] oa = { Put3D.obj, Put3D.ob2, Put3D.ob4, Put3D.ob8 };
+		for (int i = 0; i < 4; i++)
+			for (int j = 0; j < oa[i].Length; j++)
+				if (oa[i][j] != null)
+					oa[i][j].m_3dg.deleteDList();
+		Put3D.clear(b);
 	}
+	/// <summary>
+	/// 3D の表示。m_sba[5] 2, 3 は方位 m_swa[3] の get3DPos の離れ、m_iVA の高さから中心 (m_la[15], m_la[16],
+	/// m_lMCZ) を見下ろす平行投影（2D と同じ1マス m_iBlockSize 画素）、4 は同じ向きの透視投影で離れは
+	/// m_swa[2] に比例。追従の表示は対象の m_iVV 上（右へ m_iVH）から、対象の向き＋m_iVR の方を水平に見る。
+	/// 地面と建物は Put3D のブロック（作れていない数を m_iPut3DCreate に）、線路・信号・列車・人・車・
+	/// カーソルはここで描き、最後に奥行きを消して、このあとの窓が上に描かれるようにする。
+	/// </summary>
 	public void putMap3D()
 	{
-		throw new NotImplementedException();
+		Graphics3D g3 = new Graphics3D();
+		// 平行投影は拡大するので、法線の長さを光の計算の前に 1 に戻す (GL_NORMALIZE)
+		Module1.glEnable(0x0BA1);
+		float x = m_la[16] / 1000f, y = m_la[15] / 1000f, z = m_lMCZ / 1000f, an = m_swa[3], el = 0, d = 16000;
+		byte follow = (byte)((m_iTrainView > 0 || m_bTravelerView != 0 || m_bCarView != 0) ? 1 : 0);
+		if (follow != 0)
+		{
+			an = m_iVR + (m_iTrainView > 0 ? TUJLib.getAngle(Train.getVY(m_iTrainIdx, 0), Train.getVX(m_iTrainIdx, 0))
+					: (m_bCarView != 0) ? Car.obj[m_iIdx].getAngle() : Traveler.obj[m_iIdx].getAngle());
+			x += m_iVH * FastMath.sin(an);
+			y -= m_iVH * FastMath.cos(an);
+			z += m_iVV;
+			// 目から中心への向きの逆が方位
+			an += 180;
+			d = 0;
+			g3.setPerspectiveView(1, 40000, getWidth(), getHeight(), 60);
+		}
+		else
+		{
+			el = (float)(Math.Atan2(m_iVA, 13856) * 180 / Math.PI);
+			if (m_sba[5] == 4)
+			{
+				d = (float)Math.Sqrt(13856.0 * 13856.0 + (double)m_iVA * m_iVA) * m_swa[2] / 64;
+				g3.setPerspectiveView(d / 50, d * 4 + 40000, getWidth(), getHeight());
+			}
+			else
+				g3.setParallelView(getWidth(), getHeight());
+		}
+		// 目を原点に、見る向きを -z に: 中心を原点へ、方位を -y へ、仰角を起こし、離れだけ奥へ
+		Module1.glTranslatef(0, 0, -d);
+		Module1.glRotatef(el - 90, 1, 0, 0);
+		if (m_sba[5] < 4)
+			Module1.glScalef((float)m_iBlockSize / m_swa[6], (float)m_iBlockSize / m_swa[6], (float)m_iBlockSize / m_swa[6]);
+		Module1.glRotatef(-90 - an, 0, 0, 1);
+		Module1.glTranslatef(-x, -y, -z);
+
+		Put3D.start(g3, m_texMain[0], null, m_bBuNorNow);
+		m_iPut3DCreate = Put3D.putAll(0);
+
+		// 線路（置こうとしている線路 m_bPutRail3D を最後に足す）: 幅 20 の帯
+		if (Rail.m_iaPutList == null)
+		{
+			setPutArea();
+			Rail.renewPutList();
+		}
+		int[] pl = Rail.m_iaPutList;
+		int n = pl.Length / 12, i;
+		if (m_bPutRail3D != 0)
+			pl = TUJLib.arrayadd(pl, new int[] { 0, 0, -1, m_iPutRailFZ, m_iPutRailFY, m_iPutRailFX, m_iPutRailTZ, m_iPutRailTY, m_iPutRailTX, 0, 0, 0 });
+		m_bPutRail3D = 0;
+		PrimitiveEx p = new PrimitiveEx(4, 2048 | (m_bBuNorNow != 0 ? 512 : 0), pl.Length / 12);
+		int[] va = p.getVertexArray();
+		for (i = 0; i < pl.Length / 12; i++)
+		{
+			int j = i * 12, c = (m_sba[14] != 0) ? getRailColor_spd(pl[j + 1]) : 0xffffff;
+			if (i == n)
+				c = m_iPutRailCol;
+			else if (m_sba[12] != 0 && pl[j + 2] >= 0 && Heisoku.m_ti[pl[j + 2]] >= 0)
+				c = Train.m_Clr[Heisoku.m_ti[pl[j + 2]]];
+			p.getColorArray()[i] = c;
+			double l = Math.Sqrt((double)(pl[j + 7] - pl[j + 4]) * (pl[j + 7] - pl[j + 4]) + (double)(pl[j + 8] - pl[j + 5]) * (pl[j + 8] - pl[j + 5]));
+			if (l == 0)
+				continue;
+			// 左へ半幅 (py, px)。右の始点、右の終点、左の終点、左の始点の順（上から見て反時計回り）
+			int py = (int)((pl[j + 8] - pl[j + 5]) * 10 / l), px = (int)(-(pl[j + 7] - pl[j + 4]) * 10 / l);
+			int[] q = { pl[j + 5] - px, pl[j + 4] - py, pl[j + 3] + 2, pl[j + 8] - px, pl[j + 7] - py, pl[j + 6] + 2,
+					pl[j + 8] + px, pl[j + 7] + py, pl[j + 6] + 2, pl[j + 5] + px, pl[j + 4] + py, pl[j + 3] + 2 };
+			Array.Copy(q, 0, va, j, 12);
+		}
+		if (m_bBuNorNow != 0)
+			TU3D.createNormalArrayFace(p);
+		if (pl.Length > 0)
+			g3.renderObject3D(p, null);
+
+		// 信号（線路の始点から 1/8 マス先の左 1/5 マス）、列車、人、車
+		for (i = 0; i < Rail.size(); i++)
+		{
+			for (int r = i; Rail.isValid(i) != 0 && r <= (i | Rail.DIR); r += Rail.DIR)
+			{
+				int sg = Rail.getSignal(r);
+				if (sg < 0)
+					continue;
+				long q = Rail.getStartRYXq(r);
+				float a = Rail.getAngle(r);
+				float sx = TUJLib.toInt(q, 1) + FastMath.cos(a) * Map.m_ms / 8 + FastMath.cos(a + 90) * Map.m_ms / 5;
+				float sy = TUJLib.toInt(q, 0) + FastMath.sin(a) * Map.m_ms / 8 + FastMath.sin(a + 90) * Map.m_ms / 5;
+				int sz = (r == i) ? Rail.m_iFZ[i] : Rail.m_iTZ[i];
+				putBox3D(g3, sx, sy, sz, a, 4, 4, 24, 0x666666);
+				putBox3D(g3, sx, sy, sz + 24, a, 8, 8, 8, (Signal.m_st[sg] == 0) ? 0xff0000 : (Signal.m_st[sg] == 1) ? 0xffff00 : 0x00ff00);
+			}
+		}
+		for (i = 0; i < Train.size(); i++)
+		{
+			for (int a = 0; Train.isArrange(i) != 0 && Train.getRSIndex(i, a) >= 0; a++)
+			{
+				int vy = Train.getVY(i, a), vx = Train.getVX(i, a);
+				putBox3D(g3, Train.getRCX(i, a), Train.getRCY(i, a), Train.getRZ(i, a) + 2, TUJLib.getAngle(vy, vx),
+						(float)Math.Sqrt((double)vy * vy + (double)vx * vx), 30, 30, Train.m_Clr[i]);
+			}
+		}
+		for (i = 0; i < Traveler.size(); i++)
+		{
+			if (Traveler.obj[i].isStart() == 0 || Traveler.obj[i].getRYXq() < 0)
+				continue;
+			long q = Traveler.obj[i].getRYXq();
+			putBox3D(g3, TUJLib.toInt(q, 1), TUJLib.toInt(q, 0), Map.getZ_RYX(TUJLib.toInt(q, 0), TUJLib.toInt(q, 1)), 0, 6, 6, 16, 0xffff66);
+		}
+		for (i = 0; i < Car.size(); i++)
+		{
+			if (Car.obj[i].isValid() == 0 || Car.obj[i].m_SP < 0)
+				continue;
+			long q = Car.obj[i].getRYXq();
+			putBox3D(g3, TUJLib.toInt(q, 1), TUJLib.toInt(q, 0), Map.getZ_RYX(TUJLib.toInt(q, 0), TUJLib.toInt(q, 1)), Car.obj[i].getAngle(), 24, 12, 12, 0xff0000);
+		}
+
+		// カーソル（半透明なので最後に）。追従の表示では対象がカーソルの位置
+		if (follow == 0)
+		{
+			Transform t = new Transform();
+			t.m_fTranslateX = (m_bCursorR != 0) ? m_sdwa[14] : m_swa[5] * m_swa[6] + m_swa[6] / 2;
+			t.m_fTranslateY = (m_bCursorR != 0) ? m_sdwa[13] : m_swa[4] * m_swa[6] + m_swa[6] / 2;
+			t.m_fTranslateZ = (m_bCursorR != 0) ? m_sdwa[12] : Map.getZ_RYX((int)t.m_fTranslateY, (int)t.m_fTranslateX);
+			g3.renderObject3D((m_bCursorR != 0) ? m_grCursorR : m_grCursorM, t);
+		}
+		Module1.glClear(0x0100);	// GL_DEPTH_BUFFER_BIT
+	}
+	/// <summary>
+	/// 底の中心 (rx, ry, z) に、an 度の向きに長さ l、幅 w、高さ hi の箱を色 c で描く。
+	/// 描く範囲 Map.m_rfy..m_rty, m_rfx..m_rtx の外なら描かない。
+	/// </summary>
+	void putBox3D(Graphics3D g3, float rx, float ry, float z, float an, float l, float w, float hi, int c)
+	{
+		if (ry < Map.m_rfy || ry > Map.m_rty || rx < Map.m_rfx || rx > Map.m_rtx)
+			return;
+		PrimitiveEx p = new PrimitiveEx(4, 1024 | (m_bBuNorNow != 0 ? 512 : 0), 5);
+		int[] v = p.getVertexArray();
+		// 底の角 0..3 は上から見て反時計回り。側面 k は角 k, k+1 の下から上へ、最後が上面
+		int[] cx = { -1, 1, 1, -1 }, cy = { -1, -1, 1, 1 };
+		for (int k = 0; k < 4; k++)
+		{
+			int k1 = (k + 1) & 3;
+			int[] q = { (int)(cx[k] * l / 2), (int)(cy[k] * w / 2), 0, (int)(cx[k1] * l / 2), (int)(cy[k1] * w / 2), 0,
+					(int)(cx[k1] * l / 2), (int)(cy[k1] * w / 2), (int)hi, (int)(cx[k] * l / 2), (int)(cy[k] * w / 2), (int)hi };
+			Array.Copy(q, 0, v, k * 12, 12);
+			Array.Copy(q, 9, v, 48 + k * 3, 3);
+		}
+		p.getColorArray()[0] = c;
+		if (m_bBuNorNow != 0)
+			TU3D.createNormalArrayFace(p);
+		Transform t = new Transform();
+		t.m_fTranslateX = rx;
+		t.m_fTranslateY = ry;
+		t.m_fTranslateZ = z;
+		t.m_fRotate = new float[] { an, 0, 0, 1 };
+		g3.renderObject3D(p, t);
 	}
 }

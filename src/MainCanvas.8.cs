@@ -1153,4 +1153,152 @@ internal partial class MainCanvas : CanvasEx
 		}
 		return cs;
 	}
+
+	/// <summary>
+	/// セーブの一項目。a は sbyte[], short[], int[], long[] のどれか。c は MTP.m_typ
+	/// </summary>
+	static MTP toMTP(string n, int c, object a)
+	{
+		MTP m = new MTP();
+		m.m_sName = new J_String(n);
+		m.m_typ = c;
+		m.sb = a as sbyte[];
+		m.sw = a as short[];
+		m.sdw = a as int[];
+		m.sqw = a as long[];
+		return m;
+	}
+
+	/// <summary>
+	/// セーブする配列の一覧。名前と並びは setSaveAry と margeMap のもの。
+	/// 地図は m_aTyC / m_aSLC (m_aTyp / m_aSLv と同じ配列) として、名前に C の付くものは圧縮して書く。
+	/// </summary>
+	public MTP[] getSaveAry()
+	{
+		Map.m_aTyC = Map.m_aTyp;
+		Map.m_aSLC = Map.m_aSLv;
+		MTP[] a = {
+			toMTP("m_sba.bin", 0, m_sba), toMTP("m_swa.bin", 0, m_swa), toMTP("m_sdwa.bin", 0, m_sdwa), toMTP("m_la.bin", 0, m_la),
+			toMTP("Map-m_aTyC.bin", 1, Map.m_aTyC), toMTP("Map-m_aSLC.bin", 2, Map.m_aSLC),
+			toMTP("Block-m_sbC.bin", 1, Block.m_sbC), toMTP("Block-m_swC.bin", 2, Block.m_swC), toMTP("Block-m_swLVC.bin", 2, Block.m_swLVC),
+			toMTP("BuyTrainClr.bin", 0, BuyTrainClr),
+			toMTP("Bunki-m_sbaDia.bin", 0, Bunki.m_sbaDia), toMTP("Bunki-m_z.bin", 0, Bunki.m_z), toMTP("Bunki-m_y.bin", 0, Bunki.m_y),
+			toMTP("Bunki-m_x.bin", 0, Bunki.m_x), toMTP("Bunki-m_my.bin", 0, Bunki.m_my), toMTP("Bunki-m_mx.bin", 0, Bunki.m_mx),
+			toMTP("Station-m_my.bin", 0, Station.m_y), toMTP("Station-m_mx.bin", 0, Station.m_x), toMTP("Station-m_PDH.bin", 0, Station.m_PDH),
+			toMTP("Station-m_PDO.bin", 0, Station.m_PDO), toMTP("Station-m_PLM.bin", 0, Station.m_PLM), toMTP("Station-m_PTM.bin", 0, Station.m_PTM),
+			toMTP("Station-m_sName.bin", 0, Station.m_sName),
+			toMTP("Train-m_n.bin", 0, Train.m_n), toMTP("Train-m_rc.bin", 0, Train.getAry_rc()), toMTP("Train-m_rs.bin", 0, Train.getAry_rs()),
+			toMTP("Train-m_re.bin", 0, Train.m_re), toMTP("Train-m_NF.bin", 0, Train.m_NF), toMTP("Train-m_NP.bin", 0, Train.m_NP),
+			toMTP("Train-m_di.bin", 0, Train.m_di), toMTP("Train-m_SP.bin", 0, Train.m_SP), toMTP("Train-m_ac.bin", 0, Train.m_ac),
+			toMTP("Train-m_lLastMS.bin", 0, Train.m_lLastMS), toMTP("Train-m_Typ.bin", 0, Train.m_Typ), toMTP("Train-m_Clr.bin", 0, Train.m_Clr),
+			toMTP("Train-m_Signal.bin", 0, Train.m_Signal), toMTP("Train-m_IncomeD.bin", 0, Train.m_IncomeD),
+			toMTP("Train-m_IncomeM.bin", 0, Train.m_IncomeM), toMTP("Train-m_IncomeY.bin", 0, Train.m_IncomeY),
+			toMTP("Train-m_DiaIdx.bin", 0, Train.m_DiaIdx), toMTP("Train-m_aDiaFo.bin", 0, Train.m_aDiaFo),
+			toMTP("Train-m_aDiaAr.bin", 0, Train.m_aDiaAr), toMTP("Train-m_aDiaLe.bin", 0, Train.m_aDiaLe), toMTP("Train-m_sName.bin", 0, Train.m_sName),
+			toMTP("Train_rs-m_ac.bin", 0, Train_rs.m_ac), toMTP("Train_rs-m_ari.bin", 0, Train_rs.m_ari), toMTP("Train_rs-m_arp.bin", 0, Train_rs.m_arp),
+			toMTP("Train_rs-m_gym.bin", 0, Train_rs.m_gym), toMTP("Train_rs-m_az.bin", 0, Train_rs.m_az), toMTP("Train_rs-m_ay.bin", 0, Train_rs.m_ay),
+			toMTP("Train_rs-m_ax.bin", 0, Train_rs.m_ax),
+			toMTP("Rail-m_typ.bin", 0, Rail.m_typ), toMTP("Rail-m_spd.bin", 0, Rail.m_spd), toMTP("Rail-m_iFZ.bin", 0, Rail.m_iFZ),
+			toMTP("Rail-m_iFY.bin", 0, Rail.m_iFY), toMTP("Rail-m_iFX.bin", 0, Rail.m_iFX), toMTP("Rail-m_iTZ.bin", 0, Rail.m_iTZ),
+			toMTP("Rail-m_iTY.bin", 0, Rail.m_iTY), toMTP("Rail-m_iTX.bin", 0, Rail.m_iTX), toMTP("Rail-m_iHS.bin", 0, Rail.m_iHS),
+			toMTP("Rail-m_iSS.bin", 0, Rail.m_iSS), toMTP("Rail-m_iSE.bin", 0, Rail.m_iSE), toMTP("Rail-m_iRL.bin", 0, Rail.m_iRL),
+			toMTP("Form-m_st.bin", 0, Form.m_st), toMTP("Form-m_no.bin", 0, Form.m_no), toMTP("Form-m_DD.bin", 0, Form.m_DD),
+			toMTP("FoBuild-m_typ.bin", 0, FoBuild.m_typ), toMTP("FoBuild-m_fo.bin", 0, FoBuild.m_fo), toMTP("FoBuild-m_ri.bin", 0, FoBuild.m_ri),
+			toMTP("FoBuild-m_fz.bin", 0, FoBuild.m_fz), toMTP("FoBuild-m_fy.bin", 0, FoBuild.m_fy), toMTP("FoBuild-m_fx.bin", 0, FoBuild.m_fx),
+			toMTP("FoBuild-m_tz.bin", 0, FoBuild.m_tz), toMTP("FoBuild-m_ty.bin", 0, FoBuild.m_ty), toMTP("FoBuild-m_tx.bin", 0, FoBuild.m_tx),
+			toMTP("FoBuild-m_gym.bin", 0, FoBuild.m_gym),
+			toMTP("StBuild-m_st.bin", 0, StBuild.getAry_st()), toMTP("StBuild-m_my.bin", 0, StBuild.getAry_my()),
+			toMTP("StBuild-m_mx.bin", 0, StBuild.getAry_mx()), toMTP("StBuild-m_gym.bin", 0, StBuild.getAry_gym()),
+			toMTP("Property-m_bi.bin", 0, Property.m_bi),
+			toMTP("Building-m_type.bin", 0, Building.getAry_type()), toMTP("Building-m_my.bin", 0, Building.getAry_my()),
+			toMTP("Building-m_mx.bin", 0, Building.getAry_mx()), toMTP("Building-m_an3.bin", 0, Building.getAry_an3()),
+			toMTP("Building-m_id.bin", 0, Building.m_id),
+			toMTP("Heisoku-m_ti.bin", 0, Heisoku.m_ti),
+			toMTP("Antenna-m_t.bin", 0, Antenna.m_t), toMTP("Antenna-m_z.bin", 0, Antenna.m_z), toMTP("Antenna-m_y.bin", 0, Antenna.m_y),
+			toMTP("Antenna-m_x.bin", 0, Antenna.m_x),
+			toMTP("Signal-m_st.bin", 0, Signal.m_st),
+			toMTP("Road-m_sb.bin", 0, RoadExtend.m_sb), toMTP("Road-m_my.bin", 0, RoadExtend.m_my), toMTP("Road-m_mx.bin", 0, RoadExtend.m_mx),
+			toMTP("Road-m_vy.bin", 0, RoadExtend.m_vy), toMTP("Road-m_vx.bin", 0, RoadExtend.m_vx),
+			toMTP("Traveler-m_swDI.bin", 0, Traveler.getAry_DI()), toMTP("Traveler-m_sbDTI.bin", 0, Traveler.getAry_DTI()),
+			toMTP("Traveler-m_sbTRI.bin", 0, Traveler.getAry_TRI()), toMTP("Traveler-m_sdwFT.bin", 0, Traveler.getAry_FT()),
+			toMTP("Traveler-m_swNP.bin", 0, Traveler.getAry_NP()),
+			toMTP("Destination-m_swaP.bin", 0, Destination.m_swaP), toMTP("Destination-m_swaC.bin", 2, Destination.m_swaC),
+			toMTP("Transfer-m_typ.bin", 0, Transfer.m_typ), toMTP("Transfer-m_swaP.bin", 0, Transfer.m_swaP), toMTP("Transfer-m_swaC.bin", 2, Transfer.m_swaC),
+			toMTP("Route-m_sw.bin", 0, Route.m_sw),
+			toMTP("Crossing-m_my.bin", 0, Crossing.m_my), toMTP("Crossing-m_mx.bin", 0, Crossing.m_mx), toMTP("Crossing-m_aNI.bin", 0, Crossing.m_aNI),
+			toMTP("Crossing-m_aNT.bin", 0, Crossing.m_aNT),
+			toMTP("Car-m_swDI.bin", 0, Car.getAry_DI()), toMTP("Car-m_sbDTI.bin", 0, Car.getAry_DTI()), toMTP("Car-m_sbTRI.bin", 0, Car.getAry_TRI()),
+			toMTP("Car-m_swNP.bin", 0, Car.getAry_NP()), toMTP("Car-m_fy.bin", 0, Car.getAry_fy()), toMTP("Car-m_fx.bin", 0, Car.getAry_fx()),
+			toMTP("Car-m_ty.bin", 0, Car.getAry_ty()), toMTP("Car-m_tx.bin", 0, Car.getAry_tx()), toMTP("Car-m_SP.bin", 0, Car.getAry_SP()),
+			toMTP("Car-m_RP.bin", 0, Car.getAry_RP())
+		};
+		return a;
+	}
+
+	/// <summary>
+	/// ゲームをファイル fn に書く (getSaveAry の順に SPWrite)。書けなければ 0
+	/// </summary>
+	public unsafe byte saveGame(sbyte* fn)
+	{
+		MTP[] a = getSaveAry();
+		DataOutputStream dos;
+		try
+		{
+			dos = new DataOutputStream(System.IO.File.Create(new string(fn)));
+		}
+		catch (Exception)
+		{
+			return 0;
+		}
+		for (int i = 0; i < a.Length; i++)
+			SPWrite(dos, a[i], -1);
+		dos.close();
+		return 1;
+	}
+
+	/// <summary>
+	/// saveGame の書いたファイル fn を読み、地図の大きさを合わせて setSaveAry, loadGameProcess。
+	/// 開けなければ IOException (今のゲームはそのまま)
+	/// </summary>
+	public unsafe void loadGame(sbyte* fn)
+	{
+		MTP[] a = getSaveAry();
+		DataInputStream dis = new DataInputStream(new FileInputStream(fn));
+		for (int i = 0; i < a.Length; i++)
+			SPRead(dis, a[i]);
+		dis.close();
+		setMeshSize(a[1].sw[6]);
+		setMapSize(a[1].sw[0], a[1].sw[1]);
+		setSaveAry(a);
+		Sub.create(m_sba, m_swa, m_sdwa, m_la);
+		Map.m_aTyp = Map.m_aTyC;
+		Map.m_aSLv = Map.m_aSLC;
+		loadGameProcess();
+	}
+
+	/// <summary>
+	/// 設定 (saveStat の書いたもの: 版, ログイン ID とパスワード, 買った追加物, m_sba[20]) を読む。
+	/// ファイルが無ければ openSavedata_0 が版 0 (中身なし) で作る。
+	/// </summary>
+	public void loadStat()
+	{
+		DataInputStream dis = openSavedata_0();
+		if (dis == null)
+			return;
+		try
+		{
+			m_sbVer = dis.readByte();
+			if (m_sbVer != 0)
+			{
+				readDIS(dis, LoginID);
+				readDIS(dis, LoginPass);
+				readDIS(dis, Plugin);
+				m_sba[20] = dis.readByte();
+			}
+		}
+		catch (IOException)
+		{
+		}
+		dis.close();
+	}
 }

@@ -391,11 +391,13 @@ public unsafe void clearDisplayList(){
 }
 public unsafe void to2DH(){
 	m_sba[5]=0;
+	Activity.s_o.setGL(false);
 	m_sdwa[15]=m_swa[6]*m_swa[4];
 	m_sdwa[16]=m_swa[6]*m_swa[5];
 }
 public unsafe void to2D(){
 	m_sba[5]=1;
+	Activity.s_o.setGL(false);
 	m_sdwa[15]=m_swa[6]*m_swa[4];
 	m_sdwa[13]=m_sdwa[15];
 	m_sdwa[16]=m_swa[6]*m_swa[5];
@@ -429,6 +431,7 @@ public unsafe void toQV2(){
 	m_swa[3]=(short)((m_swa[3]/45%8)*45+22);
 	m_iVA=15000;
 	Module1.wglMakeCurrent(Activity.s_gl.m_hDC,Module1.g_hRC);
+	Activity.s_o.setGL(true);
 }
 public unsafe void toQV3(){
 	while(m_bPaint!=0){
@@ -441,6 +444,7 @@ public unsafe void toQV3(){
 	m_iVA=15000;
 	setNormal(1);
 	Module1.wglMakeCurrent(Activity.s_gl.m_hDC,Module1.g_hRC);
+	Activity.s_o.setGL(true);
 }
 public unsafe void to3D(){
 	while(m_bPaint!=0){
@@ -456,6 +460,7 @@ public unsafe void to3D(){
 		setPrimitiveBuilding(1);
 	}
 	Module1.wglMakeCurrent(Activity.s_gl.m_hDC,Module1.g_hRC);
+	Activity.s_o.setGL(true);
 }
 
 public unsafe void startTrainView(int typ){
@@ -1022,8 +1027,11 @@ public unsafe int getFrameTMS(){
 		m_sba[22] = 30;
 		m_sba[23] = 1;
 		m_sba[25] = 8;
+		Sub.s_sbDiaLines = 8;
 		m_swa[2] = 24;
+		loadStat();
 		m_iFY = -1;
+		m_iRailSpd = 9;
 		// The 3D bookkeeping of the 49 x 49 draw blocks, which map changes clear.
 		m_iaDraw = new int[2401];
 		m_graDraw = new Group[2401];
@@ -1066,6 +1074,8 @@ public unsafe int getFrameTMS(){
 		TUWnd.setString(m_iWndTitleHajime, 1, "自由に作る");
 		TUWnd.setString(m_iWndTitleHajime, 2, "更地から");
 		createTrainWnd();
+		createCmdWnd();
+		createPeopleWnd();
 		wm_size();
 		startCmdWnd(m_iWndTitleMenu);
 		return 1;
@@ -1084,6 +1094,8 @@ public unsafe int getFrameTMS(){
 	/// </summary>
 	public int wm_timer_main(int millisec, int iF)
 	{
+		if (m_bTrain != 0 || m_bBuyTrain != 0)
+			closeListView();
 		if (millisec >= 0)
 			scanKey(millisec);
 		if (m_iState == 2)
@@ -1095,10 +1107,7 @@ public unsafe int getFrameTMS(){
 			startGame();
 		} else if (m_iState == 21) {
 			checkFunctionKey(millisec);
-			if (m_bCursorR != 0)
-				checkCursorKeyR(millisec);
-			else
-				checkCursorKeyM(millisec);
+			checkCmdKey(millisec);
 			if (iF > 0)
 				callNextFrame(iF);
 		}

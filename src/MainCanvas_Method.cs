@@ -895,8 +895,36 @@ internal partial class MainCanvas : CanvasEx
 	{
 		return len * spd / 10;
 	}
+	/// <summary>
+	/// Sends p people on destination n as one group: by car when the plan goes by road (its first
+	/// leg walks to the road, type 2), otherwise on foot (walks and train legs). Returns how many
+	/// set out: p, or 0 when the traveler or car table is full.
+	/// </summary>
 	public int createTraveler(int n, int p)
 	{
-		throw new NotImplementedException();
+		int i;
+		if (Destination.getTransferTyp(n, 0) == 2)
+			i = Car.add(n, 0, p);
+		else
+			i = Traveler.add(n, 0, p);
+		return (i < 0) ? 0 : p;
+	}
+	/// <summary>
+	/// The windows of one traveler (putTravelerPrm: start, stations, end), one car (putCarPrm:
+	/// start and the end of each leg) and a train's passengers; with them the limits of the
+	/// traveler and car tables (a traveler index lives in 15 bits, see Traveler.integrateWaitingRide)
+	/// and the movement time scale, for which no title option is built: 32, the scale at which
+	/// Traveler.trainGetOff spaces groups one minute (3600 counts) apart.
+	/// </summary>
+	public void createPeopleWnd()
+	{
+		int fs = getFontSize();
+		m_iWndTravelerPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		m_iWndCarPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		m_iWndTrainPassenger = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		Traveler.m_max = 32767;
+		Car.m_max = 32767;
+		Traveler.m_timesc = 500;
+		Car.m_timesc = 500;
 	}
 }

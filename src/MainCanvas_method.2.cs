@@ -1399,7 +1399,7 @@ internal partial class MainCanvas
 			{
 				this.putCursorR(this.g_g);
 			}
-			else
+			else if (this.m_bCursorM != 0)
 			{
 				this.putCursorM(this.g_g);
 			}
@@ -1417,6 +1417,7 @@ internal partial class MainCanvas
 			{
 				TUWnd2.put(this.m_bAccount != 0 ? this.m_iWndAccount : this.m_iWndAssets);
 			}
+			this.putCmdWnd();
 		}
 		for (int i = 0; i < this.m_vWnd.m_ia.Length; i++)
 		{
@@ -1529,6 +1530,17 @@ internal partial class MainCanvas
 				this.develop();
 				this.renewDestination(0);
 			}
+		}
+		// 人が出かける: wm_timer が実時間 (1/3 ms) で減らす m_iWaitPassenger が尽きるたび (1フレームに1度まで),
+		// 乱数のブロック1つの家と会社から、その点 (Block.m_swaHP/m_swaOP) の人数。
+		// その前に renewPassenger が枠を戻す (nextHour の f 1 では建物を空き地に戻さない)
+		if (this.m_iWaitPassenger <= 0)
+		{
+			this.m_iWaitPassenger = 3000 / this.m_sba[22];
+			this.renewPassenger(f);
+			int bi = this.RND_get(Sub.m_iBY * Sub.m_iBX);
+			this.departH(bi, Block.m_swaHP[bi]);
+			this.departO(bi, Block.m_swaOP[bi]);
 		}
 		this.m_bNextFrame = 0;
 	}

@@ -132,4 +132,33 @@ class StBuild : BaseBuild
 		for (int i = 0; i < src.Length; i++)
 			obj[i].m_gym = src[i];
 	}
+	// 書き出し。空きスロット (null) は st -1 (無効)
+	public static short[] getAry_st()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (short)-1 : obj[i].m_st;
+		return r;
+	}
+	public static short[] getAry_my()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (short)0 : obj[i].m_my;
+		return r;
+	}
+	public static short[] getAry_mx()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (short)0 : obj[i].m_mx;
+		return r;
+	}
+	public static short[] getAry_gym()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (short)0 : obj[i].m_gym;
+		return r;
+	}
 }

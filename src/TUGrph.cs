@@ -2,6 +2,7 @@ using SD = System.Drawing;
 
 /// <summary>
 /// 描画の道具。m_g(Graphics)に色、フォント、文字、多角形を描く。文字のyはベースライン。
+/// 文字・多角形・太い線は m_g.beginShape の描画先に描く（3D の窓では画像にして貼られる）。
 /// </summary>
 internal class TUGrph
 {
@@ -25,8 +26,11 @@ internal class TUGrph
 
     public void drawString(string s, int x, int y, int c)
     {
+        int h = m_font.getHeight();
+        SD.Graphics g = m_g.beginShape(x, y - h, getStringWidth(s) + h, h + h / 2);
         using (SD.SolidBrush b = new SD.SolidBrush(SD.Color.FromArgb(255, (c >> 16) & 255, (c >> 8) & 255, c & 255)))
-            m_g.m_g.DrawString(s, m_font.m_font, b, x, y - m_font.getHeight());
+            g.DrawString(s, m_font.m_font, b, x, y - h);
+        m_g.endShape(g);
     }
 
     /// <summary>
@@ -50,15 +54,17 @@ internal class TUGrph
 
     public void drawLineD(float x1, float y1, float x2, float y2, float w)
     {
+        SD.Graphics g = m_g.beginShape(new SD.PointF[] { new SD.PointF(x1, y1), new SD.PointF(x2, y2) }, w);
         using (SD.Pen p = new SD.Pen(m_g.getColor(), w))
-            m_g.m_g.DrawLine(p, x1, y1, x2, y2);
+            g.DrawLine(p, x1, y1, x2, y2);
+        m_g.endShape(g);
     }
 
-    static SD.Point[] toPoints(int[] pia)
+    static SD.PointF[] toPoints(int[] pia)
     {
-        SD.Point[] pa = new SD.Point[pia.Length / 2];
+        SD.PointF[] pa = new SD.PointF[pia.Length / 2];
         for (int i = 0; i < pa.Length; i++)
-            pa[i] = new SD.Point(pia[i * 2 + 1], pia[i * 2]);
+            pa[i] = new SD.PointF(pia[i * 2 + 1], pia[i * 2]);
         return pa;
     }
 
@@ -67,14 +73,20 @@ internal class TUGrph
     /// </summary>
     public void fillPolygon(int[] pia)
     {
+        SD.PointF[] pa = toPoints(pia);
+        SD.Graphics g = m_g.beginShape(pa, 1);
         using (SD.SolidBrush b = new SD.SolidBrush(m_g.getColor()))
-            m_g.m_g.FillPolygon(b, toPoints(pia));
+            g.FillPolygon(b, pa);
+        m_g.endShape(g);
     }
 
     public void drawPolyline(int[] pia)
     {
+        SD.PointF[] pa = toPoints(pia);
+        SD.Graphics g = m_g.beginShape(pa, 1);
         using (SD.Pen p = new SD.Pen(m_g.getColor()))
-            m_g.m_g.DrawLines(p, toPoints(pia));
+            g.DrawLines(p, pa);
+        m_g.endShape(g);
     }
 
     public void setPixel(int x, int y, int c)

@@ -923,6 +923,21 @@ class Train : JObject
 		for (int i = 0; i < src.Length; i++)
 			obj[i].m_rs = src[i];
 	}
+	// 書き出し。空きスロット (null) は両数 0, 先頭車両 -1
+	public static sbyte[] getAry_rc()
+	{
+		sbyte[] r = new sbyte[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (sbyte)0 : obj[i].m_rc;
+		return r;
+	}
+	public static short[] getAry_rs()
+	{
+		short[] r = new short[size()];
+		for (int i = 0; i < r.Length; i++)
+			r[i] = (obj[i] == null) ? (short)-1 : obj[i].m_rs;
+		return r;
+	}
 
 	// レールから外す（閉塞を空け、台車の線路は -1）
 	public static void setNonPlacement(int ti)

@@ -274,13 +274,31 @@ internal unsafe class Module1
 		return 0;
 	}
 
+	public const uint OFN_OVERWRITEPROMPT = 2;
+
 	/// <summary>
 	/// The open-file dialog (GetOpenFileNameA): filter is the "name\0pattern\0...\0\0" list;
-	/// the chosen path is written to fn, a buffer of size bytes. Returns 1 when a file was chosen.
+	/// the chosen path is written to fn, a buffer of size bytes (ANSI, 0-terminated), and fn's
+	/// text is the name first shown. With OFN_OVERWRITEPROMPT in flags it is the save dialog
+	/// (GetSaveFileNameA). Returns 1 when a file was chosen, 0 on cancel or a path too long.
 	/// </summary>
 	public static int openFile(sbyte* fn, sbyte* filter, uint size, uint flags, int hwndOwner)
 	{
-		throw new NotImplementedException();
+		string f = "";
+		for (sbyte* p = filter; *p != 0; p = strchr(p, 0) + 1)
+			f = (f.Length == 0) ? new string(p) : f + "|" + new string(p);
+		FileDialog d = ((flags & OFN_OVERWRITEPROMPT) != 0) ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
+		d.Filter = f;
+		d.FileName = new string(fn);
+		if (d.ShowDialog() != DialogResult.OK)
+			return 0;
+		byte[] b = System.Text.Encoding.Default.GetBytes(d.FileName);
+		if (b.Length >= size)
+			return 0;
+		for (int i = 0; i < b.Length; i++)
+			fn[i] = (sbyte)b[i];
+		fn[b.Length] = 0;
+		return 1;
 	}
 
 	//========
