@@ -189,8 +189,9 @@ partial class MainCanvas:CanvasEx
 			Train_rs.m_gym[iNoD]=gym3[i];
 			for(x=0;x<2;x++){
 				Train_rs.m_ac[iNoD*2+x]=ac3[i*2+x];
-				// Rail.size() is read here before the Rail block grows, so it equals iRailSt.
-				Train_rs.m_ari[iNoD*2+x]=(int)ari[i*2+x]+Rail.size();
+				// Rail.size() is read here before the Rail block grows, so it equals iRailSt. The
+				// direction bit (Rail.DIR) rides along; -1 (not placed) stays.
+				Train_rs.m_ari[iNoD*2+x]=ari[i*2+x]<0?ari[i*2+x]:ari[i*2+x]+Rail.size();
 				Train_rs.m_arp[iNoD*2+x]=(int)arp[i*2+x];
 				Train_rs.m_az[iNoD*2+x]=(int)ay[i*2+x];
 				Train_rs.m_ay[iNoD*2+x]=(int)ax2[i*2+x]+iOffsetPX;
@@ -297,7 +298,9 @@ partial class MainCanvas:CanvasEx
 		Property.resize(iPropertySt+iPropertyLe);
 		for(i=0;i<iPropertyLe;i++){
 			int	iNoD=iPropertySt+i;
-			Property.m_bi[iNoD]=bi[i];
+			// Its building is rebased with Building.size() (before the Building block grows); a
+			// free slot (-1) stays free.
+			Property.m_bi[iNoD]=(short)(bi[i]<0?bi[i]:bi[i]+Building.size());
 		}
 		sbyte[]	type=TUJLib.TUFile_readSBYTE(di,"Building-m_type.bin");
 		short[]	iMy2=TUJLib.TUFile_readSWORD(di,"Building-m_my.bin");
@@ -361,7 +364,8 @@ partial class MainCanvas:CanvasEx
 		RoadExtend.resize(iRoadExtendSt+iRoadExtendLe);
 		for(i=0;i<iRoadExtendLe;i++){
 			int	iNoD=iRoadExtendSt+i;
-			RoadExtend.m_sb[iNoD]=sb[i];
+			// The station building it grows from is a merged one; a free slot (-1) stays free.
+			RoadExtend.m_sb[iNoD]=(short)(sb[i]<0?sb[i]:sb[i]+iStBuildSt);
 			RoadExtend.m_my[iNoD]=(short)(my2[i]+iOffsetX);
 			RoadExtend.m_mx[iNoD]=(short)(mx4[i]+iOffsetZ);
 			RoadExtend.m_vy[iNoD]=vy[i];

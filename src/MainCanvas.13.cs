@@ -56,7 +56,7 @@ internal partial class MainCanvas : CanvasEx
 		m_iWndCPBuild = createCmdWnd(new string[] { "住宅小", "住宅中", "住宅大", "会社小", "会社中", "会社大" });
 		m_iWndCRoad = createCmdWnd(new string[] { "建設", "撤去" });
 		m_iWndCInfo = createCmdWnd(new string[] { "列車", "財務" });
-		m_iWndCFunc = createCmdWnd(new string[] { "セーブ", "ロード", "結合" });
+		m_iWndCFunc = createCmdWnd(new string[] { "セーブ", "ロード", "東に結合", "北に結合" });
 		m_iWndTrainCmd = createCmdWnd(new string[] { "配置", "展望", "売却" });
 		TUWnd.m_iaY[m_iWndTrainCmd] = fs * 9 / 2;
 		TUWnd.m_iaX[m_iWndTrainCmd] = fs * 13;
@@ -236,9 +236,35 @@ internal partial class MainCanvas : CanvasEx
 		} else if (w == m_iWndCRoad) {
 			startCmd(CMD_ROAD, 500 + n, 0);
 		} else if (w == m_iWndCFunc) {
-			// [Save] のセーブ・ロード・地図の結合はここにつなぐ
-			putMsg(new J_String("未対応です"), 3000);
+			endCmdWnd();
+			endCmdWnd();
+			execFunc(n);
 		}
+	}
+
+	/// <summary>
+	/// 機能の窓の n 番目: 0 セーブ (saveGame)、1 ロード (loadGame)、2 東に (margeMap 0)、3 北に
+	/// (margeMap 1) 保存した地図を結合。ファイルは窓で選ぶ（openFile、セーブは上書きを聞く窓）。
+	/// </summary>
+	public unsafe void execFunc(int n)
+	{
+		sbyte[] fn = new sbyte[260];
+		fixed (sbyte* p = fn, f = Activity.toSZ("Save data (*.bin)\0*.bin\0")) {
+			if (Module1.openFile(p, f, 260u, (n == 0) ? Module1.OFN_OVERWRITEPROMPT : 0u, 0) == 0)
+				return;
+			try {
+				if (n == 0 && saveGame(p) == 0)
+					putMsg(new J_String("書けません"), 3000);
+				if (n == 1)
+					loadGame(p);
+				if (n >= 2)
+					margeMap(n - 2, p);
+			} catch (j2me.IOException) {
+				putMsg(new J_String("読めません"), 3000);
+			}
+		}
+		m_bRenewPutArea = 1;
+		m_bRepaint = 1;
 	}
 
 	/// <summary>

@@ -1257,8 +1257,8 @@ internal partial class MainCanvas : CanvasEx
 	}
 
 	/// <summary>
-	/// saveGame の書いたファイル fn を読み、地図の大きさを合わせて setSaveAry, loadGameProcess。
-	/// 開けなければ IOException (今のゲームはそのまま)
+	/// saveGame の書いたファイル fn を読み、地図の大きさを合わせて setSaveAry, loadGameProcess,
+	/// startGame (保存した時のカーソルの所を 2D で見る)。開けなければ IOException (今のゲームはそのまま)
 	/// </summary>
 	public unsafe void loadGame(sbyte* fn)
 	{
@@ -1274,6 +1274,9 @@ internal partial class MainCanvas : CanvasEx
 		Map.m_aTyp = Map.m_aTyC;
 		Map.m_aSLv = Map.m_aSLC;
 		loadGameProcess();
+		startGame();
+		// 時計は今から進む (読み込む前の時刻から数えない)
+		m_iFrame = getFrameTMS();
 	}
 
 	/// <summary>

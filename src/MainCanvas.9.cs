@@ -982,6 +982,12 @@ public override unsafe int wm_timer(){
 }
 
 public unsafe void extendMap(int w,int v){
+	// The blocks keep what is saved of them (Block.m_sbC, m_swC, m_swLVC) at the same (by,bx);
+	// their index by*Sub.m_iBX+bx changes with the width. The rest is made again by
+	// loadGameProcess, which the caller runs after extending or merging.
+	int ox=Sub.m_iBX;
+	sbyte[] c=Block.m_sbC;
+	short[] c2=Block.m_swC,lv=Block.m_swLVC;
 	Map.extend(w,v);
 	m_swa[0]=(short)Map.m_my;
 	Sub.s_iMY=m_swa[0];
@@ -989,6 +995,12 @@ public unsafe void extendMap(int w,int v){
 	Sub.s_iMX=m_swa[1];
 	Sub.init(m_swa[0],m_swa[1],m_swa[6],m_sba[17]);
 	Block.init(Sub.m_iBY*Sub.m_iBX);
+	for(int i=0;i<lv.Length;i++){
+		int j=i/ox*Sub.m_iBX+i%ox;
+		Block.m_sbC[j]=c[i];
+		Block.m_swC[j]=c2[i];
+		Block.m_swLVC[j]=lv[i];
+	}
 	RoadCross.init();
 }
 public unsafe int getNextWait(){

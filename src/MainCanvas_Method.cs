@@ -913,8 +913,10 @@ internal partial class MainCanvas : CanvasEx
 	/// The windows of one traveler (putTravelerPrm: start, stations, end), one car (putCarPrm:
 	/// start and the end of each leg) and a train's passengers; with them the limits of the
 	/// traveler and car tables (a traveler index lives in 15 bits, see Traveler.integrateWaitingRide)
-	/// and the movement time scale, for which no title option is built: 32, the scale at which
-	/// Traveler.trainGetOff spaces groups one minute (3600 counts) apart.
+	/// and the movement time scale, for which no title option is built (m_iWndTitleChoTimeScale is
+	/// never made): 500, so people and cars move 500 * 40 um = 20 mm a count (1.2 m/s). At 32, the
+	/// scale Traveler.trainGetOff counts from, cars made 77 mm/s and did not reach their ends in two
+	/// game days.
 	/// </summary>
 	public void createPeopleWnd()
 	{

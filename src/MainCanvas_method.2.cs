@@ -1524,11 +1524,20 @@ internal partial class MainCanvas
 			Traveler.advance(n);
 			Car.advance(n);
 			int h = this.m_iBeforeHour;
+			int d = this.m_iBeforeDay;
 			this.putDT();
 			if (h != this.m_iBeforeHour)
 			{
 				this.develop();
 				this.renewDestination(0);
+			}
+			// The running costs gathered in m_la[2] are paid at the day's end and summed for the
+			// business year in m_la[11].
+			if (d != this.m_iBeforeDay)
+			{
+				this.addFund(-this.m_la[2]);
+				this.m_la[11] += this.m_la[2];
+				this.m_la[2] = 0L;
 			}
 		}
 		// 人が出かける: wm_timer が実時間 (1/3 ms) で減らす m_iWaitPassenger が尽きるたび (1フレームに1度まで),
@@ -1598,7 +1607,7 @@ internal partial class MainCanvas
 	/// </summary>
 	public void putAccount()
 	{
-		TUWnd.setString(this.m_iWndAccount, 1, this.LongToFundString(this.m_la[2], 13));
+		TUWnd.setString(this.m_iWndAccount, 1, this.LongToFundString(this.m_la[11], 13));
 		TUWnd.setString(this.m_iWndAccount, 3, this.LongToFundString(this.m_la[12], 13));
 		TUWnd.setString(this.m_iWndAccount, 5, this.LongToFundString(this.m_la[4], 13));
 		TUWnd.setString(this.m_iWndAccount, 7, this.LongToFundString(this.m_la[6], 13));

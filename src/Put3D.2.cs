@@ -45,6 +45,8 @@ public void addObject3DGround(byte nor, int by, int bx){
 		for(d=0; d<4&&bb!=b; d++){
 			bb = ((bb<<1)|(bb>>3))&15;
 		}
+		// 道路のモデルは光を当てない (light 0)。Mesa はリストの中で前と同じ glMaterial を省くので、光を当てる
+		// 白いモデルの間に色の配列で描くもの（地面・駅舎）が挟まると、後のモデルが違う色になる
 		m_3dg.addElement(r, nor, Map.getZ_RYX(my*s+s/2, mx*s+s/2), y*s+s/2, x*s+s/2, (d&3)*90);
 	}
 	}

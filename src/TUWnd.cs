@@ -43,11 +43,11 @@ internal class TUWnd
     }
 
     /// <summary>
-    /// 文字列の後ろに足す。
+    /// 文字列 i を s にする。
     /// </summary>
     public static void aha(int w, int i, J_String s)
     {
-        getText(w, i).m_s += s._toString();
+        setString(w, i, s);
     }
 
     public static void setTextFC(int w, int i, int c)

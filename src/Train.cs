@@ -568,7 +568,8 @@ class Train : JObject
 	public static void leave(int ti, int t)
 	{
 		int p = m_iPassenger[ti];
-		MainCanvas.s_o.takeTrain(ti);
+		if (Form.m_st[m_NF[ti]] >= 0)		// 停車中にホームが外されていなければ
+			MainCanvas.s_o.takeTrain(ti);
 		p = (m_iPassenger[ti] - p) * FARE;
 		if (p > 0)
 		{

@@ -231,9 +231,23 @@ public class TrainTests
         Assert.True(seen.Length >= 18);
         for (int i = 0; i < seen.Length; i++)
             Assert.Equal(i % 2 == 0 ? f1 : f0, seen[i]);
+        // after its first round trip it carries people: a group of 10 waiting at the first station
+        // boards when the train leaves there, paying the fare (150 each) into the fund
+        int s0 = Form.m_st[f0], s1 = Form.m_st[f1];
         Assert.Equal(0, (int)Train.isTestRun(0));
-        Assert.Equal(0, Train.searchFirstArrive(Form.m_st[f0], Form.m_st[f1]));
-        Assert.Equal(new int[] { Form.m_st[f0] + 16384, Form.m_st[f1] + 16384 }, Train.searchRoute(Form.m_st[f0], Form.m_st[f1]));
-        Assert.Null(Train.searchRoute(Form.m_st[f0], Form.m_st[FoBuild.m_fo[3]]));
+        Assert.Equal(0, Train.searchFirstArrive(s0, s1));
+        int[] route = Train.searchRoute(s0, s1);
+        Assert.Equal(new int[] { s0 + 16384, s1 + 16384 }, route);
+        Assert.Null(Train.searchRoute(s0, Form.m_st[FoBuild.m_fo[3]]));
+        int tr = Transfer.add(6, Station.m_y[s0], Station.m_x[s0], Station.m_y[s1], Station.m_x[s1], route);
+        int t = Traveler.add(Destination.add(Station.m_y[s0], Station.m_x[s0], Station.m_y[s1], Station.m_x[s1], new int[] { tr }), System.Int32.MinValue, 10);
+        Station.addWaitingRide(s0, t);
+        long fund = mc.m_la[1], income = Train.m_IncomeD[0], cost = mc.m_la[2];
+        runUntil(mc, () => Train.getTakeP(0) > 0);
+        Assert.Equal(10, Train.getTakeP(0));
+        Assert.Equal(fund + 1500, mc.m_la[1]);
+        Assert.Equal(income + 1500 - (mc.m_la[2] - cost), Train.m_IncomeD[0]);
+        runUntil(mc, () => Train.m_NF[0] == f1);
+        Assert.Equal(0, Train.getTakeP(0));
     }
 }
