@@ -133,7 +133,7 @@ internal partial class MainCanvas : CanvasEx
 				closeInfo();
 			if (c == 1)
 				startCmd(CMD_PLACE, -1, 1);
-			else if (c == 2)
+			else if (c == 2 && Train.isArrange(m_iTrainIdx) != 0)
 				startTrainView(1);
 			else if (c == 3) {
 				m_iCmdNow = CMD_SELL;
@@ -164,8 +164,10 @@ internal partial class MainCanvas : CanvasEx
 				if (Train.isArrange(m_iTrainIdx) == 0)
 					putMsg(new J_String("ここには置けません"), 3000);
 			}
-			if (c != 0)
+			if (c != 0) {
 				m_iFY = -1;
+				m_bRepaint = 1;
+			}
 			if (c > 0 && m_iCmdNow == CMD_PLACE) {
 				endCmd();
 				openTrainCmd(m_iTrainIdx);
@@ -525,6 +527,7 @@ internal partial class MainCanvas : CanvasEx
 		// 線路の敷設は終点から続ける。その他は始点を決め直す
 		if (m_iCmdNow != CMD_RAIL)
 			m_iFY = -1;
+		setWndCost(0);
 		m_iNY = -1;
 		m_bRenewPutArea = 1;
 		m_bRepaint = 1;
@@ -608,6 +611,7 @@ internal partial class MainCanvas : CanvasEx
 			setWndFormDia();
 		}
 		if (m_bBunkiCmd != 0) {
+			m_iArrowR = -2;
 			m_bBunkiDia = 1;
 			TUWnd2.startCmd(m_iWndBunkiDia);
 			setWndBunkiDia();
@@ -674,7 +678,9 @@ internal partial class MainCanvas : CanvasEx
 		} else if (c < 0) {
 			closeInfo();
 		}
-		if (m_bBunkiCmd != 0)
+		// 分岐の矢印は分岐する線路が敷かれてから（setArrowPoint は3本の端を読む）
+		m_iArrowR = -2;
+		if (m_bBunkiCmd != 0 && Rail.searchRailEnd(Bunki.m_z[m_iIdx], Bunki.m_y[m_iIdx], Bunki.m_x[m_iIdx]).Length > 2)
 			setArrowPoint();
 		if (c != 0)
 			m_bRepaint = 1;
@@ -687,7 +693,9 @@ internal partial class MainCanvas : CanvasEx
 	public void closeListView()
 	{
 		byte cancel = (byte)((CanvasEx.m_sbaKey[5] == 1) ? 1 : 0);
-		m_bMouseClick = 1;
+		// 一覧を閉じたクリックは地図に通さない
+		if (TUBase.m_iMouseL == -1)
+			m_bMouseClick = 1;
 		m_bRepaint = 1;
 		if (m_bTrain != 0) {
 			m_bTrain = 0;
@@ -765,7 +773,7 @@ internal partial class MainCanvas : CanvasEx
 			TUWnd.setString(m_iWndRailTyp, 2, IntToString(m_iRailSpd * 10, 3, " ") + "km/h");
 			TUWnd2.put(m_iWndRailTyp);
 		}
-		if (m_bBunkiCmd != 0 || (m_iCmdNow == CMD_POINT || m_iCmdNow == CMD_PLACE) && m_iFY != -1)
+		if (m_bBunkiCmd != 0 && m_iArrowR == -1 || (m_iCmdNow == CMD_POINT || m_iCmdNow == CMD_PLACE) && m_iFY != -1)
 			drawArrow();
 		if (m_bCCost != 0)
 			TUWnd2.put(m_iWndCost);
