@@ -863,7 +863,7 @@ internal partial class MainCanvas : CanvasEx
 		int len = TUJLib.getLength(fz, m_iFY, m_iFX, m_iNZ, m_iNY, m_iNX);
 		int a = getDiffAngle(fz, m_iFY, m_iFX, m_iNY - m_iFY, m_iNX - m_iFX) % 180;
 		// 種類ごとの倍率: 地上 1、高架 3、盛土 2
-		long c = getRailCost(len * 100L, m_iRailSpd) * ((ft == 1) ? 3 : ft + 1);
+		long c = getRailCost(len * 100L, m_iRailSpd) * ((ft == 1) ? 3 : (ft == 2) ? 2 : 1);
 		if (len == 0 || (a > 45 && a < 135))
 			c = -1;
 		long land = 0;
