@@ -1427,6 +1427,8 @@ if( m_sba[5] > 1) return;
 			Module1.glScalef((float)m_iBlockSize / m_swa[6], (float)m_iBlockSize / m_swa[6], (float)m_iBlockSize / m_swa[6]);
 		Module1.glRotatef(-90 - an, 0, 0, 1);
 		Module1.glTranslatef(-x, -y, -z);
+		// 光は空から (1, 2, 3) の向きに来る（GL_LIGHT0 の GL_POSITION。今の座標変換で地図の向きになる）
+		Module1.glLightfv(0x4000, 0x1203, new float[] { 1, 2, 3, 0 });
 
 		Put3D.start(g3, m_texMain[0], null, m_bBuNorNow);
 		m_iPut3DCreate = Put3D.putAll(0);
@@ -1469,9 +1471,9 @@ if( m_sba[5] > 1) return;
 		// 信号（線路の始点から 1/8 マス先の左 1/5 マス）、列車、人、車
 		for (i = 0; i < Rail.size(); i++)
 		{
-			for (int r = i; Rail.isValid(i) != 0 && r <= (i | Rail.DIR); r += Rail.DIR)
+			for (int e = 0; Rail.isValid(i) != 0 && e < 2; e++)
 			{
-				int sg = Rail.getSignal(r);
+				int r = i | (e * Rail.DIR), sg = Rail.getSignal(r);
 				if (sg < 0)
 					continue;
 				long q = Rail.getStartRYXq(r);
@@ -1517,6 +1519,9 @@ if( m_sba[5] > 1) return;
 			g3.renderObject3D((m_bCursorR != 0) ? m_grCursorR : m_grCursorM, t);
 		}
 		Module1.glClear(0x0100);	// GL_DEPTH_BUFFER_BIT
+		// 光を GL の初めの向き（目の方から）に戻す
+		Module1.glLoadIdentity();
+		Module1.glLightfv(0x4000, 0x1203, new float[] { 0, 0, 1, 0 });
 	}
 	/// <summary>
 	/// 底の中心 (rx, ry, z) に、an 度の向きに長さ l、幅 w、高さ hi の箱を色 c で描く。

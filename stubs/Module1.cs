@@ -42,6 +42,7 @@ internal unsafe class Module1
 	[DllImport("libGL.so.1")] public static extern void glAlphaFunc(uint func, float reference);
 	[DllImport("libGL.so.1")] public static extern void glBlendFunc(uint sfactor, uint dfactor);
 	[DllImport("libGL.so.1")] public static extern void glMaterialfv(uint face, uint pname, float[] param);
+	[DllImport("libGL.so.1")] public static extern void glLightfv(uint light, uint pname, float[] param);
 	[DllImport("libGL.so.1")] public static extern void glBindTexture(uint target, uint texture);
 	[DllImport("libGL.so.1")] public static extern void glTexParameteri(uint target, uint pname, int param);
 	[DllImport("libGL.so.1")] public static extern void glDeleteLists(uint list, int range);
