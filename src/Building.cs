@@ -227,9 +227,10 @@ internal class Building : BaseBuild
 	{
 		return m_mx * Map.m_ms + Map.m_ms / 2;
 	}
+	// 向き (度)。m_an3 は 90 度単位
 	public override int getAngle()
 	{
-		return m_an3;
+		return m_an3 * 90;
 	}
 
 	//──────────────── 読み込み

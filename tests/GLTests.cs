@@ -12,7 +12,7 @@ public class GLTests
     static extern void glReadPixels(int x, int y, int width, int height, uint format, uint type, byte[] pixels);
 
     /// <summary>0xRRGGBB at GL window pixel (x, y), origin bottom-left.</summary>
-    static int pixel(int x, int y)
+    internal static int pixel(int x, int y)
     {
         byte[] px = new byte[4];
         glReadPixels(x, y, 1, 1, 0x1908 /*GL_RGBA*/, 0x1401 /*GL_UNSIGNED_BYTE*/, px);
@@ -23,7 +23,7 @@ public class GLTests
     /// As toQV2 then the switch to 3D do: the context made current on the still hidden GL child,
     /// then the child shown; a black cleared frame.
     /// </summary>
-    static unsafe Graphics3D start3D()
+    internal static unsafe Graphics3D start3D()
     {
         Game.start();
         Assert.Equal(1, Module1.wglMakeCurrent(Activity.s_gl.m_hDC, Module1.g_hRC));
