@@ -259,8 +259,10 @@ internal partial class MainCanvas : CanvasEx
 					putMsg(new J_String("書けません"), 3000);
 				if (n == 1)
 					loadGame(p);
-				if (n >= 2)
+				if (n >= 2) {
 					margeMap(n - 2, p);
+					loadGameProcess();
+				}
 			} catch (j2me.IOException) {
 				putMsg(new J_String("読めません"), 3000);
 			}

@@ -239,21 +239,12 @@ internal unsafe class Module1
 	// Keys, timing, messages (user32, winmm, kernel32)
 	//========
 	/// <summary>
-	/// The high bit (a negative result) is set while the key is down. Only VK_SHIFT (16),
-	/// VK_CONTROL (17) and VK_MENU (18) are known here.
+	/// The high bit (a negative result) is set while the key is down. The game asks only for
+	/// VK_SHIFT (16), read from the WinForms modifier keys.
 	/// </summary>
 	public static short GetKeyState(int nVirtKey)
 	{
-		Keys k;
-		if (nVirtKey == 16)
-			k = Keys.Shift;
-		else if (nVirtKey == 17)
-			k = Keys.Control;
-		else if (nVirtKey == 18)
-			k = Keys.Alt;
-		else
-			throw new NotImplementedException();
-		return ((Control.ModifierKeys & k) != 0) ? unchecked((short)0x8000) : (short)0;
+		return (nVirtKey == 16 && (Control.ModifierKeys & Keys.Shift) != 0) ? unchecked((short)0x8000) : (short)0;
 	}
 
 	/// <summary>Milliseconds since the system started, wrapping like the Win32 DWORD.</summary>
