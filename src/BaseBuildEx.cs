@@ -5,8 +5,6 @@ using System;
 // 種類だけで決まる地図の物 (田んぼ 5、林 6 など)。セルごとに作る。
 internal class BaseBuildEx : BaseBuild
 {
-	public short m_my;
-	public short m_mx;
 
 	public BaseBuildEx(int my, int mx)
 	{
@@ -15,14 +13,6 @@ internal class BaseBuildEx : BaseBuild
 	}
 
 	// セルの中心
-	public override int getRCY()
-	{
-		return m_my * Map.m_ms + Map.m_ms / 2;
-	}
-	public override int getRCX()
-	{
-		return m_mx * Map.m_ms + Map.m_ms / 2;
-	}
 	// 向きは持たない
 	public override int getAngle()
 	{

@@ -13,8 +13,6 @@ internal class Building : BaseBuild
 	private static int s_iNextO = 0;			// nextOffice が次に見る添字
 
 	public sbyte m_type;						// 種類 (地図の種類と同じ値)。-1 は無効
-	public short m_my;
-	public short m_mx;
 	public sbyte m_an3;							// 向き (Sub.getVY4/getVX4 の方向番号 0..3)
 	public sbyte m_owner;						// 持ち主。-1 はなし (保存しない。Property から renewOwner で作る)
 
@@ -219,14 +217,6 @@ internal class Building : BaseBuild
 		return v;
 	}
 
-	public override int getRCY()
-	{
-		return m_my * Map.m_ms + Map.m_ms / 2;
-	}
-	public override int getRCX()
-	{
-		return m_mx * Map.m_ms + Map.m_ms / 2;
-	}
 	// 向き (度)。m_an3 は 90 度単位
 	public override int getAngle()
 	{

@@ -1157,7 +1157,7 @@ internal partial class MainCanvas : CanvasEx
 	/// <summary>
 	/// セーブの一項目。a は sbyte[], short[], int[], long[] のどれか。c は MTP.m_typ
 	/// </summary>
-	static MTP toMTP(string n, int c, object a)
+	public static MTP toMTP(string n, int c, object a)
 	{
 		MTP m = new MTP();
 		m.m_sName = new J_String(n);

@@ -8,8 +8,6 @@ class StBuild : BaseBuild
 	public static StBuild[] obj = null;
 
 	public short m_st;						// 駅 @see Station。負なら無効（空き）
-	public short m_my;
-	public short m_mx;
 	public short m_gym;						// 建設年月 @see MainCanvas.getYM
 
 	public StBuild(int my, int mx, int st, int gym)
@@ -86,16 +84,6 @@ class StBuild : BaseBuild
 		return v;
 	}
 
-	// [ry] マスの中心
-	public override int getRCY()
-	{
-		return m_my * Map.m_ms + Map.m_ms / 2;
-	}
-	// [rx] マスの中心
-	public override int getRCX()
-	{
-		return m_mx * Map.m_ms + Map.m_ms / 2;
-	}
 	// 駅舎は向きを持たない（模型は四方とも同じ壁）ので 0
 	public override int getAngle()
 	{

@@ -10,18 +10,7 @@ public class CommandTests
 {
     static MainCanvas game()
     {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.setMeshSize(100);
-        mc.setMapSize(64, 64);
-        mc.setMapTypAll(5);
-        mc.setFund(10000000L);
-        mc.putDT();
-        mc.startGame();
-        mc.endCmdWnd();                     // the title menu
-        mc.m_sba[2] = 1;
-        Game.tick();
-        return mc;
+        return Game.flat();
     }
 
     // One press of key slot k, ticked until the game has seen it go down and up again.

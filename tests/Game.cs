@@ -38,4 +38,21 @@ static class Game
         tick();
         tick();
     }
+
+    /// <summary>A running game on a flat 64 x 64 map with time stopped.</summary>
+    public static MainCanvas flat()
+    {
+        start();
+        MainCanvas mc = MainCanvas.s_o;
+        mc.setMeshSize(100);
+        mc.setMapSize(64, 64);
+        mc.setMapTypAll(5);
+        mc.setFund(10000000L);
+        mc.putDT();
+        mc.startGame();
+        mc.endCmdWnd();                     // the title menu
+        mc.m_sba[2] = 1;
+        tick();
+        return mc;
+    }
 }

@@ -245,14 +245,7 @@ public class SaveTests
 
     static MTP mtp(string n, object a, int c)
     {
-        MTP m = new MTP();
-        m.m_sName = new J_String(n);
-        m.m_typ = c;
-        m.sb = a as sbyte[];
-        m.sw = a as short[];
-        m.sdw = a as int[];
-        m.sqw = a as long[];
-        return m;
+        return MainCanvas.toMTP(n, c, a);
     }
 
     [Fact]

@@ -11,18 +11,7 @@ public class ViewTests
 {
     static MainCanvas game()
     {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.setMeshSize(100);
-        mc.setMapSize(64, 64);
-        mc.setMapTypAll(5);
-        mc.setFund(10000000L);
-        mc.putDT();
-        mc.startGame();
-        mc.endCmdWnd();                     // the title menu
-        mc.m_sba[2] = 1;
-        Game.tick();
-        return mc;
+        return Game.flat();
     }
 
     [Fact]
