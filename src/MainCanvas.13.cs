@@ -148,10 +148,11 @@ internal partial class MainCanvas : CanvasEx
 		} else if (m_bFormCmd != 0 || m_bBunkiCmd != 0) {
 			checkDiaCmd();
 		} else if (m_bTravelerCmd != 0 || m_bCarCmd != 0) {
-			c = checkWndKey((m_bCarCmd != 0) ? m_iWndCarCmd : m_iWndTravelerCmd);
+			int car = m_bCarCmd;
+			c = checkWndKey((car != 0) ? m_iWndCarCmd : m_iWndTravelerCmd);
 			if (c != 0)
 				closeInfo();
-			if (c > 0 && m_bCarCmd != 0)
+			if (c > 0 && car != 0)
 				startCarView();
 			else if (c > 0)
 				startTravelerView();
@@ -185,6 +186,8 @@ internal partial class MainCanvas : CanvasEx
 			c = checkCursorKeyM(ms);
 			if (c > 0)
 				createChoiceWnd();
+			else if (c < 0)
+				endLock();
 		}
 	}
 
@@ -591,6 +594,16 @@ internal partial class MainCanvas : CanvasEx
 		TUWnd2.startCmd(m_iWndChoice);
 		m_bRepaint = 1;
 	}
+	/// <summary>
+	/// 窓 w に (駅, 人数) の組を 8 行まで書く。無ければ none。
+	/// </summary>
+	void setStationList(int w, int[] a, string to, string none)
+	{
+		TUWnd.m_aText[w] = new TUW_Text[0];
+		TUWnd.setString(w, 0, none);
+		for (int i = 0; i < a.Length && i < 16; i += 2)
+			TUWnd.setString(w, i / 2, Station.getName(a[i])._toString() + to + IntToString(a[i + 1], 5, " ") + "人");
+	}
 	string[] addString(string[] a, string s)
 	{
 		string[] r = new string[a.Length + 1];
@@ -647,6 +660,17 @@ internal partial class MainCanvas : CanvasEx
 		for (int i = 0; i < w.Length; i++)
 			TUWnd2.endCmd(w[i]);
 		m_bTrainCmd = m_bStation = m_bFormCmd = m_bFormDia = m_bBunkiCmd = m_bBunkiDia = m_bTravelerCmd = m_bCarCmd = 0;
+		m_bCursorM = 1;
+		m_bRepaint = 1;
+	}
+
+	/// <summary>
+	/// 取消: 展望をやめ、列車・人・車を追うカーソルを放す。
+	/// </summary>
+	public void endLock()
+	{
+		m_iTrainView = 0;
+		m_bTravelerView = m_bCarView = m_bTrainLock = m_bTravelerLock = m_bCarLock = 0;
 		m_bCursorM = 1;
 		m_bRepaint = 1;
 	}
@@ -737,14 +761,16 @@ internal partial class MainCanvas : CanvasEx
 			putTrainPrm();
 			TUWnd2.put(m_iWndTrainPrm);
 			TUWnd2.put(m_iWndTrainCmd);
+			// 乗客: 降りる駅と人数（乗り降りで作り直す）
+			if (m_iaTrainPassenger == null)
+				m_iaTrainPassenger = Traveler.getPassengerListSort(m_iTrainIdx);
+			setStationList(m_iWndTrainPassenger, m_iaTrainPassenger, "まで ", "乗客なし");
+			TUWnd2.put(m_iWndTrainPassenger);
 		}
 		if (m_bStation != 0) {
 			// 待ち客: 行先の駅と人数（Traveler.getStationWaitingList）
 			m_iaStaWait = Traveler.getStationWaitingList(m_iIdx);
-			TUWnd.m_aText[m_iWndStationWait] = new TUW_Text[0];
-			TUWnd.setString(m_iWndStationWait, 0, "待ち客なし");
-			for (int i = 0; i < m_iaStaWait.Length && i < 16; i += 2)
-				TUWnd.setString(m_iWndStationWait, i / 2, Station.getName(m_iaStaWait[i])._toString() + "行 " + IntToString(m_iaStaWait[i + 1], 5, " ") + "人");
+			setStationList(m_iWndStationWait, m_iaStaWait, "行 ", "待ち客なし");
 			putStation();
 		}
 		if (m_bFormCmd != 0 || m_bBunkiCmd != 0) {

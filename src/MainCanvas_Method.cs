@@ -923,7 +923,7 @@ internal partial class MainCanvas : CanvasEx
 		int fs = getFontSize();
 		m_iWndTravelerPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
 		m_iWndCarPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
-		m_iWndTrainPassenger = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
+		m_iWndTrainPassenger = TUWnd2.add(fs * 9, fs * 13, 0, 0, 0xffffff);
 		Traveler.m_max = 32767;
 		Car.m_max = 32767;
 		Traveler.m_timesc = 500;

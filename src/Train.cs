@@ -289,6 +289,7 @@ class Train : JObject
 		m_aDiaAr[b + k] = MainCanvas.s_o.getDiaRecordTime();
 		m_DiaIdx[ti] = (short)k;
 		Traveler.trainGetOff(ti);
+		MainCanvas.s_o.m_iaTrainPassenger = null;
 	}
 
 	// 向きを変える: 車両の順、台車の前後、線路の向きを入れ替える

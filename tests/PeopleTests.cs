@@ -13,6 +13,7 @@ public class PeopleTests
     {
         Game.start();
         MainCanvas mc = MainCanvas.s_o;
+        mc.endCmdWnd();                     // the title menu
         mc.startScenario(scenario);
         for (int i = 0; i < 50 && mc.m_iState != 21; i++)
             Game.tick();
@@ -113,7 +114,13 @@ public class PeopleTests
         Assert.Equal(Train.getRCYX(0, 0), t.getRYX());
         Assert.Equal(ptm + 5, Station.m_PTM[st[0]]);
         Assert.Equal(5 * 150, Train.m_IncomeY[0] + mc.m_la[2] - income);
+        // the train's window lists them by the station they get off at, until they do
+        mc.openTrainCmd(0);
+        mc.putCmdWnd();
+        Assert.Equal(Station.getName(st[1]).m_s + "まで     5人", TUWnd.getText(mc.m_iWndTrainPassenger, 0).m_s);
         runUntil(mc, () => Train.getTakeP(0) == 0);
+        mc.putCmdWnd();
+        Assert.Equal("乗客なし", TUWnd.getText(mc.m_iWndTrainPassenger, 0).m_s);
         // off at B, walking the last leg from B's corner
         Assert.Equal(2, (int)t.m_sbDTI);
         Assert.Equal(Station.getRYX(st[1]), Destination.getRYX(d, 2, 0, 0));
@@ -239,6 +246,16 @@ public class PeopleTests
         mc.putCarPrm();
         Assert.Equal("(" + Destination.m_swaP[d * 4 + 1] + "," + Destination.m_swaP[d * 4] + ")", TUWnd.getText(mc.m_iWndCarPrm, 0).m_s);
         Assert.Equal(Destination.getTransferEXY(d, 4), TUWnd.getText(mc.m_iWndCarPrm, 5).m_s);
+        // chosen on its cell, its view (展望) holds the cursor on it until ESC lets go
+        sbyte run = mc.m_sba[2];
+        mc.m_sba[2] = 1;
+        mc.m_iaChoiceWnd = new int[] { 6, 0 };
+        mc.openChoice(0);
+        Game.key(4);
+        Assert.Equal(new int[] { car.getRYX()[0] / 100, car.getRYX()[1] / 100, 1 }, new int[] { mc.m_swa[4], mc.m_swa[5], mc.m_bCarView });
+        Game.key(5);
+        Assert.Equal(new int[] { 0, 0, 1 }, new int[] { mc.m_bCarLock, mc.m_bCarView, mc.m_bCursorM });
+        mc.m_sba[2] = run;
         // on every step it is on a road, or on the cells it starts from and goes to
         int moved = 0;
         int[] p = car.getRYX();
