@@ -20,10 +20,13 @@ class Antenna : JObject
 	/// </summary>
 	public static void resize(int n)
 	{
-		m_t = Rail.resizeSB(m_t, n, -1);
-		m_z = Rail.resizeSW(m_z, n);
-		m_y = Rail.resizeSDW(m_y, n);
-		m_x = Rail.resizeSDW(m_x, n);
+		int o = size();
+		m_t = TUJLib.arrayresize(m_t, n);
+		m_z = TUJLib.arrayresize(m_z, n);
+		m_y = TUJLib.arrayresize(m_y, n);
+		m_x = TUJLib.arrayresize(m_x, n);
+		for (int i = o; i < n; i++)
+			m_t[i] = -1;
 	}
 
 	public static byte isValid(int i)

@@ -41,12 +41,12 @@ class Bunki : JObject
 	{
 		int o = size();
 		int dc = Sub.getDiaCount();
-		m_sbaDia = Rail.resizeSB(m_sbaDia, n * dc, 0);
-		m_z = Rail.resizeSW(m_z, n);
-		m_y = Rail.resizeSDW(m_y, n);
-		m_x = Rail.resizeSDW(m_x, n);
-		m_my = Rail.resizeSW(m_my, n);
-		m_mx = Rail.resizeSW(m_mx, n);
+		m_sbaDia = TUJLib.arrayresize(m_sbaDia, n * dc);
+		m_z = TUJLib.arrayresize(m_z, n);
+		m_y = TUJLib.arrayresize(m_y, n);
+		m_x = TUJLib.arrayresize(m_x, n);
+		m_my = TUJLib.arrayresize(m_my, n);
+		m_mx = TUJLib.arrayresize(m_mx, n);
 		for (int i = o; i < n; i++)
 		{
 			m_my[i] = -1;

@@ -29,26 +29,18 @@ internal class Crossing : JObject
 	// 増えたところは位置 -1、つながり -1
 	public static void resize(int n)
 	{
-		short[] my = new short[n];
-		short[] mx = new short[n];
-		short[] ni = new short[n * 4];
-		short[] nt = new short[n * 4];
-		int l = (n < size()) ? n : size();
-		int i;
-		for (i = 0; i < n; i++)
+		int o = size();
+		m_my = TUJLib.arrayresize(m_my, n);
+		m_mx = TUJLib.arrayresize(m_mx, n);
+		m_aNI = TUJLib.arrayresize(m_aNI, n * 4);
+		m_aNT = TUJLib.arrayresize(m_aNT, n * 4);
+		for (int i = o; i < n; i++)
 		{
-			my[i] = (i < l) ? m_my[i] : (short)-1;
-			mx[i] = (i < l) ? m_mx[i] : (short)-1;
+			m_my[i] = -1;
+			m_mx[i] = -1;
 		}
-		for (i = 0; i < n * 4; i++)
-		{
-			ni[i] = (i < l * 4) ? m_aNI[i] : (short)-1;
-			nt[i] = (i < l * 4) ? m_aNT[i] : (short)0;
-		}
-		m_my = my;
-		m_mx = mx;
-		m_aNI = ni;
-		m_aNT = nt;
+		for (int i = o * 4; i < n * 4; i++)
+			m_aNI[i] = -1;
 	}
 
 	// セル (my,mx) の交差点の番号。なければ -1

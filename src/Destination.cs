@@ -301,22 +301,14 @@ class Destination : JObject
 	// 先頭 min(n, 旧サイズ) を残す。増えた分は空き
 	public static void resize(int n)
 	{
-		short[] np = new short[n * 4];
-		short[] nc = new short[n * 8];
-		int j = 0;
-		if (m_swaP != null)
-		{
-			j = (n * 4 < m_swaP.Length) ? n : m_swaP.Length / 4;
-			JSystem.arraycopy(m_swaP, 0, np, 0, j * 4);
-			JSystem.arraycopy(m_swaC, 0, nc, 0, j * 8);
-		}
-		for (int k = j * 4; k < n * 4; k++)
-			np[k] = -1;
-		for (int k = j * 8; k < n * 8; k++)
-			nc[k] = -1;
-		m_swaP = np;
-		m_swaC = nc;
-		m_swaT = nc;
+		int o = size();
+		m_swaP = TUJLib.arrayresize(m_swaP, n * 4);
+		m_swaC = TUJLib.arrayresize(m_swaC, n * 8);
+		for (int k = o * 4; k < n * 4; k++)
+			m_swaP[k] = -1;
+		for (int k = o * 8; k < n * 8; k++)
+			m_swaC[k] = -1;
+		m_swaT = m_swaC;
 	}
 
 	public static int size()

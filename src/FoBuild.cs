@@ -28,18 +28,19 @@ class FoBuild : JObject
 	public static void resize(int n)
 	{
 		int o = size();
-		m_typ = Rail.resizeSB(m_typ, n, -1);
-		m_fo = Rail.resizeSW(m_fo, n);
-		m_ri = Rail.resizeSDW(m_ri, n);
-		m_fz = Rail.resizeSW(m_fz, n);
-		m_fy = Rail.resizeSDW(m_fy, n);
-		m_fx = Rail.resizeSDW(m_fx, n);
-		m_tz = Rail.resizeSW(m_tz, n);
-		m_ty = Rail.resizeSDW(m_ty, n);
-		m_tx = Rail.resizeSDW(m_tx, n);
-		m_gym = Rail.resizeSW(m_gym, n);
+		m_typ = TUJLib.arrayresize(m_typ, n);
+		m_fo = TUJLib.arrayresize(m_fo, n);
+		m_ri = TUJLib.arrayresize(m_ri, n);
+		m_fz = TUJLib.arrayresize(m_fz, n);
+		m_fy = TUJLib.arrayresize(m_fy, n);
+		m_fx = TUJLib.arrayresize(m_fx, n);
+		m_tz = TUJLib.arrayresize(m_tz, n);
+		m_ty = TUJLib.arrayresize(m_ty, n);
+		m_tx = TUJLib.arrayresize(m_tx, n);
+		m_gym = TUJLib.arrayresize(m_gym, n);
 		for (int i = o; i < n; i++)
 		{
+			m_typ[i] = -1;
 			m_fo[i] = -1;
 			m_ri[i] = -1;
 		}
@@ -50,15 +51,15 @@ class FoBuild : JObject
 	{
 		int n = size();
 		if (m_typ == null) m_typ = new sbyte[0];
-		if (m_fo == null || m_fo.Length != n) m_fo = Rail.resizeSW(m_fo, n);
-		if (m_ri == null || m_ri.Length != n) m_ri = Rail.resizeSDW(m_ri, n);
-		if (m_fz == null || m_fz.Length != n) m_fz = Rail.resizeSW(m_fz, n);
-		if (m_fy == null || m_fy.Length != n) m_fy = Rail.resizeSDW(m_fy, n);
-		if (m_fx == null || m_fx.Length != n) m_fx = Rail.resizeSDW(m_fx, n);
-		if (m_tz == null || m_tz.Length != n) m_tz = Rail.resizeSW(m_tz, n);
-		if (m_ty == null || m_ty.Length != n) m_ty = Rail.resizeSDW(m_ty, n);
-		if (m_tx == null || m_tx.Length != n) m_tx = Rail.resizeSDW(m_tx, n);
-		if (m_gym == null || m_gym.Length != n) m_gym = Rail.resizeSW(m_gym, n);
+		if (m_fo == null || m_fo.Length != n) m_fo = TUJLib.arrayresize(m_fo, n);
+		if (m_ri == null || m_ri.Length != n) m_ri = TUJLib.arrayresize(m_ri, n);
+		if (m_fz == null || m_fz.Length != n) m_fz = TUJLib.arrayresize(m_fz, n);
+		if (m_fy == null || m_fy.Length != n) m_fy = TUJLib.arrayresize(m_fy, n);
+		if (m_fx == null || m_fx.Length != n) m_fx = TUJLib.arrayresize(m_fx, n);
+		if (m_tz == null || m_tz.Length != n) m_tz = TUJLib.arrayresize(m_tz, n);
+		if (m_ty == null || m_ty.Length != n) m_ty = TUJLib.arrayresize(m_ty, n);
+		if (m_tx == null || m_tx.Length != n) m_tx = TUJLib.arrayresize(m_tx, n);
+		if (m_gym == null || m_gym.Length != n) m_gym = TUJLib.arrayresize(m_gym, n);
 	}
 
 	public static byte isValid(int i)

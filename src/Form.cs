@@ -21,9 +21,9 @@ class Form : JObject
 	public static void resize(int n)
 	{
 		int o = size();
-		m_st = Rail.resizeSW(m_st, n);
-		m_no = Rail.resizeSB(m_no, n, 0);
-		m_DD = Rail.resizeSB(m_DD, n * Sub.getDiaCount(), 0);
+		m_st = TUJLib.arrayresize(m_st, n);
+		m_no = TUJLib.arrayresize(m_no, n);
+		m_DD = TUJLib.arrayresize(m_DD, n * Sub.getDiaCount());
 		for (int i = o; i < n; i++)
 			m_st[i] = -1;
 	}
@@ -33,8 +33,8 @@ class Form : JObject
 	{
 		int n = size();
 		if (m_st == null) m_st = new short[0];
-		if (m_no == null || m_no.Length != n) m_no = Rail.resizeSB(m_no, n, 0);
-		if (m_DD == null || m_DD.Length != n * Sub.getDiaCount()) m_DD = Rail.resizeSB(m_DD, n * Sub.getDiaCount(), 0);
+		if (m_no == null || m_no.Length != n) m_no = TUJLib.arrayresize(m_no, n);
+		if (m_DD == null || m_DD.Length != n * Sub.getDiaCount()) m_DD = TUJLib.arrayresize(m_DD, n * Sub.getDiaCount());
 	}
 
 	// 線路上の点 (y,x) を含むホームの番線の一覧

@@ -20,7 +20,7 @@ class Heisoku : JObject
 	public static void resize(int n)
 	{
 		int o = size();
-		m_ti = Rail.resizeSW(m_ti, n);
+		m_ti = TUJLib.arrayresize(m_ti, n);
 		for (int i = o; i < n; i++)
 			m_ti[i] = -1;
 	}

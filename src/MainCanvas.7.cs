@@ -816,35 +816,14 @@ partial class MainCanvas : CanvasEx{
 	{
 		int fs = getFontSize();
 		int i;
-		string[] s = { "列車", "種類", "状態", "速度", "乗客", "本日収入", "今月収入", "今期収入", "資産価値" };
-		m_iWndTrainPrm = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
-		for (i = 0; i < s.Length; i++) {
-			TUWnd.setString(m_iWndTrainPrm, i * 2, s[i]);
-			TUWnd.getText(m_iWndTrainPrm, i * 2).m_iRow = i;
-			TUWnd.getText(m_iWndTrainPrm, i * 2 + 1).m_iRow = i;
-			TUWnd.getText(m_iWndTrainPrm, i * 2 + 1).m_iCol = 10;
-		}
+		m_iWndTrainPrm = createTableWnd(new string[] { "列車", "種類", "状態", "速度", "乗客", "本日収入", "今月収入", "今期収入", "資産価値" }, fs * 9 / 2, 0, 10);
 		m_iWndTrainStateC = TUWnd2.add(0, 0, 0, 0, 0xffffff);
 		m_iWndStationName = TUWnd2.add(fs * 3, 0, 0, 0, 0xffffff);
 		m_iWndStationNameS = TUWnd2.add(fs * 3, 0, 0, 0, 0xffffff);
-		s = new string[] { "待ち客", "今月の乗車", "先月の乗車" };
-		m_iWndStationState = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
-		for (i = 0; i < s.Length; i++) {
-			TUWnd.setString(m_iWndStationState, i * 2, s[i]);
-			TUWnd.getText(m_iWndStationState, i * 2).m_iRow = i;
-			TUWnd.getText(m_iWndStationState, i * 2 + 1).m_iRow = i;
-			TUWnd.getText(m_iWndStationState, i * 2 + 1).m_iCol = 10;
-		}
-		s = new string[] { "番線", "設定", "停車中" };
-		m_iWndFormState = TUWnd2.add(fs * 9 / 2, 0, 0, 0, 0xffffff);
-		for (i = 0; i < s.Length; i++) {
-			TUWnd.setString(m_iWndFormState, i * 2, s[i]);
-			TUWnd.getText(m_iWndFormState, i * 2).m_iRow = i;
-			TUWnd.getText(m_iWndFormState, i * 2 + 1).m_iRow = i;
-			TUWnd.getText(m_iWndFormState, i * 2 + 1).m_iCol = 8;
-		}
+		m_iWndStationState = createTableWnd(new string[] { "待ち客", "今月の乗車", "先月の乗車" }, fs * 9 / 2, 0, 10);
+		m_iWndFormState = createTableWnd(new string[] { "番線", "設定", "停車中" }, fs * 9 / 2, 0, 8);
 		// 番線の設定の名前と色は putDiaData の色分けと同じ順
-		s = new string[] { "停車", "通過", "通表", "行先", "入線", "出線", "着発", "入換" };
+		string[] s = { "停車", "通過", "通表", "行先", "入線", "出線", "着発", "入換" };
 		int[] c = { 0x00FF00, 0xFF00FF, 0x00FFFF, 0xFFFFCC, 0xFFFF00, 0xFFAA00, 0xFF5500, 0xFF0000 };
 		m_iWndFormDia = TUWnd2.add(fs * 3, getWidth() / 2, 0, 0, 0xffffff);
 		for (i = 0; i < s.Length; i++) {

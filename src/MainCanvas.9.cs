@@ -1068,8 +1068,8 @@ public unsafe int getFrameTMS(){
 		putBalanceName();
 		m_iWndCoordinateR = TUWnd2.add(0, 0, 0, 0, -1);
 		m_iWndCoordinateH = TUWnd2.add(0, 0, 0, 0, -1);
-		m_iWndAssets = createTableWnd(new string[] { "資産", "資金", "今期収益", "今期費用", "今期利益", "資本比率" });
-		m_iWndAccount = createTableWnd(new string[] { "運行費", "維持・償却・利息", "車両", "駅", "土地", "線路" });
+		m_iWndAssets = createTableWnd(new string[] { "資産", "資金", "今期収益", "今期費用", "今期利益", "資本比率" }, getHeight() / 4, getWidth() / 4, 18);
+		m_iWndAccount = createTableWnd(new string[] { "運行費", "維持・償却・利息", "車両", "駅", "土地", "線路" }, getHeight() / 4, getWidth() / 4, 18);
 		m_iWndCost = TUWnd2.add(0, 0, 0, 0, 0xffffff);
 		TUWnd.setString(m_iWndCost, 0, "費用");
 		for (int i = 0; i < 12; i++) {
@@ -1139,16 +1139,16 @@ public unsafe int getFrameTMS(){
 		return getNextWait() / 3;
 	}
 	/// <summary>
-	/// A window of labels, each with its value beside it (texts 2i and 2i+1), in the middle.
+	/// A window at (y, x) of labels, each with its value beside it in column col (texts 2i and 2i+1).
 	/// </summary>
-	public int createTableWnd(string[] sa)
+	public int createTableWnd(string[] sa, int y, int x, int col)
 	{
-		int w = TUWnd2.add(getHeight() / 4, getWidth() / 4, 0, 0, 0xffffff);
+		int w = TUWnd2.add(y, x, 0, 0, 0xffffff);
 		for (int i = 0; i < sa.Length; i++) {
 			TUWnd.setString(w, i * 2, sa[i]);
 			TUWnd.getText(w, i * 2).m_iRow = i;
 			TUWnd.getText(w, i * 2 + 1).m_iRow = i;
-			TUWnd.getText(w, i * 2 + 1).m_iCol = 18;
+			TUWnd.getText(w, i * 2 + 1).m_iCol = col;
 		}
 		return w;
 	}

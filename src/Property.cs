@@ -15,16 +15,10 @@ internal class Property : JObject
 	// 増えたところは -1
 	public static void resize(int n)
 	{
-		short[] no = new short[n];
-		int l = 0;
-		if (m_bi != null)
-			l = (n < m_bi.Length) ? n : m_bi.Length;
-		int i;
-		for (i = 0; i < l; i++)
-			no[i] = m_bi[i];
-		for (i = l; i < n; i++)
-			no[i] = -1;
-		m_bi = no;
+		int o = (m_bi == null) ? 0 : m_bi.Length;
+		m_bi = TUJLib.arrayresize(m_bi, n);
+		for (int i = o; i < n; i++)
+			m_bi[i] = -1;
 	}
 
 	// 建物 bi を加える。空きを使い、なければ1つ増やす。

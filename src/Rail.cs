@@ -42,20 +42,21 @@ class Rail : JObject
 	public static void resize(int n)
 	{
 		int o = size();
-		m_typ = resizeSB(m_typ, n, -1);
-		m_spd = resizeSB(m_spd, n, 0);
-		m_iFZ = resizeSW(m_iFZ, n);
-		m_iFY = resizeSDW(m_iFY, n);
-		m_iFX = resizeSDW(m_iFX, n);
-		m_iTZ = resizeSW(m_iTZ, n);
-		m_iTY = resizeSDW(m_iTY, n);
-		m_iTX = resizeSDW(m_iTX, n);
-		m_iHS = resizeSW(m_iHS, n);
-		m_iSS = resizeSW(m_iSS, n);
-		m_iSE = resizeSW(m_iSE, n);
-		m_iRL = resizeSB(m_iRL, n, 0);
+		m_typ = TUJLib.arrayresize(m_typ, n);
+		m_spd = TUJLib.arrayresize(m_spd, n);
+		m_iFZ = TUJLib.arrayresize(m_iFZ, n);
+		m_iFY = TUJLib.arrayresize(m_iFY, n);
+		m_iFX = TUJLib.arrayresize(m_iFX, n);
+		m_iTZ = TUJLib.arrayresize(m_iTZ, n);
+		m_iTY = TUJLib.arrayresize(m_iTY, n);
+		m_iTX = TUJLib.arrayresize(m_iTX, n);
+		m_iHS = TUJLib.arrayresize(m_iHS, n);
+		m_iSS = TUJLib.arrayresize(m_iSS, n);
+		m_iSE = TUJLib.arrayresize(m_iSE, n);
+		m_iRL = TUJLib.arrayresize(m_iRL, n);
 		for (int i = o; i < n; i++)
 		{
+			m_typ[i] = -1;
 			m_iHS[i] = -1;
 			m_iSS[i] = -1;
 			m_iSE[i] = -1;
@@ -68,17 +69,17 @@ class Rail : JObject
 	{
 		int n = size();
 		if (m_typ == null) m_typ = new sbyte[0];
-		if (m_spd == null || m_spd.Length != n) m_spd = resizeSB(m_spd, n, 0);
-		if (m_iFZ == null || m_iFZ.Length != n) m_iFZ = resizeSW(m_iFZ, n);
-		if (m_iFY == null || m_iFY.Length != n) m_iFY = resizeSDW(m_iFY, n);
-		if (m_iFX == null || m_iFX.Length != n) m_iFX = resizeSDW(m_iFX, n);
-		if (m_iTZ == null || m_iTZ.Length != n) m_iTZ = resizeSW(m_iTZ, n);
-		if (m_iTY == null || m_iTY.Length != n) m_iTY = resizeSDW(m_iTY, n);
-		if (m_iTX == null || m_iTX.Length != n) m_iTX = resizeSDW(m_iTX, n);
-		if (m_iHS == null || m_iHS.Length != n) m_iHS = resizeSW(m_iHS, n);
-		if (m_iSS == null || m_iSS.Length != n) m_iSS = resizeSW(m_iSS, n);
-		if (m_iSE == null || m_iSE.Length != n) m_iSE = resizeSW(m_iSE, n);
-		if (m_iRL == null || m_iRL.Length != n) m_iRL = resizeSB(m_iRL, n, 0);
+		if (m_spd == null || m_spd.Length != n) m_spd = TUJLib.arrayresize(m_spd, n);
+		if (m_iFZ == null || m_iFZ.Length != n) m_iFZ = TUJLib.arrayresize(m_iFZ, n);
+		if (m_iFY == null || m_iFY.Length != n) m_iFY = TUJLib.arrayresize(m_iFY, n);
+		if (m_iFX == null || m_iFX.Length != n) m_iFX = TUJLib.arrayresize(m_iFX, n);
+		if (m_iTZ == null || m_iTZ.Length != n) m_iTZ = TUJLib.arrayresize(m_iTZ, n);
+		if (m_iTY == null || m_iTY.Length != n) m_iTY = TUJLib.arrayresize(m_iTY, n);
+		if (m_iTX == null || m_iTX.Length != n) m_iTX = TUJLib.arrayresize(m_iTX, n);
+		if (m_iHS == null || m_iHS.Length != n) m_iHS = TUJLib.arrayresize(m_iHS, n);
+		if (m_iSS == null || m_iSS.Length != n) m_iSS = TUJLib.arrayresize(m_iSS, n);
+		if (m_iSE == null || m_iSE.Length != n) m_iSE = TUJLib.arrayresize(m_iSE, n);
+		if (m_iRL == null || m_iRL.Length != n) m_iRL = TUJLib.arrayresize(m_iRL, n);
 		m_iaPutList = null;
 	}
 
@@ -581,36 +582,5 @@ class Rail : JObject
 		if (Math.Max(m_iFY[i], m_iTY[i]) < Map.m_rfy || Math.Min(m_iFY[i], m_iTY[i]) > Map.m_rty) return 0;
 		if (Math.Max(m_iFX[i], m_iTX[i]) < Map.m_rfx || Math.Min(m_iFX[i], m_iTX[i]) > Map.m_rtx) return 0;
 		return 1;
-	}
-
-	//──────────────────────────────────────
-	// 配列の伸縮（Rail 系のクラスが共用）。先頭 min(n, 旧長さ) を残し、増えた分は fill / 0
-
-	internal static sbyte[] resizeSB(sbyte[] a, int n, int fill)
-	{
-		sbyte[] r = new sbyte[n];
-		int j = 0;
-		if (a != null)
-		{
-			j = (n < a.Length) ? n : a.Length;
-			JSystem.arraycopy(a, 0, r, 0, j);
-		}
-		for (int i = j; i < n; i++)
-			r[i] = (sbyte)fill;
-		return r;
-	}
-	internal static short[] resizeSW(short[] a, int n)
-	{
-		short[] r = new short[n];
-		if (a != null)
-			JSystem.arraycopy(a, 0, r, 0, (n < a.Length) ? n : a.Length);
-		return r;
-	}
-	internal static int[] resizeSDW(int[] a, int n)
-	{
-		int[] r = new int[n];
-		if (a != null)
-			JSystem.arraycopy(a, 0, r, 0, (n < a.Length) ? n : a.Length);
-		return r;
 	}
 }

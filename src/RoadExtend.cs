@@ -20,32 +20,14 @@ internal class RoadExtend : JObject
 	// 増えたところは空き
 	public static void resize(int n)
 	{
-		short[] sb = new short[n];
-		short[] my = new short[n];
-		short[] mx = new short[n];
-		sbyte[] vy = new sbyte[n];
-		sbyte[] vx = new sbyte[n];
-		int l = (n < size()) ? n : size();
-		for (int i = 0; i < n; i++)
-		{
-			if (i < l)
-			{
-				sb[i] = m_sb[i];
-				my[i] = m_my[i];
-				mx[i] = m_mx[i];
-				vy[i] = m_vy[i];
-				vx[i] = m_vx[i];
-			}
-			else
-			{
-				sb[i] = -1;
-			}
-		}
-		m_sb = sb;
-		m_my = my;
-		m_mx = mx;
-		m_vy = vy;
-		m_vx = vx;
+		int o = size();
+		m_sb = TUJLib.arrayresize(m_sb, n);
+		m_my = TUJLib.arrayresize(m_my, n);
+		m_mx = TUJLib.arrayresize(m_mx, n);
+		m_vy = TUJLib.arrayresize(m_vy, n);
+		m_vx = TUJLib.arrayresize(m_vx, n);
+		for (int i = o; i < n; i++)
+			m_sb[i] = -1;
 	}
 
 	public static byte isValid(int i)

@@ -54,16 +54,10 @@ class Route : JObject
 	// 先頭 min(n, 旧サイズ) を残す。増えた分は空き(-1)
 	public static void resize(int n)
 	{
-		short[] nsw = new short[n * 5];
-		int j = 0;
-		if (m_sw != null)
-		{
-			j = (n * 5 < m_sw.Length) ? n * 5 : m_sw.Length;
-			JSystem.arraycopy(m_sw, 0, nsw, 0, j);
-		}
-		for (; j < nsw.Length; j++)
-			nsw[j] = -1;
-		m_sw = nsw;
+		int o = size();
+		m_sw = TUJLib.arrayresize(m_sw, n * 5);
+		for (int j = o * 5; j < n * 5; j++)
+			m_sw[j] = -1;
 	}
 
 	public static int size()

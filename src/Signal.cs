@@ -16,6 +16,6 @@ class Signal : JObject
 	/// </summary>
 	public static void resize(int n)
 	{
-		m_st = Rail.resizeSB(m_st, n, 0);
+		m_st = TUJLib.arrayresize(m_st, n);
 	}
 }

@@ -35,13 +35,13 @@ class Station : JObject
 	public static void resize(int n)
 	{
 		int o = size();
-		m_y = Rail.resizeSW(m_y, n);
-		m_x = Rail.resizeSW(m_x, n);
-		m_PDH = Rail.resizeSDW(m_PDH, n);
-		m_PDO = Rail.resizeSDW(m_PDO, n);
-		m_PLM = Rail.resizeSDW(m_PLM, n);
-		m_PTM = Rail.resizeSDW(m_PTM, n);
-		m_sName = Rail.resizeSB(m_sName, n * NAME_LEN, 0);
+		m_y = TUJLib.arrayresize(m_y, n);
+		m_x = TUJLib.arrayresize(m_x, n);
+		m_PDH = TUJLib.arrayresize(m_PDH, n);
+		m_PDO = TUJLib.arrayresize(m_PDO, n);
+		m_PLM = TUJLib.arrayresize(m_PLM, n);
+		m_PTM = TUJLib.arrayresize(m_PTM, n);
+		m_sName = TUJLib.arrayresize(m_sName, n * NAME_LEN);
 		for (int i = o; i < n; i++)
 		{
 			m_y[i] = -1;

@@ -190,6 +190,22 @@ internal class TUJLib
 		return r;
 	}
 
+	public static short[] arrayresize(short[] a, int n)
+	{
+		short[] r = new short[n];
+		if (a != null)
+			System.Array.Copy(a, r, System.Math.Min(n, a.Length));
+		return r;
+	}
+
+	public static long[] arrayresize(long[] a, int n)
+	{
+		long[] r = new long[n];
+		if (a != null)
+			System.Array.Copy(a, r, System.Math.Min(n, a.Length));
+		return r;
+	}
+
 	// 行を並べた配列 a の後に b の行を続ける (行そのものは共有)。どちらも null なら null
 	public static float[][] jagadd(float[][] a, float[][] b)
 	{
@@ -323,145 +339,105 @@ internal class TUJLib
 
 	public static sbyte[] compressSB(sbyte[] a)
 	{
-		sbyte[] r = new sbyte[a.Length * 2 + 2];
+		return (sbyte[])compress(a, 128);
+	}
+
+	public static short[] compressSW(short[] a)
+	{
+		return (short[])compress(a, 32768);
+	}
+
+	public static sbyte[] decompressSB(sbyte[] a)
+	{
+		return (sbyte[])decompress(a);
+	}
+
+	public static short[] decompressSW(short[] a)
+	{
+		return (short[])decompress(a);
+	}
+
+	// a (sbyte[] か short[]) を圧縮して同じ型で返す。1 つの見出しに続く値は max 個まで
+	static System.Array compress(System.Array a, int max)
+	{
+		int[] v = toInts(a);
+		int[] r = new int[v.Length * 2 + 2];
 		int p = 0;
 		int i = 0;
-		while (i < a.Length)
+		while (i < v.Length)
 		{
 			int run = 1;
-			while (i + run < a.Length && run < 128 && a[i + run] == a[i])
+			while (i + run < v.Length && run < max && v[i + run] == v[i])
 				run++;
 			if (run >= 2)
 			{
-				r[p++] = (sbyte)(1 - run);
-				r[p++] = a[i];
+				r[p++] = 1 - run;
+				r[p++] = v[i];
 				i += run;
 				continue;
 			}
 			// 同じ値が 2 つ続く所の手前までをそのまま
 			int lit = 1;
-			while (i + lit < a.Length && lit < 128
-					&& !(i + lit + 1 < a.Length && a[i + lit] == a[i + lit + 1]))
+			while (i + lit < v.Length && lit < max
+					&& !(i + lit + 1 < v.Length && v[i + lit] == v[i + lit + 1]))
 				lit++;
-			r[p++] = (sbyte)(lit - 1);
+			r[p++] = lit - 1;
 			for (int k = 0; k < lit; k++)
-				r[p++] = a[i + k];
+				r[p++] = v[i + k];
 			i += lit;
 		}
-		sbyte[] o = new sbyte[p];
-		System.Array.Copy(r, o, p);
-		return o;
+		return toArray(a, r, p);
 	}
 
-	public static sbyte[] decompressSB(sbyte[] a)
+	static System.Array decompress(System.Array a)
 	{
+		int[] v = toInts(a);
 		int n = 0;
 		int i = 0;
-		while (i < a.Length)
+		while (i < v.Length)
 		{
-			int h = a[i];
-			if (h >= 0)
-			{
-				n += h + 1;
-				i += h + 2;
-			}
-			else
-			{
-				n += 1 - h;
-				i += 2;
-			}
+			int h = v[i];
+			n += (h >= 0) ? h + 1 : 1 - h;
+			i += (h >= 0) ? h + 2 : 2;
 		}
-		sbyte[] r = new sbyte[n];
+		int[] r = new int[n];
 		int p = 0;
 		i = 0;
-		while (i < a.Length)
+		while (i < v.Length)
 		{
-			int h = a[i++];
+			int h = v[i++];
 			if (h >= 0)
 			{
-				for (int k = 0; k <= h && i < a.Length; k++)
-					r[p++] = a[i++];
+				for (int k = 0; k <= h && i < v.Length; k++)
+					r[p++] = v[i++];
 			}
 			else
 			{
-				sbyte v = i < a.Length ? a[i] : (sbyte)0;
+				int c = i < v.Length ? v[i] : 0;
 				i++;
 				for (int k = 0; k < 1 - h; k++)
-					r[p++] = v;
+					r[p++] = c;
 			}
 		}
-		return r;
+		return toArray(a, r, n);
 	}
 
-	public static short[] compressSW(short[] a)
+	static int[] toInts(System.Array a)
 	{
-		short[] r = new short[a.Length * 2 + 2];
-		int p = 0;
-		int i = 0;
-		while (i < a.Length)
-		{
-			int run = 1;
-			while (i + run < a.Length && run < 32768 && a[i + run] == a[i])
-				run++;
-			if (run >= 2)
-			{
-				r[p++] = (short)(1 - run);
-				r[p++] = a[i];
-				i += run;
-				continue;
-			}
-			int lit = 1;
-			while (i + lit < a.Length && lit < 32768
-					&& !(i + lit + 1 < a.Length && a[i + lit] == a[i + lit + 1]))
-				lit++;
-			r[p++] = (short)(lit - 1);
-			for (int k = 0; k < lit; k++)
-				r[p++] = a[i + k];
-			i += lit;
-		}
-		short[] o = new short[p];
-		System.Array.Copy(r, o, p);
+		int[] v = new int[a.Length];
+		for (int i = 0; i < v.Length; i++)
+			v[i] = System.Convert.ToInt32(a.GetValue(i));
+		return v;
+	}
+
+	// r の先頭 n 個を a と同じ型の配列に
+	static System.Array toArray(System.Array a, int[] r, int n)
+	{
+		System.Type t = a.GetType().GetElementType();
+		System.Array o = System.Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++)
+			o.SetValue(System.Convert.ChangeType(r[i], t), i);
 		return o;
-	}
-
-	public static short[] decompressSW(short[] a)
-	{
-		int n = 0;
-		int i = 0;
-		while (i < a.Length)
-		{
-			int h = a[i];
-			if (h >= 0)
-			{
-				n += h + 1;
-				i += h + 2;
-			}
-			else
-			{
-				n += 1 - h;
-				i += 2;
-			}
-		}
-		short[] r = new short[n];
-		int p = 0;
-		i = 0;
-		while (i < a.Length)
-		{
-			int h = a[i++];
-			if (h >= 0)
-			{
-				for (int k = 0; k <= h && i < a.Length; k++)
-					r[p++] = a[i++];
-			}
-			else
-			{
-				short v = i < a.Length ? a[i] : (short)0;
-				i++;
-				for (int k = 0; k < 1 - h; k++)
-					r[p++] = v;
-			}
-		}
-		return r;
 	}
 
 	//────────────────────────── セーブファイル

@@ -688,33 +688,28 @@ class Train : JObject
 			JSystem.arraycopy(obj, 0, nobj, 0, j);
 		obj = nobj;
 
-		short[] sw;
-		int[] sdw;
-		sbyte[] sb;
-		long[] l;
+		m_n = TUJLib.arrayresize(m_n, n);
+		m_re = TUJLib.arrayresize(m_re, n);
+		m_NF = TUJLib.arrayresize(m_NF, n);
+		m_NP = TUJLib.arrayresize(m_NP, n);
+		m_di = TUJLib.arrayresize(m_di, n);
+		m_SP = TUJLib.arrayresize(m_SP, n);
+		m_ac = TUJLib.arrayresize(m_ac, n);
+		m_lLastMS = TUJLib.arrayresize(m_lLastMS, n);
+		m_Typ = TUJLib.arrayresize(m_Typ, n);
+		m_Clr = TUJLib.arrayresize(m_Clr, n);
+		m_Signal = TUJLib.arrayresize(m_Signal, n);
+		m_IncomeD = TUJLib.arrayresize(m_IncomeD, n);
+		m_IncomeM = TUJLib.arrayresize(m_IncomeM, n);
+		m_IncomeY = TUJLib.arrayresize(m_IncomeY, n);
+		m_DiaIdx = TUJLib.arrayresize(m_DiaIdx, n);
+		m_sName = TUJLib.arrayresize(m_sName, n * 18);
+		m_iPassenger = TUJLib.arrayresize(m_iPassenger, n);
+		m_iNextCount = TUJLib.arrayresize(m_iNextCount, n);
 
-		sw = new short[n]; if (j > 0) JSystem.arraycopy(m_n, 0, sw, 0, j); m_n = sw;
-		sw = new short[n]; if (j > 0) JSystem.arraycopy(m_re, 0, sw, 0, j); m_re = sw;
-		sw = new short[n]; if (j > 0) JSystem.arraycopy(m_NF, 0, sw, 0, j); m_NF = sw;
-		sdw = new int[n]; if (j > 0) JSystem.arraycopy(m_NP, 0, sdw, 0, j); m_NP = sdw;
-		sw = new short[n]; if (j > 0) JSystem.arraycopy(m_di, 0, sw, 0, j); m_di = sw;
-		sdw = new int[n]; if (j > 0) JSystem.arraycopy(m_SP, 0, sdw, 0, j); m_SP = sdw;
-		sb = new sbyte[n]; if (j > 0) JSystem.arraycopy(m_ac, 0, sb, 0, j); m_ac = sb;
-		l = new long[n]; if (j > 0) JSystem.arraycopy(m_lLastMS, 0, l, 0, j); m_lLastMS = l;
-		sb = new sbyte[n]; if (j > 0) JSystem.arraycopy(m_Typ, 0, sb, 0, j); m_Typ = sb;
-		sdw = new int[n]; if (j > 0) JSystem.arraycopy(m_Clr, 0, sdw, 0, j); m_Clr = sdw;
-		sb = new sbyte[n]; if (j > 0) JSystem.arraycopy(m_Signal, 0, sb, 0, j); m_Signal = sb;
-		l = new long[n]; if (j > 0) JSystem.arraycopy(m_IncomeD, 0, l, 0, j); m_IncomeD = l;
-		l = new long[n]; if (j > 0) JSystem.arraycopy(m_IncomeM, 0, l, 0, j); m_IncomeM = l;
-		l = new long[n]; if (j > 0) JSystem.arraycopy(m_IncomeY, 0, l, 0, j); m_IncomeY = l;
-		sw = new short[n]; if (j > 0) JSystem.arraycopy(m_DiaIdx, 0, sw, 0, j); m_DiaIdx = sw;
-		sb = new sbyte[n * 18]; if (j > 0) JSystem.arraycopy(m_sName, 0, sb, 0, j * 18); m_sName = sb;
-		sdw = new int[n]; if (j > 0 && m_iPassenger != null && m_iPassenger.Length >= j) JSystem.arraycopy(m_iPassenger, 0, sdw, 0, j); m_iPassenger = sdw;
-		sdw = new int[n]; if (j > 0 && m_iNextCount != null && m_iNextCount.Length >= j) JSystem.arraycopy(m_iNextCount, 0, sdw, 0, j); m_iNextCount = sdw;
-
-		sw = new short[n * m_diamax]; if (j > 0) JSystem.arraycopy(m_aDiaFo, 0, sw, 0, j * m_diamax); m_aDiaFo = sw;
-		sdw = new int[n * m_diamax]; if (j > 0) JSystem.arraycopy(m_aDiaAr, 0, sdw, 0, j * m_diamax); m_aDiaAr = sdw;
-		sdw = new int[n * m_diamax]; if (j > 0) JSystem.arraycopy(m_aDiaLe, 0, sdw, 0, j * m_diamax); m_aDiaLe = sdw;
+		m_aDiaFo = TUJLib.arrayresize(m_aDiaFo, n * m_diamax);
+		m_aDiaAr = TUJLib.arrayresize(m_aDiaAr, n * m_diamax);
+		m_aDiaLe = TUJLib.arrayresize(m_aDiaLe, n * m_diamax);
 	}
 
 	// ダイヤの配列を 1列車 m_diamax 個に合わせる（読み込んだ配列の1列車分が違うとき）

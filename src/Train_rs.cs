@@ -15,41 +15,21 @@ class Train_rs : JObject
 	// 先頭 min(n, 旧サイズ) を残す
 	public static void resize(int n)
 	{
-		int j = 0;
-		if (m_gym != null)
-			j = (n < m_gym.Length) ? n : m_gym.Length;
-
-		short[] nac = new short[n * 2];
-		int[] nari = new int[n * 2];
-		int[] narp = new int[n * 2];
-		short[] ngym = new short[n];
-		int[] naz = new int[n * 2];
-		int[] nay = new int[n * 2];
-		int[] nax = new int[n * 2];
-		if (j > 0)
-		{
-			JSystem.arraycopy(m_ac, 0, nac, 0, j * 2);
-			JSystem.arraycopy(m_ari, 0, nari, 0, j * 2);
-			JSystem.arraycopy(m_arp, 0, narp, 0, j * 2);
-			JSystem.arraycopy(m_gym, 0, ngym, 0, j);
-			JSystem.arraycopy(m_az, 0, naz, 0, j * 2);
-			JSystem.arraycopy(m_ay, 0, nay, 0, j * 2);
-			JSystem.arraycopy(m_ax, 0, nax, 0, j * 2);
-		}
+		int o = size();
+		m_ac = TUJLib.arrayresize(m_ac, n * 2);
+		m_ari = TUJLib.arrayresize(m_ari, n * 2);
+		m_arp = TUJLib.arrayresize(m_arp, n * 2);
+		m_gym = TUJLib.arrayresize(m_gym, n);
+		m_az = TUJLib.arrayresize(m_az, n * 2);
+		m_ay = TUJLib.arrayresize(m_ay, n * 2);
+		m_ax = TUJLib.arrayresize(m_ax, n * 2);
 		// つながりは「なし」、空き（m_gym が負）で始める
-		for (int k = j; k < n; k++)
+		for (int k = o; k < n; k++)
 		{
-			nac[k * 2] = -1;
-			nac[k * 2 + 1] = -1;
-			ngym[k] = -1;
+			m_ac[k * 2] = -1;
+			m_ac[k * 2 + 1] = -1;
+			m_gym[k] = -1;
 		}
-		m_ac = nac;
-		m_ari = nari;
-		m_arp = narp;
-		m_gym = ngym;
-		m_az = naz;
-		m_ay = nay;
-		m_ax = nax;
 	}
 
 	public static int size()

@@ -146,25 +146,15 @@ class Transfer : JObject
 	// 先頭 min(n, 旧サイズ) を残す。増えた分は空き
 	public static void resize(int n)
 	{
-		sbyte[] ntyp = new sbyte[n];
-		short[] np = new short[n * 4];
-		short[] nc = new short[n * 8];
-		int j = 0;
-		if (m_typ != null)
-		{
-			j = (n < m_typ.Length) ? n : m_typ.Length;
-			JSystem.arraycopy(m_typ, 0, ntyp, 0, j);
-			JSystem.arraycopy(m_swaP, 0, np, 0, j * 4);
-			JSystem.arraycopy(m_swaC, 0, nc, 0, j * 8);
-		}
-		for (int k = j; k < n; k++)
-			ntyp[k] = -1;
-		for (int k = j * 8; k < n * 8; k++)
-			nc[k] = -1;
-		m_typ = ntyp;
-		m_swaP = np;
-		m_swaC = nc;
-		m_swaR = nc;
+		int o = size();
+		m_typ = TUJLib.arrayresize(m_typ, n);
+		m_swaP = TUJLib.arrayresize(m_swaP, n * 4);
+		m_swaC = TUJLib.arrayresize(m_swaC, n * 8);
+		for (int k = o; k < n; k++)
+			m_typ[k] = -1;
+		for (int k = o * 8; k < n * 8; k++)
+			m_swaC[k] = -1;
+		m_swaR = m_swaC;
 	}
 
 	public static int size()
