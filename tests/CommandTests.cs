@@ -8,11 +8,6 @@ using Xunit;
 /// </summary>
 public class CommandTests
 {
-    static MainCanvas game()
-    {
-        return Game.flat();
-    }
-
     // One press of key slot k, ticked until the game has seen it go down and up again.
     static void key(int k)
     {
@@ -68,7 +63,7 @@ public class CommandTests
     [Fact]
     public void Track_is_laid_after_yes_and_goes_on_from_its_end_no_and_a_sharp_turn_lay_nothing()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         menu(mc, 0, 0, 0);                  // 線路 地上 敷設
         Assert.Equal(1, mc.m_bCursorR);
         at(mc, 1050, 1000);
@@ -96,7 +91,7 @@ public class CommandTests
     [Fact]
     public void Elevated_embankment_and_tunnel_track_each_from_their_entry()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         menu(mc, 0, 1, 0);                  // 線路 高架 敷設
         at(mc, 1050, 1000);
         at(mc, 1050, 2000);
@@ -123,7 +118,7 @@ public class CommandTests
     [Fact]
     public void Speed_change_and_removal_take_the_track_between_two_points()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 2000);
         menu(mc, 0, 0, 3);                  // 速度: + raises the class
         key(7);
@@ -143,7 +138,7 @@ public class CommandTests
     [Fact]
     public void A_platform_on_the_track_and_a_station_building_beside_it()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 3000);
         menu(mc, 1, 0);                     // 駅 ホーム
         at(mc, 1050, 1800);
@@ -163,7 +158,7 @@ public class CommandTests
     [Fact]
     public void A_platform_picked_in_the_choice_window_gets_its_timetable_over_a_range_of_slots()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 3000);
         int f = mc.constructFoBuild(0, 1050, 1800, 1050, 2200);
         int fo = FoBuild.m_fo[f];
@@ -189,7 +184,7 @@ public class CommandTests
     [Fact]
     public void A_train_is_bought_from_the_lists_placed_by_its_arrow_shown_from_the_map_and_sold()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 3000);
         menu(mc, 3, 0);                     // 列車 購入: the list of numbers, at the first free one
         Assert.True(mc.m_app.m_lvTrainList == TUScreen.s_vCurrent);
@@ -231,7 +226,7 @@ public class CommandTests
     [Fact]
     public void Land_is_bought_and_sold_over_a_region()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         menu(mc, 4, 0);                     // 土地 購入
         cell(mc, 5, 5);
         cell(mc, 6, 6);
@@ -254,7 +249,7 @@ public class CommandTests
     [Fact]
     public void Roads_buildings_and_level_ground_from_their_entries()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         menu(mc, 5, 0);                     // 道路 建設
         cell(mc, 30, 5);
         cell(mc, 30, 9);
@@ -291,7 +286,7 @@ public class CommandTests
     [Fact]
     public void A_signal_is_set_for_1000_and_a_point_takes_the_way_its_arrow_shows()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 3000);
         menu(mc, 2, 0);                     // 信号
         at(mc, 1050, 2000);
@@ -317,7 +312,7 @@ public class CommandTests
     [Fact]
     public void Refusals_no_free_track_for_a_platform_no_funds_for_a_train_and_ESC_closes_the_windows()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.addRail(0, 9, 1050, 1000, 1050, 3000);
         menu(mc, 1, 0);
         at(mc, 1050, 1800);

@@ -4,20 +4,10 @@ public class LoopTests
 {
     const long DAY = 60L * 60 * 60 * 24;
 
-    static MainCanvas game()
-    {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.startScenario(0);
-        for (int i = 0; i < 5 && mc.m_iState != 21; i++)
-            Game.tick();
-        return mc;
-    }
-
     [Fact]
     public void The_clock_runs_F1_stops_and_restarts_it_and_F3_F2_change_the_speed()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.generated(0);
         long t = mc.m_la[0];
         Game.tick();
         Game.tick();
@@ -40,7 +30,7 @@ public class LoopTests
     [Fact]
     public void Day_and_month_closes_book_upkeep_and_interest_and_the_year_closes_after_March()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.generated(0);
         mc.m_la[0] = DAY * 30;              // 31 January
         mc.putDT();
         mc.setFund(-50000);

@@ -6,11 +6,7 @@ public class MapTests
     [Fact]
     public void New_game_makes_terrain_roads_and_288_buildings_with_block_counts_kept_by_setMapTyp()
     {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.startScenario(0);
-        for (int i = 0; i < 5 && mc.m_iState != 21; i++)
-            Game.tick();
+        MainCanvas mc = Game.generated(0);
         Assert.Equal(21, mc.m_iState);
         Assert.Equal(256, Map.m_my);
 
@@ -63,20 +59,10 @@ public class MapTests
             }
     }
 
-    static MainCanvas small()
-    {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.setMeshSize(100);
-        mc.setMapSize(24, 24);
-        mc.setMapTypAll(5);
-        return mc;
-    }
-
     [Fact]
     public void Land_value_of_own_land_and_rail_is_booked_into_m_la7_and_odd_values_settle_toward_neighbours()
     {
-        MainCanvas mc = small();
+        MainCanvas mc = Game.map(24);
         mc.setMapTyp(1, 1, 2);
         mc.setMapTyp(2, 2, 7);
         long l = mc.m_la[7];
@@ -100,7 +86,7 @@ public class MapTests
     [Fact]
     public void createRoad_shapes_roads_by_their_neighbours_and_cars_and_crossings_follow_them()
     {
-        MainCanvas mc = small();
+        MainCanvas mc = Game.map(24);
         // A row (5,2)-(5,9), a column down from (5,5) to (9,5), along to (9,8) and up to (5,8).
         mc.createRoad(Sub.getUseMeshLine_m(5, 2, 5, 9));
         mc.createRoad(Sub.getUseMeshLine_m(6, 5, 9, 5));
@@ -144,7 +130,7 @@ public class MapTests
     [Fact]
     public void Each_departure_takes_the_next_of_the_eight_block_slots_and_failed_slots_count_against_the_block()
     {
-        MainCanvas mc = small();
+        MainCanvas mc = Game.map(24);
         for (int k = 0; k < 8; k++)
             Block.m_swaDH[k] = -8;
         Assert.Equal(-8, Block.getHIn(0, 0));
@@ -165,7 +151,7 @@ public class MapTests
     [Fact]
     public void Screen_and_map_coordinates_round_trip_with_rows_growing_upward()
     {
-        MainCanvas mc = small();
+        MainCanvas mc = Game.map(24);
         mc.renewBlockSize(0);
         mc.m_sdwa[15] = 1234;
         mc.m_sdwa[16] = 987;
@@ -182,7 +168,7 @@ public class MapTests
     [Fact]
     public void Different_seeds_make_different_maps()
     {
-        MainCanvas mc = small();
+        MainCanvas mc = Game.map(24);
         mc.setMapSize(256, 256);
         mc.RND_type = 1;
         mc.createMap(Sub.m_iBY, Sub.m_iBX);

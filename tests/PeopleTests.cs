@@ -11,12 +11,7 @@ public class PeopleTests
     // 0 the free game (town and roads only). No one sets out by the clock unless a test says so.
     static MainCanvas game(int scenario)
     {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.endCmdWnd();                     // the title menu
-        mc.startScenario(scenario);
-        for (int i = 0; i < 50 && mc.m_iState != 21; i++)
-            Game.tick();
+        MainCanvas mc = Game.generated(scenario);
         mc.m_iWaitPassenger = int.MaxValue;
         return mc;
     }

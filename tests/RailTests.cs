@@ -6,41 +6,11 @@ using Xunit;
 /// </summary>
 public class RailTests
 {
-    // A 64 x 64 map of paddy (type 5) as a new game starts, with 10,000,000 in the fund.
-    static MainCanvas newMap()
-    {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.setMeshSize(100);
-        mc.setMapSize(64, 64);
-        mc.setMapTypAll(5);
-        mc.setFund(10000000L);
-        mc.m_iRailSpd = 9;
-        return mc;
-    }
-
-    // Track from (fy,fx) to (ty,tx) laid as the rail command does: preview, then construct.
-    static long lay(MainCanvas mc, int ft, int fy, int fx, int ty, int tx)
-    {
-        mc.m_iFT = ft;
-        mc.m_iFZ = (int)Map.getZ_RYX(fy, fx);
-        mc.m_iFY = fy;
-        mc.m_iFX = fx;
-        mc.m_sdwa[12] = (int)Map.getZ_RYX(ty, tx);
-        mc.m_sdwa[13] = ty;
-        mc.m_sdwa[14] = tx;
-        mc.extendRail(0, ft);
-        long shown = mc.m_sqwCost;
-        if (shown >= 0)
-            mc.constructRail();
-        return shown;
-    }
-
     [Fact]
     public void Laying_track_books_the_shown_cost_and_takes_its_cells_as_track()
     {
-        MainCanvas mc = newMap();
-        long shown = lay(mc, 0, 1050, 1000, 1050, 2000);
+        MainCanvas mc = Game.map(64);
+        long shown = Game.lay(mc, 0, 1050, 1000, 1050, 2000);
         Assert.Equal(1, Rail.size());
         Assert.Equal(mc.getRailCost(100000, 9), mc.m_la[9]);
         // the land is bought on top (value to m_la[7], the rest to m_la[12]); the preview priced
@@ -53,7 +23,7 @@ public class RailTests
         Assert.Equal(5, mc.getMapTyp(12, 15));
         // the start moves to the end, so the next stretch goes on from there and joins
         Assert.Equal(2000, mc.m_iFX);
-        lay(mc, 0, 1050, 2000, 1050, 2500);
+        Game.lay(mc, 0, 1050, 2000, 1050, 2500);
         Assert.Equal(2, Rail.size());
         Assert.Equal(Rail.m_iHS[0], Rail.m_iHS[1]);
         Assert.Equal(1, Rail.getConnect(0, 0));
@@ -63,21 +33,21 @@ public class RailTests
     [Fact]
     public void Track_costs_by_length_and_speed_and_turns_over_45_degrees_are_refused()
     {
-        MainCanvas mc = newMap();
+        MainCanvas mc = Game.map(64);
         Assert.Equal(9000, mc.getRailCost(10000, 9));      // 100 m in class 9
         Assert.Equal(18000, mc.getRailCost(20000, 9));
         Assert.Equal(21000, mc.getRailCost(10000, 21));
-        lay(mc, 0, 1050, 1000, 1050, 2000);
+        Game.lay(mc, 0, 1050, 1000, 1050, 2000);
         long fund = mc.m_la[1];
         // from the end a right-angle turn is refused and costs nothing, a 45-degree one is laid
-        Assert.Equal(-1, lay(mc, 0, 1050, 2000, 1550, 2000));
-        Assert.Equal(-1, lay(mc, 0, 1050, 2000, 1050, 2000));
+        Assert.Equal(-1, Game.lay(mc, 0, 1050, 2000, 1550, 2000));
+        Assert.Equal(-1, Game.lay(mc, 0, 1050, 2000, 1050, 2000));
         Assert.Equal(fund, mc.m_la[1]);
-        Assert.True(lay(mc, 0, 1050, 2000, 1550, 2500) > 0);
+        Assert.True(Game.lay(mc, 0, 1050, 2000, 1550, 2500) > 0);
         Assert.Equal(2, Rail.size());
         // elevated track costs three times ground track and stands Rail.ELEV above the ground
         long before = mc.m_la[9];
-        lay(mc, 1, 3050, 1000, 3050, 2000);
+        Game.lay(mc, 1, 3050, 1000, 3050, 2000);
         Assert.Equal(3 * mc.getRailCost(100000, 9), mc.m_la[9] - before);
         Assert.Equal(80 + Rail.ELEV, (int)Rail.m_iFZ[2]);
         Assert.Equal(1, (int)Rail.isElevated(2));
@@ -86,8 +56,8 @@ public class RailTests
     [Fact]
     public void A_platform_and_a_station_building_make_one_named_station()
     {
-        MainCanvas mc = newMap();
-        lay(mc, 0, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         long fund = mc.m_la[1];
         int f = mc.constructFoBuild(0, 1050, 1800, 1050, 2200);
         Assert.True(f >= 0);
@@ -124,10 +94,10 @@ public class RailTests
     [Fact]
     public void A_platform_goes_only_on_free_straight_track()
     {
-        MainCanvas mc = newMap();
-        lay(mc, 0, 1050, 1000, 1050, 3000);
-        lay(mc, 0, 1050, 3000, 1550, 3500);
-        lay(mc, 0, 550, 2500, 1550, 2500);      // crosses the first line at x 2500
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
+        Game.lay(mc, 0, 1050, 3000, 1550, 3500);
+        Game.lay(mc, 0, 550, 2500, 1550, 2500);      // crosses the first line at x 2500
         Assert.True(mc.constructFoBuild(0, 1050, 1000, 1050, 1400) >= 0);
         long fund = mc.m_la[1];
         int rails = Rail.size();
@@ -143,8 +113,8 @@ public class RailTests
     [Fact]
     public void A_signal_splits_the_block_and_shows_stop_while_a_train_holds_the_block_ahead()
     {
-        MainCanvas mc = newMap();
-        lay(mc, 0, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         long fund = mc.m_la[1];
         mc.setSignal(80, 1050, 2000);
         Assert.Equal(fund - 1000, mc.m_la[1]);
@@ -170,14 +140,14 @@ public class RailTests
     [Fact]
     public void A_point_is_found_by_searchIndex_and_its_dia_setting_routes_the_trunk()
     {
-        MainCanvas mc = newMap();
-        lay(mc, 0, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         int p = mc.addPoint(80, 1050, 2000, 45f, 1);
         Assert.Equal(p, Bunki.searchIndex(80, 1050, 2000));
         Assert.Equal(-1, Bunki.searchIndex(80, 1050, 2100));
         Assert.Equal(10, (int)Bunki.m_my[p]);
         Assert.Equal(20, (int)Bunki.m_mx[p]);
-        lay(mc, 0, 1050, 2000, 1550, 2500);     // the branch
+        Game.lay(mc, 0, 1050, 2000, 1550, 2500);     // the branch
         Assert.Equal(3, Rail.searchRailEnd(80, 1050, 2000).Length);
         // from the trunk rail 0 the straight way is branch 0, the new rail branch 1
         Assert.Equal(1, Rail.getConnect(0, 0));
@@ -196,8 +166,8 @@ public class RailTests
     [Fact]
     public void Removing_a_platform_and_then_the_track_returns_the_cells_to_track_and_to_owned_land()
     {
-        MainCanvas mc = newMap();
-        lay(mc, 0, 1050, 1000, 1050, 2000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 2000);
         int f = mc.constructFoBuild(0, 1050, 1200, 1050, 1600);
         int st = Form.m_st[FoBuild.m_fo[f]];
         mc.m_iFZ = 80; mc.m_iFY = 1050; mc.m_iFX = 1300;

@@ -14,16 +14,12 @@ public class SaveTests
     // and s_y + 1: a platform, a signal and train 0 on it.
     static MainCanvas game()
     {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.startScenario(0);
-        for (int i = 0; i < 5 && mc.m_iState != 21; i++)
-            Game.tick();
+        MainCanvas mc = Game.generated(0);
         mc.setFund(100000000L);
         mc.m_iRailSpd = 9;
         findSite();
         int y = s_y * 100 + 50, x = s_x * 100;
-        lay(mc, y, x, y, x + 2000);
+        Game.lay(mc, 0, y, x, y, x + 2000);
         mc.constructFoBuild(0, y, x + 400, y, x + 800);
         mc.setSignal((int)Map.getZ_RYX(y, x + 1500), y, x + 1500);
         mc.buyTrain_main(0, 2, 0);
@@ -47,19 +43,6 @@ public class SaveTests
                         || Map.getSLv(y + 1, x + 1) != Map.getSLv(my, mx))
                     return false;
         return true;
-    }
-
-    static void lay(MainCanvas mc, int fy, int fx, int ty, int tx)
-    {
-        mc.m_iFT = 0;
-        mc.m_iFZ = (int)Map.getZ_RYX(fy, fx);
-        mc.m_iFY = fy;
-        mc.m_iFX = fx;
-        mc.m_sdwa[12] = (int)Map.getZ_RYX(ty, tx);
-        mc.m_sdwa[13] = ty;
-        mc.m_sdwa[14] = tx;
-        mc.extendRail(0, 0);
-        mc.constructRail();
     }
 
     static unsafe void save(MainCanvas mc, string fn)
@@ -92,7 +75,7 @@ public class SaveTests
         int buildings = Building.size();
 
         // change things: more track, money, time and a cell
-        lay(mc, s_y * 100 + 150, s_x * 100, s_y * 100 + 150, s_x * 100 + 2000);
+        Game.lay(mc, 0, s_y * 100 + 150, s_x * 100, s_y * 100 + 150, s_x * 100 + 2000);
         mc.setFund(5L);
         for (int i = 0; i < 5; i++)
             Game.tick();

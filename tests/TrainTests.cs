@@ -7,33 +7,6 @@ using Xunit;
 /// </summary>
 public class TrainTests
 {
-    static MainCanvas newMap(int size)
-    {
-        Game.start();
-        MainCanvas mc = MainCanvas.s_o;
-        mc.setMeshSize(100);
-        mc.setMapSize(size, size);
-        mc.setMapTypAll(5);
-        mc.setFund(10000000L);
-        mc.m_iRailSpd = 9;
-        mc.putDT();         // the date: purchase months count from it
-        return mc;
-    }
-
-    // Straight track along y 1050 from fx to tx, laid as the rail command does.
-    static void lay(MainCanvas mc, int fy, int fx, int ty, int tx)
-    {
-        mc.m_iFT = 0;
-        mc.m_iFZ = 80;
-        mc.m_iFY = fy;
-        mc.m_iFX = fx;
-        mc.m_sdwa[12] = 80;
-        mc.m_sdwa[13] = ty;
-        mc.m_sdwa[14] = tx;
-        mc.extendRail(0, 0);
-        mc.constructRail();
-    }
-
     // A 2-car type-0 train bought as number 0 and placed at x facing +x.
     static int place(MainCanvas mc, int x)
     {
@@ -54,8 +27,8 @@ public class TrainTests
     [Fact]
     public void Buying_pays_for_the_cars_and_a_placed_train_stands_on_the_track_ahead_of_the_point()
     {
-        MainCanvas mc = newMap(64);
-        lay(mc, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         long fund = mc.m_la[1];
         Assert.Equal(1, (int)mc.buyTrain_main(0, 2, 3));
         Assert.Equal(fund - 2 * TrainSpec.getPrice(0), mc.m_la[1]);
@@ -87,8 +60,8 @@ public class TrainTests
     [Fact]
     public void Running_speeds_up_by_the_type_to_the_track_limit_with_distance_v_n_plus_a_n2_over_2()
     {
-        MainCanvas mc = newMap(64);
-        lay(mc, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         int ti = place(mc, 1200);
         int h = Train.getRSIndex(ti, 0) * 2;
         int p0 = Train_rs.m_arp[h];
@@ -112,8 +85,8 @@ public class TrainTests
     [Fact]
     public void A_train_passes_a_platform_set_to_pass_stops_at_the_next_waits_its_countdown_and_leaves()
     {
-        MainCanvas mc = newMap(64);
-        lay(mc, 1050, 1000, 1050, 5000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 5000);
         int pass = mc.constructFoBuild(0, 1050, 2000, 1050, 2400);
         int stop = mc.constructFoBuild(0, 1050, 3000, 1050, 3400);
         pass = FoBuild.m_fo[pass];
@@ -140,8 +113,8 @@ public class TrainTests
     [Fact]
     public void A_red_signal_holds_a_train_before_it_until_the_block_ahead_is_free()
     {
-        MainCanvas mc = newMap(64);
-        lay(mc, 1050, 1000, 1050, 4000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 4000);
         mc.setSignal(80, 1050, 2500);
         int ahead = Rail.m_iHS[Rail.getAll_RYX(1050, 3000)[0]];
         Heisoku.m_ti[ahead] = 9;        // another train holds the block beyond the signal
@@ -163,10 +136,10 @@ public class TrainTests
     [Fact]
     public void A_point_sends_a_train_by_its_setting_for_the_dia_slot()
     {
-        MainCanvas mc = newMap(64);
-        lay(mc, 1050, 1000, 1050, 3000);
+        MainCanvas mc = Game.map(64);
+        Game.lay(mc, 0, 1050, 1000, 1050, 3000);
         int p = mc.addPoint(80, 1050, 2000, 45f, 1);
-        lay(mc, 1050, 2000, 1550, 2500);     // the branch, rail 2
+        Game.lay(mc, 0, 1050, 2000, 1550, 2500);     // the branch, rail 2
         for (int b = 1; b >= 0; b--)
         {
             Bunki.m_sbaDia[p * Sub.getDiaCount() + Sub.getDiaIndex()] = (sbyte)b;
@@ -181,7 +154,7 @@ public class TrainTests
     [Fact]
     public void The_value_falls_by_month_and_selling_pays_80_percent_of_it()
     {
-        MainCanvas mc = newMap(64);
+        MainCanvas mc = Game.map(64);
         mc.buyTrain_main(1, 2, 0);
         int ti = Train.toIndex(0);
         int ym = mc.getYM();
@@ -209,7 +182,7 @@ public class TrainTests
     [Fact]
     public void The_scenario_line_gets_its_first_train_which_shuttles_between_its_stations_and_ends_its_test_run()
     {
-        MainCanvas mc = newMap(256);
+        MainCanvas mc = Game.map(256);
         mc.m_swa[4] = 128;
         mc.m_swa[5] = 100;
         Assert.Equal(1, (int)mc.createScenarioMap());

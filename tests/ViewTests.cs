@@ -9,15 +9,10 @@ using Xunit;
 /// </summary>
 public class ViewTests
 {
-    static MainCanvas game()
-    {
-        return Game.flat();
-    }
-
     [Fact]
     public void F6_steps_2D_QV2_QV3_3D_2D_high_2D_showing_the_GL_view_from_QV2_to_3D_and_F10_F11_raise_and_lower_the_eye()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         int[] view = { 2, 3, 4, 0, 1 };
         for (int i = 0; i < view.Length; i++)
         {
@@ -41,7 +36,7 @@ public class ViewTests
     [Fact]
     public void F6_leaves_a_train_view_for_2D_high_keeping_the_train_and_the_3D_view_goes_back_to_it()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.m_iFT = 0;
         mc.m_iFZ = 80;
         mc.m_iFY = 1050;
@@ -79,7 +74,7 @@ public class ViewTests
     [Fact]
     public void Quarter_view_2_puts_the_cursor_cell_mid_screen_at_the_2D_scale_seen_from_the_azimuth_m_swa3()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.setMapTyp(20, 21, 0);            // sea east of the cursor cell (20, 20)
         mc.setMapTyp(21, 20, 9);            // yard north of it
         Game.key(16);
@@ -105,7 +100,7 @@ public class ViewTests
     [Fact]
     public void Put3D_keeps_blocks_in_ring_slots_builds_a_coarse_block_from_four_and_a_cell_change_drops_both()
     {
-        MainCanvas mc = game();
+        MainCanvas mc = Game.flat();
         mc.setMapTyp(10, 9, 11 + 1 + 4);    // road along x
         mc.setMapTyp(10, 10, 11 + 4 + 2);   // curve -x +y: L turned 90
         mc.setMapTyp(10, 11, 11 + 1 + 2 + 4);   // T without -y
