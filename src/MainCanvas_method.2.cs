@@ -540,6 +540,11 @@ internal partial class MainCanvas
 			{
 				Train.m_IncomeM[i] = 0L;
 			}
+			// The running costs gathered in m_la[2] (addExpense) are paid at the month's end and
+			// summed for the business year in m_la[11].
+			this.addFund(-this.m_la[2]);
+			this.m_la[11] += this.m_la[2];
+			this.m_la[2] = 0L;
 			// A negative balance in m_la[1] costs 1% a month: -50000 charges 500.
 			if (this.m_la[1] < 0L)
 			{
@@ -1524,20 +1529,11 @@ internal partial class MainCanvas
 			Traveler.advance(n);
 			Car.advance(n);
 			int h = this.m_iBeforeHour;
-			int d = this.m_iBeforeDay;
 			this.putDT();
 			if (h != this.m_iBeforeHour)
 			{
 				this.develop();
 				this.renewDestination(0);
-			}
-			// The running costs gathered in m_la[2] are paid at the day's end and summed for the
-			// business year in m_la[11].
-			if (d != this.m_iBeforeDay)
-			{
-				this.addFund(-this.m_la[2]);
-				this.m_la[11] += this.m_la[2];
-				this.m_la[2] = 0L;
 			}
 		}
 		// 人が出かける: wm_timer が実時間 (1/3 ms) で減らす m_iWaitPassenger が尽きるたび (1フレームに1度まで),

@@ -28,19 +28,25 @@ public class LoopTests
     }
 
     [Fact]
-    public void Day_and_month_closes_book_upkeep_and_interest_and_the_year_closes_after_March()
+    public void Day_and_month_closes_book_upkeep_running_costs_and_interest_and_the_year_closes_after_March()
     {
         MainCanvas mc = Game.generated(0);
-        mc.m_la[0] = DAY * 30;              // 31 January
+        mc.m_sba[2] = 0;
+        mc.m_la[0] = DAY * 30 - 10;         // 30 January 23:59
         mc.putDT();
+        mc.m_la[2] = 3000;                  // running costs gathered (addExpense)
+        mc.nextFrame(20, 0);                // 31 January: a day close pays none of them
+        Assert.Equal(3000, mc.m_la[2]);
         mc.setFund(-50000);
         mc.m_sdwa[0] = 700;
-        mc.m_la[0] = DAY * 31;              // 1 February: the day and the month close
-        Assert.Equal(0, mc.putDT());
+        mc.m_la[0] = DAY * 31 - 10;
+        mc.nextFrame(20, 0);                // 1 February: the day and the month close
         Assert.Equal(700, mc.m_sdwa[3]);
-        Assert.Equal(-50000 - 500, mc.m_la[1]);
+        Assert.Equal(0, mc.m_la[2]);
+        Assert.Equal(3000, mc.m_la[11]);
+        Assert.Equal(-53000 - 530, mc.m_la[1]);
         Assert.Equal("前日利益           ", TUWnd.getText(mc.m_iWndFund, 4).m_s);
-        Assert.Equal("   -50,500", TUWnd.getText(mc.m_iWndFund, 1).m_s.Substring(1));
+        Assert.Equal("   -53,530", TUWnd.getText(mc.m_iWndFund, 1).m_s.Substring(1));
         mc.m_la[0] = DAY * 89;              // 31 March, then 1 April: the business year closes
         mc.putDT();
         mc.setFund(0);
