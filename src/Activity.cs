@@ -224,14 +224,14 @@ internal class Activity : System.Windows.Forms.Form
     {
         int i = toKeyIndex(e.KeyCode);
         if (m_tbIME == null && i >= 0)
-            CanvasEx.s_sbaKeyIn[i] = 1;
+            CanvasEx.keyDown(i);
     }
 
     protected override void OnKeyUp(KeyEventArgs e)
     {
         int i = toKeyIndex(e.KeyCode);
-        if (i >= 0 && CanvasEx.s_sbaKeyIn[i] == 1)
-            CanvasEx.s_sbaKeyIn[i] = 2;
+        if (i >= 0)
+            CanvasEx.keyUp(i);
     }
 
     /// <summary>

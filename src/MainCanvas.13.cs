@@ -97,6 +97,8 @@ internal partial class MainCanvas : CanvasEx
 				m_iCmdNow = 0;
 				m_bCCost = 0;
 			}
+			if (c != 0)
+				m_bRepaint = 1;
 		} else if (m_bBuyTrainPrm != 0) {
 			c = checkBuyTrainPrmKey();
 			if (c != 0) {
@@ -182,6 +184,8 @@ internal partial class MainCanvas : CanvasEx
 				endCmd();
 			else if (c > 0)
 				confirmCmd();
+			if (c != 0)
+				m_bRepaint = 1;
 		} else {
 			c = checkCursorKeyM(ms);
 			if (c > 0)

@@ -11,8 +11,8 @@ partial class MainCanvas : CanvasEx
 		k = 0;
 		if (m_sbaKey[0] == 1) { k = 1; }
 		else if (m_swaKey[0] >= 160) { k = speed * ms / 384; }
-		// Bit 2 of the key state sets a floor of 1. A held key that has not reached the 160
-		// threshold, or whose timed step rounds to 0, still moves one cell. The timed step is
+		// Bit 2 of the key state (a repeat of the held key) sets a floor of 1. A repeat before the
+		// 160 threshold, or whose timed step rounds to 0, still moves one cell. The timed step is
 		// speed * ms / 384: with m_swa[2] = 8, m_sba[23] = 1 and ms = 48 it is 16 * 48 / 384 = 2.
 		k = (k > (m_sbaKey[0] & 2) / 2 ? k : (m_sbaKey[0] & 2) / 2);
 		// The cap keeps m_swa[4] at or below m_swa[0] - 1. On the last row the step becomes 0, so

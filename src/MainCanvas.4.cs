@@ -229,6 +229,11 @@ internal partial class MainCanvas : CanvasEx
 				this.change3D();
 			}
 		}
+		if (CanvasEx.m_sbaKey[17] == 1)
+		{
+			this.zaimu();
+			this.m_bRepaint = 1;
+		}
 	}
 
 	public void changePutFunc()

@@ -24,11 +24,12 @@ internal class TUW_Text
     }
 
     /// <summary>
-    /// fcに0x2000000が立っていれば、文字ではなくその色の四角を描く。
+    /// fcに0x2000000が立っていれば、その色の四角を描き、文字はその上に明るい色なら黒、暗ければ白で描く。
     /// </summary>
     public void put(int y, int x, int fs)
     {
         int w = getWidth() * fs / 2;
+        int fc = m_iFC & 0xffffff;
         if (m_iBC >= 0)
         {
             m_tug.setColor(m_iBC);
@@ -36,10 +37,10 @@ internal class TUW_Text
         }
         if ((m_iFC & 0x2000000) != 0)
         {
-            m_tug.setColor(m_iFC);
+            m_tug.setColor(fc);
             m_tug.m_g.fillRect(x, y + 1, w, fs - 2);
-            return;
+            fc = (((fc >> 16) & 0xff) * 3 + ((fc >> 8) & 0xff) * 6 + (fc & 0xff) >= 1280) ? 0 : 0xffffff;
         }
-        m_tug.drawString(m_s, x, y + fs, m_iFC & 0xffffff);
+        m_tug.drawString(m_s, x, y + fs, fc);
     }
 }

@@ -28,6 +28,17 @@ public class LoopTests
     }
 
     [Fact]
+    public void F7_moves_the_fund_window_as_its_button_does()
+    {
+        MainCanvas mc = Game.flat();
+        int y = TUWnd.m_iaY[mc.m_iWndFund];
+        int s = mc.m_sba[4];
+        Game.key(17);
+        Assert.Equal((s + 1) & 3, mc.m_sba[4]);
+        Assert.NotEqual(y, TUWnd.m_iaY[mc.m_iWndFund]);
+    }
+
+    [Fact]
     public void Day_and_month_closes_book_upkeep_running_costs_and_interest_and_the_year_closes_after_March()
     {
         MainCanvas mc = Game.generated(0);

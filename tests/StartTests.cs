@@ -36,6 +36,37 @@ public class StartTests
     }
 
     [Fact]
+    public void One_tap_of_an_arrow_is_one_cell_within_a_tick_or_across_ticks_and_a_held_key_steps_on_its_repeats()
+    {
+        MainCanvas mc = Game.flat();
+        int x = mc.m_swa[5];
+        CanvasEx.keyDown(3);                // a tap within one tick
+        CanvasEx.keyUp(3);
+        Game.tick();
+        Assert.Equal(1, CanvasEx.m_sbaKey[3]);
+        Game.tick();
+        Assert.Equal(x + 1, mc.m_swa[5]);
+        CanvasEx.keyDown(3);                // a tap across ticks
+        Game.tick();
+        Game.tick();
+        Assert.Equal(0, CanvasEx.m_sbaKey[3] & 3);
+        CanvasEx.keyUp(3);
+        Game.tick();
+        Assert.Equal(0, CanvasEx.m_sbaKey[3]);
+        Assert.Equal(x + 2, mc.m_swa[5]);
+        CanvasEx.keyDown(3);                // held: each of the keyboard's repeats is one more step
+        Game.tick();
+        CanvasEx.keyDown(3);
+        Game.tick();
+        Assert.Equal(2, CanvasEx.m_sbaKey[3]);
+        CanvasEx.keyDown(3);
+        Game.tick();
+        CanvasEx.keyUp(3);
+        Game.tick();
+        Assert.Equal(x + 5, mc.m_swa[5]);
+    }
+
+    [Fact]
     public void ESC_on_the_title_menu_ends_the_program()
     {
         Activity a = Game.start();
