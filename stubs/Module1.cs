@@ -272,7 +272,9 @@ internal unsafe class Module1
 	/// The open-file dialog (GetOpenFileNameA): filter is the "name\0pattern\0...\0\0" list;
 	/// the chosen path is written to fn, a buffer of size bytes (ANSI, 0-terminated), and fn's
 	/// text is the name first shown. With OFN_OVERWRITEPROMPT in flags it is the save dialog
-	/// (GetSaveFileNameA). Returns 1 when a file was chosen, 0 on cancel or a path too long.
+	/// (GetSaveFileNameA). It opens beside the exe, where the save data is, and gives the game's
+	/// window its keys back when it closes. Returns 1 when a file was chosen, 0 on cancel or a
+	/// path too long.
 	/// </summary>
 	public static int openFile(sbyte* fn, sbyte* filter, uint size, uint flags, int hwndOwner)
 	{
@@ -282,7 +284,10 @@ internal unsafe class Module1
 		FileDialog d = ((flags & OFN_OVERWRITEPROMPT) != 0) ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
 		d.Filter = f;
 		d.FileName = new string(fn);
-		if (d.ShowDialog() != DialogResult.OK)
+		d.InitialDirectory = Path.GetDirectoryName(typeof(Module1).Assembly.Location);
+		DialogResult r = d.ShowDialog(Activity.s_o);
+		Activity.s_o.Focus();
+		if (r != DialogResult.OK)
 			return 0;
 		byte[] b = System.Text.Encoding.Default.GetBytes(d.FileName);
 		if (b.Length >= size)
