@@ -287,6 +287,9 @@ internal unsafe class Module1
 		d.InitialDirectory = Path.GetDirectoryName(typeof(Module1).Assembly.Location);
 		DialogResult r = d.ShowDialog(Activity.s_o);
 		Activity.s_o.Focus();
+		// a key let go while the dialog was open never reached the game's window
+		for (int i = 0; i < CanvasEx.KEYS; i++)
+			CanvasEx.keyUp(i);
 		if (r != DialogResult.OK)
 			return 0;
 		byte[] b = System.Text.Encoding.Default.GetBytes(d.FileName);
