@@ -68,6 +68,10 @@ internal partial class MainCanvas : CanvasEx {
 		uint ui;
 
 		void* p1 = Module1.CreateFileA(fn,0x80000000U,0U,0,3U,128U,0);
+		// A file that cannot be opened (INVALID_HANDLE_VALUE) has size 0.
+		if (p1 == (void*)-1) {
+			return 0;
+		}
 		uint ui2 = Module1.GetFileSize(p1,0);
 		Module1.CloseHandle(p1);
 		ui = ui2;

@@ -280,12 +280,12 @@ partial class MainCanvas : CanvasEx
         }
         else
         {
-            // The cost is booked before Train.add is called. 1 is returned only when Train.add
-            // gives a non-negative result.
-            m_lAssetsT += a;
-            addFund(-a);
+            // The cost is booked only when Train.add gives a non-negative result; then 1 is
+            // returned.
             if (Train.add(num, typ, com, getYM()) >= 0)
             {
+                m_lAssetsT += a;
+                addFund(-a);
                 b = 1;
             }
             else

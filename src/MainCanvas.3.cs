@@ -423,8 +423,8 @@ partial class MainCanvas : CanvasEx
 					m_la[18] /= l;
 					m_la[18] *= l;
 				}
-				m_la[17] = m_la[17] < Map.m_my * m_swa[6] * m_swa[6] * 10 ? m_la[17] : Map.m_my * m_swa[6] * m_swa[6] * 10;
-				m_la[18] = m_la[18] < Map.m_mx * m_swa[6] * m_swa[6] * 10 ? m_la[18] : Map.m_mx * m_swa[6] * m_swa[6] * 10;
+				m_la[17] = m_la[17] < Map.m_my * m_swa[6] * 1000L ? m_la[17] : Map.m_my * m_swa[6] * 1000L;
+				m_la[18] = m_la[18] < Map.m_mx * m_swa[6] * 1000L ? m_la[18] : Map.m_mx * m_swa[6] * 1000L;
 				m_la[17] = m_la[17] > 0 ? m_la[17] : 0;
 				m_la[18] = m_la[18] > 0 ? m_la[18] : 0;
 				m_la[15] = m_la[17];

@@ -120,7 +120,7 @@ internal partial class MainCanvas : CanvasEx
 				this.m_iVR--;
 				if (num2 == 0)
 				{
-					this.m_iVR -= 360;
+					this.m_iVR += 360;
 				}
 				this.m_bRepaint = 1;
 			}
@@ -183,7 +183,7 @@ internal partial class MainCanvas : CanvasEx
 				this.m_iVR--;
 				if (num5 == 0)
 				{
-					this.m_iVR -= 360;
+					this.m_iVR += 360;
 				}
 				this.m_bRepaint = 1;
 			}
@@ -479,6 +479,7 @@ internal partial class MainCanvas : CanvasEx
 			{
 				TrainSpec.s_o[num5].m_color += 1 << num7;
 			}
+			this.putBuyTrainPrm();
 			this.m_bRepaint = 1;
 		}
 		int result;
@@ -809,7 +810,7 @@ internal partial class MainCanvas : CanvasEx
 					// With bSub 0, picking another item confirms at once with the current answer.
 					return TUWnd2.m_ia2Pos[this.m_iWndYesNo] + 1;
 				}
-				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 2);
+				TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 6);
 				if (TUWnd2.m_ia2Pos[this.m_iWndYesNo] != 0)
 				{
 					return 0;
@@ -869,8 +870,14 @@ internal partial class MainCanvas : CanvasEx
 		int num2 = -vy;
 		int num3 = (Math.Abs(vy) <= Math.Abs(vx)) ? Math.Abs(vx) : Math.Abs(vy);
 		int num4 = num3;
-		num /= num4 / 24;
-		num2 /= num4 / 24;
+		// Nothing is raised for a path of no length; one shorter than 48 is offset by its own
+		// length (divisor 1).
+		if (num4 == 0)
+		{
+			return;
+		}
+		num /= Math.Max(1, num4 / 24);
+		num2 /= Math.Max(1, num4 / 24);
 		for (int i = 0; i < 2; i++)
 		{
 			int num5 = -1;
@@ -923,10 +930,10 @@ internal partial class MainCanvas : CanvasEx
 				// map type 52.
 				if (num != 0 && num != 2)
 				{
-					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 3] + num5 - 1) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 3] + num5) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 3] + num5 - 1) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 3] + num5) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 1] + num5 - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 1] + num5) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 1] + num5 - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 1] + num5) / 2 / Map.m_ms, 52);
 				}
 				num = 2;
 			}
@@ -954,10 +961,10 @@ internal partial class MainCanvas : CanvasEx
 		int num10 = this.m_iNX - this.m_iFX;
 		// The end point becomes the next start, and the next target is pushed one more segment
 		// ahead along the same vector.
+		this.m_sdwa[12] = this.m_iNZ + this.m_iNZ - this.m_iFZ;
 		this.m_iFZ = this.m_iNZ;
 		this.m_iFY = this.m_iNY;
 		this.m_iFX = this.m_iNX;
-		this.m_sdwa[12] = this.m_iNZ + this.m_iNZ - this.m_iFZ;
 		this.m_sdwa[13] = this.m_iNY + num9;
 		this.m_sdwa[14] = this.m_iNX + num10;
 		this.m_sdwa[15] = this.m_sdwa[15] + num9;

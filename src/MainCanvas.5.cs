@@ -1371,16 +1371,11 @@ if( m_sba[5] > 1) return;
 		}
 		return r;
 	}
-	// 3D の建物などを法線つき (b 1: 光を当てる) か無し (0) にする。Put3D のブロックはディスプレイリストを
-	// 消して捨て、描くときに b の描き方で作り直される（m_iPut3DCreate）
+	// 3D の建物などを法線つき (b 1: 光を当てる) か無し (0) にする。Put3D のブロックは（clear が
+	// ディスプレイリストを消して）捨て、描くときに b の描き方で作り直される（m_iPut3DCreate）
 	public void setPrimitiveBuilding(byte b)
 	{
 		m_bBuNorNow = b;
-		Put3D[][] oa = { Put3D.obj, Put3D.ob2, Put3D.ob4, Put3D.ob8 };
-		for (int i = 0; i < 4; i++)
-			for (int j = 0; j < oa[i].Length; j++)
-				if (oa[i][j] != null)
-					oa[i][j].m_3dg.deleteDList();
 		Put3D.clear(b);
 	}
 	/// <summary>

@@ -740,7 +740,7 @@ public void putMapS (Graphics g)
 
 		// Rail colour comes first from the occupying train of its block, then from getRailColor,
 		// then from elevation.
-		if (m_sba[12] != 0 && Heisoku.m_ti[Rail.m_iHS[i]] >= 0)
+		if (m_sba[12] != 0 && Rail.m_iHS[i] >= 0 && Heisoku.m_ti[Rail.m_iHS[i]] >= 0)
 		{
 			n = Train.m_Clr[Heisoku.m_ti[Rail.m_iHS[i]]];
 		}

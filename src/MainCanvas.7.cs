@@ -354,7 +354,7 @@ partial class MainCanvas : CanvasEx{
         // With hs the train colour replaces the rail colour. Otherwise it is drawn as an extra
         // centre line on top.
         if(hs!=0){
-            if(m_sba[12]!=0){
+            if(m_sba[12]!=0 && Rail.m_iHS[rn]>=0){
                 int t=Heisoku.m_ti[Rail.m_iHS[rn]];
                 if(t>=0){
                     c=Train.m_Clr[t];
@@ -363,7 +363,7 @@ partial class MainCanvas : CanvasEx{
             putRail2D(Rail.m_iFY[rn],Rail.m_iFX[rn],Rail.m_iTY[rn],Rail.m_iTX[rn],c,el,hs);
         }else{
             putRail2D(Rail.m_iFY[rn],Rail.m_iFX[rn],Rail.m_iTY[rn],Rail.m_iTX[rn],c,el,hs);
-            if(m_sba[12]!=0){
+            if(m_sba[12]!=0 && Rail.m_iHS[rn]>=0){
                 int t=Heisoku.m_ti[Rail.m_iHS[rn]];
                 if(t>=0){
                     s_tug.setColor(Train.m_Clr[t]);
@@ -723,7 +723,7 @@ partial class MainCanvas : CanvasEx{
             if(isOffice(tmpi1)!=0)m_iSumOfficeLv+=(tmpi1-40+1);
         }
     }
-    public int readDIS(FileDataInput fdi,J_String s) {
+    public int readDIS(FileDataInput fdi,ref J_String s) {
         int i;
         sbyte[] sba=new sbyte[4096];
         i=0;
@@ -739,7 +739,7 @@ partial class MainCanvas : CanvasEx{
         }catch(Exception){}
         return i;
     }
-    public int readDIS(DataInputStream dis,J_String s) {
+    public int readDIS(DataInputStream dis,ref J_String s) {
         int i;
         sbyte[] buf=new sbyte[4096];
         i=0;

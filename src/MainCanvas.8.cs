@@ -110,7 +110,7 @@ internal partial class MainCanvas : CanvasEx
 	{
 		try
 		{
-			dis.read(v);
+			dis.readFully(v);
 		}
 		catch (Exception)
 		{
@@ -436,7 +436,7 @@ internal partial class MainCanvas : CanvasEx
 		// are negative and equal, neither range is touched.
 		if (ho < 0)
 		{
-			if (oi < 0 || ho < oi)
+			if (oi >= 0 || ho < oi)
 			{
 				int tp = getMapTyp(my, mx);
 				if (tp >= 28 && tp <= 39)
@@ -448,7 +448,7 @@ internal partial class MainCanvas : CanvasEx
 		}
 		if (oi < 0)
 		{
-			if (ho < 0 || oi < ho)
+			if (ho >= 0 || oi < ho)
 			{
 				int tp = getMapTyp(my, mx);
 				if (tp >= 40 && tp <= 51)
@@ -481,6 +481,16 @@ internal partial class MainCanvas : CanvasEx
 		}
 		catch (Exception)
 		{
+			try
+			{
+				if (dos != null)
+				{
+					dos.close();
+				}
+			}
+			catch (Exception)
+			{
+			}
 			return (byte)0;
 		}
 		return (byte)1;
@@ -508,7 +518,7 @@ internal partial class MainCanvas : CanvasEx
 	public int SPRead(FileDataInput fdi, MTP mtp)
 	{
 		J_String j = null;
-		int s = readDIS(fdi, j) + (1);
+		int s = readDIS(fdi, ref j) + (1);
 		// A name read that yields 0 means no entry follows, and 0 is returned without reading
 		// further.
 		if (s == (1))
@@ -538,7 +548,7 @@ internal partial class MainCanvas : CanvasEx
 	public int SPRead(DataInputStream dis, MTP mtp)
 	{
 		J_String j = null;
-		int s = readDIS(dis, j) + (1);
+		int s = readDIS(dis, ref j) + (1);
 		if (s == (1))
 		{
 			return (0);
@@ -594,9 +604,10 @@ internal partial class MainCanvas : CanvasEx
 		}
 		catch (Exception)
 		{
+			return -1;
 		}
 		// With idx >= 0 the result is the resume index from the last chunked array written. With
-		// idx < 0 it is the total byte size of the entry.
+		// idx < 0 it is the total byte size of the entry. A write error gives -1.
 		return ((idx >= 0 ? s : r + mtp.size()));
 	}
 	
@@ -633,6 +644,7 @@ internal partial class MainCanvas : CanvasEx
 		}
 		catch (Exception)
 		{
+			return -1;
 		}
 		return ((idx >= 0 ? s : r + mtp.size()));
 	}
@@ -1251,7 +1263,13 @@ internal partial class MainCanvas : CanvasEx
 			return 0;
 		}
 		for (int i = 0; i < a.Length; i++)
-			SPWrite(dos, a[i], -1);
+		{
+			if (SPWrite(dos, a[i], -1) < 0)
+			{
+				dos.close();
+				return 0;
+			}
+		}
 		dos.close();
 		return 1;
 	}

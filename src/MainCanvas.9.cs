@@ -299,7 +299,7 @@ public unsafe void renewCostRForm(){
 			m_sqwCost=-1;
 		}else{
 			int[]ra2=FoBuild.getAll_RYX(m_iFY,m_iFX);
-			for(a=0;a<ra1.Length;a=a+1){
+			for(a=0;ra2!=null&&a<ra1.Length;a=a+1){
 				int i;
 				for(i=0;i<ra2.Length;i=i+1){
 					if(ra1[a]==ra2[i]){
@@ -555,7 +555,7 @@ public unsafe int[]getAllRail_FR(){
 	ral1=Rail.getAll_StartEnd(m_iFY,m_iFX);
 	ral2=Rail.getAll_StartEnd(m_sdwa[13],m_sdwa[14]);
 	rallast=new int[0];
-	if(ral2!=null){
+	if(ral1!=null&&ral2!=null){
 		for(fr=0;fr<ral1.Length;fr=fr+1){
 			int r1=ral1[fr];
 			for(sr=0;sr<ral2.Length;sr=sr+1){
@@ -1021,7 +1021,7 @@ public unsafe int getFrameTMS(long tms){
 	return rt;
 }
 public unsafe int getFrameTMS(){
-	int rt=getFrameTMS((long)(Module1.timeGetTime()*3));
+	int rt=getFrameTMS(Module1.timeGetTime()*3L);
 	return rt;
 }
 	/// <summary>

@@ -37,7 +37,7 @@ internal partial class MainCanvas : CanvasEx
 
     public void constructRailMorido(int typ,int spd,int fy,int fx,int ty,int tx){
         constructMorido(fy,fx,ty,tx);
-        addRail(0,9,fy,fx,ty,tx);
+        addRail(typ,spd,fy,fx,ty,tx);
     }
 
     public int constructStation(byte yard,int my,int mx,int si){
@@ -299,7 +299,10 @@ internal partial class MainCanvas : CanvasEx
 			route,
 			-2
 		);
-        if( startWalk < 0 ) return -1;
+        if( startWalk < 0 ){
+            Route.remove( route );
+            return -1;
+        }
         route = Route.add( fromRoadY, fromRoadX, firstCrossY, firstCrossX );
         if( route < 0 ){
             Destination.removeTransfer( startWalk );
@@ -343,6 +346,7 @@ internal partial class MainCanvas : CanvasEx
 			crossRoutes
 		);
         if( crossing < 0 ){
+            Transfer.removeRoute(crossRoutes);
             Destination.removeTransfer( startWalk );
             Destination.removeTransfer( toCross );
             return -1;
@@ -428,7 +432,7 @@ internal partial class MainCanvas : CanvasEx
         // Manhattan distance in mesh cells; coordinates arrive already multiplied by m_swa[6]. A
         // test call (make 0) stops here and creates no Route or Transfer.
         int maxDist = ( 7-m_sba[17] ) * 16;
-        if( Math.Abs(fromY-toY) + Math.Abs(fromX-toX) > maxDist ){
+        if( Math.Abs(fromY-toY) + Math.Abs(fromX-toX) >= maxDist ){
             return null;
         }else
         if( make==0 ){
@@ -674,7 +678,7 @@ internal partial class MainCanvas : CanvasEx
                         if(Map.getZ(y,x)+slope >= high)
                             continue;
                         changed = true;
-                        int z = (80 > high-RND_get(slope/2) ? 80 : high-RND_get(slope/2));
+                        int z = Math.Max(80, high-RND_get(slope/2));
                         Map.setSLv(y,x,(short)z);
                         setMapTyp(y,x,6,(byte)1);
                         // Grow the box to one cell around every changed cell so the next pass

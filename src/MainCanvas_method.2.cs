@@ -548,7 +548,7 @@ internal partial class MainCanvas
 			// A negative balance in m_la[1] costs 1% a month: -50000 charges 500.
 			if (this.m_la[1] < 0L)
 			{
-				this.m_la[12] += this.m_la[1] / 100L;
+				this.m_la[12] -= this.m_la[1] / 100L;
 				this.addFund(this.m_la[1] / 100L);
 			}
 			for (int i = 0; i < Station.size(); i++)

@@ -25,16 +25,16 @@ public Put3D(int by, int bx, int bs){
 public static void clear(byte nor){
 	s_bNormal = nor;
 	for(int i=obj.Length-1; i>=0; i--){
-		obj[i] = null;
+		setObj(i, 1, null);
 	}
 	for(int i=ob2.Length-1; i>=0; i--){
-		ob2[i] = null;
+		setObj(i, 2, null);
 	}
 	for(int i=ob4.Length-1; i>=0; i--){
-		ob4[i] = null;
+		setObj(i, 4, null);
 	}
 	for(int i=ob8.Length-1; i>=0; i--){
-		ob8[i] = null;
+		setObj(i, 8, null);
 	}
 	setScope(s_iScope);
 }
@@ -153,22 +153,22 @@ public static byte deleteObject(int by, int bx){
 		// Returns 0 only when no fine block was cached at this position; otherwise it returns 1.
 		return 0;
 	}
-	obj[i] = null;
+	setObj(i, 1, null);
 	i = getIndex(by/2, bx/2, 2);
 	if((i<0)||(ob2[i]==null)){
 		return 1;
 	}
-	ob2[i] = null;
+	setObj(i, 2, null);
 	i = getIndex(by/4, bx/4, 4);
 	if((i<0)||(ob4[i]==null)){
 		return 1;
 	}
-	ob4[i] = null;
+	setObj(i, 4, null);
 	i = getIndex(by/8, bx/8, 8);
 	if((i<0)||(ob8[i]==null)){
 		return 1;
 	}
-	ob8[i] = null;
+	setObj(i, 8, null);
 	return 1;
 }
 
@@ -608,6 +608,11 @@ public static void setCYX(int cy, int cx){
 }
 
 public static byte setObj(int i, int bs, Put3D ob){
+	// The block that leaves the slot gives back its display list.
+	Put3D o = getObj(i, bs);
+	if((o != null)&&(o != ob)){
+		o.m_3dg.deleteDList();
+	}
 	if(bs == 1){
 		obj[i] = ob;
 	}else if(bs == 2){

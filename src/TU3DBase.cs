@@ -47,6 +47,9 @@ internal class TU3DBase : JObject
 		}
 		catch (System.Exception)
 		{
+			// The texcoords and normals of the failed textured attempt are dropped first.
+			m_tc = null;
+			m_no = null;
 			create(TUJLib.readResourceFloatJag(res + "/vertex.tsv"), TUJLib.readResourceIntAry(res + "/color.tsv"), no);
 		}
 	}

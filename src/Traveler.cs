@@ -122,7 +122,7 @@ class Traveler: JObject {
 				s++;
 				obj[i].m_sbDTI = s;
 				if (Destination.isEndTransfer(obj[i].m_swDI, obj[i].m_sbDTI) == 0) {
-					i--;
+					i++;
 					break;
 				}
 				obj[i].m_swDI = -1;
@@ -266,7 +266,7 @@ class Traveler: JObject {
 			// by setting the sign bit while keeping the partner's index in the low 15 bits;
 			// getMerge reads it back with & 0x7fff.
 			obj[i].m_swNP = (short)(obj[i].m_swNP + m_swNP);
-			m_swDI = (short)(obj[i].m_swDI | -32768);
+			m_swDI = (short)(i | -32768);
 			return 1;
 		}
 		return 0;
@@ -320,7 +320,8 @@ class Traveler: JObject {
 			// Only values that decode to a real train index count. Walking values (zero or more),
 			// start delays and Int32.MinValue all fall outside 0..Train.size()-1 here.
 			int ti = -obj[i].m_sdwC - 1;
-			if (ti >= 0
+			if (obj[i].isValid() != 0
+					&& ti >= 0
 					&& ti < Train.size())
 				Train.addPassenger(ti, obj[i].m_swNP);
 		}
