@@ -113,6 +113,17 @@ public class CommandTests
         Assert.Equal(4 * mc.getRailCost(100000, 9), yes(mc));
         Assert.Equal(4 * mc.getRailCost(100000, 9), mc.m_la[9] - before);
         Assert.Equal(2, (int)Rail.m_typ[2]);
+        // one coming up from z 0: the portal where it gets within 50 of the ground, at the middle
+        // of the last deep piece (x 1650 to 1750), and the next end 80 higher again
+        mc.m_iFZ = 0; mc.m_iFY = 4050; mc.m_iFX = 1050;
+        mc.m_iNZ = 80; mc.m_iNY = 4050; mc.m_iNX = 3050;
+        mc.constructTunnel();
+        Assert.Equal(52, mc.getMapTyp(40, 16));
+        Assert.Equal(160, mc.m_sdwa[12]);
+        // an embankment shorter than 24, and one of no length
+        mc.constructMorido_main(120, 5050, 1000, 0, 0, 20);
+        Assert.Equal(120, Map.getSLv(51, 10));
+        mc.constructMorido_main(120, 5050, 1000, 0, 0, 0);
     }
 
     [Fact]
@@ -193,7 +204,10 @@ public class CommandTests
         key(1);                             // 近郊形
         key(4);
         Assert.Equal(1, mc.m_bBuyTrainPrm);
-        key(3);                             // 2 cars
+        CanvasEx.m_sbaKey[3] = 1;           // → : 2 cars, in the window before it is painted
+        mc.checkBuyTrainPrmKey();
+        CanvasEx.m_sbaKey[3] = 0;
+        Assert.Equal(" 2", TUWnd.getText(mc.m_iWndBuyTrainPrm, 7).m_s);
         long fund = mc.m_la[1];
         key(4);
         int ti = Train.toIndex(0);

@@ -51,11 +51,13 @@ public class LoopTests
         mc.setFund(-50000);
         mc.m_sdwa[0] = 700;
         mc.m_la[0] = DAY * 31 - 10;
+        long expense = mc.m_la[12];
         mc.nextFrame(20, 0);                // 1 February: the day and the month close
         Assert.Equal(700, mc.m_sdwa[3]);
         Assert.Equal(0, mc.m_la[2]);
         Assert.Equal(3000, mc.m_la[11]);
         Assert.Equal(-53000 - 530, mc.m_la[1]);
+        Assert.Equal(expense + 530, mc.m_la[12]);   // the interest is an expense of the year
         Assert.Equal("前日利益           ", TUWnd.getText(mc.m_iWndFund, 4).m_s);
         Assert.Equal("   -53,530", TUWnd.getText(mc.m_iWndFund, 1).m_s.Substring(1));
         mc.m_la[0] = DAY * 89;              // 31 March, then 1 April: the business year closes

@@ -155,6 +155,26 @@ public class PeopleTests
         Assert.Equal(-255, Station.m_PDO[st[0]]);
         // those the train had no room for stay waiting
         Assert.Equal(1000 - (Train.getTakeP(0) - 7), Station.getWaitingNum(st[0]));
+        // their trips end at B: without it they are gone, and so is the train's load
+        Traveler.remove_Station(st[1]);
+        Assert.Equal(0, Train.getTakeP(0));
+    }
+
+    [Fact]
+    public void Groups_ending_their_walk_on_one_tick_wait_as_one_and_the_group_below_still_walks()
+    {
+        MainCanvas mc = game(1);
+        int[] st = line(mc);
+        int d = trip(mc, st, 0, 0);
+        Assert.NotEqual(2, d);
+        for (int i = 0; i < 3; i++)
+            Traveler.add(d, 0, 5 - i);
+        Traveler.obj[2].m_sdwC = Traveler.obj[1].m_sdwC = 1 << 30;
+        Traveler.advance(600);
+        // slot 2 queues at A, slot 1 joins it (its count folded in), slot 0 walked on
+        Assert.Equal(2, Traveler.getMerge(1));
+        Assert.Equal(3 + 4, Station.getWaitingNum(st[0]));
+        Assert.Equal(600, Traveler.obj[0].m_sdwC);
     }
 
     [Fact]
@@ -190,6 +210,25 @@ public class PeopleTests
         mc.departH(bi, 10);
         int v = Block.m_swaDH[bi * 8 + Block.getDestinationIdxH(bi)];
         Assert.True(v >= 0 ? Traveler.count() + Car.count() > 0 : v <= -8 && v % 8 == 0);
+    }
+
+    [Fact]
+    public void renewPassenger_clears_only_the_kind_of_building_whose_slots_wait_the_most()
+    {
+        MainCanvas mc = Game.map(8);        // one block, houses and offices in a chequer
+        for (int y = 0; y < 8; y++)
+            for (int x = 0; x < 8; x++)
+                mc.setMapTyp(y, x, 28 + (x + y) % 2 * 12);
+        Block.m_swaDH[0] = -2;              // one house slot and two office slots waiting
+        Block.m_swaDO[0] = Block.m_swaDO[1] = -2;
+        int[] n = new int[64];
+        for (int i = 0; i < 200; i++)
+            mc.renewPassenger(0);
+        for (int y = 0; y < 8; y++)
+            for (int x = 0; x < 8; x++)
+                n[mc.getMapTyp(y, x)]++;
+        Assert.Equal(32, n[28]);
+        Assert.True(n[40] < 32 && n[3] == 32 - n[40]);
     }
 
     [Fact]

@@ -224,6 +224,11 @@ public class SaveTests
         short[] c = TUJLib.TUFile_readSWORD(di, "c.bin");
         Assert.Equal(TUJLib.compressSW(lv), c);
         Assert.Equal(lv, TUJLib.decompressSW(c));
+        // an entry's name read back by readDIS
+        J_String name = null;
+        di = new j2me.DataInputStream(new j2me.InputStream(new MemoryStream(ms.ToArray())));
+        mc.readDIS(di, ref name);
+        Assert.StartsWith("a.bin", name.m_s);
     }
 
     static MTP mtp(string n, object a, int c)

@@ -53,8 +53,12 @@ public class TrainTests
         mc.m_iTrainIdx = ti;
         mc.putTrainPrm();
         Assert.Equal("走行中 試運転", TUWnd.getText(mc.m_iWndTrainPrm, 5).m_s);
-        // a second train cannot take the same number
+        // a second train cannot take the same number, and is not paid for
         Assert.Equal(-1, Train.add(3, 0, 2, mc.getYM()));
+        fund = mc.m_la[1];
+        Assert.Equal(0, (int)mc.buyTrain_main(0, 2, 3));
+        Assert.Equal(fund, mc.m_la[1]);
+        Assert.Equal(2 * TrainSpec.getPrice(0), mc.m_lAssetsT);
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class ViewTests
     }
 
     [Fact]
-    public void Put3D_keeps_blocks_in_ring_slots_builds_a_coarse_block_from_four_and_a_cell_change_drops_both()
+    public unsafe void Put3D_keeps_blocks_in_ring_slots_builds_a_coarse_block_from_four_and_a_cell_change_drops_both()
     {
         MainCanvas mc = Game.flat();
         mc.setMapTyp(10, 9, 11 + 1 + 4);    // road along x
@@ -127,9 +127,17 @@ public class ViewTests
         for (int i = 0; i < 4; i++)
             n += Put3D.getObj(i / 2, i % 2, 1).m_3dg.m_iNum;
         Assert.Equal(n, Put3D.getObj(0, 0, 2).m_3dg.m_iNum);
+        // drawn once, each keeps a display list until it is dropped
+        Module1.wglMakeCurrent(Activity.s_gl.m_hDC, Module1.g_hRC);
+        TU3DGroup g2 = Put3D.getObj(0, 0, 2).m_3dg;
+        g.render(new Graphics3D(0, 0, 0));
+        g2.render(new Graphics3D(0, 0, 0));
+        Assert.NotEqual(0u, g2.m_uiDL);
         mc.setMapTyp(10, 9, 3);
         Assert.Null(Put3D.getObj(1, 1, 1));
         Assert.Null(Put3D.getObj(0, 0, 2));
+        Assert.Equal(0u, g.m_uiDL);
+        Assert.Equal(0u, g2.m_uiDL);
         Assert.NotNull(Put3D.getObj(0, 0, 1));
     }
 
