@@ -443,7 +443,8 @@ internal partial class MainCanvas : CanvasEx
         int minX = fromX;
         int maxY = fromY;
         int maxX = fromX;
-        if(m_sbaMapWork!=null)
+        // The work map is made again when the map's size has changed (a merge or a load).
+        if(m_sbaMapWork!=null && m_sbaMapWork.Length==m_swa[0] * m_swa[1])
             System.Array.Clear(m_sbaMapWork,0,m_sbaMapWork.Length);
         else
             m_sbaMapWork = new sbyte [m_swa[0] * m_swa[1]];

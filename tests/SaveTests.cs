@@ -125,6 +125,7 @@ public class SaveTests
         // a trip of one leg: its other seven legs are none (-1)
         int tr = Transfer.add(0, 1, 1, 2, 2, new int[0]);
         int d = Destination.add(1, 1, 2, 2, new int[] { tr });
+        Assert.NotNull(mc.createTransferW(1, 1050, 1050, 1050, 1450, 1));     // a walk
         string fn = Path.GetTempFileName();
         save(mc, fn);
         int trs = Transfer.size(), ds = Destination.size(), cr = Crossing.size(), no = Train.getMaxNo() + 1;
@@ -198,6 +199,7 @@ public class SaveTests
         Assert.Equal(1001L, Car.obj[3].m_RP);
         // the tables made from these are made again, and the game goes on
         mc.loadGameProcess();
+        Assert.NotNull(mc.createTransferW(1, 20050, 1050, 20050, 1450, 1));   // one far down
         long time = mc.m_la[0];
         for (int i = 0; i < 3; i++)
             Game.tick();
