@@ -116,7 +116,8 @@ class Traveler: JObject {
 				if (Destination.isEndRoute(obj[i].m_swDI, obj[i].m_sbDTI, obj[i].m_sbTRI) == 0)
 					continue;
 				// At the end of a route the leg index resets and the transfer index advances. Past
-				// the last transfer the group is marked invalid.
+				// the last transfer the group is marked invalid; before it, the same group is taken
+				// again at once (i++ against the loop's i--), so a train transfer queues it now.
 				obj[i].m_sbTRI = 0;
 				s = obj[i].m_sbDTI;
 				s++;
