@@ -1,5 +1,3 @@
-using System;
-
 //──────────────────────────────────────
 
 // 地上子（線路上の点 (m_z,m_y,m_x)、線路単位）。信号と一緒に置かれ (m_t 3 @see MainCanvas.setSignal)、その点は閉塞の境目 @see Heisoku

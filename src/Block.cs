@@ -1,5 +1,3 @@
-using System;
-
 //──────────────────────────────────────
 
 // ブロック (Map.m_bms × Map.m_bms セル)。添字 bi = by*Sub.m_iBX+bx。

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 partial class MainCanvas : CanvasEx
 {
     public static readonly J_String m_sIME = new J_String ();

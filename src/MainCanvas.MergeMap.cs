@@ -1,7 +1,4 @@
-using System.Windows.Forms;
-using nsio=System.IO;
-using nsj=j2me;
-using nlg=System.Globalization;
+using j2me;
 
 partial class MainCanvas:CanvasEx
 {
@@ -12,7 +9,7 @@ partial class MainCanvas:CanvasEx
 	/// </summary>
 	public unsafe void margeMap(int d,sbyte *fn)
 	{
-		nsj.DataInputStream	di=new nsj.DataInputStream(new nsj.FileInputStream(fn));
+		DataInputStream	di=new DataInputStream(new FileInputStream(fn));
 		// The file is closed whether the merge completes or a read fails.
 		try{
 			short[]	swa=TUJLib.TUFile_readSWORD(di,"m_swa.bin");

@@ -1,5 +1,5 @@
 using System;
-using nsj = j2me;
+using j2me;
 
 internal partial class MainCanvas:CanvasEx{
 
@@ -860,7 +860,7 @@ public override unsafe int wm_timer(){
 					m_iState=1;
 				}
 				rt=wait;
-			}catch(nsj.IOException e){
+			}catch(IOException e){
 				terminate();
 				rt=wait;
 			}

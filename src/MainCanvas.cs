@@ -1,11 +1,4 @@
-using nsj = j2me;
-using nsb = System.SByte;
-using nsc = System.Char;
-using nsd = System.Double;
-using nsf = System.Single;
-using nsi = System.Int32;
-using nsl = System.Int64;
-using nss = System.Int16;
+using j2me;
 
 internal partial class MainCanvas : CanvasEx
 {
@@ -390,7 +383,7 @@ internal partial class MainCanvas : CanvasEx
     public int m_bCursorMap;
 
     public int m_i3DView;
-    public nss[] m_swa3DView;
+    public short[] m_swa3DView;
 
     public unsafe HBITMAP__* m_hBMP;
     public int m_iBMPWidth;
@@ -434,13 +427,13 @@ internal partial class MainCanvas : CanvasEx
     public DJFont getDJFont () {
         return m_fontM;
     }
-    public nsi getFontSize () {
+    public int getFontSize () {
         return m_fontM.getHeight ();
     }
-    public nsi getFontSizeSmall () {
+    public int getFontSizeSmall () {
         return m_fontS.getHeight ();
     }
-    public nsi getFontSizeBig () {
+    public int getFontSizeBig () {
         return m_fontT.getHeight ();
     }
     public void setFontSmall () {
@@ -452,21 +445,21 @@ internal partial class MainCanvas : CanvasEx
     /// <summary>
     /// How many half-width characters fit across the screen.
     /// </summary>
-    public nsi getTextWidth () {
+    public int getTextWidth () {
         return getWidth () * 2 / getFontSize ();
     }
-    public nsi getClrR (nsi c) {
+    public int getClrR (int c) {
         return c >> 16 & 255;
     }
-    public nsi getClrG (nsi c) {
+    public int getClrG (int c) {
         return c >> 8 & 255;
     }
-    public nsi getClrB (nsi c) {
+    public int getClrB (int c) {
         return c & 255;
     }
     //文字列操作
-    public nsi m_strlen (sbyte[] a) {
-        nsi i = 0;
+    public int m_strlen (sbyte[] a) {
+        int i = 0;
         for (; i < a.Length && a[i] != 0; i++)
             ;
         return i;
@@ -477,7 +470,7 @@ internal partial class MainCanvas : CanvasEx
     /// RND_type) / count, taken mod n, so n must not be zero. Each call moves count on by n + 1, so
     /// the sequence depends on the n values passed.
     /// </summary>
-    public nsi RND_get (nsi n) {
+    public int RND_get (int n) {
         // When count leaves 1..2047 it wraps by 2047 and the type steps on, which changes later
         // results.
         if (RND_count < 1 || RND_count > 2047) {
@@ -488,13 +481,13 @@ internal partial class MainCanvas : CanvasEx
             RND_type = RND_type % 4095;
         }
         RND_count = RND_count + 1;
-        nsi result = (1561650090 - RND_type) / RND_count;
+        int result = (1561650090 - RND_type) / RND_count;
         RND_count = RND_count + n;
         return result % n;
     }
 
-    public nsi abs (nsi n) {
-        nsi result;
+    public int abs (int n) {
+        int result;
         if (n > 0) {
             result = n;
         } else {
@@ -507,11 +500,11 @@ internal partial class MainCanvas : CanvasEx
     /// Counts decimal digits, ignoring the sign. Zero gives 1, and everything from 10^12 up gives
     /// 13.
     /// </summary>
-    public nsi getKeta (nsl n) {
+    public int getKeta (long n) {
         if (n < 0) {
             n = -n;
         }
-        nsi result;
+        int result;
         if (n < 10) {
             result = 1;
         } else if (n < 100) {
@@ -545,13 +538,13 @@ internal partial class MainCanvas : CanvasEx
     /// <summary>
     /// Widening to long first lets int.MinValue be negated without overflow.
     /// </summary>
-    public nsi getKeta (nsi n) {
-        nsi result = getKeta ((nsl) n);
+    public int getKeta (int n) {
+        int result = getKeta ((long) n);
         return result;
     }
 
-    public nsi getSign (nsi n) {
-        nsi result;
+    public int getSign (int n) {
+        int result;
         if (n > 0) {
             result = 1;
         } else if (n < 0) {
@@ -565,8 +558,8 @@ internal partial class MainCanvas : CanvasEx
     /// <summary>
     /// Only the low 8 bits are counted, so 0x1FF gives 8.
     /// </summary>
-    public nsi countBitByte (nsi a) {
-        nsi c = 0;
+    public int countBitByte (int a) {
+        int c = 0;
         if ((a & 1) == 1) {
             c++;
         }
@@ -591,18 +584,18 @@ internal partial class MainCanvas : CanvasEx
         if ((a & 128) == 128) {
             c++;
         }
-        nsi result = c;
+        int result = c;
         return result;
     }
 
     /// <summary>
     /// Counts hex digits, ignoring the sign, and gives 8 for everything from 2^28 up.
     /// </summary>
-    public nsi getKetaHex (nsl n) {
+    public int getKetaHex (long n) {
         if (n < 0) {
             n = -n;
         }
-        nsi result;
+        int result;
         if (n < 16L) {
             result = 1;
         } else if (n < 256L) {
@@ -627,13 +620,13 @@ internal partial class MainCanvas : CanvasEx
     /// Left-pads with c to p columns, keeping one column for a minus sign, so -42 with p 5 and " "
     /// gives "  -42". Values wider than p are not cut.
     /// </summary>
-    public string IntToString (nsi n, nsi p, string c) {
+    public string IntToString (int n, int p, string c) {
         string result = null;
         result = "";
         if (n < 0) {
             p--;
         }
-        nsi i = getKeta (n);
+        int i = getKeta (n);
         while (i < p) {
             result = result + c;
             i++;
@@ -647,9 +640,9 @@ internal partial class MainCanvas : CanvasEx
     /// last digit; nothing is terminated. Padding counts digits only, so a minus sign overwrites
     /// the last pad. For example, n -42, p 4 and c ' ' write " -42" and return 4.
     /// </summary>
-    public nsi IntToJString (nsc[] wca, nsi off, nsi n, nsi p, nsc c) {
-        nsi result;
-        nsi k = getKeta (n);
+    public int IntToJString (char[] wca, int off, int n, int p, char c) {
+        int result;
+        int k = getKeta (n);
         while (k < p) {
             wca[off] = c;
             off++;
@@ -657,7 +650,7 @@ internal partial class MainCanvas : CanvasEx
         }
         if (n < 0) {
             n = -n;
-            nsi d;
+            int d;
             if (0 > off - 1) {
                 d = 0;
             } else {
@@ -665,9 +658,9 @@ internal partial class MainCanvas : CanvasEx
             }
             wca[d] = '-';
         }
-        nsi i = getKeta (n) - 1;
+        int i = getKeta (n) - 1;
         while (i >= 0) {
-            wca[off] = (nsc) (n / pow_10 (i) % 10 + 48);
+            wca[off] = (char) (n / pow_10 (i) % 10 + 48);
             off++;
             i--;
         }
@@ -675,18 +668,18 @@ internal partial class MainCanvas : CanvasEx
         return result;
     }
 
-    public void IntToJString (ref J_String s, nsi n, nsi p, nsb c) {
-        nsc[] wca = new nsc[p + 12];
-        s = new J_String (wca, 0, IntToJString (wca, 0, n, p, (nsc) c));
+    public void IntToJString (ref J_String s, int n, int p, sbyte c) {
+        char[] wca = new char[p + 12];
+        s = new J_String (wca, 0, IntToJString (wca, 0, n, p, (char) c));
     }
 
     /// <summary>
     /// Writes n as p hex digits or more, upper case, left-padded with c.
     /// </summary>
-    public void IntToHex (ref J_String s, nsi n, nsi p, nsb c) {
+    public void IntToHex (ref J_String s, int n, int p, sbyte c) {
         string h = n.ToString ("X");
         while (h.Length < p) {
-            h = (nsc) c + h;
+            h = (char) c + h;
         }
         s = new J_String (h);
     }
@@ -696,9 +689,9 @@ internal partial class MainCanvas : CanvasEx
     /// printed width: 1234567 has 7 digits plus 2 commas, so p 12 gives three spaces then
     /// "1,234,567". Nothing is terminated, so wca must hold at least the larger of p and the width.
     /// </summary>
-    public nsc[] LongToFundJString (nsc[] wca, nsl n, nsi p) {
-        nsi k = 0;
-        nsi o = getKeta (n);
+    public char[] LongToFundJString (char[] wca, long n, int p) {
+        int k = 0;
+        int o = getKeta (n);
         o = o + (o - 1) / 3;
         // The sign takes one of the p columns.
         if (n < 0) {
@@ -714,9 +707,9 @@ internal partial class MainCanvas : CanvasEx
             k++;
             n = -n;
         }
-        nsi m = getKeta (n) - 1;
+        int m = getKeta (n) - 1;
         while (m >= 0) {
-            wca[k] = (nsc) (n / pow_10 (m) % 10 + 48);
+            wca[k] = (char) (n / pow_10 (m) % 10 + 48);
             k++;
             // A comma follows each digit whose remaining place count is a nonzero multiple of
             // three.
@@ -729,14 +722,14 @@ internal partial class MainCanvas : CanvasEx
         return wca;
     }
 
-    public void LongToFundJString (ref J_String s, nsl n, nsi p) {
-        nsi w = getKeta (n);
+    public void LongToFundJString (ref J_String s, long n, int p) {
+        int w = getKeta (n);
         w = w + (w - 1) / 3 + (n < 0 ? 1 : 0);
-        nsc[] wca = LongToFundJString (new nsc[w > p ? w : p], n, p);
+        char[] wca = LongToFundJString (new char[w > p ? w : p], n, p);
         s = new J_String (wca);
     }
 
-    public string LongToFundString (nsl n, nsi p) {
+    public string LongToFundString (long n, int p) {
         string result;
         J_String sa = default (J_String);
         LongToFundJString (ref sa, n, p);
@@ -747,8 +740,8 @@ internal partial class MainCanvas : CanvasEx
     /// <summary>
     /// Loops n times, so n zero or negative gives 1; past 2^30 the int result overflows.
     /// </summary>
-    public nsi pow_2 (nsi n) {
-        nsi i = 1;
+    public int pow_2 (int n) {
+        int i = 1;
         do {
             n--;
             if (n < 0) {
@@ -756,15 +749,15 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 2;
         } while (true);
-        nsi result = i;
+        int result = i;
         return result;
     }
 
     /// <summary>
     /// n zero or negative gives 1; past 10^18 the result overflows.
     /// </summary>
-    public nsl pow_10 (nsi n) {
-        nsl i = 1;
+    public long pow_10 (int n) {
+        long i = 1;
         do {
             n--;
             if (n < 0) {
@@ -772,12 +765,12 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 10;
         } while (true);
-        nsl result = i;
+        long result = i;
         return result;
     }
 
-    public nsl pow_2_SQWORD (nsi n) {
-        nsl i = 1;
+    public long pow_2_SQWORD (int n) {
+        long i = 1;
         do {
             n--;
             if (n < 0) {
@@ -785,7 +778,7 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 2;
         } while (true);
-        nsl result = i;
+        long result = i;
         return result;
     }
 
@@ -795,10 +788,10 @@ internal partial class MainCanvas : CanvasEx
     /// 253/232 ≈ 1.0905 and 239/169 ≈ 1.4142. For n 12 this gives 512 · 239 / 169 = 724, against an
     /// exact 724.08.
     /// </summary>
-    public nsl pow_2_8 (nsi n) {
-        nsl result;
-        nsl i = pow_2_SQWORD (n / 8) * 256;
-        nsi j = n % 8;
+    public long pow_2_8 (int n) {
+        long result;
+        long i = pow_2_SQWORD (n / 8) * 256;
+        int j = n % 8;
         // Each multiply comes before its divide, so truncation drops only the final fraction.
         if (j == 1) {
             result = i * 253 / 232;
@@ -825,12 +818,12 @@ internal partial class MainCanvas : CanvasEx
     /// 2^(1/16), so n 1 gives 267. The float step keeps about 24 bits, so large results lose their
     /// low digits.
     /// </summary>
-    public nsl pow_2_16 (nsi n) {
-        nsf f = 1;
+    public long pow_2_16 (int n) {
+        float f = 1;
         if ((n & 1) != 0) {
             f = 1.0442737f;
         }
-        nsl result = (nsl) ((nsd) (nsf) pow_2_8 (n / 2) * f);
+        long result = (long) ((double) (float) pow_2_8 (n / 2) * f);
         return result;
     }
 
@@ -838,22 +831,22 @@ internal partial class MainCanvas : CanvasEx
     /// Sets bit ib to d, counting from the least significant bit of each byte. ib 10 touches byte 1
     /// with mask 4. d must be 0 or 1, because j * d is ORed in without a mask.
     /// </summary>
-    public void setABit (nsb[] asb, nsi ib, nsi d) {
-        nsi i = ib / 8;
-        nsi j = 1 << ib % 8;
+    public void setABit (sbyte[] asb, int ib, int d) {
+        int i = ib / 8;
+        int j = 1 << ib % 8;
         // Subtraction binds tighter than &, so this is asb[i] & (255 - j) and clears only the
         // target bit.
-        asb[i] = (nsb) (asb[i] & 255 - j);
-        asb[i] = (nsb) (asb[i] | j * d);
+        asb[i] = (sbyte) (asb[i] & 255 - j);
+        asb[i] = (sbyte) (asb[i] | j * d);
     }
 
     /// <summary>
     /// Copies the bytes of s into a from off and zero-fills the rest of the len span, stopping at
     /// the end of a.
     /// </summary>
-    public void setSByteA (nsb[] a, nsi off, nsi len, J_String s) {
-        nsi i = 0;
-        nsb[] b = null;
+    public void setSByteA (sbyte[] a, int off, int len, J_String s) {
+        int i = 0;
+        sbyte[] b = null;
         b = s.getBytes ();
         while (i + off < a.Length && len > 0) {
             if (i < b.Length) {
@@ -866,7 +859,7 @@ internal partial class MainCanvas : CanvasEx
         }
     }
 
-    public void setSByteA (nsb[] a, J_String s) {
+    public void setSByteA (sbyte[] a, J_String s) {
         J_String w1 = new J_String (s);
         // A len of 65535 reaches the end of a, so every byte after the string is zeroed.
         setSByteA (a, 0, 65535, w1);
@@ -875,40 +868,40 @@ internal partial class MainCanvas : CanvasEx
     /// <summary>
     /// Expands n bytes from asb[i] into n·8 entries of 0 or 1, least significant bit first.
     /// </summary>
-    public nsb[] toASBFromABit (nsb[] asb, nsi i, nsi n) {
-        nsb[] asb2 = null;
-        asb2 = new nsb[(n * 8)];
-        nsi i2 = 0;
+    public sbyte[] toASBFromABit (sbyte[] asb, int i, int n) {
+        sbyte[] asb2 = null;
+        asb2 = new sbyte[(n * 8)];
+        int i2 = 0;
         while (i2 < n) {
             toASBFromBit (asb2, i2 * 8, asb[i2 + i]);
             i2++;
         }
-        nsb[] result = asb2;
+        sbyte[] result = asb2;
         return result;
     }
 
-    public void toASBFromBit (nsb[] asb, nsi i, nsi bt) {
-        nsi k = 0;
+    public void toASBFromBit (sbyte[] asb, int i, int bt) {
+        int k = 0;
         while (k < 8) {
-            asb[i + k] = (nsb) toBitFromByte (bt, k);
+            asb[i + k] = (sbyte) toBitFromByte (bt, k);
             k++;
         }
     }
-    public nsi toBitFromByte (nsi bt, nsi i) {
-        nsi j = 1 << i;
-        nsi result = (bt & j) / j;
+    public int toBitFromByte (int bt, int i) {
+        int j = 1 << i;
+        int result = (bt & j) / j;
         return result;
     }
-    public J_String toString (nsb[] a) {
+    public J_String toString (sbyte[] a) {
         J_String s = new J_String (a, 0, m_strlen (a));
         return s;
     }
-    public static unsafe nsi openFile (nsb* fn, nsb* filter) {
-        nsi result = Module1.openFile (fn, filter, 260u, 0u, 0);
+    public static unsafe int openFile (sbyte* fn, sbyte* filter) {
+        int result = Module1.openFile (fn, filter, 260u, 0u, 0);
         return result;
     }
 
-    public nsb m_sbVer;
+    public sbyte m_sbVer;
 
     /// <summary>
     /// Every table starts empty, with a 100 × 100 map until setMapSize runs.
@@ -916,10 +909,10 @@ internal partial class MainCanvas : CanvasEx
     public MainCanvas (ixnevel app) {
         m_app = app;
         TUWnd2.init ();
-        m_sba = new nsb[28];
-        m_swa = new nss[10];
-        m_sdwa = new nsi[24];
-        m_la = new nsl[20];
+        m_sba = new sbyte[28];
+        m_swa = new short[10];
+        m_sdwa = new int[24];
+        m_la = new long[20];
         Sub.create (m_sba, m_swa, m_sdwa, m_la);
         setDiaUnit (10);
         Map.init (0, 0, 100, 100);
@@ -946,10 +939,10 @@ internal partial class MainCanvas : CanvasEx
         Destination.resize (0);
         Traveler.resize (0);
         Car.resize (0);
-        BuyTrainClr = new nsi[47];
-        LoginID = new nsb[15];
-        LoginPass = new nsb[15];
-        Plugin = new nsb[128];
+        BuyTrainClr = new int[47];
+        LoginID = new sbyte[15];
+        LoginPass = new sbyte[15];
+        Plugin = new sbyte[128];
         Train.m_max = 30;
         Train.m_diamax = 2048;
         Station.m_max = 50;
@@ -958,27 +951,27 @@ internal partial class MainCanvas : CanvasEx
         m_vWnd = new TUVector ();
         m_texMain = new TUTexture[2];
         m_texTrain = new TUTexture[0];
-        m_iaTrainClr = new nsi[0];
+        m_iaTrainClr = new int[0];
         // An IOException from Put3D.init does not stop construction.
         try {
             Put3D.init (800, 0, 1);
-        } catch (nsj.IOException) {
+        } catch (IOException) {
         }
         m_texPlugin = new Object3D[1024];
         m_sba[5] = 2;
         m_swa[7] = 50;
-        g_wca5 = new nsc[5];
-        g_wca8 = new nsc[8];
-        g_wca9 = new nsc[9];
-        g_wca10 = new nsc[10];
-        g_wca15 = new nsc[15];
+        g_wca5 = new char[5];
+        g_wca8 = new char[8];
+        g_wca9 = new char[9];
+        g_wca10 = new char[10];
+        g_wca15 = new char[15];
     }
     /// <summary>
     /// Returns 0 at the first texture that fails to load. Textures loaded before it stay set, and
     /// later ones are not tried.
     /// </summary>
     public byte readTexture () {
-        nsi n5;
+        int n5;
         string s = null;
         n5 = 0;
         while (n5 < 2) {
@@ -991,7 +984,7 @@ internal partial class MainCanvas : CanvasEx
             }
             try {
                 m_texMain[n5] = new TUTexture (s);
-            } catch (nsj.IOException) {
+            } catch (IOException) {
                 byte b = 0;
                 return b;
             }
@@ -1000,16 +993,16 @@ internal partial class MainCanvas : CanvasEx
         byte result = 1;
         return result;
     }
-    public unsafe void getPostHed (ref J_String a, nsb* apl, nsb* cmd, J_String prm) {
+    public unsafe void getPostHed (ref J_String a, sbyte* apl, sbyte* cmd, J_String prm) {
         TUFile.getPostHed (ref a, toString (LoginID), toString (LoginPass), new J_String (apl), new J_String (cmd), prm);
     }
     /// <summary>
     /// Sizes are stored as short. Block is sized from Sub.m_iBY × Sub.m_iBX, which are read after
     /// Sub.init has been given the new size.
     /// </summary>
-    public void setMapSize (nsi y, nsi x) {
-        m_swa[0] = (nss) y;
-        m_swa[1] = (nss) x;
+    public void setMapSize (int y, int x) {
+        m_swa[0] = (short) y;
+        m_swa[1] = (short) x;
         Sub.init (m_swa[0], m_swa[1], m_swa[6], m_sba[17]);
         RoadCross.init ();
         Block.init (Sub.m_iBY * Sub.m_iBX);
@@ -1022,13 +1015,13 @@ internal partial class MainCanvas : CanvasEx
     /// primitive's 8 × 8 quads are respaced. m_praGroundP and m_praGroundN must already hold at
     /// least 2401 primitives each.
     /// </summary>
-    public void setMeshSize (nsi s) {
-        nsi[] sa = null;
-        nsf[][] fArray = null;
-        nsi[] iArray = null;
-        nsi n;
-        nsi n2;
-        m_swa[6] = (nss) s;
+    public void setMeshSize (int s) {
+        int[] sa = null;
+        float[][] fArray = null;
+        int[] iArray = null;
+        int n;
+        int n2;
+        m_swa[6] = (short) s;
         // Only the else branch changes m_swa[7], capping it at the mesh size.
         if (m_swa[7] < m_swa[6]) {
             m_swa[7] = m_swa[7];
@@ -1037,26 +1030,26 @@ internal partial class MainCanvas : CanvasEx
         }
         setPrimitiveCursor ();
         n = m_swa[6] * 8;
-        fArray = new nsf[1][];
+        fArray = new float[1][];
         // The four corners sit at z -20, so mesh size 10 gives an 80 × 80 quad.
-        fArray[0] = new nsf[] { 0, 0, -20, n, 0, -20, 0, n, -20, n, n, -20 };
-        iArray = new nsi[1];
+        fArray[0] = new float[] { 0, 0, -20, n, 0, -20, 0, n, -20, n, n, -20 };
+        iArray = new int[1];
         iArray[0] = 153;
         TU3D tU3D = new TU3D (fArray, iArray, 0);
         m_t3dSea = tU3D;
-        nsi n3 = 0;
+        int n3 = 0;
         while (n3 < 2401) {
             sa = m_praGroundP[n3].getVertexArray ();
-            nsi n4 = 0;
+            int n4 = 0;
             while (n4 < 8) {
-                nsi n5 = 0;
+                int n5 = 0;
                 while (n5 < 8) {
                     // Each quad takes 12 ints, four vertices of x, y and z. Only x and y are
                     // rewritten, so z values are kept. With mesh size 10, row 2, col 3 starts at
                     // index 228 and spans x 30..40 and y 20..30.
                     n2 = (n4 * 8 + n5) * 12;
-                    nsi n6 = n4 * m_swa[6];
-                    nsi n7 = n5 * m_swa[6];
+                    int n6 = n4 * m_swa[6];
+                    int n7 = n5 * m_swa[6];
                     sa[n2] = n7;
                     sa[n2 + 1] = n6;
                     sa[n2 + 3] = n7 + m_swa[6];
@@ -1070,13 +1063,13 @@ internal partial class MainCanvas : CanvasEx
                 n4++;
             }
             sa = m_praGroundN[n3].getVertexArray ();
-            nsi n8 = 0;
+            int n8 = 0;
             while (n8 < 8) {
-                nsi n5 = 0;
+                int n5 = 0;
                 while (n5 < 8) {
                     n = (n8 * 8 + n5) * 12;
-                    nsi n9 = n8 * m_swa[6];
-                    nsi n10 = n5 * m_swa[6];
+                    int n9 = n8 * m_swa[6];
+                    int n10 = n5 * m_swa[6];
                     sa[n] = n10;
                     sa[n + 1] = n9;
                     sa[n + 3] = n10 + m_swa[6];
@@ -1096,9 +1089,9 @@ internal partial class MainCanvas : CanvasEx
     /// Returns -1 when Bunki has no free index. With s 0 nothing changes and the index is returned.
     /// Otherwise Rail and Heisoku are split at z, y, x before the branch is added.
     /// </summary>
-    public nsi addPoint (nsi z, nsi y, nsi x, nsf d, nsi s) {
-        nsi result;
-        nsi n = Bunki.addIndex ();
+    public int addPoint (int z, int y, int x, float d, int s) {
+        int result;
+        int n = Bunki.addIndex ();
         if (n == -1) {
             result = -1;
         } else if (s == 0) {
@@ -1114,16 +1107,16 @@ internal partial class MainCanvas : CanvasEx
     /// Train.moveRail gets rb with bit 30 flipped, while FoBuild.searchForm_rail gets rb as passed.
     /// Only the selected train, m_iTrainIdx, changes the state display.
     /// </summary>
-    public void moveRail (nsi ti, nsi rb) {
+    public void moveRail (int ti, int rb) {
         Train.moveRail (ti, rb ^ 1073741824);
         if (ti != m_iTrainIdx) {
             return;
         }
         if (Train.m_NF[ti] != -2) {
             // Dividing rail coordinates by the mesh size gives the map cell.
-            nsi n = Train.getRY (ti, 0) / m_swa[6];
-            nsi n2 = Train.getRX (ti, 0) / m_swa[6];
-            nsi n3 = getMapTyp (n, n2);
+            int n = Train.getRY (ti, 0) / m_swa[6];
+            int n2 = Train.getRX (ti, 0) / m_swa[6];
+            int n3 = getMapTyp (n, n2);
             if (n3 == 7) {
                 m_bPutTrainStC = 0;
             } else if (n3 == 8 || n3 == 9) {
@@ -1137,25 +1130,25 @@ internal partial class MainCanvas : CanvasEx
     /// depart or Train.advance returned nonzero, because the loop stops so the caller can act
     /// before more time passes.
     /// </summary>
-    public nsi advanceTrain_nextCount (nsi cnt) {
-        nsi i10 = 0;
-        nsi i11 = 0;
+    public int advanceTrain_nextCount (int cnt) {
+        int i10 = 0;
+        int i11 = 0;
         while (cnt > 0) {
-            nsi n = Train.researchNextCount (cnt);
+            int n = Train.researchNextCount (cnt);
             cnt = cnt - n;
             // m_la[0] is the running count total. Signals are renewed once per step, before any
             // train moves.
             m_la[0] = m_la[0] + n;
             Bunki.renewSignal (Sub.getDiaIndex ());
             i11 = i11 + n;
-            nsi j = 0;
+            int j = 0;
             while (j < Train.size ()) {
                 if (Train.isArrange (j) == 0) {
                     j++;
                     continue;
                 }
                 Train.m_iNextCount[j] = Train.m_iNextCount[j] - n;
-                nsi n2 = Train.m_SP[j];
+                int n2 = Train.m_SP[j];
                 // A negative speed is a stop countdown. It counts up by n, and the wait is charged
                 // unless the train is in the yard.
                 if (n2 < 0) {
@@ -1177,11 +1170,11 @@ internal partial class MainCanvas : CanvasEx
                         i10++;
                     }
                 } else {
-                    nsi n3 = 0;
-                    nsi n4;
+                    int n3 = 0;
+                    int n4;
                     // Base running cost per count is top speed in km scaled by (m_rc + 2) / 256.
                     // It is doubled while accelerating and zeroed while braking.
-                    nsi n5 = Train.getMaxSP_km (j) * (Train.obj[j].m_rc + 2) / 256;
+                    int n5 = Train.getMaxSP_km (j) * (Train.obj[j].m_rc + 2) / 256;
                     // ac 5 is braking: there is no running cost, and speed drops by the braking
                     // rate per count, never below 0.
                     if (Train.m_ac[j] == 5) {
@@ -1193,7 +1186,7 @@ internal partial class MainCanvas : CanvasEx
                         }
                     } else {
                         n4 = Train.getMaxSP_um (j);
-                        nsi n6 = n4 - n2;
+                        int n6 = n4 - n2;
                         // Above the limit, speed is cut straight to it, but this step's distance
                         // still uses the old speed n2.
                         if (n6 < 0) {
@@ -1207,7 +1200,7 @@ internal partial class MainCanvas : CanvasEx
                             }
                             n3 = Train.getAcceleration (j);
                             n5 = n5 * 2;
-                            nsi n7;
+                            int n7;
                             // The new speed is capped at the limit. For example, limit 120, speed
                             // 100, acceleration 3 and n 10 give 120, not 130.
                             if (n4 < n2 + n3 * n) {
@@ -1242,7 +1235,7 @@ internal partial class MainCanvas : CanvasEx
                 break;
             }
         }
-        nsi result2 = i11;
+        int result2 = i11;
         return result2;
     }
 }

@@ -1,4 +1,4 @@
-using nsj = j2me;
+using j2me;
 internal class TU3DBase : JObject
 {
 	/// <summary>
@@ -42,7 +42,7 @@ internal class TU3DBase : JObject
 			}
 			catch (System.IO.IOException)
 			{
-				throw new nsj.IOException();
+				throw new IOException();
 			}
 		}
 		catch (System.Exception)
