@@ -377,9 +377,9 @@ class Car : JObject
 		ryx[1] = m_tx;
 		// m_RP over the segment length gives the fraction still to travel, so the point is drawn
 		// back from the target toward the start by that share.
-		float f_RP = (float)((float)m_RP / (float)getLength_um());
-		ryx[0] = (int)(ryx[0] - (float)(m_ty - m_fy) * f_RP);
-		ryx[1] = (int)(ryx[1] - (float)(m_tx - m_fx) * f_RP);
+		float f_RP = (float)(m_RP / (float)getLength_um());
+		ryx[0] = (int)(ryx[0] - (m_ty - m_fy) * f_RP);
+		ryx[1] = (int)(ryx[1] - (m_tx - m_fx) * f_RP);
 		return ryx;
 	}
 
@@ -387,9 +387,9 @@ class Car : JObject
 	{
 		int y = m_ty;
 		int x = m_tx;
-		float f_RP = (float)((float)m_RP / (float)getLength_um());
-		y = (int)(y - (float)(m_ty - m_fy) * f_RP);
-		x = (int)(x - (float)(m_tx - m_fx) * f_RP);
+		float f_RP = (float)(m_RP / (float)getLength_um());
+		y = (int)(y - (m_ty - m_fy) * f_RP);
+		x = (int)(x - (m_tx - m_fx) * f_RP);
 		return TUJLib.toLong(y, x);
 	}
 

@@ -37,8 +37,8 @@ namespace j2me
 
 		public long readLong()
 		{
-			long a = (long)(uint)readInt();
-			return (a << 32) | (long)(uint)readInt();
+			long a = (uint)readInt();
+			return (a << 32) | (uint)readInt();
 		}
 
 		// b を埋めるまで読む。途中で終われば IOException (EOF)

@@ -48,7 +48,7 @@ internal partial class MainCanvas : CanvasEx
         // Land is bought unless the cell is already type 2.
         if( getMapTyp(my,mx)!=2 )
             buyAssetsL( getLandValue_myx( my, mx ) );
-		setMapTyp(my,mx,27,(byte)1);
+		setMapTyp(my,mx,27,1);
         m_la[5] = (m_la[5] + StBuild.getCost());
         addFund(-StBuild.getCost());
         clearGroundID(my,mx);
@@ -81,7 +81,7 @@ internal partial class MainCanvas : CanvasEx
     }
     public int constructStation(){
         int i = constructStation(
-			(byte)0,
+0,
 			m_swa[4],
 			m_swa[5]
 		);
@@ -110,9 +110,9 @@ internal partial class MainCanvas : CanvasEx
 		// A negative result is passed back unchanged with nothing charged.
 		if( i < 0 ) return i;
         if(yard!=0)
-			setMapTyp( FoBuild.getUseMesh(i),9,(byte)1 );
+			setMapTyp( FoBuild.getUseMesh(i),9,1);
         else
-			setMapTyp( FoBuild.getUseMesh(i),8,(byte)1 );
+			setMapTyp( FoBuild.getUseMesh(i),8,1);
         // Cost is both added to the running total in m_la[5], which also collects station costs,
         // and taken from the fund.
         long l = FoBuild.getCost(i);
@@ -211,7 +211,7 @@ internal partial class MainCanvas : CanvasEx
                     fmx * m_swa[6],
                     Station.m_y[ fromSt ] * m_swa[6],
                     Station.m_x[ fromSt ] * m_swa[6],
-                    (byte)1
+                    1
                 );
 
                 // Nothing was added yet for this pair, so there is nothing to undo.
@@ -225,7 +225,7 @@ internal partial class MainCanvas : CanvasEx
                     Station.m_x[ toSt ] * m_swa[6],
                     tmy * m_swa[6],
                     tmx * m_swa[6],
-                    (byte)1
+                    1
                 );
 
                 if( walkTransfer == null ){
@@ -681,7 +681,7 @@ internal partial class MainCanvas : CanvasEx
                         changed = true;
                         int z = Math.Max(80, high-RND_get(slope/2));
                         Map.setSLv(y,x,(short)z);
-                        setMapTyp(y,x,6,(byte)1);
+                        setMapTyp(y,x,6,1);
                         // Grow the box to one cell around every changed cell so the next pass
                         // rechecks its neighbours.
                         minY = (minY < y-1 ? minY : y-1);
@@ -731,7 +731,7 @@ internal partial class MainCanvas : CanvasEx
                     forestY = nextY;
                     forestX = nextX;
                     if( getMapTyp(forestY,forestX)==5 ){
-                        setMapTyp(forestY,forestX,6,(byte)1);
+                        setMapTyp(forestY,forestX,6,1);
                         forestCount--;
                     }
                 }

@@ -271,7 +271,7 @@ partial class MainCanvas : CanvasEx
 
     public byte buyTrain_main(int typ, int com, int num)
     {
-        long a = (long)TrainSpec.getPrice(typ) * (long)com;
+        long a = TrainSpec.getPrice(typ) * (long)com;
         byte b, c;
         // Affordability counts m_la[1] together with getAssets(), not m_la[1] alone.
         if ((m_la[1] + getAssets()) < a)

@@ -7,7 +7,7 @@ partial class MainCanvas : CanvasEx
 	public int checkCursorKeyM(int ms)
 	{
 		int s, l0, i, l1, k, j, l2, ret, sx, sy, i0;
-		int speed = (int)m_swa[2] * (m_sba[23] + 1);
+		int speed = m_swa[2] * (m_sba[23] + 1);
 		k = 0;
 		if (m_sbaKey[0] == 1) { k = 1; }
 		else if (m_swaKey[0] >= 160) { k = speed * ms / 384; }
@@ -40,7 +40,7 @@ partial class MainCanvas : CanvasEx
 				m_swa[4] += (short)k;
 				// Near the bottom edge the view scrolls by the same distance, k cells of m_swa[6]
 				// units.
-				if (getCursorY((int)m_swa[4]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize)
+				if (getCursorY(m_swa[4]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize)
 				{
 					m_sdwa[15] += k * m_swa[6];
 				}
@@ -52,7 +52,7 @@ partial class MainCanvas : CanvasEx
 				m_swa[4] -= (short)j;
 				sy = m_sba[4] & 3;
 				sy *= this.getFontSize() * 2;
-				if (getCursorY((int)m_swa[4]) < sy + this.getFontSize())
+				if (getCursorY(m_swa[4]) < sy + this.getFontSize())
 				{
 					m_sdwa[15] -= j * m_swa[6];
 				}
@@ -62,7 +62,7 @@ partial class MainCanvas : CanvasEx
 			if (i > 0)
 			{
 				m_swa[5] -= (short)i;
-				if (this.getCursorX((int)m_swa[5]) < this.m_iBlockSize)
+				if (this.getCursorX(m_swa[5]) < this.m_iBlockSize)
 				{
 					m_sdwa[16] -= i * m_swa[6];
 				}
@@ -72,7 +72,7 @@ partial class MainCanvas : CanvasEx
 			if (l2 > 0)
 			{
 				m_swa[5] += (short)l2;
-				if (this.getCursorX((int)m_swa[5]) > this.getWidth() - this.m_iBlockSize * 2)
+				if (this.getCursorX(m_swa[5]) > this.getWidth() - this.m_iBlockSize * 2)
 				{
 					m_sdwa[16] += l2 * m_swa[6];
 				}
@@ -99,41 +99,41 @@ partial class MainCanvas : CanvasEx
 			// This is the cell centre in thousandths. With m_swa[6] = 4 and row 3 it is 3 * 4 *
 			// 1000 + 2000 = 14000, which matches m_sdwa[13] = 14 below. Long arithmetic keeps
 			// large maps from overflowing int.
-			m_la[15] = (long)m_swa[4] * (long)m_swa[6] * 1000L + (long)(m_swa[6] * 500);
+			m_la[15] = m_swa[4] * (long)m_swa[6] * 1000L + m_swa[6] * 500;
 			m_la[17] = m_la[15];
-			m_la[16] = (long)m_swa[5] * (long)m_swa[6] * 1000L + (long)(m_swa[6] * 500);
+			m_la[16] = m_swa[5] * (long)m_swa[6] * 1000L + m_swa[6] * 500;
 			m_la[18] = m_la[16];
-			m_sdwa[13] = (int)m_swa[4] * (int)m_swa[6] + (int)m_swa[6] / 2;
-			m_sdwa[14] = (int)m_swa[5] * (int)m_swa[6] + (int)m_swa[6] / 2;
+			m_sdwa[13] = m_swa[4] * m_swa[6] + m_swa[6] / 2;
+			m_sdwa[14] = m_swa[5] * m_swa[6] + m_swa[6] / 2;
 		}
 		else 
 		{
 			sx = 0;
 			sy = 0;
-			s = (int)((float)m_swa[6] * (float)1000);
+			s = (int)(m_swa[6] * (float)1000);
 			l1 = (int)((float)s * (double)this.get3DVX());
 			l0 = (int)((float)s * (double)this.get3DVY());
 			if ((m_sbaKey[0] & 3) != 0)
 			{
 				// Forward and back move along the view vector. Left and right use it turned a
 				// quarter turn, and two keys held together add both.
-				sx += (int)-l0;
-				sy += (int)-l1;
+				sx += -l0;
+				sy += -l1;
 			}
 			if ((m_sbaKey[1] & 3) != 0)
 			{
-				sx += (int)l0;
-				sy += (int)l1;
+				sx += l0;
+				sy += l1;
 			}
 			if ((m_sbaKey[2] & 3) != 0)
 			{
-				sx += (int)-l1;
-				sy += (int)l0;
+				sx += -l1;
+				sy += l0;
 			}
 			if ((m_sbaKey[3] & 3) != 0)
 			{
-				sx += (int)l1;
-				sy += (int)-l0;
+				sx += l1;
+				sy += -l0;
 			}
 			// Keys 6 and 7 change m_iVA only when m_bRailTyp is 0. Otherwise they change rail
 			// speed further down.
@@ -169,8 +169,8 @@ partial class MainCanvas : CanvasEx
 				m_swa[5] = (short)(m_la[16] / m_swa[6] / 1000);
 				// Rounds to the nearest multiple of m_swa[7]. With m_swa[7] = 4 and 14 units, (14
 				// + 2) / 4 * 4 = 16.
-				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
-				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
+				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
+				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
 				m_lMCZ = ((long)Map.getZ(m_swa[4], m_swa[5]) * m_swa[6]) * 10;
 				m_lMCZ = m_lMCZ > 0 ? m_lMCZ : 0;
 				m_iMsgWait = 0;
@@ -188,13 +188,13 @@ partial class MainCanvas : CanvasEx
 				// Shift (virtual key 16) makes the drag five times faster. Pixels become map units
 				// through m_swa[6] / m_iBlockSize. A 32-pixel drag with m_swa[6] = 4 and block
 				// size 16 gives 8, or 40 with Shift.
-				i0 = this.m_iMouseLRCY + ((TUBase.m_iMouseY - this.m_iMouseLY) * 5) * (int)m_swa[6] / this.m_iBlockSize;
-				i = this.m_iMouseLRCX + ((this.m_iMouseLX - TUBase.m_iMouseX) * 5) * (int)m_swa[6] / this.m_iBlockSize;
+				i0 = this.m_iMouseLRCY + ((TUBase.m_iMouseY - this.m_iMouseLY) * 5) * m_swa[6] / this.m_iBlockSize;
+				i = this.m_iMouseLRCX + ((this.m_iMouseLX - TUBase.m_iMouseX) * 5) * m_swa[6] / this.m_iBlockSize;
 			}
 			else 
 			{
-				i0 = this.m_iMouseLRCY + (TUBase.m_iMouseY - this.m_iMouseLY) * (int)m_swa[6] / this.m_iBlockSize;
-				i = this.m_iMouseLRCX + (this.m_iMouseLX - TUBase.m_iMouseX) * (int)m_swa[6] / this.m_iBlockSize;
+				i0 = this.m_iMouseLRCY + (TUBase.m_iMouseY - this.m_iMouseLY) * m_swa[6] / this.m_iBlockSize;
+				i = this.m_iMouseLRCX + (this.m_iMouseLX - TUBase.m_iMouseX) * m_swa[6] / this.m_iBlockSize;
 			}
 			if (m_sdwa[15] != i0 || m_sdwa[16] != i) { m_sdwa[15] = i0; m_sdwa[16] = i; m_bRepaint = 1; }
 		}
@@ -210,7 +210,7 @@ partial class MainCanvas : CanvasEx
 		}
 		for (; this.m_iMouseWheel < 0 && Module1.GetKeyState(16) >= 0; this.m_iMouseWheel++) 
 		{
-			while (this.renewBlockSize((int)m_swa[2] / 8 + 1) == 0 && m_sba[5] < 2) { }
+			while (this.renewBlockSize(m_swa[2] / 8 + 1) == 0 && m_sba[5] < 2) { }
 			this.m_bRepaint = 1;
 		}
 		this.m_sdwa[12] = (int)Map.getZ_RYX(m_sdwa[13], m_sdwa[14]);
@@ -262,7 +262,7 @@ partial class MainCanvas : CanvasEx
 	public int checkCursorKeyR(int ms)
 	{
 		int l, l0, i, i0, i1, s, l1, l2, ret, my, mx, sy, sx;
-		int speed = (int)m_swa[2] * (m_sba[23] + 1);
+		int speed = m_swa[2] * (m_sba[23] + 1);
 		i1 = 0;
 		if (m_sbaKey[0] == 1){ i1 = 1; }
 		else if (m_swaKey[0] >= 160){ i1 = speed * ms / 384; }
@@ -347,8 +347,8 @@ partial class MainCanvas : CanvasEx
 					this.m_bMouseMove = 0;
 					my = this.getRYfromSY(this.getHeight() - TUBase.m_iMouseY - 1);
 					mx = this.getRXfromSX(TUBase.m_iMouseX);
-					m_sdwa[13] = (my + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7];
-					m_sdwa[14] = (mx + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7];
+					m_sdwa[13] = (my + m_swa[7] / 2) / m_swa[7] * m_swa[7];
+					m_sdwa[14] = (mx + m_swa[7] / 2) / m_swa[7] * m_swa[7];
 					int _zero;
 					m_sdwa[13] = (_zero = m_sdwa[13]) > 0 ? _zero : (m_sdwa[13] = 0);
 					m_sdwa[14] = (_zero = m_sdwa[14]) > 0 ? _zero : (m_sdwa[14] = 0);
@@ -363,9 +363,9 @@ partial class MainCanvas : CanvasEx
 			// offset used in checkCursorKeyM.
 			if (l0 != 0 || l1 != 0) 
 			{
-				m_la[15] = (long)m_swa[4] * (long)m_swa[6] * 1000L;
+				m_la[15] = m_swa[4] * (long)m_swa[6] * 1000L;
 				m_la[17] = m_la[15];
-				m_la[16] = (long)m_swa[5] * (long)m_swa[6] * 1000L;
+				m_la[16] = m_swa[5] * (long)m_swa[6] * 1000L;
 				m_la[18] = m_la[16];
 			}
 		}
@@ -373,28 +373,28 @@ partial class MainCanvas : CanvasEx
 		{
 			sx = 0;
 			sy = 0;
-			l1 = (int)((float)m_swa[7] * (float)1000);
+			l1 = (int)(m_swa[7] * (float)1000);
 			l0 = (int)((float)l1 * (double)this.get3DVX());
 			i0 = (int)((float)l1 * (double)this.get3DVY());
 			if ((m_sbaKey[0] & 3) != 0) 
 			{
-				sx += (int)-i0;
-				sy += (int)-l0;
+				sx += -i0;
+				sy += -l0;
 			}
 			if ((m_sbaKey[1] & 3) != 0) 
 			{
-				sx += (int)i0;
-				sy += (int)l0;
+				sx += i0;
+				sy += l0;
 			}
 			if ((m_sbaKey[2] & 3) != 0) 
 			{
-				sx += (int)-l0;
-				sy += (int)i0;
+				sx += -l0;
+				sy += i0;
 			}
 			if ((m_sbaKey[3] & 3) != 0) 
 			{
-				sx += (int)l0;
-				sy += (int)-i0;
+				sx += l0;
+				sy += -i0;
 			}
 			if ((m_sbaKey[6] & 3) != 0 && m_bRailTyp == 0) 
 			{
@@ -415,9 +415,9 @@ partial class MainCanvas : CanvasEx
 				m_la[18] += sy;
 				// Here l is reused as the grid size, because this branch does not use the key
 				// step.
-				if (m_sba[5] == 2 && (int)m_swa[3] % 90 == 0) 
+				if (m_sba[5] == 2 && m_swa[3] % 90 == 0) 
 				{
-					l = (int)m_swa[7] * 1000;
+					l = m_swa[7] * 1000;
 					m_la[17] /= l;
 					m_la[17] *= l;
 					m_la[18] /= l;
@@ -433,8 +433,8 @@ partial class MainCanvas : CanvasEx
 				m_sdwa[16] = (int)(m_la[16] / 1000);
 				m_swa[4] = (short)(m_la[15] / m_swa[6] / 1000);
 				m_swa[5] = (short)(m_la[16] / m_swa[6] / 1000);
-				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
-				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
+				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
+				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
 				m_lMCZ = ((long)Map.getZ(m_swa[4], m_swa[5]) * m_swa[6]) * 10;
 				m_lMCZ = m_lMCZ > 0 ? m_lMCZ : 0;
 				m_iMsgWait = 0;
@@ -448,25 +448,25 @@ partial class MainCanvas : CanvasEx
 			{
 				m_la[15] = m_la[15] > 0 ? m_la[15] : 0;
 				m_la[16] = m_la[16] > 0 ? m_la[16] : 0;
-				m_la[15] = (long)m_swa[0] * (long)m_swa[6] * 1000L - 1 < m_la[15] ? (long)m_swa[0] * (long)m_swa[6] * 1000L - 1 : m_la[15];
-				m_la[16] = (long)m_swa[1] * (long)m_swa[6] * 1000L - 1 < m_la[16] ? (long)m_swa[1] * (long)m_swa[6] * 1000L - 1 : m_la[16];
+				m_la[15] = m_swa[0] * (long)m_swa[6] * 1000L - 1 < m_la[15] ? m_swa[0] * (long)m_swa[6] * 1000L - 1 : m_la[15];
+				m_la[16] = m_swa[1] * (long)m_swa[6] * 1000L - 1 < m_la[16] ? m_swa[1] * (long)m_swa[6] * 1000L - 1 : m_la[16];
 				m_swa[4] = (short)(m_la[15] / m_swa[6] / 1000L);
 				m_swa[5] = (short)(m_la[16] / m_swa[6] / 1000L);
-				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
-				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / (int)m_swa[7] * (int)m_swa[7]);
+				m_sdwa[13] = (int)((m_la[15] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
+				m_sdwa[14] = (int)((m_la[16] / 1000L + m_swa[7] / 2) / m_swa[7] * m_swa[7]);
 			}
 		}
 		if (TUBase.m_iMouseL > 1 && this.m_bCursorMap != 0 && m_sba[5] < 2)
 		{
 			if (Module1.GetKeyState(16) < 0) 
 			{
-				l1 = this.m_iMouseLRCY + ((TUBase.m_iMouseY - this.m_iMouseLY) * 5) * (int)m_swa[6] / this.m_iBlockSize;
-				i0 = this.m_iMouseLRCX + ((this.m_iMouseLX - TUBase.m_iMouseX) * 5) * (int)m_swa[6] / this.m_iBlockSize;
+				l1 = this.m_iMouseLRCY + ((TUBase.m_iMouseY - this.m_iMouseLY) * 5) * m_swa[6] / this.m_iBlockSize;
+				i0 = this.m_iMouseLRCX + ((this.m_iMouseLX - TUBase.m_iMouseX) * 5) * m_swa[6] / this.m_iBlockSize;
 			}
 			else 
 			{
-				l1 = this.m_iMouseLRCY + (TUBase.m_iMouseY - this.m_iMouseLY) * (int)m_swa[6] / this.m_iBlockSize;
-				i0 = this.m_iMouseLRCX + (this.m_iMouseLX - TUBase.m_iMouseX) * (int)m_swa[6] / this.m_iBlockSize;
+				l1 = this.m_iMouseLRCY + (TUBase.m_iMouseY - this.m_iMouseLY) * m_swa[6] / this.m_iBlockSize;
+				i0 = this.m_iMouseLRCX + (this.m_iMouseLX - TUBase.m_iMouseX) * m_swa[6] / this.m_iBlockSize;
 			}
 			if (m_sdwa[15] != l1 || m_sdwa[16] != i0) { m_sdwa[15] = l1; m_sdwa[16] = i0; m_bRepaint = 1; }
 		}
@@ -478,7 +478,7 @@ partial class MainCanvas : CanvasEx
 		}
 		for (; this.m_iMouseWheel < 0 && Module1.GetKeyState(16) >= 0; this.m_iMouseWheel++) 
 		{
-			while (this.renewBlockSize((int)m_swa[2] / 8 + 1) == 0 && m_sba[5] < 2) { }
+			while (this.renewBlockSize(m_swa[2] / 8 + 1) == 0 && m_sba[5] < 2) { }
 			this.m_bRepaint = 1;
 		}
 	    // For m_iFT 300 and 301, m_sdwa[12] keeps its previous value.
@@ -525,7 +525,7 @@ partial class MainCanvas : CanvasEx
 	{
 		int m;
 		// Returns 22 when add-on 17 is present, otherwise 16.
-		m = (this.isPlugin((short)17) != 0 ? 22 : 16);
+		m = (this.isPlugin(17) != 0 ? 22 : 16);
 		return m;
 	}
 }

@@ -282,7 +282,7 @@ partial class MainCanvas : CanvasEx{
         else if(x<  0         ){result=0;}
         else if(x>=getWidth() ){result=0;}
         else                          {result=1;}
-        return (byte)result;
+        return result;
     }
     public void putRail(int fz,int fy,int fx,int tz,int ty,int tx, int c, byte el) {
         if(m_sba[5]<2){

@@ -361,11 +361,11 @@ internal partial class MainCanvas : CanvasEx
 			break;
 		case 8:
 			// Adding 360 before the modulo keeps the angle from going negative.
-			this.m_swa[3] = (short)((int)(this.m_swa[3] + num) % 360);
+			this.m_swa[3] = (short)((this.m_swa[3] + num) % 360);
 			this.m_bRepaint = 1;
 			break;
 		case 9:
-			this.m_swa[3] = (short)((int)(this.m_swa[3] - num + 360) % 360);
+			this.m_swa[3] = (short)((this.m_swa[3] - num + 360) % 360);
 			this.m_bRepaint = 1;
 			break;
 		case 10:
@@ -430,7 +430,7 @@ internal partial class MainCanvas : CanvasEx
 			}
 		}
 		// Columns 4 and 7 of a row act as the left and right keys.
-		if (num3 >= 0 && num3 < 4 && (TUBase.m_iMouseL == 1 || (long)TUBase.m_iMouseL > 200L))
+		if (num3 >= 0 && num3 < 4 && (TUBase.m_iMouseL == 1 || TUBase.m_iMouseL > 200L))
 		{
 			int num4 = (TUBase.m_iMouseX - num2 - this.getFontSize() / 6) / this.getFontSize();
 			if (num4 == 4)
@@ -616,7 +616,7 @@ internal partial class MainCanvas : CanvasEx
 		{
 			result = -1;
 		}
-		else if (num < 0 || num >= (int)this.m_sba[25])
+		else if (num < 0 || num >= this.m_sba[25])
 		{
 			result = -1;
 		}
@@ -882,18 +882,18 @@ internal partial class MainCanvas : CanvasEx
 		{
 			int num5 = -1;
 			int num6 = -1;
-			for (int j = 0; j <= num3 / (int)this.m_swa[6]; j++)
+			for (int j = 0; j <= num3 / this.m_swa[6]; j++)
 			{
 				// Height runs linearly from fz to fz + vz. The path is sampled every m_swa[6]
 				// units.
-				int z = fz + vz * j * (int)this.m_swa[6] / num3;
-				int num7 = fy + vy * j * (int)this.m_swa[6] / num3 + num;
-				int num8 = fx + vx * j * (int)this.m_swa[6] / num3 + num2;
-				int num9 = num7 / (int)this.m_swa[6];
-				int num10 = num8 / (int)this.m_swa[6];
+				int z = fz + vz * j * this.m_swa[6] / num3;
+				int num7 = fy + vy * j * this.m_swa[6] / num3 + num;
+				int num8 = fx + vx * j * this.m_swa[6] / num3 + num2;
+				int num9 = num7 / this.m_swa[6];
+				int num10 = num8 / this.m_swa[6];
 				// changeSeaLevel runs once per cell entered, and always at the last sample so the
 				// end point is never skipped.
-				if (num5 != num9 || num6 != num10 || j == num3 / (int)this.m_swa[6])
+				if (num5 != num9 || num6 != num10 || j == num3 / this.m_swa[6])
 				{
 					num5 = num9;
 					num6 = num10;
@@ -970,14 +970,14 @@ internal partial class MainCanvas : CanvasEx
 		this.m_sdwa[15] = this.m_sdwa[15] + num9;
 		this.m_sdwa[16] = this.m_sdwa[16] + num10;
 		// Targets are clamped to between m_swa[6] and the map size times m_swa[6] on each axis.
-		this.m_sdwa[13] = ((this.m_sdwa[13] >= Map.m_my * (int)this.m_swa[6]) ? (Map.m_my * (int)this.m_swa[6]) : this.m_sdwa[13]);
-		this.m_sdwa[14] = ((this.m_sdwa[14] >= Map.m_mx * (int)this.m_swa[6]) ? (Map.m_mx * (int)this.m_swa[6]) : this.m_sdwa[14]);
-		this.m_sdwa[13] = ((this.m_sdwa[13] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[13]);
-		this.m_sdwa[14] = ((this.m_sdwa[14] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[14]);
-		this.m_sdwa[15] = ((this.m_sdwa[15] >= Map.m_my * (int)this.m_swa[6]) ? (Map.m_my * (int)this.m_swa[6]) : this.m_sdwa[15]);
-		this.m_sdwa[16] = ((this.m_sdwa[16] >= Map.m_mx * (int)this.m_swa[6]) ? (Map.m_mx * (int)this.m_swa[6]) : this.m_sdwa[16]);
-		this.m_sdwa[15] = ((this.m_sdwa[15] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[15]);
-		this.m_sdwa[16] = ((this.m_sdwa[16] <= (int)this.m_swa[6]) ? ((int)this.m_swa[6]) : this.m_sdwa[16]);
+		this.m_sdwa[13] = ((this.m_sdwa[13] >= Map.m_my * this.m_swa[6]) ? (Map.m_my * this.m_swa[6]) : this.m_sdwa[13]);
+		this.m_sdwa[14] = ((this.m_sdwa[14] >= Map.m_mx * this.m_swa[6]) ? (Map.m_mx * this.m_swa[6]) : this.m_sdwa[14]);
+		this.m_sdwa[13] = ((this.m_sdwa[13] <= this.m_swa[6]) ? this.m_swa[6] : this.m_sdwa[13]);
+		this.m_sdwa[14] = ((this.m_sdwa[14] <= this.m_swa[6]) ? this.m_swa[6] : this.m_sdwa[14]);
+		this.m_sdwa[15] = ((this.m_sdwa[15] >= Map.m_my * this.m_swa[6]) ? (Map.m_my * this.m_swa[6]) : this.m_sdwa[15]);
+		this.m_sdwa[16] = ((this.m_sdwa[16] >= Map.m_mx * this.m_swa[6]) ? (Map.m_mx * this.m_swa[6]) : this.m_sdwa[16]);
+		this.m_sdwa[15] = ((this.m_sdwa[15] <= this.m_swa[6]) ? this.m_swa[6] : this.m_sdwa[15]);
+		this.m_sdwa[16] = ((this.m_sdwa[16] <= this.m_swa[6]) ? this.m_swa[6] : this.m_sdwa[16]);
 		this.m_iPutRailFZ = this.m_iFZ;
 		this.m_iPutRailFY = this.m_iFY;
 		this.m_iPutRailFX = this.m_iFX;
@@ -988,8 +988,8 @@ internal partial class MainCanvas : CanvasEx
 		// 10.
 		this.m_lSCY = this.m_la[15];
 		this.m_lSCX = this.m_la[16];
-		this.m_la[15] += (long)(num9 * (int)this.m_swa[6] * 10);
-		this.m_la[16] += (long)(num10 * (int)this.m_swa[6] * 10);
+		this.m_la[15] += num9 * this.m_swa[6] * 10;
+		this.m_la[16] += num10 * this.m_swa[6] * 10;
 		// The cost is added to the running total in m_la[9] and taken from the fund.
 		this.m_la[9] += this.m_sqwCost;
 		this.addFund(-this.m_sqwCost);

@@ -81,8 +81,8 @@ partial class MainCanvas:CanvasEx
 				// Position fields named y are shifted by the first-axis offset and x fields by the
 				// second, matching the m_my/m_mx pairing below. The same y/x pairing is used in every
 				// later block.
-				Bunki.m_y[iNo]=(int)(y2[i]+iOffsetPX);
-				Bunki.m_x[iNo]=(int)(x3[i]+iOffsetPZ);
+				Bunki.m_y[iNo]=y2[i]+iOffsetPX;
+				Bunki.m_x[iNo]=x3[i]+iOffsetPZ;
 				Bunki.m_my[iNo]=(short)(my1[i]+iOffsetX);
 				Bunki.m_mx[iNo]=(short)(mx1[i]+iOffsetZ);
 			}
@@ -163,8 +163,8 @@ partial class MainCanvas:CanvasEx
 					// Formation indices are rebased with Form.size() before the Form block grows, so
 					// they equal iFormSt.
 					Train.m_aDiaFo[iNoD*Train.m_diamax+x]=(short)(aDiaFo[i*Train.m_diamax+x]+Form.size());
-					Train.m_aDiaAr[iNoD*Train.m_diamax+x]=(int)aDiaAr[i*Train.m_diamax+x];
-					Train.m_aDiaLe[iNoD*Train.m_diamax+x]=(int)aDiaLe[i*Train.m_diamax+x];
+					Train.m_aDiaAr[iNoD*Train.m_diamax+x]=aDiaAr[i*Train.m_diamax+x];
+					Train.m_aDiaLe[iNoD*Train.m_diamax+x]=aDiaLe[i*Train.m_diamax+x];
 				}
 				for(x=0;x<18;x++){
 					Train.m_sName[iNoD*18+x]=sName2[i*18+x];
@@ -191,10 +191,10 @@ partial class MainCanvas:CanvasEx
 					// Rail.size() is read here before the Rail block grows, so it equals iRailSt. The
 					// direction bit (Rail.DIR) rides along; -1 (not placed) stays.
 					Train_rs.m_ari[iNoD*2+x]=ari[i*2+x]<0?ari[i*2+x]:ari[i*2+x]+Rail.size();
-					Train_rs.m_arp[iNoD*2+x]=(int)arp[i*2+x];
-					Train_rs.m_az[iNoD*2+x]=(int)ay[i*2+x];
-					Train_rs.m_ay[iNoD*2+x]=(int)ax2[i*2+x]+iOffsetPX;
-					Train_rs.m_ax[iNoD*2+x]=(int)az[i*2+x]+iOffsetPZ;
+					Train_rs.m_arp[iNoD*2+x]=arp[i*2+x];
+					Train_rs.m_az[iNoD*2+x]=ay[i*2+x];
+					Train_rs.m_ay[iNoD*2+x]=ax2[i*2+x]+iOffsetPX;
+					Train_rs.m_ax[iNoD*2+x]=az[i*2+x]+iOffsetPZ;
 					// A negative value is kept as it is. Only non-negative links to other
 					// rolling-stock entries are rebased onto the appended range.
 					if(Train_rs.m_ac[iNoD*2+x]>=0){
@@ -222,11 +222,11 @@ partial class MainCanvas:CanvasEx
 				Rail.m_typ[iNoD]=typ2[i];
 				Rail.m_spd[iNoD]=spd[i];
 				Rail.m_iFZ[iNoD]=iFZ[i];
-				Rail.m_iFY[iNoD]=(int)(iFY[i]+iOffsetPX);
-				Rail.m_iFX[iNoD]=(int)(iFX[i]+iOffsetPZ);
+				Rail.m_iFY[iNoD]=iFY[i]+iOffsetPX;
+				Rail.m_iFX[iNoD]=iFX[i]+iOffsetPZ;
 				Rail.m_iTZ[iNoD]=iTZ[i];
-				Rail.m_iTY[iNoD]=(int)(iTY[i]+iOffsetPX);
-				Rail.m_iTX[iNoD]=(int)(iTX[i]+iOffsetPZ);
+				Rail.m_iTY[iNoD]=iTY[i]+iOffsetPX;
+				Rail.m_iTX[iNoD]=iTX[i]+iOffsetPZ;
 				// Heisoku.size() is read before that block is appended, so it equals iHeisokuSt. The
 				// same holds for Signal.size() for the signals at both ends (-1, none, stays), for
 				// Destination.size() below for Traveler, and for Transfer.size() and Route.size() used
@@ -269,13 +269,13 @@ partial class MainCanvas:CanvasEx
 				FoBuild.m_typ[iNoD]=typ3[i];
 				// Entries are rebased onto the newly appended Form and Rail ranges.
 				FoBuild.m_fo[iNoD]=(short)(fo[i]+iFormSt);
-				FoBuild.m_ri[iNoD]=(int)ri[i]+iRailSt;
+				FoBuild.m_ri[iNoD]=ri[i]+iRailSt;
 				FoBuild.m_fz[iNoD]=fz[i];
-				FoBuild.m_fy[iNoD]=(int)fy2[i]+iOffsetPX;
-				FoBuild.m_fx[iNoD]=(int)fx[i]+iOffsetPZ;
+				FoBuild.m_fy[iNoD]=fy2[i]+iOffsetPX;
+				FoBuild.m_fx[iNoD]=fx[i]+iOffsetPZ;
 				FoBuild.m_tz[iNoD]=tz[i];
-				FoBuild.m_ty[iNoD]=(int)ty[i]+iOffsetPX;
-				FoBuild.m_tx[iNoD]=(int)tx[i]+iOffsetPZ;
+				FoBuild.m_ty[iNoD]=ty[i]+iOffsetPX;
+				FoBuild.m_tx[iNoD]=tx[i]+iOffsetPZ;
 				FoBuild.m_gym[iNoD]=gym[i];
 			}
 			short[]	st2=TUJLib.TUFile_readSWORD(di,"StBuild-m_st.bin");
@@ -289,7 +289,7 @@ partial class MainCanvas:CanvasEx
 				int	iNoD=iStBuildSt+i;
 				// StBuild is built from cell coordinates, so it uses the cell offset rather than the
 				// position offset. Its station is rebased like the platforms'; a free slot stays free.
-				StBuild.obj[iNoD]=new StBuild((int)(my[i]+iOffsetX),(int)(mx2[i]+iOffsetZ),st2[i]<0?st2[i]:st2[i]+iStationSt,(int)gym2[i]);
+				StBuild.obj[iNoD]=new StBuild(my[i]+iOffsetX,mx2[i]+iOffsetZ,st2[i]<0?st2[i]:st2[i]+iStationSt,gym2[i]);
 			}
 			short[]	bi=TUJLib.TUFile_readSWORD(di,"Property-m_bi.bin");
 			int	iPropertySt=Property.size();
@@ -342,8 +342,8 @@ partial class MainCanvas:CanvasEx
 				int	iNoD=iAntennaSt+i;
 				Antenna.m_t[iNoD]=t[i];
 				Antenna.m_z[iNoD]=z2[i];
-				Antenna.m_y[iNoD]=(int)(y3[i]+iOffsetPX);
-				Antenna.m_x[iNoD]=(int)(x4[i]+iOffsetPZ);
+				Antenna.m_y[iNoD]=y3[i]+iOffsetPX;
+				Antenna.m_x[iNoD]=x4[i]+iOffsetPZ;
 			}
 			sbyte[]	st3=TUJLib.TUFile_readSBYTE(di,"Signal-m_st.bin");
 			int	iSignalSt=Signal.size();
@@ -494,10 +494,10 @@ partial class MainCanvas:CanvasEx
 				Car.obj[iNoD].m_sbDTI=dti2[i];
 				Car.obj[iNoD].m_sbTRI=tri2[i];
 				Car.obj[iNoD].m_swNP=np3[i];
-				Car.obj[iNoD].m_fy=(int)(fy3[i]+iOffsetPX);
-				Car.obj[iNoD].m_fx=(int)(fx2[i]+iOffsetPZ);
-				Car.obj[iNoD].m_ty=(int)(ty2[i]+iOffsetPX);
-				Car.obj[iNoD].m_tx=(int)(tx2[i]+iOffsetPZ);
+				Car.obj[iNoD].m_fy=fy3[i]+iOffsetPX;
+				Car.obj[iNoD].m_fx=fx2[i]+iOffsetPZ;
+				Car.obj[iNoD].m_ty=ty2[i]+iOffsetPX;
+				Car.obj[iNoD].m_tx=tx2[i]+iOffsetPZ;
 				Car.obj[iNoD].m_SP=SP[i];
 				Car.obj[iNoD].m_RP=RP[i];
 				if(Car.obj[iNoD].m_swDI>=0){

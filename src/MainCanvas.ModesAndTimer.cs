@@ -228,7 +228,7 @@ public unsafe void setSignal(int z,int y,int x){
 public unsafe void setTrainStateC(int ti,int fo){
 	{
 	if(ti==m_iTrainIdx&&m_iPutTrainStC!=fo&&fo>=0){
-		m_bPutTrainStC=(sbyte)1;
+		m_bPutTrainStC=1;
 		m_iPutTrainStC=fo;
 		J_String sTrainStateC_TXT=Station.getName(Form.m_st[fo]);
 		TUWnd.aha(m_iWndTrainStateC,0,sTrainStateC_TXT);
@@ -346,7 +346,7 @@ if(m_swa[4]==m_iNY&&m_swa[5]==m_iNX){
 		m_sqwCost=m_sqwCost+getPrice(m_swa[4],m_swa[5]);
 	}
 	setWndCost(m_sqwCost);
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 }
 public unsafe void renewCostRemoveProp(){
@@ -362,12 +362,12 @@ if(m_swa[4]==m_iNY&&m_swa[5]==m_iNX){
 		m_sqwCost=getConstructionCost(getMapTyp(m_swa[4],m_swa[5]))/10;
 	}
 	setWndCost(m_sqwCost);
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 }
 
 public unsafe void startWndYesNo(){
-	m_bYesNo=(sbyte)1;
+	m_bYesNo=1;
 	TUWnd2.m_ia2Pos[m_iWndYesNo]=0;
 	m_iYesNoY=0;
 	TUWnd.swapTextColor(m_iWndYesNo,0);
@@ -468,7 +468,7 @@ public unsafe void startTrainView(int typ){
 	if(typ==0){
 		typ=1;
 	}
-	m_bTrainLock=(sbyte)1;
+	m_bTrainLock=1;
 	m_iTrainView=typ;
 	m_sba[5]=(sbyte)(m_sba[5]|8);
 	to3D();
@@ -478,8 +478,8 @@ public unsafe void startTrainView(int typ){
 	m_iVR=(typ-1)*180;
 }
 public unsafe void startTravelerView(){
-	m_bTravelerLock=(sbyte)1;
-	m_bTravelerView=(sbyte)1;
+	m_bTravelerLock=1;
+	m_bTravelerView=1;
 	m_sba[5]=(sbyte)(m_sba[5]|8);
 	to3D();
 	m_iVA=9000;
@@ -489,8 +489,8 @@ public unsafe void startTravelerView(){
 }
 
 public unsafe void startCarView(){
-	m_bCarLock=(sbyte)1;
-	m_bCarView=(sbyte)1;
+	m_bCarLock=1;
+	m_bCarView=1;
 	m_sba[5]=(sbyte)(m_sba[5]|8);
 	to3D();
 	m_iVA=9000;
@@ -507,23 +507,23 @@ public unsafe void change3D(){
 			m_iTrainView=-m_iTrainView;
 			break;
 		}else if(m_bTravelerView!=0){
-			m_bTravelerView=(sbyte)0;
+			m_bTravelerView=0;
 			break;
 		}else if(m_bCarView!=0){
-			m_bCarView=(sbyte)0;
+			m_bCarView=0;
 			break;
 		}else{
 			if(m_bTrainLock!=0&&m_sba[5]==4){
 				startTrainView(-m_iTrainView);
-				m_bRepaint=(sbyte)1;
+				m_bRepaint=1;
 				return;
 			}else if(m_bTravelerLock!=0&&m_sba[5]==4){
 				startTravelerView();
-				m_bRepaint=(sbyte)1;
+				m_bRepaint=1;
 				return;
 			}else if(m_bCarLock!=0&&m_sba[5]==4){
 				startCarView();
-				m_bRepaint=(sbyte)1;
+				m_bRepaint=1;
 				return;
 			}
 			break;
@@ -541,7 +541,7 @@ public unsafe void change3D(){
 	}else{
 		to2DH();
 	}
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 
 public unsafe int[]getAllRail_FR(){
@@ -675,25 +675,25 @@ public unsafe void execChoiceWnd(int n){
 	case 0:
 		m_iTrainIdx=x;
 		m_iaTrainPassenger=null;
-		m_bTrainCmd=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bTrainCmd=1;
+		m_bCursorM=0;
 		putTrainPrm();
 		break;
 	case 1:
 		m_iIdx=x;
 		renewDiaPos();
 		setWndFormDia();
-		m_bFormCmd=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bFormCmd=1;
+		m_bCursorM=0;
 		m_iDiaPF=-1;
 		m_iDiaPS=1;
-		m_bDiaC=(sbyte)0;
+		m_bDiaC=0;
 		m_iWndForm_p=m_iWndFormState;
 		break;
 	case 2:
 		m_iIdx=x;
-		m_bStation=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bStation=1;
+		m_bCursorM=0;
 		m_iWndStation_p=m_iWndStationWait;
 		TUWnd2.startCmd(m_iWndStationCmd);
 		break;
@@ -701,22 +701,22 @@ public unsafe void execChoiceWnd(int n){
 		m_iIdx=x;
 		renewDiaPos();
 		setWndBunkiDia();
-		m_bBunkiCmd=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bBunkiCmd=1;
+		m_bCursorM=0;
 		m_iDiaPF=-1;
 		m_iDiaPS=1;
-		m_bDiaC=(sbyte)0;
+		m_bDiaC=0;
 		break;
 	case 4:
 		m_iIdx=x;
-		m_bTravelerCmd=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bTravelerCmd=1;
+		m_bCursorM=0;
 		putTravelerPrm();
 		break;
 	case 5:
 		m_iIdx=x;
-		m_bCarCmd=(sbyte)1;
-		m_bCursorM=(sbyte)0;
+		m_bCarCmd=1;
+		m_bCursorM=0;
 		putCarPrm();
 		break;
 	}
@@ -760,7 +760,7 @@ public unsafe void wm_size(){
 	TUBtnMgr.setHeight(0,getFuncHeight(),12);
 	if(m_bTrain!=0){
 		createTrainList();
-		m_bRepaint=(sbyte)1;
+		m_bRepaint=1;
 	}
 	}
 }
@@ -790,7 +790,7 @@ public unsafe void startScenario(int st){
 	setMapSize(256,256);
 	setDiaUnit(10);
 	m_bLoad=0;
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 public unsafe void createChoiceWnd(int y,int x){
 	m_iaChoiceWnd=null;
@@ -817,12 +817,12 @@ public unsafe void setDiaLines(int v){
 public unsafe void endCmdWnd(){
 	TUWnd2.endCmd(m_vWnd.last());
 	m_vWnd.pop();
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 public unsafe void startCmdWnd(int w){
 	TUWnd2.startCmd(w);
 	m_vWnd.push(w);
-	m_bRepaint=(sbyte)1;
+	m_bRepaint=1;
 }
 public unsafe ListViewEx createListView(string[]sa,int start,int pos){
 	ListViewEx rt=m_app.createListView(sa,getDJFont(),start,pos);
@@ -838,13 +838,13 @@ public override unsafe int wm_timer(){
 			// Builds between 1 and 16 objects per tick, taken from the part of the backlog above
 			// 64.
 			Put3D.create(Math.Max(1,Math.Min(16,m_iPut3DCreate-64)));
-			m_bRepaint=(sbyte)1;
+			m_bRepaint=1;
 		}
 		int wait=50;
 		if(m_b2IME==1){
 			scanKey(1);
 			if(CanvasEx.m_sbaKey[4]==0){
-				m_b2IME=(sbyte)2;
+				m_b2IME=2;
 				J_String sttoga=new J_String(m_sIME);
 				imeOn(sttoga,0,1);
 			}
@@ -868,20 +868,20 @@ public override unsafe int wm_timer(){
 		}
 		if(2>m_iState){
 			if(m_bRepaint!=0){
-				m_bRepaint=(sbyte)0;
+				m_bRepaint=0;
 				callPaint();
 			}
 			if(1==m_iState){
 				if(loadResource()!=0){
 					m_iState=2;
-					m_bRepaint=(sbyte)1;
+					m_bRepaint=1;
 				}
 			}
 			rt=wait;
 			break;
 		}
 		if(1==CanvasEx.m_sbaKey[9]){
-			CanvasEx.m_sbaKey[9]=(sbyte)2;
+			CanvasEx.m_sbaKey[9]=2;
 			if(wm_destroy()!=0){
 				terminate();
 			}
@@ -907,12 +907,12 @@ public override unsafe int wm_timer(){
 			if(TUBase.m_iMouseR==-1){
 				TUBase.m_iMouseR=0;
 				if(m_sba[5]==3){
-					m_sba[5]=(sbyte)4;
-					m_bCursorMap=(sbyte)0;
+					m_sba[5]=4;
+					m_bCursorMap=0;
 				}else{
-					m_sba[5]=(sbyte)3;
+					m_sba[5]=3;
 					m_swa[3]=247;
-					m_bCursorMap=(sbyte)1;
+					m_bCursorMap=1;
 				}
 			}
 			// Key 16 is Shift. The wheel zooms only while Shift is not held, using one step of
@@ -920,12 +920,12 @@ public override unsafe int wm_timer(){
 			while(m_iMouseWheel>0&&!((Module1.GetKeyState(16)&0x8000)!=0)){
 				m_iMouseWheel=m_iMouseWheel-1;
 				renewBlockSize(-(m_swa[2]/8+1));
-				m_bRepaint=(sbyte)1;
+				m_bRepaint=1;
 			}
 			while(m_iMouseWheel<0&&!((Module1.GetKeyState(16)&0x8000)!=0)){
 				m_iMouseWheel=m_iMouseWheel+1;
 				renewBlockSize(m_swa[2]/8+1);
-				m_bRepaint=(sbyte)1;
+				m_bRepaint=1;
 			}
 		}
 		// While the previous tick's work is still pending, this polls again after 16 ms.
@@ -941,7 +941,7 @@ public override unsafe int wm_timer(){
 			}
 			iF=getCountFrame(iTMS-m_iFrame);
 			m_iFrame=iTMS;
-			m_bWM_TIMER=(sbyte)1;
+			m_bWM_TIMER=1;
 			m_iWaitPassenger=m_iWaitPassenger-iTaTS;
 			// Times here are in thirds of a millisecond. The elapsed time is capped at 3000 (1 s),
 			// so millisec never exceeds 1000.
@@ -953,7 +953,7 @@ public override unsafe int wm_timer(){
 				m_iMsgWait=m_iMsgWait-millisec;
 				if(0>=m_iMsgWait){
 					m_iMsgWait=0;
-					m_bRepaint=(sbyte)1;
+					m_bRepaint=1;
 				}
 			}
 			if(0<m_iAccountWait){
@@ -965,13 +965,13 @@ public override unsafe int wm_timer(){
 				}
 				if(0>=m_iAccountWait){
 					if(m_bAccount!=0){
-						m_bAccount=(sbyte)0;
-						m_bCStatus=(sbyte)0;
+						m_bAccount=0;
+						m_bCStatus=0;
 					}else{
-						m_bAccount=(sbyte)1;
+						m_bAccount=1;
 						m_iAccountWait=20000;
 					}
-					m_bRepaint=(sbyte)1;
+					m_bRepaint=1;
 				}
 			}
 			rt=wm_timer_main(millisec,iF);

@@ -16,7 +16,7 @@ internal partial class MainCanvas
 		byte result;
 		// m_swa[0] is the divisor for the minimum block size below, so a zero value returns before
 		// any state changes.
-		if ((int)this.m_swa[0] == 0)
+		if (this.m_swa[0] == 0)
 		{
 			result = 0;
 		}
@@ -25,22 +25,22 @@ internal partial class MainCanvas
 			int num = this.getHeight() - TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
 			// Never fewer than 7 pixels per dia row, even when the window is too short for
 			// m_sba[25] rows.
-			if (7 > num / ((int)this.m_sba[25]))
+			if (7 > num / this.m_sba[25])
 			{
 				this.m_iDiaSizeY = 7;
 			}
 			else
 			{
-				this.m_iDiaSizeY = num / ((int)this.m_sba[25]);
+				this.m_iDiaSizeY = num / this.m_sba[25];
 			}
 			int num2 = this.getWidth() - this.getFontSizeSmall() * 3;
-			if (2 > num2 / (int)Sub.getDiaColumn())
+			if (2 > num2 / Sub.getDiaColumn())
 			{
 				this.m_iDiaSizeX = 2;
 			}
 			else
 			{
-				this.m_iDiaSizeX = num2 / (int)Sub.getDiaColumn();
+				this.m_iDiaSizeX = num2 / Sub.getDiaColumn();
 			}
 			int num3;
 			if (this.getHeight() < this.getWidth())
@@ -61,24 +61,24 @@ internal partial class MainCanvas
 			{
 				int iBlockSize = this.m_iBlockSize;
 				this.m_swa[2] += (short)a;
-				if ((int)this.m_swa[2] <= 1)
+				if (this.m_swa[2] <= 1)
 				{
 					this.m_swa[2] = 1;
 				}
 				// The 116 cap applies only when m_sba[5] > 1; otherwise zoom grows without limit
 				// and the block size is held by the minimum instead.
-				if ((int)this.m_swa[2] > 116 && (int)this.m_sba[5] > 1)
+				if (this.m_swa[2] > 116 && this.m_sba[5] > 1)
 				{
 					this.m_swa[2] = 116;
 				}
 				int num5;
-				if (1 > num4 / (int)this.m_swa[0])
+				if (1 > num4 / this.m_swa[0])
 				{
 					num5 = 1;
 				}
 				else
 				{
-					num5 = num4 / (int)this.m_swa[0];
+					num5 = num4 / this.m_swa[0];
 				}
 				int num6 = num5;
 				// The screen position of the cursor point is read before the size changes so the
@@ -88,9 +88,9 @@ internal partial class MainCanvas
 				int num7;
 				// Block size is the larger of minside*8/zoom/10 and minside/m_swa[0]. For example,
 				// minside 240 and zoom 16 give 240*8/16/10 = 12.
-				if (num4 * 8 / (int)this.m_swa[2] / 10 > num6)
+				if (num4 * 8 / this.m_swa[2] / 10 > num6)
 				{
-					num7 = num4 * 8 / (int)this.m_swa[2] / 10;
+					num7 = num4 * 8 / this.m_swa[2] / 10;
 				}
 				else
 				{
@@ -99,17 +99,17 @@ internal partial class MainCanvas
 				this.m_iBlockSize = num7;
 				// The pixel drift of the cursor point, turned back into sub-units (m_swa[6] per
 				// cell), moves the view centre so the cursor point stays put on screen.
-				this.m_sdwa[15] += (this.getSYfromRY(this.m_sdwa[13]) - mY) * (int)this.m_swa[6] / this.m_iBlockSize;
-				this.m_sdwa[16] += (this.getSXfromRX(this.m_sdwa[14]) - mX) * (int)this.m_swa[6] / this.m_iBlockSize;
+				this.m_sdwa[15] += (this.getSYfromRY(this.m_sdwa[13]) - mY) * this.m_swa[6] / this.m_iBlockSize;
+				this.m_sdwa[16] += (this.getSXfromRX(this.m_sdwa[14]) - mX) * this.m_swa[6] / this.m_iBlockSize;
 				// m_la[15]/[16] hold the same centre times 1000; setPutArea reads them when
 				// m_sba[5] >= 2, so both pairs must be updated together.
-				this.m_la[15] = (long)this.m_sdwa[15] * 1000L;
-				this.m_la[16] = (long)this.m_sdwa[16] * 1000L;
+				this.m_la[15] = this.m_sdwa[15] * 1000L;
+				this.m_la[16] = this.m_sdwa[16] * 1000L;
 				if (a > 0)
 				{
 					this.clearGroundID();
 				}
-				if (iBlockSize == this.m_iBlockSize && (this.m_iBlockSize != num6 || a <= 0) && ((int)this.m_swa[2] != 116 || (int)this.m_sba[5] <= 1))
+				if (iBlockSize == this.m_iBlockSize && (this.m_iBlockSize != num6 || a <= 0) && (this.m_swa[2] != 116 || this.m_sba[5] <= 1))
 				{
 					result = 0;
 				}
@@ -499,12 +499,12 @@ internal partial class MainCanvas
 			}
 			// Daily upkeep: 20 per non-yard station, 2 per yard and 30 per StBuild. Each charge is
 			// also added to m_la[12].
-			this.addFund((long)(-(long)Station.countNoYard() * 20L));
-			this.m_la[12] += (long)Station.countNoYard() * 20L;
-			this.addFund((long)(-(long)Station.countYard() * 2L));
-			this.m_la[12] += (long)Station.countYard() * 2L;
-			this.addFund((long)(-(long)StBuild.count() * 30L));
-			this.m_la[12] += (long)StBuild.count() * 30L;
+			this.addFund(-(long)Station.countNoYard() * 20L);
+			this.m_la[12] += Station.countNoYard() * 20L;
+			this.addFund(-(long)Station.countYard() * 2L);
+			this.m_la[12] += Station.countYard() * 2L;
+			this.addFund(-(long)StBuild.count() * 30L);
+			this.m_la[12] += StBuild.count() * 30L;
 		}
 		if (this.m_iBeforeMonth != 0 && this.m_iBeforeMonth != calendar.get(2) + 1)
 		{
@@ -755,8 +755,8 @@ internal partial class MainCanvas
 		}
 		// The zoom times 90 is stretched along the longer screen side. For example, zoom 10 on a
 		// 240x320 screen gives 900*320/240 = 1200.
-		int num = (int)(this.m_swa[2] * 90);
-		int num2 = (int)(this.m_swa[2] * 90);
+		int num = this.m_swa[2] * 90;
+		int num2 = this.m_swa[2] * 90;
 		if (this.getWidth() < this.getHeight())
 		{
 			num = num * this.getHeight() / this.getWidth();
@@ -776,14 +776,14 @@ internal partial class MainCanvas
 		}
 		// Radius in cells, widened by half when m_sba[5] is 4, narrowed by a quarter below 2, and
 		// never less than 8.
-		int num4 = num3 / (int)this.m_swa[6] + 1;
-		if ((int)this.m_sba[5] == 4)
+		int num4 = num3 / this.m_swa[6] + 1;
+		if (this.m_sba[5] == 4)
 		{
 			num4 = num4 * 3 / 2;
 		}
 		else
 		{
-			if ((int)this.m_sba[5] < 2)
+			if (this.m_sba[5] < 2)
 			{
 				num4 = num4 * 3 / 4;
 			}
@@ -800,7 +800,7 @@ internal partial class MainCanvas
 		num4 = num5;
 		int num6;
 		int num7;
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
 			num6 = this.m_sdwa[15];
 			num7 = this.m_sdwa[16];
@@ -811,10 +811,10 @@ internal partial class MainCanvas
 			num7 = (int)(this.m_la[16] / 1000L);
 		}
 		Put3D.setCYX(num6, num7);
-		int num8 = (num6 / (int)this.m_swa[6] - num4) / 8;
-		int num9 = (num7 / (int)this.m_swa[6] - num4) / 8;
-		int num10 = (num6 / (int)this.m_swa[6] + num4) / 8;
-		int num11 = (num7 / (int)this.m_swa[6] + num4) / 8;
+		int num8 = (num6 / this.m_swa[6] - num4) / 8;
+		int num9 = (num7 / this.m_swa[6] - num4) / 8;
+		int num10 = (num6 / this.m_swa[6] + num4) / 8;
+		int num11 = (num7 / this.m_swa[6] + num4) / 8;
 		byte result;
 		if (this.m_iPFY == num8 && this.m_iPFX == num9 && this.m_iPTY == num10 && this.m_iPTX == num11)
 		{
@@ -906,20 +906,20 @@ internal partial class MainCanvas
 	/// </summary>
 	public int getCursorY(int y)
 	{
-		int result = (y - this.m_sdwa[15] / (int)this.m_swa[6]) * this.m_iBlockSize + this.getHeight() / 2;
+		int result = (y - this.m_sdwa[15] / this.m_swa[6]) * this.m_iBlockSize + this.getHeight() / 2;
 		return result;
 	}
 	public int getCursorX(int x)
 	{
-		int result = (x - this.m_sdwa[16] / (int)this.m_swa[6]) * this.m_iBlockSize + this.getWidth() / 2;
+		int result = (x - this.m_sdwa[16] / this.m_swa[6]) * this.m_iBlockSize + this.getWidth() / 2;
 		return result;
 	}
 	public void putCursorM(Graphics g)
 	{
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
-			int py = this.getPYfromMY((int)this.m_swa[4]) - this.m_iBlockSize;
-			int sx = this.getSXfromMX((int)this.m_swa[5]);
+			int py = this.getPYfromMY(this.m_swa[4]) - this.m_iBlockSize;
+			int sx = this.getSXfromMX(this.m_swa[5]);
 			this.s_tug.setColor(0);
 			g.drawRect(sx - 2, py - 2, this.m_iBlockSize + 4, this.m_iBlockSize + 4);
 			g.drawRect(sx, py, this.m_iBlockSize, this.m_iBlockSize);
@@ -933,10 +933,10 @@ internal partial class MainCanvas
 		int num = 0;
 		this.g_putCursorM[num] = '(';
 		num++;
-		num = this.IntToJString(this.g_putCursorM, num, (int)this.m_swa[5], 1, '0');
+		num = this.IntToJString(this.g_putCursorM, num, this.m_swa[5], 1, '0');
 		this.g_putCursorM[num] = ',';
 		num++;
-		num = this.IntToJString(this.g_putCursorM, num, (int)this.m_swa[4], 1, '0');
+		num = this.IntToJString(this.g_putCursorM, num, this.m_swa[4], 1, '0');
 		this.g_putCursorM[num] = ')';
 		num++;
 		// Right-aligns the "(x,y)" label, taking each character as half the font size wide.
@@ -949,7 +949,7 @@ internal partial class MainCanvas
 		{
 			return;
 		}
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
 			int py = this.getPYfromMY(this.m_iFY) - this.m_iBlockSize;
 			int sx = this.getSXfromMX(this.m_iFX);
@@ -962,27 +962,27 @@ internal partial class MainCanvas
 		// -10, 400 -> -20.
 		if (this.m_iFT == 100)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -1);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -1);
 		}
 		if (this.m_iFT == 101)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -2);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -2);
 		}
 		if (this.m_iFT == 200)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -10);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -10);
 		}
 		if (this.m_iFT == 400)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -20);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -20);
 		}
 		if (this.m_iFT == 500)
 		{
-			this.selectLine(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], 0);
+			this.selectLine(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], 0);
 		}
 		if (this.m_iFT == 501)
 		{
-			this.selectLine(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], 1);
+			this.selectLine(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], 1);
 		}
 	}
 	/// <summary>
@@ -994,7 +994,7 @@ internal partial class MainCanvas
 		{
 			return;
 		}
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
 			int py = this.getPYfromRY(this.m_sdwa[13]);
 			int sx = this.getSXfromRX(this.m_sdwa[14]);
@@ -1003,7 +1003,7 @@ internal partial class MainCanvas
 			g.drawRect(sx - 2, py - 2, 5, 5);
 			this.s_tug.setColor(16777215);
 			g.drawRect(sx - 3, py - 3, 7, 7);
-			if ((int)this.m_sba[5] == 0)
+			if (this.m_sba[5] == 0)
 			{
 				this.s_tug.setColor(10092441);
 			}
@@ -1015,7 +1015,7 @@ internal partial class MainCanvas
 			this.putCoordinateR();
 			return;
 		}
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
 			int py = this.getPYfromRY(this.m_iFY);
 			int sx = this.getSXfromRX(this.m_iFX);
@@ -1045,11 +1045,11 @@ internal partial class MainCanvas
 		}
 		if (this.m_iFT == 100)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -1);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -1);
 		}
 		if (this.m_iFT == 101)
 		{
-			this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[4], (int)this.m_swa[5], -2);
+			this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[4], this.m_swa[5], -2);
 		}
 		if (this.m_iFT == 210)
 		{
@@ -1085,7 +1085,7 @@ internal partial class MainCanvas
 		int num = 6;
 		if (this.getWidth() / this.getFontSize() < 18)
 		{
-			num += ((int)this.m_sba[4] & 3) * 13;
+			num += (this.m_sba[4] & 3) * 13;
 		}
 		int result = this.getMapHeight() - this.getFontSize() * num / 6;
 		return result;
@@ -1155,14 +1155,14 @@ internal partial class MainCanvas
 		if (tp >= 28 && tp <= 39)
 		{
 			tp -= 28;
-			result = (long)this.pow_2(tp) * ((long)tp + 2L) * 5000L;
+			result = this.pow_2(tp) * (tp + 2L) * 5000L;
 		}
 		else
 		{
 			if (tp >= 40 && tp <= 51)
 			{
 				tp -= 40;
-				result = (long)this.pow_2(tp) * ((long)tp + 2L) * 5000L;
+				result = this.pow_2(tp) * (tp + 2L) * 5000L;
 			}
 			else
 			{
@@ -1179,7 +1179,7 @@ internal partial class MainCanvas
 	public long selectRegion(int y, int x, int w, int v, int s)
 	{
 		this.m_iaMeshList = null;
-		if ((int)this.m_sba[5] > 1)
+		if (this.m_sba[5] > 1)
 		{
 			this.m_iaUseMesh = null;
 		}
@@ -1195,7 +1195,7 @@ internal partial class MainCanvas
 				{
 					if (this.isBuyLand(i, j) != 0)
 					{
-						if ((int)this.m_sba[5] > 1)
+						if (this.m_sba[5] > 1)
 						{
 							this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 						}
@@ -1218,7 +1218,7 @@ internal partial class MainCanvas
 					{
 						if (this.getMapTyp(i, j) == 2)
 						{
-							if ((int)this.m_sba[5] > 1)
+							if (this.m_sba[5] > 1)
 							{
 								this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 							}
@@ -1241,7 +1241,7 @@ internal partial class MainCanvas
 						{
 							if (this.getMapTyp(i, j) == 7)
 							{
-								if ((int)this.m_sba[5] > 1)
+								if (this.m_sba[5] > 1)
 								{
 									this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 								}
@@ -1263,7 +1263,7 @@ internal partial class MainCanvas
 							case 4:
 							case 6:
 								this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, i, j);
-								if ((int)this.m_sba[5] > 1)
+								if (this.m_sba[5] > 1)
 								{
 									this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, i, j);
 								}
@@ -1292,7 +1292,7 @@ internal partial class MainCanvas
 	public void selectLine(int y, int x, int w, int v, int s)
 	{
 		this.m_iaMeshList = new int[0];
-		if ((int)this.m_sba[5] > 1)
+		if (this.m_sba[5] > 1)
 		{
 			this.m_iaUseMesh = null;
 		}
@@ -1310,7 +1310,7 @@ internal partial class MainCanvas
 				if (this.isSetRoad(my, mx) != 0)
 				{
 					this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, my, mx);
-					if ((int)this.m_sba[5] > 1)
+					if (this.m_sba[5] > 1)
 					{
 						this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
 					}
@@ -1328,7 +1328,7 @@ internal partial class MainCanvas
 					if (Map.isRoad(my, mx) != 0)
 					{
 						this.m_iaMeshList = TUJLib.arrayadd(this.m_iaMeshList, my, mx);
-						if ((int)this.m_sba[5] > 1)
+						if (this.m_sba[5] > 1)
 						{
 							this.m_iaUseMesh = TUJLib.arrayadd(this.m_iaUseMesh, my, mx);
 						}
@@ -1345,7 +1345,7 @@ internal partial class MainCanvas
 	}
 	public void selectRegionR(int fy, int fx, int ty, int tx)
 	{
-		if ((int)this.m_sba[5] < 2)
+		if (this.m_sba[5] < 2)
 		{
 			this.s_tug.setColor(6710886);
 			fy = this.getPYfromRY(fy);

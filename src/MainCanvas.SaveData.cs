@@ -298,7 +298,7 @@ internal partial class MainCanvas : CanvasEx
 				removeFoBuild_setIdx_main(a[i], a[i+1]);
 				if (Rail.getAllM_main(a[i], a[i+1], (-32768), 32767).Length == 0)
 				{
-					setMapTyp(a[i], a[i+1], 2, (byte)1);
+					setMapTyp(a[i], a[i+1], 2, 1);
 				}
 
 				i += 2;
@@ -336,11 +336,11 @@ internal partial class MainCanvas : CanvasEx
 	{
 		int[] d = Station.searchStIndex_myx(my, mx);
 		int[] df = Rail.getAllM(my, mx, 0, 32767);
-		byte r = (byte)0;
+		byte r = 0;
 		int s = 0;
 		for (int i = 0; i < df.Length; i++)
 		{
-			r = (byte)((int)r | (int)Heisoku.removeFoBuild_rail(df[i]));
+			r = (byte)(r | Heisoku.removeFoBuild_rail(df[i]));
 			// s keeps the largest radius over all rails at this mesh.
 			if (s > (Rail.length_cm(df[i]) / m_swa[6]) + 1)
 			{
@@ -395,7 +395,7 @@ internal partial class MainCanvas : CanvasEx
 		a = FoBuild.getAllM_main(my, mx, 0, 32767);
 		if (a.Length == 0)
 		{
-			setMapTyp(my, mx, 7, (byte)1);
+			setMapTyp(my, mx, 7, 1);
 		}
 		return;
 	}
@@ -404,9 +404,9 @@ internal partial class MainCanvas : CanvasEx
 	{
 		int[] u = null;
 		// Stations are collected before removal, for the same reason as in removeFoBuild.
-		u = Station.searchStIndex_myx((int)(m_swa[4]), (int)(m_swa[5]));
+		u = Station.searchStIndex_myx(m_swa[4], m_swa[5]);
 		RoadExtend.removeStBuild(Station.removeStBuild(m_swa[4], m_swa[5]));
-		setMapTyp((int)(m_swa[4]), (int)(m_swa[5]), 2, (byte)1);
+		setMapTyp(m_swa[4], m_swa[5], 2, 1);
 		addFund(-1000L);
 		for (int q = (u.Length-1); q >= 0; q -= 1)
 		{
@@ -491,9 +491,9 @@ internal partial class MainCanvas : CanvasEx
 			catch (Exception)
 			{
 			}
-			return (byte)0;
+			return 0;
 		}
-		return (byte)1;
+		return 1;
 	}
 	
 	public void saveGameSTK5K8()
@@ -1097,15 +1097,15 @@ internal partial class MainCanvas : CanvasEx
 		// example, addFund(-1000) raises m_sdwa[6] by 1000 and lowers the fund by 1000.
 		if (l < 0L)
 		{
-			m_sdwa[6] = (int)((long)m_sdwa[6] - l);
-			m_sdwa[7] = (int)((long)m_sdwa[7] - l);
-			m_sdwa[8] = (int)((long)m_sdwa[8] - l);
+			m_sdwa[6] = (int)(m_sdwa[6] - l);
+			m_sdwa[7] = (int)(m_sdwa[7] - l);
+			m_sdwa[8] = (int)(m_sdwa[8] - l);
 		}
 		else
 		{
-			m_sdwa[0] = (int)((long)m_sdwa[0] + l);
-			m_sdwa[1] = (int)((long)m_sdwa[1] + l);
-			m_sdwa[2] = (int)((long)m_sdwa[2] + l);
+			m_sdwa[0] = (int)(m_sdwa[0] + l);
+			m_sdwa[1] = (int)(m_sdwa[1] + l);
+			m_sdwa[2] = (int)(m_sdwa[2] + l);
 		}
 		setFund(m_la[1] + l);
 		return;

@@ -93,27 +93,27 @@ partial class MainCanvas : CanvasEx
 					// Five posts are placed every 25 tiles along the line, and only the first two
 					// also get a station.
 					Int32 NY=m_swa[6]*t*25*b;
-					Int32 f=constructFoBuild((Byte)0,ry,rxH+new1+NY, ry,rxH-new1+NY);
+					Int32 f=constructFoBuild(0,ry,rxH+new1+NY, ry,rxH-new1+NY);
 	
 					Int32 i=FoBuild.m_fo[f];
 				
 					//線路への接続
 					for(a=0; a<Sub.getDiaCount() ; a=a+1 )
 					{
-						Form.m_DD[i*Sub.getDiaCount()+a]=(SByte)3;
+						Form.m_DD[i*Sub.getDiaCount()+a]=3;
 					}
 	
 	
 					if(t < 2)
 					{
-						constructStation((Byte)0, y+v, x+t*25*b);
+						constructStation(0, y+v, x+t*25*b);
 	
 					}
 
 				}
 
 				//下り首都圏設置
-				constructFoBuild((Byte)1 ,ry,rxH+new1+m_swa[6]*108*b, ry,rxH-new1+m_swa[6]*108*b);
+				constructFoBuild(1, ry,rxH+new1+m_swa[6]*108*b, ry,rxH-new1+m_swa[6]*108*b);
 				
 
 				//列車設置
@@ -123,7 +123,7 @@ partial class MainCanvas : CanvasEx
 				//入庫
 				Int32[] RYX=Rail.getAll_RYX(ry,new3);
 				// The train starts at the near end, facing along the first rail piece there.
-				Train.setRail(0, ry,new3, (Int32)Rail.getVectorY(RYX[0]),(Int32)Rail.getVectorX(RYX[0]));
+				Train.setRail(0, ry,new3, Rail.getVectorY(RYX[0]),Rail.getVectorX(RYX[0]));
 
 				r=1;
 			}
@@ -521,7 +521,7 @@ partial class MainCanvas : CanvasEx
 		}
 
 		Building.remove(my,mx);
-		setMapTyp(my,mx,id+11,(Byte)1);
+		setMapTyp(my,mx,id+11,1);
 		if(Map.isRoadCross(my,mx) != 0)
 		{
 			Crossing.add(my,mx);
@@ -1088,7 +1088,7 @@ partial class MainCanvas : CanvasEx
 
 	public void constructBuilding2(Int32 my,Int32 mx,Int32 t,Int32 id,Int32 owner)
 	{
-		setMapTyp(my,mx,t,(Byte)1);
+		setMapTyp(my,mx,t,1);
 		Building.add(my,mx,t,id,owner);
 		
 		clearGroundID(my,mx);
@@ -1096,7 +1096,7 @@ partial class MainCanvas : CanvasEx
 
 	public void constructBuilding_main(Int32 my,Int32 mx,Int32 t,Int32 id ,Int32 owner,Int32 a)
 	{
-		setMapTyp(my,mx,t,(Byte)1);
+		setMapTyp(my,mx,t,1);
 		Building.add_main(my,mx,t,id,owner,a);
 		m_iaDraw[getDI_myx(my,mx)]=-1;
 	}
@@ -1174,7 +1174,7 @@ partial class MainCanvas : CanvasEx
 
 			if(a == m_iMPHL[cnt] && o == m_iMPOL[cnt])
 			{
-				r=(Int32[])TUJLib.agv(r,cnt+0x010000);
+				r=TUJLib.agv(r,cnt+0x010000);
 			}
 		}
 		return r;
@@ -1215,7 +1215,7 @@ partial class MainCanvas : CanvasEx
 	public Int32 getScheduledSpeed(float l,Int64 cnt)
 	{
 		//1周ｖki／ｈの速度
-		Int32 r=(Int32)((double)l*(float)pow_2(m_sba[17]-1)*360*60/(float)cnt);
+		Int32 r=(Int32)((double)l*pow_2(m_sba[17]-1)*360*60/(float)cnt);
 		
 		return r;
 	}

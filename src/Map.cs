@@ -130,8 +130,8 @@ internal class Map : JObject
 	{
 		int my = ry / m_ms;
 		int mx = rx / m_ms;
-		float fy = (float)(ry - my * m_ms) / (float)m_ms;
-		float fx = (float)(rx - mx * m_ms) / (float)m_ms;
+		float fy = (ry - my * m_ms) / (float)m_ms;
+		float fx = (rx - mx * m_ms) / (float)m_ms;
 		float z0 = getSLv(my, mx) * (1f - fx) + getSLv(my, mx + 1) * fx;
 		float z1 = getSLv(my + 1, mx) * (1f - fx) + getSLv(my + 1, mx + 1) * fx;
 		return z0 * (1f - fy) + z1 * fy;

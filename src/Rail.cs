@@ -144,7 +144,7 @@ class Rail : JObject
 	// [度 0..360) 向き rn の角度。x 軸が 0、y 増加方向が 90
 	public static float getAngle(int rn)
 	{
-		double a = Math.Atan2((double)getVectorY(rn), (double)getVectorX(rn)) * 180.0 / Math.PI;
+		double a = Math.Atan2(getVectorY(rn), getVectorX(rn)) * 180.0 / Math.PI;
 		if (a < 0) a += 360.0;
 		return (float)a;
 	}

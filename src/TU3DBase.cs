@@ -413,9 +413,9 @@ internal class TU3DBase : JObject
 				// Assumes each row length is a multiple of three; leftover values stay at zero.
 				for (j = j1 - 3; j >= 0; j -= 3)
 				{
-					f[i][j] = (float)(src[i][j] + (float)x);
-					f[i][j + 1] = (float)(src[i][j + 1] + (float)y);
-					f[i][j + 2] = (float)(src[i][j + 2] + (float)z);
+					f[i][j] = src[i][j] + x;
+					f[i][j + 1] = src[i][j + 1] + y;
+					f[i][j + 2] = src[i][j + 2] + z;
 				}
 			}
 

@@ -84,7 +84,7 @@ internal class TUJLib
 	// (y,x) を 1 つの long に。上位 32 ビット y、下位 32 ビット x
 	public static long toLong(int y, int x)
 	{
-		return ((long)y << 32) | (long)(uint)x;
+		return ((long)y << 32) | (uint)x;
 	}
 
 	// toLong の逆。idx 0 で y、1 で x

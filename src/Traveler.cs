@@ -253,7 +253,7 @@ class Traveler: JObject {
 		for (int i = size() - 1; i >= 0; i--) {
 			if (obj[i].isValid() == 0)
 				continue;
-			if ((object)obj[i] == (object)this)
+			if (obj[i] == this)
 				continue;
 			if (obj[i].m_sdwC != Int32.MinValue)
 				continue;

@@ -281,7 +281,7 @@ internal unsafe class Module1
 		string f = "";
 		for (sbyte* p = filter; *p != 0; p = strchr(p, 0) + 1)
 			f = (f.Length == 0) ? new string(p) : f + "|" + new string(p);
-		FileDialog d = ((flags & OFN_OVERWRITEPROMPT) != 0) ? (FileDialog)new SaveFileDialog() : new OpenFileDialog();
+		FileDialog d = ((flags & OFN_OVERWRITEPROMPT) != 0) ? new SaveFileDialog() : new OpenFileDialog();
 		d.Filter = f;
 		d.FileName = new string(fn);
 		d.InitialDirectory = Path.GetDirectoryName(typeof(Module1).Assembly.Location);
