@@ -10,7 +10,7 @@ internal class Block : JObject
 
 	// 行き先 (Destination の番号)。1ブロック8つ、bi*8+i。空きは -1、-2 以下は作りそこねた後の待ち。
 	// 枠 i の種類 (departH/departO): 0 公園, 1 店, 3 家どうし (会社からは会社どうし), 2・4..7 通勤。
-	// 読み込み後は Destination.renewBlockDestiantion で作る
+	// 読み込み後は Destination.renewBlockDestination で作る
 	public static short[] m_swaDH = new short[0];	// 家から
 	public static short[] m_swaDO = new short[0];	// 会社から
 

@@ -81,7 +81,7 @@ internal class CanvasEx
     /// </summary>
     public void imeOn(J_String s, int a, int b)
     {
-        Activity.s_o.startIME(this, s._toString());
+        Activity.s_o.startIME(this, s.ToString());
     }
 
     public virtual void wm_MouseMove() { }

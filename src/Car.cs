@@ -244,9 +244,9 @@ class Car : JObject
 	{
 		// The id is read before remove() sets it to -1; the destination is deleted only if no
 		// other valid vehicle still uses it.
-		int didi = m_swDI;
+		int di = m_swDI;
 		remove();
-		if (didi < 0)
+		if (di < 0)
 			return;
 
 		int i;
@@ -255,12 +255,12 @@ class Car : JObject
 			if (obj[i].isValid() == 0)
 				continue;
 
-			if (obj[i].m_swDI == didi)
+			if (obj[i].m_swDI == di)
 				break;
 		}
 
 		if (i == size())
-			Destination.del(didi);
+			Destination.del(di);
 	}
 
 	//現在地と次の位置から
@@ -469,9 +469,9 @@ class Car : JObject
 	// マップ上の座標から, そこにいるオブジェクトのインデックスを調べる
 	public static int[] searchIndex(int y, int x, int s)
 	{
-		int[] seaina = null;
+		int[] r = null;
 		int[] ryx = null;
-		seaina = new int[0];
+		r = new int[0];
 		for (int i = size() - 1; i >= 0; i--)
 		{
 			if (obj[i].isValid() == 0)
@@ -484,10 +484,10 @@ class Car : JObject
 			{
 				// Scans from the highest index down, collecting every valid vehicle within s of
 				// (y, x) on both axes.
-				seaina = TUJLib.agv(seaina, i);
+				r = TUJLib.arrayadd(r, i);
 			}
 		}
-		return seaina;
+		return r;
 	}
 
 	// 容量

@@ -6,7 +6,7 @@ class Destination : JObject
 {
 	public static short[] m_swaP = null;	// [di*4] 出発 my, mx, 到着 my, mx。負なら空きスロット
 	public static short[] m_swaC = null;	// [di*8] 乗り継ぎのインデックス, 負は終わり（セーブされる配列）
-	// margeMap が使う m_swaC の別名。resize が両方を同じ配列にする
+	// mergeMap が使う m_swaC の別名。resize が両方を同じ配列にする
 	public static short[] m_swaT = null;
 
 	// 追加。空きがあれば再利用。いっぱいなら -2
@@ -245,7 +245,7 @@ class Destination : JObject
 
 	// 読み込み後, ブロックの行き先の枠を作り直す (枠は保存しない)。行き先は出発地のブロックの,
 	// 出発地が家なら Block.m_swaDH, でなければ m_swaDO の空いた最初の枠へ。空きがなければ入れない
-	public static void renewBlockDestiantion()
+	public static void renewBlockDestination()
 	{
 		for (int i = 0; i < size(); i++)
 		{
@@ -289,7 +289,7 @@ class Destination : JObject
 						break;
 				if (j < ta.Length)
 				{
-					r = TUJLib.agv(r, i);
+					r = TUJLib.arrayadd(r, i);
 					del(i);
 					break;
 				}

@@ -100,7 +100,7 @@ class FoBuild : JObject
 		{
 			if (isValid(i) == 0) continue;
 			if (Rail.isOnSegment(m_fy[i], m_fx[i], m_ty[i], m_tx[i], y, x) != 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -126,7 +126,7 @@ class FoBuild : JObject
 			if (isValid(i) == 0) continue;
 			if (Math.Max(m_fz[i], m_tz[i]) < lo || Math.Min(m_fz[i], m_tz[i]) > hi) continue;
 			if (Rail.isUseMesh(m_fy[i], m_fx[i], m_ty[i], m_tx[i], my, mx) != 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}

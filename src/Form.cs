@@ -46,7 +46,7 @@ class Form : JObject
 			int j;
 			for (j = 0; j < r.Length && r[j] != fo; j++) ;
 			if (j == r.Length)
-				r = TUJLib.agv(r, fo);
+				r = TUJLib.arrayadd(r, fo);
 		}
 		return r;
 	}

@@ -14,14 +14,14 @@ internal class J_String
     public J_String(char[] ca) { m_s = new string(ca); }
     public J_String(char[] ca, int off, int len) { m_s = new string(ca, off, len); }
     public J_String(sbyte[] a, int off, int len) { m_s = s_enc.GetString((byte[])(System.Array)a, off, len); }
-    public unsafe J_String(sbyte* p) { op_Assign(p); }
+    public unsafe J_String(sbyte* p) { assign(p); }
 
     static Encoding getEncoding()
     {
         try { return Encoding.GetEncoding(932); } catch (System.Exception) { return Encoding.UTF8; }
     }
 
-    public unsafe void op_Assign(sbyte* p)
+    public unsafe void assign(sbyte* p)
     {
         int n = 0;
         if (p != null) while (p[n] != 0) n++;
@@ -31,8 +31,6 @@ internal class J_String
     }
 
     public sbyte[] getBytes() { return (sbyte[])(System.Array)s_enc.GetBytes(m_s); }
-
-    public string _toString() { return m_s; }
 
     public override string ToString() { return m_s; }
 

@@ -252,8 +252,8 @@ internal partial class MainCanvas : CanvasEx
 	}
 
 	/// <summary>
-	/// 機能の窓の n 番目: 0 セーブ (saveGame)、1 ロード (loadGame)、2 東に (margeMap 0)、3 北に
-	/// (margeMap 1) 保存した地図を結合。ファイルは窓で選ぶ（openFile、セーブは上書きを聞く窓）。
+	/// 機能の窓の n 番目: 0 セーブ (saveGame)、1 ロード (loadGame)、2 東に (mergeMap 0)、3 北に
+	/// (mergeMap 1) 保存した地図を結合。ファイルは窓で選ぶ（openFile、セーブは上書きを聞く窓）。
 	/// </summary>
 	public unsafe void execFunc(int n)
 	{
@@ -267,7 +267,7 @@ internal partial class MainCanvas : CanvasEx
 				if (n == 1)
 					loadGame(p);
 				if (n >= 2) {
-					margeMap(n - 2, p);
+					mergeMap(n - 2, p);
 					loadGameProcess();
 				}
 			} catch (j2me.IOException) {
@@ -563,12 +563,12 @@ internal partial class MainCanvas : CanvasEx
 		int[] f = FoBuild.getAllM_main(my, mx, -32768, 32767);
 		for (i = 0; i < f.Length; i++) {
 			c = TUJLib.arrayadd(c, 2, FoBuild.m_fo[f[i]]);
-			s = addString(s, Station.getName(Form.m_st[FoBuild.m_fo[f[i]]])._toString() + " " + Form.m_no[FoBuild.m_fo[f[i]]] + "番線");
+			s = addString(s, Station.getName(Form.m_st[FoBuild.m_fo[f[i]]]).ToString() + " " + Form.m_no[FoBuild.m_fo[f[i]]] + "番線");
 		}
 		f = Station.searchStIndex_myx(my, mx);
 		for (i = 0; i < f.Length; i++) {
 			c = TUJLib.arrayadd(c, 3, f[i]);
-			s = addString(s, Station.getName(f[i])._toString());
+			s = addString(s, Station.getName(f[i]).ToString());
 		}
 		for (i = 0; i < Bunki.size(); i++)
 			if (Bunki.isValid(i) != 0 && Bunki.m_my[i] == my && Bunki.m_mx[i] == mx) {
@@ -606,7 +606,7 @@ internal partial class MainCanvas : CanvasEx
 		TUWnd.m_aText[w] = new TUW_Text[0];
 		TUWnd.setString(w, 0, none);
 		for (int i = 0; i < a.Length && i < 16; i += 2)
-			TUWnd.setString(w, i / 2, Station.getName(a[i])._toString() + to + IntToString(a[i + 1], 5, " ") + "人");
+			TUWnd.setString(w, i / 2, Station.getName(a[i]).ToString() + to + IntToString(a[i + 1], 5, " ") + "人");
 	}
 	string[] addString(string[] a, string s)
 	{

@@ -336,7 +336,7 @@ internal partial class MainCanvas : CanvasEx
                 Destination.removeTransfer( toCross );
                 return -1;
             }
-            crossRoutes = TUJLib.agv( crossRoutes, route );
+            crossRoutes = TUJLib.arrayadd( crossRoutes, route );
         }
 
         int crossing = Transfer.add(
@@ -542,11 +542,11 @@ internal partial class MainCanvas : CanvasEx
                 Transfer.removeRoute(routes);
                 return null;
             }
-            routes = TUJLib.agv( routes, route );
+            routes = TUJLib.arrayadd( routes, route );
             pos -= 2;
         }
         // A -1 entry terminates the route list.
-        routes = TUJLib.agv( routes, -1 );
+        routes = TUJLib.arrayadd( routes, -1 );
 
         int transfer=Transfer.add(typ,fy,fx,ty,tx,routes);
         if(transfer<0){

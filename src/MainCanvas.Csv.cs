@@ -15,7 +15,7 @@ partial class MainCanvas : CanvasEx
         a = new int[0];
 
         while (*s != 0) {
-            a = TUJLib.agv(a, Module1.atoi(s));
+            a = TUJLib.arrayadd(a, Module1.atoi(s));
             m = Module1.strchr(s, ',');
             if (m == null)
                 break;

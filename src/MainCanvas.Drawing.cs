@@ -27,8 +27,8 @@ partial class MainCanvas : CanvasEx{
 			pia = TUJLib.getPolygon_CenterVectorLenD(cry - 1, csx, -Train.getVY(i, a), Train.getVX(i, a), Math.Max(2, m_iBlockSize * Train.getSpecLength(i) / 200 - 1), m_iBlockSize * 2 / 3);
 			s_tug.fillPolygon(pia);
 			Train.setAS4(i, a, pia);
-			pia = TUJLib.agv(pia, pia[0]);
-            pia = TUJLib.agv(pia, pia[1]);
+			pia = TUJLib.arrayadd(pia, pia[0]);
+            pia = TUJLib.arrayadd(pia, pia[1]);
 			s_tug.setColor(0);
 			s_tug.drawPolyline(pia);
 		}
@@ -38,19 +38,19 @@ partial class MainCanvas : CanvasEx{
 			// Buffer is allocated once and reused for every label.
 			g_putTrainRS = new char[16];
 		}
-		int l, cbc, cfc;
+		int l, bc, fc;
 		l = 0;
 		// Without either label mode, no label is drawn.
 		if (m_sba[7]==1) {
 			//列番
 			l=IntToJString(g_putTrainRS,0,i+1,2,'0');
-			cbc = 0; cfc = 0x1FFFFFF;
+			bc = 0; fc = 0x1FFFFFF;
 		} else if(m_sba[8]==1){
 			if (Train.isTestRun(i)!=0) {
 				//TestRun
 				g_putTrainRS[0] = '試';
 				l = 1;
-				cbc = 65535; cfc = 0x100007F;
+				bc = 65535; fc = 0x100007F;
 			} else {
 				//旅客
 				l=IntToJString(g_putTrainRS,0,Train.getTakeP(i),1,'0');
@@ -59,14 +59,14 @@ partial class MainCanvas : CanvasEx{
 	            // Label background ramps with the reliability rate: 0 gives 0x0000FF, 63 gives
 	            // 0xFCFCFF, 127 gives 0xFFFF03, 128 gives 0xFFFE00 and 255 gives 0xFF0000, so blue
 	            // to white to yellow to red for rates 0 to 255.
-	            if(rate<64)cbc=rate*0x40400+255;
-	            else if(rate<128)cbc=0xFFFFFF-(rate-64)*4;
-	            else cbc=(255-rate)*512+255*256*256;
-	            cfc = 0x1CCCCCC;
+	            if(rate<64)bc=rate*0x40400+255;
+	            else if(rate<128)bc=0xFFFFFF-(rate-64)*4;
+	            else bc=(255-rate)*512+255*256*256;
+	            fc = 0x1CCCCCC;
 			}
 		} else return;
 		setFontSmall();//フォント選択
-		s_tug.drawStringEx(g_putTrainRS,0,l,getSXfromRX(Train.getRCX(i,0))+1,getPYfromRY(Train.getRCY(i,0))+1,65535,65535,cbc,cfc);
+		s_tug.drawStringEx(g_putTrainRS,0,l,getSXfromRX(Train.getRCX(i,0))+1,getPYfromRY(Train.getRCY(i,0))+1,65535,65535,bc,fc);
 		setFontStandard();
     }
     public float get3DPosY() {
@@ -120,32 +120,32 @@ partial class MainCanvas : CanvasEx{
 	}
     public void putDiaData(sbyte[] asb) {
         J_String js=null;
-        byte sss;
-        int cdcc;
+        byte narrow;
+        int py;
         int x, y, px;
-        int l, jl, si;
+        int l, start, si;
 		// Offset of the block for the selected junction or formation in the flat timetable array.
-		jl=m_iIdx*Sub.getDiaCount();
+		start=m_iIdx*Sub.getDiaCount();
         y=getDiaY();
         x=getDiaX();
         for(l=0;l<Sub.getDiaCount();++l){
-            cdcc=y+l/Sub.getDiaColumn()*m_iDiaSizeY;
+            py=y+l/Sub.getDiaColumn()*m_iDiaSizeY;
             px=x+l%Sub.getDiaColumn()*m_iDiaSizeX;
             // Low 5 bits select the slot type and bit 0x20 draws a narrower cell. Types above 7
             // draw nothing.
-            sss=((((byte)asb[l+jl])&0x20)!=0?(byte)1:(byte)0);
-            switch((byte)asb[l+jl]&0x1F){
-            case 0x00:putDiaData_fill(px,cdcc,0x00FF00,sss);break;
+            narrow=((((byte)asb[l+start])&0x20)!=0?(byte)1:(byte)0);
+            switch((byte)asb[l+start]&0x1F){
+            case 0x00:putDiaData_fill(px,py,0x00FF00,narrow);break;
             //緑（停車）
-            case 0x01:putDiaData_fill(px,cdcc,0xFF00FF,sss);break;
+            case 0x01:putDiaData_fill(px,py,0xFF00FF,narrow);break;
             //紫（通過）
-            case 0x02:putDiaData_fill(px,cdcc,0x00FFFF,sss);break;
+            case 0x02:putDiaData_fill(px,py,0x00FFFF,narrow);break;
             //水色（通表）
-            case 0x03:putDiaData_fill(px,cdcc,0xFFFFCC,sss);break;//行先
-            case 0x04:putDiaData_fill(px,cdcc,0xFFFF00,sss);break;//黄（入線）
-            case 0x05:putDiaData_fill(px,cdcc,0xFFAA00,sss);break;//出線
-            case 0x06:putDiaData_fill(px,cdcc,0xFF5500,sss);break;//着発
-            case 0x07:putDiaData_fill(px,cdcc,0xFF0000,sss);break;//赤（入換）
+            case 0x03:putDiaData_fill(px,py,0xFFFFCC,narrow);break;//行先
+            case 0x04:putDiaData_fill(px,py,0xFFFF00,narrow);break;//黄（入線）
+            case 0x05:putDiaData_fill(px,py,0xFFAA00,narrow);break;//出線
+            case 0x06:putDiaData_fill(px,py,0xFF5500,narrow);break;//着発
+            case 0x07:putDiaData_fill(px,py,0xFF0000,narrow);break;//赤（入換）
             }
         }
 
@@ -153,9 +153,9 @@ partial class MainCanvas : CanvasEx{
         s_tug.setColor(0x000066);
         if(m_iDiaPF==-1){
             //現時刻黄色
-            cdcc=y+(m_iDiaPos)/Sub.getDiaColumn()*m_iDiaSizeY;
+            py=y+(m_iDiaPos)/Sub.getDiaColumn()*m_iDiaSizeY;
             px=x+(m_iDiaPos)%Sub.getDiaColumn()*m_iDiaSizeX;
-            s_tug.m_g.drawRect(px+1,cdcc+4,m_iDiaSizeX-2,m_iDiaSizeY-7);
+            s_tug.m_g.drawRect(px+1,py+4,m_iDiaSizeX-2,m_iDiaSizeY-7);
             //時刻表示
             createTimeString(ref js,Sub.getDiaHour(m_iDiaPos),Sub.getDiaMinutes(m_iDiaPos));
             TUWnd.setString(m_iWndDiaTime,0,js);
@@ -163,16 +163,16 @@ partial class MainCanvas : CanvasEx{
             TUWnd.setString(m_iWndDiaTime,2,"");
         }else{
             //計画範囲黄色
-            jl=m_iDiaPF;//≪計画開始地点≫
+            start=m_iDiaPF;//≪計画開始地点≫
             si=m_iDiaPos;//≪計画現在地点≫
             // The planned range may wrap past the last slot. If it does, it is drawn as two parts,
             // 0..overflow and start..last slot.
-            if(si<jl)si+=Sub.getDiaCount();
+            if(si<start)si+=Sub.getDiaCount();
             if(si>=Sub.getDiaCount()){
                 putDiaData_plan(0,si-Sub.getDiaCount());
                 si=Sub.getDiaCount()-1;
             }
-            putDiaData_plan(jl,si);
+            putDiaData_plan(start,si);
 
             //開始終了地点時刻表示
             TUWnd.setString(m_iWndDiaTime,1,"-");
@@ -228,11 +228,11 @@ partial class MainCanvas : CanvasEx{
             j=x+m_iDiaSizeX*i;
             // Minute offset of this boundary within the hour. The hour, half hour, 10-minute and
             // 5-minute marks each get their own colour; with a 10-minute unit, i=3 gives 30.
-            int dog=i*m_sba[24]%60;
-            if(dog==0)s_tug.setColor(0xFFFF00);
-            else if(dog==30)s_tug.setColor(0xCCCC99);
-            else if(dog%10==0)s_tug.setColor(0x9999CC);
-            else if(dog%5==0)s_tug.setColor(0x666699);
+            int minute=i*m_sba[24]%60;
+            if(minute==0)s_tug.setColor(0xFFFF00);
+            else if(minute==30)s_tug.setColor(0xCCCC99);
+            else if(minute%10==0)s_tug.setColor(0x9999CC);
+            else if(minute%5==0)s_tug.setColor(0x666699);
             else s_tug.setColor(0x0000CC);
             s_tug.m_g.drawLine(j,y,j,getHeight()-1);
         }
@@ -461,13 +461,13 @@ partial class MainCanvas : CanvasEx{
     }
     public void putSignal2D(int rn) {
         int i, cry, csx, data;
-        long tmpLVal;
+        long ryxq;
 
         data = Rail.getSignal(rn);
         if (data == -1)return;
-        tmpLVal = Rail.getStartRYXq(rn);
-        cry = TUJLib.toInt(tmpLVal, 0);
-        csx = TUJLib.toInt(tmpLVal, 1);
+        ryxq = Rail.getStartRYXq(rn);
+        cry = TUJLib.toInt(ryxq, 0);
+        csx = TUJLib.toInt(ryxq, 1);
         i = 360 - (int)Rail.getAngle(rn);
         // The signal sits an eighth of a block along the rail direction from its start point and a
         // fifth of a block to the side.
@@ -512,19 +512,19 @@ partial class MainCanvas : CanvasEx{
     }
     public void putTravelerPrm() {
     	J_String js=null;
-        int i, mksi;
+        int i, di;
         if(Traveler.obj[m_iIdx].isValid()==0)return;
-        mksi=Traveler.obj[m_iIdx].m_swDI;
+        di=Traveler.obj[m_iIdx].m_swDI;
         for(i=0;i<7;++i){
             if(i==0){
-            	Destination.getSXY(ref js, mksi);
+            	Destination.getSXY(ref js, di);
                 TUWnd.setString(m_iWndTravelerPrm,i,js);
                 continue;
             }
             int dstsi;
-            dstsi=Destination.getStationIndex(mksi,1,i-1);
+            dstsi=Destination.getStationIndex(di,1,i-1);
             if(dstsi<0){
-            	Destination.getEXY(ref js, mksi);
+            	Destination.getEXY(ref js, di);
                 TUWnd.setString(m_iWndTravelerPrm,i,js);
                 // The first missing station ends the chain. The end point is written, the
                 // remaining rows are cleared, and i reaching 7 also ends the outer loop.
@@ -532,26 +532,26 @@ partial class MainCanvas : CanvasEx{
                     TUWnd.setString(m_iWndTravelerPrm,i,"");
                 }
             }else{
-                TUWnd.aha(m_iWndTravelerPrm,i,Station.getName(dstsi));
+                TUWnd.setString(m_iWndTravelerPrm,i,Station.getName(dstsi));
                 continue;
             }
         }
     }
     public void putCarPrm() {
         int i;
-        Car mksp;
-        mksp = Car.getObj(m_iIdx);
-        if(mksp == null)return;
-        int mksi = mksp.getDI();
+        Car car;
+        car = Car.getObj(m_iIdx);
+        if(car == null)return;
+        int di = car.getDI();
         for(i=0;i < 7;++i) {
             if(i == 0) {
                 J_String js=null;
-				Destination.getSXY(ref js, mksi);
+				Destination.getSXY(ref js, di);
                 TUWnd.setString(m_iWndCarPrm, i, js);
             }
             String data;
             // A null entry ends the transfer list.
-            data = Destination.getTransferEXY(mksi, i);
+            data = Destination.getTransferEXY(di, i);
             if(data == null)break;
             TUWnd.setString(m_iWndCarPrm, i + 1, data);
         }
@@ -589,20 +589,20 @@ partial class MainCanvas : CanvasEx{
         m_swa[5] = (short)((int)(m_la[16] / 10L / m_swa[6] / m_swa[6]));
     }
     public byte setCursorTraveler() {
-        int[] tmpia = null;
+        int[] ryx = null;
 
         int idx;
         idx = Traveler.getMerge(m_iIdx);
         // A merged traveler is followed through its merge target, and m_iIdx changes to it.
         if (idx >= 0) m_iIdx = idx;
-        tmpia = Traveler.getRYX(m_iIdx);
+        ryx = Traveler.getRYX(m_iIdx);
         // Returns 0 and leaves the cursor alone when the traveler has no position.
-        if (tmpia == null) return 0;
-        m_sdwa[15] = tmpia[0];
-        m_sdwa[16] = tmpia[1];
+        if (ryx == null) return 0;
+        m_sdwa[15] = ryx[0];
+        m_sdwa[16] = ryx[1];
         m_sdwa[13] = m_sdwa[15];
         m_sdwa[14] = m_sdwa[16];
-        m_lMCZ = (long)(Map.getZ_RYX(tmpia[0], tmpia[1]) * 1000d);
+        m_lMCZ = (long)(Map.getZ_RYX(ryx[0], ryx[1]) * 1000d);
         m_la[15] = m_sdwa[15] * 1000;
         m_la[16] = m_sdwa[16] * 1000;
         m_swa[4] = (short)((int)(m_la[15] / 10L / m_swa[6] / m_swa[6]));
@@ -610,14 +610,14 @@ partial class MainCanvas : CanvasEx{
         return 1;
     }
     public void setCursorCar() {
-        int[] tmpia = null;
+        int[] ryx = null;
 
-        tmpia = Car.obj[m_iIdx].getRYX();
-        m_sdwa[15] = tmpia[0];
-        m_sdwa[16] = tmpia[1];
+        ryx = Car.obj[m_iIdx].getRYX();
+        m_sdwa[15] = ryx[0];
+        m_sdwa[16] = ryx[1];
         m_sdwa[13] = m_sdwa[15];
         m_sdwa[14] = m_sdwa[16];
-        m_lMCZ = (long)(Map.getZ_RYX(tmpia[0], tmpia[1]) * 1000.0);
+        m_lMCZ = (long)(Map.getZ_RYX(ryx[0], ryx[1]) * 1000.0);
         m_la[15] = m_sdwa[15] * 1000;
         m_la[16] = m_sdwa[16] * 1000;
         m_swa[4] = (short)((int)(m_la[15] / 10L / m_swa[6] / m_swa[6]));
@@ -675,7 +675,7 @@ partial class MainCanvas : CanvasEx{
         Rail.renewFormRIRP();
         Traveler.renewStationWaitingRide();
         Traveler.renewTrainPassenger();
-        Destination.renewBlockDestiantion();
+        Destination.renewBlockDestination();
 
         Building.renewOwner();
 
@@ -717,10 +717,10 @@ partial class MainCanvas : CanvasEx{
         m_iSumOfficeLv=0;
         for(i=0;i<Building.size();++i){
             if(Building.isValid(i)==0)continue;
-            int tmpi1=Building.obj[i].m_type;
+            int t=Building.obj[i].m_type;
             // Level counts from the first type of each kind. A house of type 30 adds 3.
-            if(isHouse(tmpi1)!=0)m_iSumHouseLv+=(tmpi1-28+1);
-            if(isOffice(tmpi1)!=0)m_iSumOfficeLv+=(tmpi1-40+1);
+            if(isHouse(t)!=0)m_iSumHouseLv+=(t-28+1);
+            if(isOffice(t)!=0)m_iSumOfficeLv+=(t-40+1);
         }
     }
     public int readDIS(FileDataInput fdi,ref J_String s) {
@@ -791,7 +791,7 @@ partial class MainCanvas : CanvasEx{
 		if (Train.isArrange(ti) == 0)
 			s = "未配置";
 		else if (Train.m_SP[ti] < 0)
-			s = Station.getName(Form.m_st[Train.m_NF[ti]])._toString() + " 停車中";
+			s = Station.getName(Form.m_st[Train.m_NF[ti]]).ToString() + " 停車中";
 		else if (Train.m_SP[ti] == 0 && Train.m_Signal[ti] != 0)
 			s = "信号待ち";
 		else

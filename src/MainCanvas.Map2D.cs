@@ -373,7 +373,7 @@ public unsafe void putMap (Graphics g)
 		putSignal2D (n);
 		// The second call passes the same rail index with bit 30 set, so each rail gets two signal
 		// draws; n counts up from zero below that bit, so the XOR always sets it.
-		putSignal2D (n ^ 0x40000000);
+		putSignal2D (n ^ Rail.DIR);
 	}
 	
 	s_tug.setColor (0xffffcc);
@@ -409,7 +409,7 @@ public unsafe void putMap (Graphics g)
 		if (Rail.isValid (n) == 0) continue;
 		if (Rail.isElevated (n) == 0) continue;
 		putSignal2D (n);
-		putSignal2D (n ^ 0x40000000);
+		putSignal2D (n ^ Rail.DIR);
 	}
 	
 	s_tug.setColor (0xffffcc);
@@ -530,8 +530,8 @@ public unsafe void putMapH (Graphics g)
 		int sx1 = getSXfromMX (0);
 		int sx2 = Value.min (getWidth (), getSXfromMX (m_swa[1]));
 		// A GDI COLORREF is 0x00BBGGRR, so 0xff0000 draws blue.
-		HPEN__* gn0 = Module1.CreatePen (0, 1, 0xff0000);
-		void* gpd = Module1.SelectObject (Activity.s_g.m_hDC, gn0);
+		HPEN__* pen = Module1.CreatePen (0, 1, 0xff0000);
+		void* oldPen = Module1.SelectObject (Activity.s_g.m_hDC, pen);
 		for (y = ry1; y <= ry2; y += m_iBlockSize)
 		{
 			Module1.MoveToEx (Activity.s_g.m_hDC, sx1, y, 0);
@@ -544,8 +544,8 @@ public unsafe void putMapH (Graphics g)
 		}
 		// The old pen is reselected before the new pen is deleted, because a pen still selected
 		// into the DC cannot be deleted.
-		Module1.SelectObject (Activity.s_g.m_hDC, gpd);
-		Module1.DeleteObject (gn0);
+		Module1.SelectObject (Activity.s_g.m_hDC, oldPen);
+		Module1.DeleteObject (pen);
 	}
 	
 	s_tug.setColor (0xffffff);

@@ -7,7 +7,7 @@ partial class MainCanvas:CanvasEx
 	/// extent along the second map axis, any other d along the first. The blocks are read in a
 	/// fixed order, and that order must match how the file was written.
 	/// </summary>
-	public unsafe void margeMap(int d,sbyte *fn)
+	public unsafe void mergeMap(int d,sbyte *fn)
 	{
 		DataInputStream	di=new DataInputStream(new FileInputStream(fn));
 		// The file is closed whether the merge completes or a read fails.

@@ -163,7 +163,7 @@ public unsafe void createTrainClr(int typ,int c){
 	int i;
 	TUTexture[]texTrain2=null;
 	int iL=m_iaTrainClr.Length;
-	m_iaTrainClr=TUJLib.agv(m_iaTrainClr,(typ<<24)|c);
+	m_iaTrainClr=TUJLib.arrayadd(m_iaTrainClr,(typ<<24)|c);
 	texTrain2=new TUTexture[iL+1];
 	i=0;
 	while(i<iL){
@@ -231,7 +231,7 @@ public unsafe void setTrainStateC(int ti,int fo){
 		m_bPutTrainStC=1;
 		m_iPutTrainStC=fo;
 		J_String sTrainStateC_TXT=Station.getName(Form.m_st[fo]);
-		TUWnd.aha(m_iWndTrainStateC,0,sTrainStateC_TXT);
+		TUWnd.setString(m_iWndTrainStateC,0,sTrainStateC_TXT);
 		// The window is right-aligned, with each byte taken as half a font width. Its height
 		// offset h is in sixths of a font size: with h=6 it sits one font size above the bottom
 		// edge, and narrow screens lift it by 13 sixths for each step of m_sba[4]&3.
@@ -548,24 +548,24 @@ public unsafe int[]getAllRail_FR(){
 	{
 	int fr,sr;
 	int[]ral1=null,ral2=null;
-	int[]rallast=null;
+	int[]common=null;
 	ral2=null;
 	ral1=null;
-	rallast=null;
+	common=null;
 	ral1=Rail.getAll_StartEnd(m_iFY,m_iFX);
 	ral2=Rail.getAll_StartEnd(m_sdwa[13],m_sdwa[14]);
-	rallast=new int[0];
+	common=new int[0];
 	if(ral1!=null&&ral2!=null){
 		for(fr=0;fr<ral1.Length;fr=fr+1){
 			int r1=ral1[fr];
 			for(sr=0;sr<ral2.Length;sr=sr+1){
 				if(r1==ral2[sr]){
-					rallast=TUJLib.agv(rallast,r1);
+					common=TUJLib.arrayadd(common,r1);
 				}
 			}
 		}
 	}
-	return rallast;
+	return common;
 	}
 }
 public int[]getRailListM(int y,int x,byte be){
@@ -575,13 +575,13 @@ public int[]getRailListM(int y,int x,byte be){
 	int[]ram=null;
 	rt=null;
 	ram=Rail.getAllM(y,x,be);
-	int iram=0;
+	int len=0;
 	if(ram!=null){
-		iram=ram.Length;
+		len=ram.Length;
 	}
 	rt=new int[0];
-	for(i=0;i<iram;i=i+1){
-		rt=TUJLib.agv(rt,ram[i]);
+	for(i=0;i<len;i=i+1){
+		rt=TUJLib.arrayadd(rt,ram[i]);
 		rt=TUJLib.arrayadd(rt,Rail.getCrossM(ram[i],y,x));
 	}
 	return rt;
@@ -640,11 +640,11 @@ public unsafe int[]getRailListR_main(int[]ra){
 	}
 	rt=new int[0];
 	for(i=0;i<ra.Length;i=i+1){
-		rt=TUJLib.agv(rt,ra[i]);
-		rt=TUJLib.agv(rt,Rail.m_iFY[ra[i]]);
-		rt=TUJLib.agv(rt,Rail.m_iFX[ra[i]]);
-		rt=TUJLib.agv(rt,Rail.m_iTY[ra[i]]);
-		rt=TUJLib.agv(rt,Rail.m_iTX[ra[i]]);
+		rt=TUJLib.arrayadd(rt,ra[i]);
+		rt=TUJLib.arrayadd(rt,Rail.m_iFY[ra[i]]);
+		rt=TUJLib.arrayadd(rt,Rail.m_iFX[ra[i]]);
+		rt=TUJLib.arrayadd(rt,Rail.m_iTY[ra[i]]);
+		rt=TUJLib.arrayadd(rt,Rail.m_iTX[ra[i]]);
 	}
 	return rt;
 }
@@ -845,8 +845,8 @@ public override unsafe int wm_timer(){
 			scanKey(1);
 			if(CanvasEx.m_sbaKey[4]==0){
 				m_b2IME=2;
-				J_String sttoga=new J_String(m_sIME);
-				imeOn(sttoga,0,1);
+				J_String text=new J_String(m_sIME);
+				imeOn(text,0,1);
 			}
 			rt=wait;
 			break;

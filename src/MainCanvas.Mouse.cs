@@ -53,9 +53,9 @@ internal partial class MainCanvas : CanvasEx {
 
 
 	public unsafe void setStartFile(sbyte* sCSV,sbyte* sDXF,sbyte* sXML){
-		m_sCSV.op_Assign(sCSV);
-		m_sDXF.op_Assign(sDXF);
-		m_sXML.op_Assign(sXML);
+		m_sCSV.assign(sCSV);
+		m_sDXF.assign(sDXF);
+		m_sXML.assign(sXML);
 	}
 
 

@@ -503,13 +503,13 @@ internal partial class MainCanvas : CanvasEx
 	
 	public void saveGameNet_read_close(HttpConnection hc)
 	{
-		sbyte[] wosb = null;
+		sbyte[] buf = null;
 		InputStream ins = null;
 		hc.connect();
-		wosb = new sbyte[1024];
+		buf = new sbyte[1024];
 		ins = hc.openInputStream();
 		// At most 1024 bytes of the response are read, then discarded.
-		ins.read(wosb);
+		ins.read(buf);
 		ins.close();
 		hc.close();
 		return;
@@ -852,22 +852,22 @@ internal partial class MainCanvas : CanvasEx
 	
 	public int writeDOS(FileDataOutput fdo, J_String s)
 	{
-		sbyte[] wsb = null;
-		wsb = s.getBytes();
+		sbyte[] bytes = null;
+		bytes = s.getBytes();
 		// The string is written as one length byte followed by its bytes. The return value is the
 		// byte length plus 1.
-		fdo.writeByte(wsb.Length);
-		writeDOS(fdo, wsb);
-		return (wsb.Length + (1));
+		fdo.writeByte(bytes.Length);
+		writeDOS(fdo, bytes);
+		return bytes.Length + 1;
 	}
 	
 	public int writeDOS(DataOutputStream dos, J_String s)
 	{
-		sbyte[] wsb = null;
-		wsb = s.getBytes();
-		dos.writeByte((sbyte)(wsb.Length));
-		writeDOS(dos, wsb);
-		return (wsb.Length + (1));
+		sbyte[] bytes = null;
+		bytes = s.getBytes();
+		dos.writeByte((sbyte)(bytes.Length));
+		writeDOS(dos, bytes);
+		return bytes.Length + 1;
 	}
 	
 	public void writeDOS(FileDataOutput fdo, long[] dt)
@@ -1182,7 +1182,7 @@ internal partial class MainCanvas : CanvasEx
 	}
 
 	/// <summary>
-	/// セーブする配列の一覧。名前と並びは setSaveAry と margeMap のもの。
+	/// セーブする配列の一覧。名前と並びは setSaveAry と mergeMap のもの。
 	/// 地図は m_aTyC / m_aSLC (m_aTyp / m_aSLv と同じ配列) として、名前に C の付くものは圧縮して書く。
 	/// </summary>
 	public MTP[] getSaveAry()

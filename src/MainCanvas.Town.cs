@@ -927,7 +927,7 @@ partial class MainCanvas : CanvasEx
 
 
 		// m_sba[17] must be nonzero.
-		Int32 lank=2048/m_sba[17];
+		Int32 spread=2048/m_sba[17];
 
 		Int32 l,y,x,n,v,id,val,ty,tx;
 
@@ -938,9 +938,9 @@ partial class MainCanvas : CanvasEx
 		{
 
 			// A product of two draws divided by 4096 makes small offsets more likely. The offset
-			// stays below about lank*lank/4096, and the sign is random.
-			y=RND_get(lank)* RND_get(lank) / 4096 * (RND_get( 2 )*2-1);
-			x=RND_get(lank)* RND_get(lank) / 4096 * (RND_get( 2 )*2-1);
+			// stays below about spread*spread/4096, and the sign is random.
+			y=RND_get(spread)* RND_get(spread) / 4096 * (RND_get( 2 )*2-1);
+			x=RND_get(spread)* RND_get(spread) / 4096 * (RND_get( 2 )*2-1);
 			ty=y+my; tx=x+mx;
 			if(isConstruct(ty,tx) != 0)
 			{
@@ -983,14 +983,14 @@ partial class MainCanvas : CanvasEx
 		id=-1;
 		
 		Int32 hpOther=Station.m_PDO[st];
-		lank=lank/2;
+		spread=spread/2;
 
 		if(hpOther < 1<<4) return;
 
 
 		//商工住宅
-		y=RND_get(lank)* RND_get(lank) / 4096 * (RND_get( 2 )*2-1);
-		x=RND_get(lank)* RND_get(lank) / 4096 * (RND_get( 2 )*2-1);
+		y=RND_get(spread)* RND_get(spread) / 4096 * (RND_get( 2 )*2-1);
+		x=RND_get(spread)* RND_get(spread) / 4096 * (RND_get( 2 )*2-1);
 	
 		ty=y+my; tx=x+mx;
 		
@@ -1174,7 +1174,7 @@ partial class MainCanvas : CanvasEx
 
 			if(a == m_iMPHL[cnt] && o == m_iMPOL[cnt])
 			{
-				r=TUJLib.agv(r,cnt+0x010000);
+				r=TUJLib.arrayadd(r,cnt+0x010000);
 			}
 		}
 		return r;

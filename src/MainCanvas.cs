@@ -151,7 +151,7 @@ internal partial class MainCanvas : CanvasEx
     public int m_bCStation;
     public int m_bCTrain;
     public int m_bCSignal;
-    public int m_bCPorp;
+    public int m_bCProp;
     public int m_bCRoad;
     public int m_bCFunc;
     public int m_bCInfo;
@@ -410,7 +410,7 @@ internal partial class MainCanvas : CanvasEx
 
 
     public override unsafe void processIMEEvent (sbyte* s) {
-        m_sIME.op_Assign (s);
+        m_sIME.assign (s);
         m_b2IME = 3;
     }
     /// <summary>
@@ -733,7 +733,7 @@ internal partial class MainCanvas : CanvasEx
         string result;
         J_String sa = default (J_String);
         LongToFundJString (ref sa, n, p);
-        result = sa._toString ();
+        result = sa.ToString();
         return result;
     }
 
@@ -1108,7 +1108,7 @@ internal partial class MainCanvas : CanvasEx
     /// Only the selected train, m_iTrainIdx, changes the state display.
     /// </summary>
     public void moveRail (int ti, int rb) {
-        Train.moveRail (ti, rb ^ 1073741824);
+        Train.moveRail (ti, rb ^ Rail.DIR);
         if (ti != m_iTrainIdx) {
             return;
         }
@@ -1179,7 +1179,7 @@ internal partial class MainCanvas : CanvasEx
                     // rate per count, never below 0.
                     if (Train.m_ac[j] == 5) {
                         n5 = 0;
-                        n3 = -Train.getBreaking (j);
+                        n3 = -Train.getBraking (j);
                         Train.m_SP[j] = Train.m_SP[j] + n3 * n;
                         if (Train.m_SP[j] < 0) {
                             Train.m_SP[j] = 0;

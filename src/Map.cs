@@ -28,7 +28,7 @@ internal class Map : JObject
 	public static short[] m_aSLv = new short[1];	// 角の高さ
 
 	// 保存用 (名前 Map-m_aTyC.bin / Map-m_aSLC.bin)。並びは m_aTyp / m_aSLv と同じ。
-	// 書き出しの際に TUJLib.compressSB / compressSW を通り、margeMap は decompressSB / decompressSW で戻す。
+	// 書き出しの際に TUJLib.compressSB / compressSW を通り、mergeMap は decompressSB / decompressSW で戻す。
 	public static sbyte[] m_aTyC;
 	public static short[] m_aSLC;
 

@@ -204,7 +204,7 @@ class Rail : JObject
 		{
 			if (m_typ[i] < 0) continue;
 			if (isOnRail(i, y, x) != 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -217,7 +217,7 @@ class Rail : JObject
 		{
 			if (m_typ[i] < 0) continue;
 			if (isOnRail(i, y, x) != 0 && getZ(i, y, x) == z)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -230,7 +230,7 @@ class Rail : JObject
 		{
 			if (m_typ[i] < 0) continue;
 			if ((m_iFY[i] == y && m_iFX[i] == x) || (m_iTY[i] == y && m_iTX[i] == x))
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -308,7 +308,7 @@ class Rail : JObject
 			if (be >= 0 && isElevated(i) != be) continue;
 			if (Math.Max(m_iFZ[i], m_iTZ[i]) < lo || Math.Min(m_iFZ[i], m_iTZ[i]) > hi) continue;
 			if (isUseMesh(m_iFY[i], m_iFX[i], m_iTY[i], m_iTX[i], my, mx) != 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -347,7 +347,7 @@ class Rail : JObject
 			if (t < 0) continue;
 			if ((int)(m_iFY[i] + (m_iTY[i] - m_iFY[i]) * t) / Map.m_ms == my
 					&& (int)(m_iFX[i] + (m_iTX[i] - m_iFX[i]) * t) / Map.m_ms == mx)
-				r = TUJLib.agv(r, j);
+				r = TUJLib.arrayadd(r, j);
 		}
 		return r;
 	}
@@ -360,7 +360,7 @@ class Rail : JObject
 		{
 			if (m_typ[i] < 0) continue;
 			if (getCrossT(z1, y1, x1, z2, y2, x2, i) > 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -373,7 +373,7 @@ class Rail : JObject
 		{
 			if (m_typ[i] < 0 || isElevated(i) != be) continue;
 			if (isOnSegment(fy, fx, ty, tx, m_iFY[i], m_iFX[i]) != 0 && isOnSegment(fy, fx, ty, tx, m_iTY[i], m_iTX[i]) != 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -384,7 +384,7 @@ class Rail : JObject
 		int[] r = new int[0];
 		for (int i = 0; i < a.Length; i++)
 			if (isElevated(a[i]) == be)
-				r = TUJLib.agv(r, a[i]);
+				r = TUJLib.arrayadd(r, a[i]);
 		return r;
 	}
 
@@ -397,7 +397,7 @@ class Rail : JObject
 			if (m_typ[i] < 0) continue;
 			int d = getLeave(i, z, y, x);
 			if (d >= 0)
-				r = TUJLib.agv(r, d ^ DIR);
+				r = TUJLib.arrayadd(r, d ^ DIR);
 		}
 		return r;
 	}
@@ -417,7 +417,7 @@ class Rail : JObject
 			if (m_typ[i] < 0 || i == (rn & MASK)) continue;
 			int d = getLeave(i, z, y, x);
 			if (d >= 0 && getCos(rn, d) > 0)
-				c = TUJLib.agv(c, d);
+				c = TUJLib.arrayadd(c, d);
 		}
 		// 真っ直ぐな順で b 番目（同じなら番号順）
 		for (int a = 0; a < c.Length; a++)

@@ -108,7 +108,7 @@ class Station : JObject
 	}
 	public static char[] getNameCA(int i)
 	{
-		return getName(i)._toString().ToCharArray();
+		return getName(i).ToString().ToCharArray();
 	}
 
 	// [線路単位] 駅のマスの角（乗り換えの歩き区間と同じ点）
@@ -253,7 +253,7 @@ class Station : JObject
 		int[] r = new int[0];
 		for (int i = 0; i < size(); i++)
 			if (isValid(i) != 0 && TUJLib.searchIndex2(m_ia2Mesh[i], my, mx) >= 0)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		return r;
 	}
 	// myx = {my, mx} @see Sub.RtoM
@@ -276,7 +276,7 @@ class Station : JObject
 		{
 			if (isValid(i) == 0 || isYard(i) != 0 || getDist2(i, my, mx) > range * range) continue;
 			int n = r.Length;
-			r = TUJLib.agv(r, i);
+			r = TUJLib.arrayadd(r, i);
 			for (; n > 0 && getDist2(r[n - 1], my, mx) > getDist2(i, my, mx); n--)
 				r[n] = r[n - 1];
 			r[n] = i;

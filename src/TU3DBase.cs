@@ -192,11 +192,11 @@ internal class TU3DBase : JObject
 			// Type 0 emits a colour per triangle, matching the strip being split into separate
 			// triangles.
 			for (int i = 0; i < getTriangleNum(idx); i++)
-				a = TUJLib.agv(a, m_cl[idx]);
+				a = TUJLib.arrayadd(a, m_cl[idx]);
 			return a;
 		}
 		else
-			return TUJLib.agv(a, m_cl[idx]);
+			return TUJLib.arrayadd(a, m_cl[idx]);
 	}
 
 	public int[] addTexCoordArray(int[] a, int idx, int ty, int no)

@@ -24,6 +24,6 @@ internal class TUFile
 
 	static string esc(J_String s)
 	{
-		return System.Uri.EscapeDataString(s == null ? "" : s._toString());
+		return System.Uri.EscapeDataString(s == null ? "" : s.ToString());
 	}
 }

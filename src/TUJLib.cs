@@ -96,7 +96,7 @@ internal class TUJLib
 	//────────────────────────── 配列
 
 	// 末尾に v を足した新しい配列 (a は null でもよい)
-	public static int[] agv(int[] a, int v)
+	public static int[] arrayadd(int[] a, int v)
 	{
 		int n = a == null ? 0 : a.Length;
 		int[] r = new int[n + 1];

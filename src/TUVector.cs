@@ -5,7 +5,7 @@ internal class TUVector
 {
     public int[] m_ia = new int[0];
 
-    public void push(int v) { m_ia = TUJLib.agv(m_ia, v); }
+    public void push(int v) { m_ia = TUJLib.arrayadd(m_ia, v); }
 
     public int last() { return m_ia[m_ia.Length - 1]; }
 

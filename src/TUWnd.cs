@@ -29,7 +29,7 @@ internal class TUWnd
 
     public static void setString(int w, int i, J_String s)
     {
-        setString(w, i, s._toString());
+        setString(w, i, s.ToString());
     }
 
     public static void setString(int w, int i, char[] ca)
@@ -40,14 +40,6 @@ internal class TUWnd
     public static void setString(int w, int i, char[] ca, int off, int len)
     {
         setString(w, i, new string(ca, off, len));
-    }
-
-    /// <summary>
-    /// 文字列 i を s にする。
-    /// </summary>
-    public static void aha(int w, int i, J_String s)
-    {
-        setString(w, i, s);
     }
 
     public static void setTextFC(int w, int i, int c)

@@ -360,7 +360,7 @@ class Train : JObject
 		return TrainSpec.s_o[m_Typ[ti]].m_accel;
 	}
 
-	public static int getBreaking(int ti)
+	public static int getBraking(int ti)
 	{
 		return TrainSpec.s_o[m_Typ[ti]].m_brake;
 	}
@@ -401,7 +401,7 @@ class Train : JObject
 		for (n = 0; n < 18; n++)
 			if (m_sName[i * 18 + n] == 0)
 				break;
-		string s = new J_String(m_sName, i * 18, n)._toString();
+		string s = new J_String(m_sName, i * 18, n).ToString();
 		if (s.Length > len)
 			s = s.Substring(0, len);
 		return s;
@@ -654,7 +654,7 @@ class Train : JObject
 		if (v < 0)
 			return (int)-v;
 		long c = 600;		// 10秒ごとには見直す
-		long a = getAcceleration(ti), b = getBreaking(ti);
+		long a = getAcceleration(ti), b = getBraking(ti);
 		int lim = getMaxSP_um(ti);
 		if (m_ac[ti] == 5)
 		{
@@ -748,7 +748,7 @@ class Train : JObject
 			return;
 		m_NP[ti] -= x;
 		long v = m_SP[ti];
-		if (m_ac[ti] != 5 && v >= 0 && (long)m_NP[ti] * 10000 <= v * v / (2 * getBreaking(ti)) + v)
+		if (m_ac[ti] != 5 && v >= 0 && (long)m_NP[ti] * 10000 <= v * v / (2 * getBraking(ti)) + v)
 		{
 			m_ac[ti] = 5;
 			m_iNextCount[ti] = 0;

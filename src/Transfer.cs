@@ -9,7 +9,7 @@ class Transfer : JObject
 	public static sbyte[] m_typ = null;		// 種類。負なら空きスロット
 	public static short[] m_swaP = null;	// [ti*4] fy, fx, ty, tx
 	public static short[] m_swaC = null;	// [ti*8] 経路欄（セーブされる配列）
-	// margeMap が使う m_swaC の別名。resize が両方を同じ配列にする
+	// mergeMap が使う m_swaC の別名。resize が両方を同じ配列にする
 	public static short[] m_swaR = null;
 
 	// 追加。経路欄は routes の先頭から（8個まで）。いっぱいなら -1
@@ -134,7 +134,7 @@ class Transfer : JObject
 			{
 				if (m_swaC[i * 8 + k] == si + 16384)
 				{
-					r = TUJLib.agv(r, i);
+					r = TUJLib.arrayadd(r, i);
 					remove(i);
 					break;
 				}

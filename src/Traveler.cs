@@ -157,7 +157,7 @@ class Traveler: JObject {
 			if (Destination.isTrain(obj[i].m_swDI, obj[i].m_sbDTI) == 0)
 				continue;
 			if (obj[i].m_sdwC == -1 - ti)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}
@@ -427,7 +427,7 @@ class Traveler: JObject {
 		for (int i = size() - 1; i >= 0; i--)
 			if (obj[i].isValid() != 0
 					&& ti == -1 - obj[i].m_sdwC)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		return r;
 	}
 
@@ -648,7 +648,7 @@ class Traveler: JObject {
 					&& xy[0] <= y + s
 					&& xy[1] >= x - s
 					&& xy[1] <= x + s)
-				r = TUJLib.agv(r, i);
+				r = TUJLib.arrayadd(r, i);
 		}
 		return r;
 	}

@@ -246,7 +246,7 @@ public class PeopleTests
         Assert.Equal(bi, System.Array.IndexOf(a, (short)d) / 8);
         // the slots are not saved: a load makes them again from the trips
         Block.init(Sub.m_iBY * Sub.m_iBX);
-        Destination.renewBlockDestiantion();
+        Destination.renewBlockDestination();
         a = (Map.isHouse(Destination.getTypeStart(d)) != 0) ? Block.m_swaDH : Block.m_swaDO;
         Assert.Equal(bi, System.Array.IndexOf(a, (short)d) / 8);
     }

@@ -140,7 +140,7 @@ public class SaveTests
         sbyte[] typ = (sbyte[])Map.m_aTyp.Clone();
 
         fixed (sbyte* p = sz(fn))
-            mc.margeMap(0, p);
+            mc.mergeMap(0, p);
         File.Delete(fn);
         Assert.Equal(2 * w, (int)mc.m_swa[1]);
         Assert.Equal(2 * w, Map.m_mx);

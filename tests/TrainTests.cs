@@ -202,7 +202,7 @@ public class TrainTests
             if (Train.m_NF[0] != nf)
             {
                 nf = Train.m_NF[0];
-                seen = TUJLib.agv(seen, nf);
+                seen = TUJLib.arrayadd(seen, nf);
             }
         }
         Assert.True(seen.Length >= 18);
