@@ -699,21 +699,21 @@ internal partial class MainCanvas : CanvasEx
             }
             // Level indices run to m_my and m_mx inclusive, while type indices below stop at
             // m_my-1 and m_mx-1.
-            for(int l4 = Map.m_my ; l4>= 0;  l4--){
-                Map.setSLv(l4, 0      , -20);
-                Map.setSLv(l4, Map.m_mx, -20);
+            for(int my = Map.m_my ; my>= 0;  my--){
+                Map.setSLv(my, 0      , -20);
+                Map.setSLv(my, Map.m_mx, -20);
             }
-            for(int m4 = Map.m_mx ; m4>= 0;  m4--){
-                Map.setSLv( 0, m4,       -20);
-                Map.setSLv(Map.m_my, m4, -20);
+            for(int mx = Map.m_mx ; mx>= 0;  mx--){
+                Map.setSLv( 0, mx,       -20);
+                Map.setSLv(Map.m_my, mx, -20);
             }
-            for(int n4 = Map.m_my-1; n4>=0; n4--){
-                setMapTyp(n4, 0,    4);
-                setMapTyp(n4, Map.m_mx-1, 4);
+            for(int my = Map.m_my-1; my>=0; my--){
+                setMapTyp(my, 0,    4);
+                setMapTyp(my, Map.m_mx-1, 4);
             }
-            for(int n5 = Map.m_mx-1; n5>=0; n5--){
-                setMapTyp(0,      n5, 4);
-                setMapTyp(Map.m_my-1, n5, 4);
+            for(int mx = Map.m_mx-1; mx>=0; mx--){
+                setMapTyp(0,      mx, 4);
+                setMapTyp(Map.m_my-1, mx, 4);
             }
 
             // count+1 cells become forest: a 256 by 256 map gives 1025. A walk leaving the map

@@ -496,14 +496,14 @@ public unsafe void putMap (Graphics g)
 			L = TUJLib.strcat (g_putMap, L, Station.getNameCA (n));
 			
 			int val = Value.min (Station.m_PDH[n], Station.m_PDO[n]);
-			int b1 = 0x003355;
-			int b2 = 0x1ddeeff;
+			int bc = 0x003355;
+			int fc = 0x1ddeeff;
 			if (val < 0)
 			{
-				b1 = val * 0x201 + 0xffff80;
-				b2 = 0x1003355;
+				bc = val * 0x201 + 0xffff80;
+				fc = 0x1003355;
 			}
-			s_tug.drawStringEx (g_putMap, 0, L, X, Y, 0xffff, 0xffff, b1, b2); 
+			s_tug.drawStringEx (g_putMap, 0, L, X, Y, 0xffff, 0xffff, bc, fc); 
 		}
 		setFontStandard ();
 	}
