@@ -860,23 +860,23 @@ internal partial class MainCanvas : CanvasEx
     }
 
     public void setSByteA (sbyte[] a, J_String s) {
-        J_String w1 = new J_String (s);
+        J_String cp = new J_String (s);
         // A len of 65535 reaches the end of a, so every byte after the string is zeroed.
-        setSByteA (a, 0, 65535, w1);
+        setSByteA (a, 0, 65535, cp);
     }
 
     /// <summary>
     /// Expands n bytes from asb[i] into n·8 entries of 0 or 1, least significant bit first.
     /// </summary>
     public sbyte[] toASBFromABit (sbyte[] asb, int i, int n) {
-        sbyte[] asb2 = null;
-        asb2 = new sbyte[(n * 8)];
-        int i2 = 0;
-        while (i2 < n) {
-            toASBFromBit (asb2, i2 * 8, asb[i2 + i]);
-            i2++;
+        sbyte[] ab = null;
+        ab = new sbyte[(n * 8)];
+        int k = 0;
+        while (k < n) {
+            toASBFromBit (ab, k * 8, asb[k + i]);
+            k++;
         }
-        sbyte[] result = asb2;
+        sbyte[] result = ab;
         return result;
     }
 
@@ -971,24 +971,24 @@ internal partial class MainCanvas : CanvasEx
     /// later ones are not tried.
     /// </summary>
     public byte readTexture () {
-        int n5;
+        int i;
         string s = null;
-        n5 = 0;
-        while (n5 < 2) {
+        i = 0;
+        while (i < 2) {
             s = "resource:///";
-            if (n5 == 0) {
+            if (i == 0) {
                 s = s + "map.bmp";
             }
-            if (n5 == 1) {
+            if (i == 1) {
                 s = s + "platform.bmp";
             }
             try {
-                m_texMain[n5] = new TUTexture (s);
+                m_texMain[i] = new TUTexture (s);
             } catch (IOException) {
                 byte b = 0;
                 return b;
             }
-            n5++;
+            i++;
         }
         byte result = 1;
         return result;
@@ -1019,8 +1019,8 @@ internal partial class MainCanvas : CanvasEx
         int[] sa = null;
         float[][] fArray = null;
         int[] iArray = null;
-        int n;
-        int n2;
+        int k;
+        int idx;
         m_swa[6] = (short) s;
         // Only the else branch changes m_swa[7], capping it at the mesh size.
         if (m_swa[7] < m_swa[6]) {
@@ -1029,60 +1029,60 @@ internal partial class MainCanvas : CanvasEx
             m_swa[7] = m_swa[6];
         }
         setPrimitiveCursor ();
-        n = m_swa[6] * 8;
+        k = m_swa[6] * 8;
         fArray = new float[1][];
         // The four corners sit at z -20, so mesh size 10 gives an 80 × 80 quad.
-        fArray[0] = new float[] { 0, 0, -20, n, 0, -20, 0, n, -20, n, n, -20 };
+        fArray[0] = new float[] { 0, 0, -20, k, 0, -20, 0, k, -20, k, k, -20 };
         iArray = new int[1];
         iArray[0] = 153;
         TU3D tU3D = new TU3D (fArray, iArray, 0);
         m_t3dSea = tU3D;
-        int n3 = 0;
-        while (n3 < 2401) {
-            sa = m_praGroundP[n3].getVertexArray ();
-            int n4 = 0;
-            while (n4 < 8) {
-                int n5 = 0;
-                while (n5 < 8) {
+        int gi = 0;
+        while (gi < 2401) {
+            sa = m_praGroundP[gi].getVertexArray ();
+            int py = 0;
+            while (py < 8) {
+                int px = 0;
+                while (px < 8) {
                     // Each quad takes 12 ints, four vertices of x, y and z. Only x and y are
                     // rewritten, so z values are kept. With mesh size 10, row 2, col 3 starts at
                     // index 228 and spans x 30..40 and y 20..30.
-                    n2 = (n4 * 8 + n5) * 12;
-                    int n6 = n4 * m_swa[6];
-                    int n7 = n5 * m_swa[6];
-                    sa[n2] = n7;
-                    sa[n2 + 1] = n6;
-                    sa[n2 + 3] = n7 + m_swa[6];
-                    sa[n2 + 4] = n6;
-                    sa[n2 + 6] = n7 + m_swa[6];
-                    sa[n2 + 7] = n6 + m_swa[6];
-                    sa[n2 + 9] = n7;
-                    sa[n2 + 10] = n6 + m_swa[6];
-                    n5++;
+                    idx = (py * 8 + px) * 12;
+                    int y = py * m_swa[6];
+                    int x = px * m_swa[6];
+                    sa[idx] = x;
+                    sa[idx + 1] = y;
+                    sa[idx + 3] = x + m_swa[6];
+                    sa[idx + 4] = y;
+                    sa[idx + 6] = x + m_swa[6];
+                    sa[idx + 7] = y + m_swa[6];
+                    sa[idx + 9] = x;
+                    sa[idx + 10] = y + m_swa[6];
+                    px++;
                 }
-                n4++;
+                py++;
             }
-            sa = m_praGroundN[n3].getVertexArray ();
-            int n8 = 0;
-            while (n8 < 8) {
-                int n5 = 0;
-                while (n5 < 8) {
-                    n = (n8 * 8 + n5) * 12;
-                    int n9 = n8 * m_swa[6];
-                    int n10 = n5 * m_swa[6];
-                    sa[n] = n10;
-                    sa[n + 1] = n9;
-                    sa[n + 3] = n10 + m_swa[6];
-                    sa[n + 4] = n9;
-                    sa[n + 6] = n10 + m_swa[6];
-                    sa[n + 7] = n9 + m_swa[6];
-                    sa[n + 9] = n10;
-                    sa[n + 10] = n9 + m_swa[6];
-                    n5++;
+            sa = m_praGroundN[gi].getVertexArray ();
+            int ny = 0;
+            while (ny < 8) {
+                int nx = 0;
+                while (nx < 8) {
+                    k = (ny * 8 + nx) * 12;
+                    int y = ny * m_swa[6];
+                    int x = nx * m_swa[6];
+                    sa[k] = x;
+                    sa[k + 1] = y;
+                    sa[k + 3] = x + m_swa[6];
+                    sa[k + 4] = y;
+                    sa[k + 6] = x + m_swa[6];
+                    sa[k + 7] = y + m_swa[6];
+                    sa[k + 9] = x;
+                    sa[k + 10] = y + m_swa[6];
+                    nx++;
                 }
-                n8++;
+                ny++;
             }
-            n3++;
+            gi++;
         }
     }
     /// <summary>
@@ -1114,12 +1114,12 @@ internal partial class MainCanvas : CanvasEx
         }
         if (Train.m_NF[ti] != -2) {
             // Dividing rail coordinates by the mesh size gives the map cell.
-            int n = Train.getRY (ti, 0) / m_swa[6];
-            int n2 = Train.getRX (ti, 0) / m_swa[6];
-            int n3 = getMapTyp (n, n2);
-            if (n3 == 7) {
+            int my = Train.getRY (ti, 0) / m_swa[6];
+            int mx = Train.getRX (ti, 0) / m_swa[6];
+            int typ = getMapTyp (my, mx);
+            if (typ == 7) {
                 m_bPutTrainStC = 0;
-            } else if (n3 == 8 || n3 == 9) {
+            } else if (typ == 8 || typ == 9) {
                 setTrainStateC (ti, FoBuild.searchForm_rail (rb));
             }
         }
@@ -1131,31 +1131,31 @@ internal partial class MainCanvas : CanvasEx
     /// before more time passes.
     /// </summary>
     public int advanceTrain_nextCount (int cnt) {
-        int i10 = 0;
-        int i11 = 0;
+        int ev = 0;
+        int used = 0;
         while (cnt > 0) {
-            int n = Train.researchNextCount (cnt);
-            cnt = cnt - n;
+            int len = Train.researchNextCount (cnt);
+            cnt = cnt - len;
             // m_la[0] is the running count total. Signals are renewed once per step, before any
             // train moves.
-            m_la[0] = m_la[0] + n;
+            m_la[0] = m_la[0] + len;
             Bunki.renewSignal (Sub.getDiaIndex ());
-            i11 = i11 + n;
+            used = used + len;
             int j = 0;
             while (j < Train.size ()) {
                 if (Train.isArrange (j) == 0) {
                     j++;
                     continue;
                 }
-                Train.m_iNextCount[j] = Train.m_iNextCount[j] - n;
-                int n2 = Train.m_SP[j];
-                // A negative speed is a stop countdown. It counts up by n, and the wait is charged
+                Train.m_iNextCount[j] = Train.m_iNextCount[j] - len;
+                int sp = Train.m_SP[j];
+                // A negative speed is a stop countdown. It counts up by len, and the wait is charged
                 // unless the train is in the yard.
-                if (n2 < 0) {
+                if (sp < 0) {
                     if (Train.isYard (j) == 0) {
-                        addExpense (j, n);
+                        addExpense (j, len);
                     }
-                    Train.m_SP[j] = Train.m_SP[j] + n;
+                    Train.m_SP[j] = Train.m_SP[j] + len;
                     // Once the countdown reaches or passes zero, speed is pinned to 0. The train
                     // leaves only if m_NF is not negative, but the step counts as an event either
                     // way.
@@ -1167,51 +1167,51 @@ internal partial class MainCanvas : CanvasEx
                                 m_bPutTrainStC = 0;
                             }
                         }
-                        i10++;
+                        ev++;
                     }
                 } else {
-                    int n3 = 0;
-                    int n4;
+                    int a = 0;
+                    int lim;
                     // Base running cost per count is top speed in km scaled by (m_rc + 2) / 256.
                     // It is doubled while accelerating and zeroed while braking.
-                    int n5 = Train.getMaxSP_km (j) * (Train.obj[j].m_rc + 2) / 256;
+                    int cost = Train.getMaxSP_km (j) * (Train.obj[j].m_rc + 2) / 256;
                     // ac 5 is braking: there is no running cost, and speed drops by the braking
                     // rate per count, never below 0.
                     if (Train.m_ac[j] == 5) {
-                        n5 = 0;
-                        n3 = -Train.getBraking (j);
-                        Train.m_SP[j] = Train.m_SP[j] + n3 * n;
+                        cost = 0;
+                        a = -Train.getBraking (j);
+                        Train.m_SP[j] = Train.m_SP[j] + a * len;
                         if (Train.m_SP[j] < 0) {
                             Train.m_SP[j] = 0;
                         }
                     } else {
-                        n4 = Train.getMaxSP_um (j);
-                        int n6 = n4 - n2;
+                        lim = Train.getMaxSP_um (j);
+                        int gap = lim - sp;
                         // Above the limit, speed is cut straight to it, but this step's distance
-                        // still uses the old speed n2.
-                        if (n6 < 0) {
-                            Train.m_SP[j] = n4;
+                        // still uses the old speed sp.
+                        if (gap < 0) {
+                            Train.m_SP[j] = lim;
                         }
                         // ac 4 holds speed with no acceleration. ac 0 or 2 becomes 1 once the
                         // train speeds up.
-                        if (n6 > 0 && Train.m_ac[j] != 4) {
+                        if (gap > 0 && Train.m_ac[j] != 4) {
                             if (Train.m_ac[j] == 0 || Train.m_ac[j] == 2) {
                                 Train.m_ac[j] = 1;
                             }
-                            n3 = Train.getAcceleration (j);
-                            n5 = n5 * 2;
-                            int n7;
+                            a = Train.getAcceleration (j);
+                            cost = cost * 2;
+                            int nsp;
                             // The new speed is capped at the limit. For example, limit 120, speed
-                            // 100, acceleration 3 and n 10 give 120, not 130.
-                            if (n4 < n2 + n3 * n) {
-                                n7 = n4;
+                            // 100, acceleration 3 and len 10 give 120, not 130.
+                            if (lim < sp + a * len) {
+                                nsp = lim;
                             } else {
-                                n7 = n2 + n3 * n;
+                                nsp = sp + a * len;
                             }
-                            Train.m_SP[j] = n7;
+                            Train.m_SP[j] = nsp;
                             // Reaching the limit moves ac on one stage, and only the move into
                             // stage 4 runs the two searchForm calls.
-                            if (Train.m_SP[j] == n4) {
+                            if (Train.m_SP[j] == lim) {
                                 Train.m_ac[j] = (sbyte) (Train.m_ac[j] + 1);
                                 if (Train.m_ac[j] == 4) {
                                     Train.searchForm_setNP (j, Train.m_NF[j]);
@@ -1220,22 +1220,22 @@ internal partial class MainCanvas : CanvasEx
                             }
                         }
                     }
-                    // Distance is v·n + a·n²/2, using the speed at the start of the step. With v
-                    // 100, a 3 and n 4 this is 400 + 24 = 424. At the limit, or in stage 4, a is
-                    // 0, so the distance is v·n.
-                    n4 = n2 * n + n3 * n * n / 2;
-                    if (Train.advance (j, n4) != 0) {
-                        i10++;
+                    // Distance is v·len + a·len²/2, using the speed at the start of the step. With v
+                    // 100, a 3 and len 4 this is 400 + 24 = 424. At the limit, or in stage 4, a is
+                    // 0, so the distance is v·len.
+                    lim = sp * len + a * len * len / 2;
+                    if (Train.advance (j, lim) != 0) {
+                        ev++;
                     }
-                    addExpense (j, n5 * n);
+                    addExpense (j, cost * len);
                 }
                 j++;
             }
-            if (i10 > 0) {
+            if (ev > 0) {
                 break;
             }
         }
-        int result2 = i11;
+        int result2 = used;
         return result2;
     }
 }
