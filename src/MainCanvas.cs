@@ -584,8 +584,7 @@ internal partial class MainCanvas : CanvasEx
         if ((a & 128) == 128) {
             c++;
         }
-        int result = c;
-        return result;
+        return c;
     }
 
     /// <summary>
@@ -749,8 +748,7 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 2;
         } while (true);
-        int result = i;
-        return result;
+        return i;
     }
 
     /// <summary>
@@ -765,8 +763,7 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 10;
         } while (true);
-        long result = i;
-        return result;
+        return i;
     }
 
     public long pow_2_SQWORD (int n) {
@@ -778,8 +775,7 @@ internal partial class MainCanvas : CanvasEx
             }
             i *= 2;
         } while (true);
-        long result = i;
-        return result;
+        return i;
     }
 
     /// <summary>
@@ -876,8 +872,7 @@ internal partial class MainCanvas : CanvasEx
             toASBFromBit (ab, k * 8, asb[k + i]);
             k++;
         }
-        sbyte[] result = ab;
-        return result;
+        return ab;
     }
 
     public void toASBFromBit (sbyte[] asb, int i, int bt) {
@@ -1235,7 +1230,6 @@ internal partial class MainCanvas : CanvasEx
                 break;
             }
         }
-        int result2 = used;
-        return result2;
+        return used;
     }
 }
