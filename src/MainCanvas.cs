@@ -1014,7 +1014,7 @@ internal partial class MainCanvas : CanvasEx
         int[] sa = null;
         float[][] fArray = null;
         int[] iArray = null;
-        int k;
+        int side;
         int idx;
         m_swa[6] = (short) s;
         // Only the else branch changes m_swa[7], capping it at the mesh size.
@@ -1024,10 +1024,10 @@ internal partial class MainCanvas : CanvasEx
             m_swa[7] = m_swa[6];
         }
         setPrimitiveCursor ();
-        k = m_swa[6] * 8;
+        side = m_swa[6] * 8;
         fArray = new float[1][];
         // The four corners sit at z -20, so mesh size 10 gives an 80 × 80 quad.
-        fArray[0] = new float[] { 0, 0, -20, k, 0, -20, 0, k, -20, k, k, -20 };
+        fArray[0] = new float[] { 0, 0, -20, side, 0, -20, 0, side, -20, side, side, -20 };
         iArray = new int[1];
         iArray[0] = 153;
         TU3D tU3D = new TU3D (fArray, iArray, 0);
@@ -1062,17 +1062,17 @@ internal partial class MainCanvas : CanvasEx
             while (ny < 8) {
                 int nx = 0;
                 while (nx < 8) {
-                    k = (ny * 8 + nx) * 12;
+                    idx = (ny * 8 + nx) * 12;
                     int y = ny * m_swa[6];
                     int x = nx * m_swa[6];
-                    sa[k] = x;
-                    sa[k + 1] = y;
-                    sa[k + 3] = x + m_swa[6];
-                    sa[k + 4] = y;
-                    sa[k + 6] = x + m_swa[6];
-                    sa[k + 7] = y + m_swa[6];
-                    sa[k + 9] = x;
-                    sa[k + 10] = y + m_swa[6];
+                    sa[idx] = x;
+                    sa[idx + 1] = y;
+                    sa[idx + 3] = x + m_swa[6];
+                    sa[idx + 4] = y;
+                    sa[idx + 6] = x + m_swa[6];
+                    sa[idx + 7] = y + m_swa[6];
+                    sa[idx + 9] = x;
+                    sa[idx + 10] = y + m_swa[6];
                     nx++;
                 }
                 ny++;
@@ -1126,7 +1126,7 @@ internal partial class MainCanvas : CanvasEx
     /// before more time passes.
     /// </summary>
     public int advanceTrain_nextCount (int cnt) {
-        int ev = 0;
+        int events = 0;
         int used = 0;
         while (cnt > 0) {
             int len = Train.researchNextCount (cnt);
@@ -1162,11 +1162,11 @@ internal partial class MainCanvas : CanvasEx
                                 m_bPutTrainStC = 0;
                             }
                         }
-                        ev++;
+                        events++;
                     }
                 } else {
                     int a = 0;
-                    int lim;
+                    int lim, dist;
                     // Base running cost per count is top speed in km scaled by (m_rc + 2) / 256.
                     // It is doubled while accelerating and zeroed while braking.
                     int cost = Train.getMaxSP_km (j) * (Train.obj[j].m_rc + 2) / 256;
@@ -1218,15 +1218,15 @@ internal partial class MainCanvas : CanvasEx
                     // Distance is v·len + a·len²/2, using the speed at the start of the step. With v
                     // 100, a 3 and len 4 this is 400 + 24 = 424. At the limit, or in stage 4, a is
                     // 0, so the distance is v·len.
-                    lim = sp * len + a * len * len / 2;
-                    if (Train.advance (j, lim) != 0) {
-                        ev++;
+                    dist = sp * len + a * len * len / 2;
+                    if (Train.advance (j, dist) != 0) {
+                        events++;
                     }
                     addExpense (j, cost * len);
                 }
                 j++;
             }
-            if (ev > 0) {
+            if (events > 0) {
                 break;
             }
         }
