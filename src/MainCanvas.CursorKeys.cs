@@ -6,18 +6,18 @@ partial class MainCanvas : CanvasEx
 	/// </summary>
 	public int checkCursorKeyM(int ms)
 	{
-		int s, l0, i, l1, k, j, l2, ret, sx, sy, i0;
+		int s, l0, i, vx, up, j, right, ret, sx, sy, i0;
 		int speed = m_swa[2] * (m_sba[23] + 1);
-		k = 0;
-		if (m_sbaKey[0] == 1) { k = 1; }
-		else if (m_swaKey[0] >= 160) { k = speed * ms / 384; }
+		up = 0;
+		if (m_sbaKey[0] == 1) { up = 1; }
+		else if (m_swaKey[0] >= 160) { up = speed * ms / 384; }
 		// Bit 2 of the key state (a repeat of the held key) sets a floor of 1. A repeat before the
 		// 160 threshold, or whose timed step rounds to 0, still moves one cell. The timed step is
 		// speed * ms / 384: with m_swa[2] = 8, m_sba[23] = 1 and ms = 48 it is 16 * 48 / 384 = 2.
-		k = (k > (m_sbaKey[0] & 2) / 2 ? k : (m_sbaKey[0] & 2) / 2);
+		up = (up > (m_sbaKey[0] & 2) / 2 ? up : (m_sbaKey[0] & 2) / 2);
 		// The cap keeps m_swa[4] at or below m_swa[0] - 1. On the last row the step becomes 0, so
 		// the edge scroll below is skipped too.
-		k = (k < m_swa[0] - m_swa[4] - 1 ? k : m_swa[0] - m_swa[4] - 1);
+		up = (up < m_swa[0] - m_swa[4] - 1 ? up : m_swa[0] - m_swa[4] - 1);
 		j = 0;
 		if (m_sbaKey[1] == 1){ j = 1; }
 		else if (m_swaKey[1] >= 160){ j = speed * ms / 384; }
@@ -28,21 +28,21 @@ partial class MainCanvas : CanvasEx
 		else if (m_swaKey[2] >= 160){ i = speed * ms / 384; }
 		i = (i > (m_sbaKey[2] & 2) / 2 ? i : (m_sbaKey[2] & 2) / 2);
 		i = (i < m_swa[5] ? i : m_swa[5]);
-		l2 = 0;
-		if (m_sbaKey[3] == 1){ l2 = 1; }
-		else if (m_swaKey[3] >= 160){ l2 = speed * ms / 384; }
-		l2 = (l2 > (m_sbaKey[3] & 2) / 2 ? l2 : (m_sbaKey[3] & 2) / 2);
-		l2 = (l2 < m_swa[1] - m_swa[5] - 1 ? l2 : m_swa[1] - m_swa[5] - 1);
+		right = 0;
+		if (m_sbaKey[3] == 1){ right = 1; }
+		else if (m_swaKey[3] >= 160){ right = speed * ms / 384; }
+		right = (right > (m_sbaKey[3] & 2) / 2 ? right : (m_sbaKey[3] & 2) / 2);
+		right = (right < m_swa[1] - m_swa[5] - 1 ? right : m_swa[1] - m_swa[5] - 1);
 		if (m_sba[5] < 2)
 		{
-			if (k > 0) 
+			if (up > 0) 
 			{
-				m_swa[4] += (short)k;
-				// Near the bottom edge the view scrolls by the same distance, k cells of m_swa[6]
+				m_swa[4] += (short)up;
+				// Near the bottom edge the view scrolls by the same distance, up cells of m_swa[6]
 				// units.
 				if (getCursorY(m_swa[4]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize)
 				{
-					m_sdwa[15] += k * m_swa[6];
+					m_sdwa[15] += up * m_swa[6];
 				}
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
@@ -69,12 +69,12 @@ partial class MainCanvas : CanvasEx
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
 			}
-			if (l2 > 0)
+			if (right > 0)
 			{
-				m_swa[5] += (short)l2;
+				m_swa[5] += (short)right;
 				if (this.getCursorX(m_swa[5]) > this.getWidth() - this.m_iBlockSize * 2)
 				{
-					m_sdwa[16] += l2 * m_swa[6];
+					m_sdwa[16] += right * m_swa[6];
 				}
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
@@ -111,28 +111,28 @@ partial class MainCanvas : CanvasEx
 			sx = 0;
 			sy = 0;
 			s = (int)(m_swa[6] * (float)1000);
-			l1 = (int)((float)s * (double)this.get3DVX());
+			vx = (int)((float)s * (double)this.get3DVX());
 			l0 = (int)((float)s * (double)this.get3DVY());
 			if ((m_sbaKey[0] & 3) != 0)
 			{
 				// Forward and back move along the view vector. Left and right use it turned a
 				// quarter turn, and two keys held together add both.
 				sx += -l0;
-				sy += -l1;
+				sy += -vx;
 			}
 			if ((m_sbaKey[1] & 3) != 0)
 			{
 				sx += l0;
-				sy += l1;
+				sy += vx;
 			}
 			if ((m_sbaKey[2] & 3) != 0)
 			{
-				sx += -l1;
+				sx += -vx;
 				sy += l0;
 			}
 			if ((m_sbaKey[3] & 3) != 0)
 			{
-				sx += l1;
+				sx += vx;
 				sy += -l0;
 			}
 			// Keys 6 and 7 change m_iVA only when m_bRailTyp is 0. Otherwise they change rail
