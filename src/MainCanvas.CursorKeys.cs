@@ -261,20 +261,20 @@ partial class MainCanvas : CanvasEx
 	/// </summary>
 	public int checkCursorKeyR(int ms)
 	{
-		int l, l0, i, i0, i1, s, l1, l2, ret, my, mx, sy, sx;
+		int l, l0, i, i0, up, left, l1, idx, ret, my, mx, sy, sx;
 		int speed = m_swa[2] * (m_sba[23] + 1);
-		i1 = 0;
-		if (m_sbaKey[0] == 1){ i1 = 1; }
-		else if (m_swaKey[0] >= 160){ i1 = speed * ms / 384; }
-		i1 = (i1 > (m_sbaKey[0] & 2) / 2 ? i1 : (m_sbaKey[0] & 2) / 2);
+		up = 0;
+		if (m_sbaKey[0] == 1){ up = 1; }
+		else if (m_swaKey[0] >= 160){ up = speed * ms / 384; }
+		up = (up > (m_sbaKey[0] & 2) / 2 ? up : (m_sbaKey[0] & 2) / 2);
 		i = 0;
 		if (m_sbaKey[1] == 1){ i = 1; }
 		else if (m_swaKey[1] >= 160){ i = speed * ms / 384; }
 		i = (i > (m_sbaKey[1] & 2) / 2 ? i : (m_sbaKey[1] & 2) / 2);
-		s = 0;
-		if (m_sbaKey[2] == 1){ s = 1; }
-		else if (m_swaKey[2] >= 160){ s = speed * ms / 384; }
-		s = (s > (m_sbaKey[2] & 2) / 2 ? s : (m_sbaKey[2] & 2) / 2);
+		left = 0;
+		if (m_sbaKey[2] == 1){ left = 1; }
+		else if (m_swaKey[2] >= 160){ left = speed * ms / 384; }
+		left = (left > (m_sbaKey[2] & 2) / 2 ? left : (m_sbaKey[2] & 2) / 2);
 		l = 0;
 		if (m_sbaKey[3] == 1){ l = 1; }
 		else if (m_swaKey[3] >= 160){ l = speed * ms / 384; }
@@ -283,9 +283,9 @@ partial class MainCanvas : CanvasEx
 		{
 			l0 = 0;
 			l1 = 0;
-			if (i1 > 0 && m_sdwa[13] < Map.getRYMax())
+			if (up > 0 && m_sdwa[13] < Map.getRYMax())
 			{
-				l0 = i1 * m_swa[7];
+				l0 = up * m_swa[7];
 				// The step is capped at the distance left to getRYMax, so m_sdwa[13] stays within
 				// 0..getRYMax.
 				l0 = (l0 < Map.getRYMax() - m_sdwa[13] ? l0 : Map.getRYMax() - m_sdwa[13]);
@@ -315,9 +315,9 @@ partial class MainCanvas : CanvasEx
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
 			}
-			if (s > 0 && m_sdwa[14] > 0)
+			if (left > 0 && m_sdwa[14] > 0)
 			{
-				l1 = s * m_swa[7];
+				l1 = left * m_swa[7];
 				l1 = (l1 < m_sdwa[14] ? l1 : m_sdwa[14]);
 				l1 = -l1;
 				m_sdwa[14] += l1;
@@ -490,14 +490,14 @@ partial class MainCanvas : CanvasEx
 			if ((m_sbaKey[7] & 3) != 0) { this.addRailSpd(1); m_bRepaint = 1; }
 			if (this.isMouseClickL() != 0)
 			{
-				l2 = TUWnd2.searchTextIndex(this.m_iWndRailTyp, TUBase.m_iMouseY, TUBase.m_iMouseX);
-				if (l2 == 0) 
+				idx = TUWnd2.searchTextIndex(this.m_iWndRailTyp, TUBase.m_iMouseY, TUBase.m_iMouseX);
+				if (idx == 0) 
 				{
 					this.addRailSpd(-1);
 					this.m_bRepaint = 1;
 					return 0;
 				}
-				else if (l2 == 1) 
+				else if (idx == 1) 
 				{
 					this.addRailSpd(1);
 					this.m_bRepaint = 1;
