@@ -523,9 +523,7 @@ partial class MainCanvas : CanvasEx
 	}
 	public int getMaxSpeed()
 	{
-		int m;
 		// Returns 22 when add-on 17 is present, otherwise 16.
-		m = (this.isPlugin(17) != 0 ? 22 : 16);
-		return m;
+		return (this.isPlugin(17) != 0 ? 22 : 16);
 	}
 }
