@@ -106,9 +106,7 @@ internal partial class MainCanvas : CanvasEx
 			{
 				// The old value is tested before the step, so m_iVR reaches 360 before it wraps to
 				// 0.
-				int num = this.m_iVR;
-				this.m_iVR++;
-				if (num >= 360)
+				if (this.m_iVR++ >= 360)
 				{
 					this.m_iVR = 0;
 				}
@@ -116,9 +114,7 @@ internal partial class MainCanvas : CanvasEx
 			}
 			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
 			{
-				int num2 = this.m_iVR;
-				this.m_iVR--;
-				if (num2 == 0)
+				if (this.m_iVR-- == 0)
 				{
 					this.m_iVR += 360;
 				}
@@ -146,21 +142,19 @@ internal partial class MainCanvas : CanvasEx
 			{
 				// The handle moves by ms per call and is held within -800 to 800.
 				this.m_iDriveHandle += ms;
-				int iDriveHandle = (this.m_iDriveHandle >= 800) ? 800 : this.m_iDriveHandle;
-				this.m_iDriveHandle = iDriveHandle;
+				this.m_iDriveHandle = (this.m_iDriveHandle >= 800) ? 800 : this.m_iDriveHandle;
 			}
 			else if (CanvasEx.m_swaKey[3] > 0)
 			{
 				this.m_iDriveHandle -= ms;
-				int iDriveHandle2 = (this.m_iDriveHandle <= -800) ? -800 : this.m_iDriveHandle;
-				this.m_iDriveHandle = iDriveHandle2;
+				this.m_iDriveHandle = (this.m_iDriveHandle <= -800) ? -800 : this.m_iDriveHandle;
 			}
 			else
 			{
 				// With no steering key held, the handle returns toward 0 by at most ms, so it
 				// never overshoots past 0.
-				int num3 = (ms >= Math.Abs(this.m_iDriveHandle)) ? Math.Abs(this.m_iDriveHandle) : ms;
-				this.m_iDriveHandle -= num3 * Math.Sign(this.m_iDriveHandle);
+				int d = (ms >= Math.Abs(this.m_iDriveHandle)) ? Math.Abs(this.m_iDriveHandle) : ms;
+				this.m_iDriveHandle -= d * Math.Sign(this.m_iDriveHandle);
 			}
 			// At full lock the brake is set to 1. Key 4 adds 2, so m_iDriveBreak ends at 0 to 3.
 			if (Math.Abs(this.m_iDriveHandle) == 800)
@@ -169,9 +163,7 @@ internal partial class MainCanvas : CanvasEx
 			}
 			if ((CanvasEx.m_sbaKey[18] & 3) != 0)
 			{
-				int num4 = this.m_iVR;
-				this.m_iVR++;
-				if (num4 >= 360)
+				if (this.m_iVR++ >= 360)
 				{
 					this.m_iVR = 0;
 				}
@@ -179,9 +171,7 @@ internal partial class MainCanvas : CanvasEx
 			}
 			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
 			{
-				int num5 = this.m_iVR;
-				this.m_iVR--;
-				if (num5 == 0)
+				if (this.m_iVR-- == 0)
 				{
 					this.m_iVR += 360;
 				}
@@ -196,14 +186,14 @@ internal partial class MainCanvas : CanvasEx
 		{
 			// Map rotation steps by 3 degrees, or by 45 when m_sba[5] is 2, and stays within 0 to
 			// 359.
-			int num6 = 3;
+			int step = 3;
 			if (this.m_sba[5] == 2)
 			{
-				num6 = 45;
+				step = 45;
 			}
 			if ((CanvasEx.m_sbaKey[18] & 3) != 0)
 			{
-				this.m_swa[3] = (short)(this.m_swa[3] + num6);
+				this.m_swa[3] = (short)(this.m_swa[3] + step);
 				if (this.m_swa[3] >= 360)
 				{
 					this.m_swa[3] -= 360;
@@ -212,7 +202,7 @@ internal partial class MainCanvas : CanvasEx
 			}
 			if ((CanvasEx.m_sbaKey[19] & 3) != 0)
 			{
-				this.m_swa[3] = (short)(this.m_swa[3] - num6);
+				this.m_swa[3] = (short)(this.m_swa[3] - step);
 				if (this.m_swa[3] < 0)
 				{
 					this.m_swa[3] += 360;
@@ -258,18 +248,18 @@ internal partial class MainCanvas : CanvasEx
 		}
 		else
 		{
-			int num = TUBase.m_iMouseY - this.getFuncY();
-			if (num < 0)
+			int dy = TUBase.m_iMouseY - this.getFuncY();
+			if (dy < 0)
 			{
 				result = -2;
 			}
 			else
 			{
-				int num2 = TUBase.m_iMouseX / this.getFuncWidth();
+				int idx = TUBase.m_iMouseX / this.getFuncWidth();
 				// The 12 slots are split evenly over the lines. With 2 lines, the second row
 				// starts at index 6.
-				num2 += num / this.getFuncHeight() * (12 / this.getFuncLines());
-				result = ((num2 < 12) ? num2 : -1);
+				idx += dy / this.getFuncHeight() * (12 / this.getFuncLines());
+				result = ((idx < 12) ? idx : -1);
 			}
 		}
 		return result;
@@ -310,15 +300,15 @@ internal partial class MainCanvas : CanvasEx
 
 	public void renewWndFundY()
 	{
-		int num = this.m_sba[4] & 3;
+		int rows = this.m_sba[4] & 3;
 		if (this.m_sba[4] == 4)
 		{
-			num = 1;
+			rows = 1;
 		}
-		// Each row is fontSize*13/6 high. With font 12 and num 2, the fund window sits 52 above
+		// Each row is fontSize*13/6 high. With font 12 and rows 2, the fund window sits 52 above
 		// the map bottom and the cost window 78 above it.
-		TUWnd.m_iaY[this.m_iWndFund] = this.getMapHeight() - this.getFontSize() * 13 / 6 * num;
-		TUWnd.m_iaY[this.m_iWndCost] = this.getMapHeight() - this.getFontSize() * 13 / 6 * (num + 1);
+		TUWnd.m_iaY[this.m_iWndFund] = this.getMapHeight() - this.getFontSize() * 13 / 6 * rows;
+		TUWnd.m_iaY[this.m_iWndCost] = this.getMapHeight() - this.getFontSize() * 13 / 6 * (rows + 1);
 	}
 
 	/// <summary>
@@ -326,10 +316,10 @@ internal partial class MainCanvas : CanvasEx
 	/// </summary>
 	public byte execFunctionKey(int i)
 	{
-		int num = 3;
+		int step = 3;
 		if (this.m_sba[5] == 2)
 		{
-			num = 45;
+			step = 45;
 		}
 		switch (i)
 		{
@@ -361,11 +351,11 @@ internal partial class MainCanvas : CanvasEx
 			break;
 		case 8:
 			// Adding 360 before the modulo keeps the angle from going negative.
-			this.m_swa[3] = (short)((this.m_swa[3] + num) % 360);
+			this.m_swa[3] = (short)((this.m_swa[3] + step) % 360);
 			this.m_bRepaint = 1;
 			break;
 		case 9:
-			this.m_swa[3] = (short)((this.m_swa[3] - num + 360) % 360);
+			this.m_swa[3] = (short)((this.m_swa[3] - step + 360) % 360);
 			this.m_bRepaint = 1;
 			break;
 		case 10:
