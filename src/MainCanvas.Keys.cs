@@ -394,50 +394,50 @@ internal partial class MainCanvas : CanvasEx
 			TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
 			this.m_bRepaint = 1;
 		}
-		int num = TUWnd.m_iaY[this.m_iWndBuyTrainPrm];
-		int num2 = TUWnd.m_iaX[this.m_iWndBuyTrainPrm];
+		int wy = TUWnd.m_iaY[this.m_iWndBuyTrainPrm];
+		int wx = TUWnd.m_iaX[this.m_iWndBuyTrainPrm];
 		// Text row under the mouse; rows are fontSize*13/12 high after a top margin of fontSize/6.
-		int num3 = (TUBase.m_iMouseY - num - this.getFontSize() / 6) / (this.getFontSize() * 13 / 12);
-		if (this.m_bMouseMove != 0 && num2 < TUBase.m_iMouseX && TUBase.m_iMouseX < num2 + this.getFontSize() * 50 / 6)
+		int idx = (TUBase.m_iMouseY - wy - this.getFontSize() / 6) / (this.getFontSize() * 13 / 12);
+		if (this.m_bMouseMove != 0 && wx < TUBase.m_iMouseX && TUBase.m_iMouseX < wx + this.getFontSize() * 50 / 6)
 		{
-			if (num3 >= 0 && num3 < 4)
+			if (idx >= 0 && idx < 4)
 			{
 				TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
-				this.m_iBuyTrainP = num3;
+				this.m_iBuyTrainP = idx;
 				TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
 				this.m_bRepaint = 1;
 			}
 			else
 			{
-				num3 = TUWnd2.searchTextIndex(this.m_iWndBuyTrainPrm, TUBase.m_iMouseY, TUBase.m_iMouseX);
-				if (num3 == 4 || num3 == 5)
+				idx = TUWnd2.searchTextIndex(this.m_iWndBuyTrainPrm, TUBase.m_iMouseY, TUBase.m_iMouseX);
+				if (idx == 4 || idx == 5)
 				{
 					TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
-					this.m_iBuyTrainP = num3;
+					this.m_iBuyTrainP = idx;
 					TUW_Text.swapColor(TUWnd.getText(this.m_iWndBuyTrainPrm, this.m_iBuyTrainP));
 					this.m_bRepaint = 1;
 				}
 			}
 		}
 		// Columns 4 and 7 of a row act as the left and right keys.
-		if (num3 >= 0 && num3 < 4 && (TUBase.m_iMouseL == 1 || TUBase.m_iMouseL > 200L))
+		if (idx >= 0 && idx < 4 && (TUBase.m_iMouseL == 1 || TUBase.m_iMouseL > 200L))
 		{
-			int num4 = (TUBase.m_iMouseX - num2 - this.getFontSize() / 6) / this.getFontSize();
-			if (num4 == 4)
+			int col = (TUBase.m_iMouseX - wx - this.getFontSize() / 6) / this.getFontSize();
+			if (col == 4)
 			{
 				CanvasEx.m_sbaKey[2] = 1;
 			}
-			if (num4 == 7)
+			if (col == 7)
 			{
 				CanvasEx.m_sbaKey[3] = 1;
 			}
 		}
-		int num5 = this.m_app.m_lvBuyTrain.m_pos;
-		int num6 = TrainSpec.getColor(num5);
+		int pos = this.m_app.m_lvBuyTrain.m_pos;
+		int c = TrainSpec.getColor(pos);
 		// Item 1 maps to the byte at shift 16, item 3 to the byte at shift 0.
-		int num7 = (3 - this.m_iBuyTrainP) * 8;
-		num6 >>= num7;
-		num6 &= 255;
+		int sh = (3 - this.m_iBuyTrainP) * 8;
+		c >>= sh;
+		c &= 255;
 		if ((CanvasEx.m_sbaKey[2] & 3) != 0)
 		{
 			if (this.m_iBuyTrainP == 0)
@@ -447,11 +447,11 @@ internal partial class MainCanvas : CanvasEx
 					this.m_iBuyTrainCom--;
 				}
 			}
-			else if (this.m_iBuyTrainP < 4 && num6 > 0)
+			else if (this.m_iBuyTrainP < 4 && c > 0)
 			{
 				// The byte is only changed while it is inside 0 to 255, so the step never carries
 				// into a neighbouring byte.
-				TrainSpec.s_o[num5].m_color -= 1 << num7;
+				TrainSpec.s_o[pos].m_color -= 1 << sh;
 			}
 			this.putBuyTrainPrm();
 			this.m_bRepaint = 1;
@@ -465,9 +465,9 @@ internal partial class MainCanvas : CanvasEx
 					this.m_iBuyTrainCom++;
 				}
 			}
-			else if (this.m_iBuyTrainP < 4 && num6 < 255)
+			else if (this.m_iBuyTrainP < 4 && c < 255)
 			{
-				TrainSpec.s_o[num5].m_color += 1 << num7;
+				TrainSpec.s_o[pos].m_color += 1 << sh;
 			}
 			this.putBuyTrainPrm();
 			this.m_bRepaint = 1;
@@ -539,13 +539,13 @@ internal partial class MainCanvas : CanvasEx
 		}
 		if (this.m_bMouseMove != 0)
 		{
-			int diaPos_Mouse = this.getDiaPos_Mouse();
-			if (diaPos_Mouse >= 0)
+			int pos = this.getDiaPos_Mouse();
+			if (pos >= 0)
 			{
-				int num = diaPos_Mouse - this.m_iDiaPos;
+				int d = pos - this.m_iDiaPos;
 				// The mouse offset is rounded toward zero to a multiple of the step.
-				num = num / this.m_iDiaPS * this.m_iDiaPS;
-				this.m_iDiaPos += num;
+				d = d / this.m_iDiaPS * this.m_iDiaPS;
+				this.m_iDiaPos += d;
 				this.m_bRepaint = 1;
 			}
 		}
@@ -599,21 +599,21 @@ internal partial class MainCanvas : CanvasEx
 
 	public int getDiaPos_Mouse()
 	{
-		int num = (TUBase.m_iMouseY - this.getDiaY()) / this.m_iDiaSizeY;
-		int num2 = (TUBase.m_iMouseX - this.getDiaX()) / this.m_iDiaSizeX;
+		int y = (TUBase.m_iMouseY - this.getDiaY()) / this.m_iDiaSizeY;
+		int x = (TUBase.m_iMouseX - this.getDiaX()) / this.m_iDiaSizeX;
 		int result;
-		if (num2 < 0 || num2 >= Sub.getDiaColumn())
+		if (x < 0 || x >= Sub.getDiaColumn())
 		{
 			result = -1;
 		}
-		else if (num < 0 || num >= this.m_sba[25])
+		else if (y < 0 || y >= this.m_sba[25])
 		{
 			result = -1;
 		}
 		else
 		{
 			// Returns row * columns + column, or -1 outside the grid or beyond m_sba[25] rows.
-			result = num * Sub.getDiaColumn() + num2;
+			result = y * Sub.getDiaColumn() + x;
 		}
 		return result;
 	}
@@ -753,20 +753,20 @@ internal partial class MainCanvas : CanvasEx
 				{
 					TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
 				}
-				int num = TUWnd2.searchTextIndex(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX);
-				if (num >= 4)
+				int idx = TUWnd2.searchTextIndex(iWnd, TUBase.m_iMouseY, TUBase.m_iMouseX);
+				if (idx >= 4)
 				{
-					this.m_iYesNoY = num - 6;
+					this.m_iYesNoY = idx - 6;
 				}
 				else
 				{
 					this.m_iYesNoY = 0;
-					num = TUWnd2.searchTextIndex(this.m_iWndYesNo, TUBase.m_iMouseY, TUBase.m_iMouseX);
-					if (num == 0)
+					idx = TUWnd2.searchTextIndex(this.m_iWndYesNo, TUBase.m_iMouseY, TUBase.m_iMouseX);
+					if (idx == 0)
 					{
 						TUWnd2.m_ia2Pos[this.m_iWndYesNo] = 0;
 					}
-					if (num == 1)
+					if (idx == 1)
 					{
 						TUWnd2.m_ia2Pos[this.m_iWndYesNo] = 1;
 					}
