@@ -839,8 +839,8 @@ internal partial class MainCanvas : CanvasEx
 	public void constructMorido(int fy, int fx, int ty, int tx)
 	{
 		int fz = (int)Map.getZ_RYX(fy, fx);
-		int num = (int)Map.getZ_RYX(ty, tx);
-		this.constructMorido_main(fz, fy, fx, num - fz, ty - fy, tx - fx);
+		int tz = (int)Map.getZ_RYX(ty, tx);
+		this.constructMorido_main(fz, fy, fx, tz - fz, ty - fy, tx - fx);
 	}
 
 	public void constructMorido()
@@ -856,109 +856,108 @@ internal partial class MainCanvas : CanvasEx
 	/// </summary>
 	public void constructMorido_main(int fz, int fy, int fx, int vz, int vy, int vx)
 	{
-		int num = vx;
-		int num2 = -vy;
-		int num3 = (Math.Abs(vy) <= Math.Abs(vx)) ? Math.Abs(vx) : Math.Abs(vy);
-		int num4 = num3;
+		int oy = vx;
+		int ox = -vy;
+		int len = (Math.Abs(vy) <= Math.Abs(vx)) ? Math.Abs(vx) : Math.Abs(vy);
 		// Nothing is raised for a path of no length; one shorter than 48 is offset by its own
 		// length (divisor 1).
-		if (num4 == 0)
+		if (len == 0)
 		{
 			return;
 		}
-		num /= Math.Max(1, num4 / 24);
-		num2 /= Math.Max(1, num4 / 24);
+		oy /= Math.Max(1, len / 24);
+		ox /= Math.Max(1, len / 24);
 		for (int i = 0; i < 2; i++)
 		{
-			int num5 = -1;
-			int num6 = -1;
-			for (int j = 0; j <= num3 / this.m_swa[6]; j++)
+			int py = -1;
+			int px = -1;
+			for (int j = 0; j <= len / this.m_swa[6]; j++)
 			{
 				// Height runs linearly from fz to fz + vz. The path is sampled every m_swa[6]
 				// units.
-				int z = fz + vz * j * this.m_swa[6] / num3;
-				int num7 = fy + vy * j * this.m_swa[6] / num3 + num;
-				int num8 = fx + vx * j * this.m_swa[6] / num3 + num2;
-				int num9 = num7 / this.m_swa[6];
-				int num10 = num8 / this.m_swa[6];
+				int z = fz + vz * j * this.m_swa[6] / len;
+				int y = fy + vy * j * this.m_swa[6] / len + oy;
+				int x = fx + vx * j * this.m_swa[6] / len + ox;
+				int my = y / this.m_swa[6];
+				int mx = x / this.m_swa[6];
 				// changeSeaLevel runs once per cell entered, and always at the last sample so the
 				// end point is never skipped.
-				if (num5 != num9 || num6 != num10 || j == num3 / this.m_swa[6])
+				if (py != my || px != mx || j == len / this.m_swa[6])
 				{
-					num5 = num9;
-					num6 = num10;
-					this.changeSeaLevel(z, num7, num8);
+					py = my;
+					px = mx;
+					this.changeSeaLevel(z, y, x);
 				}
 			}
-			num = -num;
-			num2 = -num2;
+			oy = -oy;
+			ox = -ox;
 		}
 	}
 
 	public void constructTunnel()
 	{
-		int[] array = null;
+		int[] mesh = null;
 		// divisionMesh returns a flat list of z, y, x triples. Each pass joins one triple to the
 		// next, so the index moves by 3.
-		array = Sub.divisionMesh(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_iNZ, this.m_iNY, this.m_iNX);
-		int num = 0;
-		int num2 = 0;
-		while (num2 < array.Length - 3)
+		mesh = Sub.divisionMesh(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_iNZ, this.m_iNY, this.m_iNX);
+		int typ = 0;
+		int idx = 0;
+		while (idx < mesh.Length - 3)
 		{
-			int num3 = array[num2];
-			int num4 = array[num2 + 1];
-			int num5 = array[num2 + 2];
-			int num6 = array[num2 + 3];
-			int num7 = array[num2 + 4];
-			int num8 = array[num2 + 5];
-			byte b = 0;
+			int fz = mesh[idx];
+			int fy = mesh[idx + 1];
+			int fx = mesh[idx + 2];
+			int tz = mesh[idx + 3];
+			int ty = mesh[idx + 4];
+			int tx = mesh[idx + 5];
+			byte mark = 0;
 			// Where the ground is less than 50 above the track at either end, the segment gets
 			// rail type 2; otherwise it is type 3.
-			if ((double)Map.getZ_RYX(num4, num5) < (double)((float)(num3 + 50)) || (double)Map.getZ_RYX(num7, num8) < (double)((float)(num6 + 50)))
+			if ((double)Map.getZ_RYX(fy, fx) < (double)((float)(fz + 50)) || (double)Map.getZ_RYX(ty, tx) < (double)((float)(tz + 50)))
 			{
 				// Going from type 3 back to type 2 marks four cells near the previous point with
 				// map type 52.
-				if (num != 0 && num != 2)
+				if (typ != 0 && typ != 2)
 				{
-					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 1] + num5 - 1) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4 - 1) / 2 / Map.m_ms, (array[num2 - 1] + num5) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 1] + num5 - 1) / 2 / Map.m_ms, 52);
-					this.setMapTyp((array[num2 - 2] + num4) / 2 / Map.m_ms, (array[num2 - 1] + num5) / 2 / Map.m_ms, 52);
+					this.setMapTyp((mesh[idx - 2] + fy - 1) / 2 / Map.m_ms, (mesh[idx - 1] + fx - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((mesh[idx - 2] + fy - 1) / 2 / Map.m_ms, (mesh[idx - 1] + fx) / 2 / Map.m_ms, 52);
+					this.setMapTyp((mesh[idx - 2] + fy) / 2 / Map.m_ms, (mesh[idx - 1] + fx - 1) / 2 / Map.m_ms, 52);
+					this.setMapTyp((mesh[idx - 2] + fy) / 2 / Map.m_ms, (mesh[idx - 1] + fx) / 2 / Map.m_ms, 52);
 				}
-				num = 2;
+				typ = 2;
 			}
 			else
 			{
 				// Going from type 2 to type 3 marks the four cells around this segment's midpoint
 				// after the rail is added.
-				if (num == 2)
+				if (typ == 2)
 				{
-					b = 1;
+					mark = 1;
 				}
-				num = 3;
+				typ = 3;
 			}
-			this.addRail(num, this.m_iRailSpd, num3, num4, num5, num6, num7, num8);
-			if (b != 0)
+			this.addRail(typ, this.m_iRailSpd, fz, fy, fx, tz, ty, tx);
+			if (mark != 0)
 			{
-				this.setMapTyp((num4 + num7 - 1) / 2 / Map.m_ms, (num5 + num8 - 1) / 2 / Map.m_ms, 52);
-				this.setMapTyp((num4 + num7 - 1) / 2 / Map.m_ms, (num5 + num8) / 2 / Map.m_ms, 52);
-				this.setMapTyp((num4 + num7) / 2 / Map.m_ms, (num5 + num8 - 1) / 2 / Map.m_ms, 52);
-				this.setMapTyp((num4 + num7) / 2 / Map.m_ms, (num5 + num8) / 2 / Map.m_ms, 52);
+				this.setMapTyp((fy + ty - 1) / 2 / Map.m_ms, (fx + tx - 1) / 2 / Map.m_ms, 52);
+				this.setMapTyp((fy + ty - 1) / 2 / Map.m_ms, (fx + tx) / 2 / Map.m_ms, 52);
+				this.setMapTyp((fy + ty) / 2 / Map.m_ms, (fx + tx - 1) / 2 / Map.m_ms, 52);
+				this.setMapTyp((fy + ty) / 2 / Map.m_ms, (fx + tx) / 2 / Map.m_ms, 52);
 			}
-			num2 += 3;
+			idx += 3;
 		}
-		int num9 = this.m_iNY - this.m_iFY;
-		int num10 = this.m_iNX - this.m_iFX;
+		int dy = this.m_iNY - this.m_iFY;
+		int dx = this.m_iNX - this.m_iFX;
 		// The end point becomes the next start, and the next target is pushed one more segment
 		// ahead along the same vector.
 		this.m_sdwa[12] = this.m_iNZ + this.m_iNZ - this.m_iFZ;
 		this.m_iFZ = this.m_iNZ;
 		this.m_iFY = this.m_iNY;
 		this.m_iFX = this.m_iNX;
-		this.m_sdwa[13] = this.m_iNY + num9;
-		this.m_sdwa[14] = this.m_iNX + num10;
-		this.m_sdwa[15] = this.m_sdwa[15] + num9;
-		this.m_sdwa[16] = this.m_sdwa[16] + num10;
+		this.m_sdwa[13] = this.m_iNY + dy;
+		this.m_sdwa[14] = this.m_iNX + dx;
+		this.m_sdwa[15] = this.m_sdwa[15] + dy;
+		this.m_sdwa[16] = this.m_sdwa[16] + dx;
 		// Targets are clamped to between m_swa[6] and the map size times m_swa[6] on each axis.
 		this.m_sdwa[13] = ((this.m_sdwa[13] >= Map.m_my * this.m_swa[6]) ? (Map.m_my * this.m_swa[6]) : this.m_sdwa[13]);
 		this.m_sdwa[14] = ((this.m_sdwa[14] >= Map.m_mx * this.m_swa[6]) ? (Map.m_mx * this.m_swa[6]) : this.m_sdwa[14]);
@@ -978,8 +977,8 @@ internal partial class MainCanvas : CanvasEx
 		// 10.
 		this.m_lSCY = this.m_la[15];
 		this.m_lSCX = this.m_la[16];
-		this.m_la[15] += num9 * this.m_swa[6] * 10;
-		this.m_la[16] += num10 * this.m_swa[6] * 10;
+		this.m_la[15] += dy * this.m_swa[6] * 10;
+		this.m_la[16] += dx * this.m_swa[6] * 10;
 		// The cost is added to the running total in m_la[9] and taken from the fund.
 		this.m_la[9] += this.m_sqwCost;
 		this.addFund(-this.m_sqwCost);
