@@ -112,10 +112,6 @@ internal partial class Graphics3D
 		float[] normal = null;
 		float[] tex = null;
 
-		color = null;
-		normal = null;
-		tex = null;
-
 		if (pr.m_normal != null)
 		{
 			normal = pr.getNormalArray_f();

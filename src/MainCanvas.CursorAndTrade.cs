@@ -197,47 +197,45 @@ partial class MainCanvas : CanvasEx
     /// <summary>土地の買い</summary>
     public int[] buyTochi(int[] am, byte hori)
     {
-        int a, b;
+        int mx, my;
         // am.Length 次の要素が存在しないなら終了
-        for (int c = 0; c < am.Length; c += 2)
+        for (int i = 0; i < am.Length; i += 2)
         {
-            b = am[c];
-            a = am[c + 1];
+            my = am[i];
+            mx = am[i + 1];
             // Road tiles are skipped entirely, so they get no removal, retyping or charge.
-            if (Map.isRoad(b, a) != 0) // ホームも道として扱われる
+            if (Map.isRoad(my, mx) != 0) // ホームも道として扱われる
             {
                 continue;
             }
 
             // The building is cleared and the tile retyped even when the price is zero, in which
             // case nothing is booked.
-            Building.remove(b, a);
-            long d = getPrice(b, a);
+            Building.remove(my, mx);
+            long price = getPrice(my, mx);
             if (hori != 0)
             {
-                setMapTyp(b, a, 10, 1);
+                setMapTyp(my, mx, 10, 1);
             }
             else
             {
-                setMapTyp(b, a, 7, 1);
+                setMapTyp(my, mx, 7, 1);
             }
 
-            if (d == 0)
+            if (price == 0)
             {
                 continue;
             }
 
             // The price is split between land value in m_la[7] and the remainder in m_la[12]. The
             // fund is charged the full price.
-            long e = getLandValue_myx(b, a);
-            m_la[7] += e;
-            m_la[12] += (d - e);
-            addFund(-d);
+            long landValue = getLandValue_myx(my, mx);
+            m_la[7] += landValue;
+            m_la[12] += (price - landValue);
+            addFund(-price);
         }
 
-        int[] f = am;
-
-        return f;
+        return am;
     }
 
     /// <summary>地域を購入</summary>

@@ -104,8 +104,8 @@ partial class MainCanvas:CanvasEx
 				Station.m_PDO[iNo]=PDO[i];
 				Station.m_PLM[iNo]=PLM[i];
 				Station.m_PTM[iNo]=PTM[i];
-				for(y=0;y<18;y++){
-					Station.m_sName[iNo*18+y]=sName[i*18+y];
+				for(y=0;y<Station.NAME_LEN;y++){
+					Station.m_sName[iNo*Station.NAME_LEN+y]=sName[i*Station.NAME_LEN+y];
 				}
 			}
 			short[]	n=TUJLib.TUFile_readSWORD(di,"Train-m_n.bin");

@@ -28,16 +28,16 @@ public unsafe void putBalanceName(){
 /// (my,mx). Other tile types keep their value.
 /// </summary>
 public unsafe void setMapTyp(int my,int mx,int w,int v,int t,int f){
-	int b=my;
-	while(b<my+w){
-		int a=mx;
-		while(a<mx+v){
-			if(getMapTyp(b,a)==f){
-				setMapTyp(b,a,t);
+	int y=my;
+	while(y<my+w){
+		int x=mx;
+		while(x<mx+v){
+			if(getMapTyp(y,x)==f){
+				setMapTyp(y,x,t);
 			}
-			a=a+1;
+			x=x+1;
 		}
-		b=b+1;
+		y=y+1;
 	}
 }
 public unsafe void setMapTyp(int y,int x,int t){
@@ -549,9 +549,6 @@ public unsafe int[]getAllRail_FR(){
 	int fr,sr;
 	int[]ral1=null,ral2=null;
 	int[]common=null;
-	ral2=null;
-	ral1=null;
-	common=null;
 	ral1=Rail.getAll_StartEnd(m_iFY,m_iFX);
 	ral2=Rail.getAll_StartEnd(m_sdwa[13],m_sdwa[14]);
 	common=new int[0];
@@ -596,7 +593,6 @@ public unsafe int[]getRailListM(byte be,byte re){
 	if(re==0){
 		return getRailListM(be);
 	}
-	rt=null;
 	// Walks every tile from (m_iFY,m_iFX) to the cursor, both corners included, stepping toward
 	// the cursor on each axis.
 	y=m_iFY;

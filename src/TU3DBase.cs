@@ -362,21 +362,17 @@ internal class TU3DBase : JObject
 	public float[] getVertexArrayf(int ty, int no)
 	{
 		float[] a = null;
-		a = null;
 		for (int i = 0; i < m_ve.Length; i++)
 			a = addVertexArrayf(a, i, ty, no);
-		float[] ret = a;
-		return ret;
+		return a;
 	}
 
 	public int[] getVertexArrayi(int ty, int no)
 	{
 		int[] a = null;
-		a = null;
 		for (int i = 0; i < m_ve.Length; i++)
 			a = addVertexArrayi(a, i, ty, no);
-		int[] ret = a;
-		return ret;
+		return a;
 	}
 
 	public byte isTexture()
