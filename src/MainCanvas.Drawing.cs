@@ -103,9 +103,7 @@ partial class MainCanvas : CanvasEx{
 		return 1;
 	}
     public unsafe void putMsg(sbyte* s, int t) {
-    	J_String js=null;
-		js=new J_String(s);
-		putMsg(new J_String(js), t);
+		putMsg(new J_String(s), t);
 	}
     public void putMsg(J_String s, int t) {
 		TUWnd.setString(m_iWndMsg, 0, new J_String(s));
