@@ -174,12 +174,10 @@ partial class MainCanvas:CanvasEx
 			int[]	ari=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ari.bin");
 			int[]	arp=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_arp.bin");
 			short[]	gym3=TUJLib.TUFile_readSWORD(di,"Train_rs-m_gym.bin");
-			// Each array is read from one file and stored into a differently named field. The stored
-			// fields follow the file-name order az, ay, ax, so the local names do not match their
-			// contents.
-			int[]	ay=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_az.bin");
-			int[]	ax2=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ay.bin");
-			int[]	az=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ax.bin");
+			// The position arrays are read in the file order az, ay, ax.
+			int[]	az=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_az.bin");
+			int[]	ay=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ay.bin");
+			int[]	ax=TUJLib.TUFile_readSDWORD(di,"Train_rs-m_ax.bin");
 			int	iTrainRSSt=Train_rs.size();
 			int	iTrainRSLe=gym3.Length;
 			Train_rs.resize(iTrainRSSt+iTrainRSLe);
@@ -192,9 +190,9 @@ partial class MainCanvas:CanvasEx
 					// direction bit (Rail.DIR) rides along; -1 (not placed) stays.
 					Train_rs.m_ari[iNoD*2+x]=ari[i*2+x]<0?ari[i*2+x]:ari[i*2+x]+Rail.size();
 					Train_rs.m_arp[iNoD*2+x]=arp[i*2+x];
-					Train_rs.m_az[iNoD*2+x]=ay[i*2+x];
-					Train_rs.m_ay[iNoD*2+x]=ax2[i*2+x]+iOffsetPX;
-					Train_rs.m_ax[iNoD*2+x]=az[i*2+x]+iOffsetPZ;
+					Train_rs.m_az[iNoD*2+x]=az[i*2+x];
+					Train_rs.m_ay[iNoD*2+x]=ay[i*2+x]+iOffsetPX;
+					Train_rs.m_ax[iNoD*2+x]=ax[i*2+x]+iOffsetPZ;
 					// A negative value is kept as it is. Only non-negative links to other
 					// rolling-stock entries are rebased onto the appended range.
 					if(Train_rs.m_ac[iNoD*2+x]>=0){
