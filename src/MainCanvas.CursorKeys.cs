@@ -6,7 +6,7 @@ partial class MainCanvas : CanvasEx
 	/// </summary>
 	public int checkCursorKeyM(int ms)
 	{
-		int s, l0, i, vx, up, j, right, ret, sx, sy, i0;
+		int s, l0, i, vx, up, down, right, ret, sx, sy, i0;
 		int speed = m_swa[2] * (m_sba[23] + 1);
 		up = 0;
 		if (m_sbaKey[0] == 1) { up = 1; }
@@ -18,11 +18,11 @@ partial class MainCanvas : CanvasEx
 		// The cap keeps m_swa[4] at or below m_swa[0] - 1. On the last row the step becomes 0, so
 		// the edge scroll below is skipped too.
 		up = (up < m_swa[0] - m_swa[4] - 1 ? up : m_swa[0] - m_swa[4] - 1);
-		j = 0;
-		if (m_sbaKey[1] == 1){ j = 1; }
-		else if (m_swaKey[1] >= 160){ j = speed * ms / 384; }
-		j = (j > (m_sbaKey[1] & 2) / 2 ? j : (m_sbaKey[1] & 2) / 2);
-		j = (j < m_swa[4] ? j : m_swa[4]);
+		down = 0;
+		if (m_sbaKey[1] == 1){ down = 1; }
+		else if (m_swaKey[1] >= 160){ down = speed * ms / 384; }
+		down = (down > (m_sbaKey[1] & 2) / 2 ? down : (m_sbaKey[1] & 2) / 2);
+		down = (down < m_swa[4] ? down : m_swa[4]);
 		i = 0;
 		if (m_sbaKey[2] == 1){ i = 1; }
 		else if (m_swaKey[2] >= 160){ i = speed * ms / 384; }
@@ -47,14 +47,14 @@ partial class MainCanvas : CanvasEx
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
 			}
-			if (j > 0)
+			if (down > 0)
 			{
-				m_swa[4] -= (short)j;
+				m_swa[4] -= (short)down;
 				sy = m_sba[4] & 3;
 				sy *= this.getFontSize() * 2;
 				if (getCursorY(m_swa[4]) < sy + this.getFontSize())
 				{
-					m_sdwa[15] -= j * m_swa[6];
+					m_sdwa[15] -= down * m_swa[6];
 				}
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
@@ -261,16 +261,16 @@ partial class MainCanvas : CanvasEx
 	/// </summary>
 	public int checkCursorKeyR(int ms)
 	{
-		int l, l0, i, i0, up, left, l1, idx, ret, my, mx, sy, sx;
+		int l, l0, down, i0, up, left, l1, idx, ret, my, mx, sy, sx;
 		int speed = m_swa[2] * (m_sba[23] + 1);
 		up = 0;
 		if (m_sbaKey[0] == 1){ up = 1; }
 		else if (m_swaKey[0] >= 160){ up = speed * ms / 384; }
 		up = (up > (m_sbaKey[0] & 2) / 2 ? up : (m_sbaKey[0] & 2) / 2);
-		i = 0;
-		if (m_sbaKey[1] == 1){ i = 1; }
-		else if (m_swaKey[1] >= 160){ i = speed * ms / 384; }
-		i = (i > (m_sbaKey[1] & 2) / 2 ? i : (m_sbaKey[1] & 2) / 2);
+		down = 0;
+		if (m_sbaKey[1] == 1){ down = 1; }
+		else if (m_swaKey[1] >= 160){ down = speed * ms / 384; }
+		down = (down > (m_sbaKey[1] & 2) / 2 ? down : (m_sbaKey[1] & 2) / 2);
 		left = 0;
 		if (m_sbaKey[2] == 1){ left = 1; }
 		else if (m_swaKey[2] >= 160){ left = speed * ms / 384; }
@@ -297,9 +297,9 @@ partial class MainCanvas : CanvasEx
 				m_iMsgWait = 0;
 				m_bRepaint = 1;
 			}
-			if (i > 0 && m_sdwa[13] > 0)
+			if (down > 0 && m_sdwa[13] > 0)
 			{
-				l0 = i * m_swa[7];
+				l0 = down * m_swa[7];
 				l0 = (l0 < m_sdwa[13] ? l0 : m_sdwa[13]);
 				l0 = -l0;
 				m_sdwa[13] += l0;
@@ -349,9 +349,8 @@ partial class MainCanvas : CanvasEx
 					mx = this.getRXfromSX(TUBase.m_iMouseX);
 					m_sdwa[13] = (my + m_swa[7] / 2) / m_swa[7] * m_swa[7];
 					m_sdwa[14] = (mx + m_swa[7] / 2) / m_swa[7] * m_swa[7];
-					int _zero;
-					m_sdwa[13] = (_zero = m_sdwa[13]) > 0 ? _zero : (m_sdwa[13] = 0);
-					m_sdwa[14] = (_zero = m_sdwa[14]) > 0 ? _zero : (m_sdwa[14] = 0);
+					m_sdwa[13] = m_sdwa[13] > 0 ? m_sdwa[13] : 0;
+					m_sdwa[14] = m_sdwa[14] > 0 ? m_sdwa[14] : 0;
 					m_sdwa[13] = m_sdwa[13] < Map.getRYMax() ? m_sdwa[13] : Map.getRYMax();
 					m_sdwa[14] = m_sdwa[14] < Map.getRXMax() ? m_sdwa[14] : Map.getRXMax();
 				}
