@@ -88,11 +88,10 @@ partial class MainCanvas : CanvasEx
 					// and 0..Map.m_mx.
 					m_swa[4] = (short)this.getMYfromSY(this.getHeight() - TUBase.m_iMouseY - 1);
 					m_swa[5] = (short)this.getMXfromSX(TUBase.m_iMouseX);
-					short _m_my, _m_mx;
 					m_swa[4] = m_swa[4] > 0 ? m_swa[4] : (short)0;
 					m_swa[5] = m_swa[5] > 0 ? m_swa[5] : (short)0;
-					m_swa[4] = (_m_my = (short)Map.m_my) < m_swa[4] ? _m_my : m_swa[4];
-					m_swa[5] = (_m_mx = (short)Map.m_mx) < m_swa[5] ? _m_mx : m_swa[5];
+					m_swa[4] = (short)Map.m_my < m_swa[4] ? (short)Map.m_my : m_swa[4];
+					m_swa[5] = (short)Map.m_mx < m_swa[5] ? (short)Map.m_mx : m_swa[5];
 				}
 				m_bRepaint = 1;
 			}
