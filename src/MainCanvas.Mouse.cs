@@ -11,13 +11,13 @@ internal partial class MainCanvas : CanvasEx {
 	//２行目はm_la[0]をframeにすると、1時間ちょうどの時に実行されないため。
 	public void nextHour() {
 		int i = 216000;
-		sbyte s4 = m_sba[2];
+		sbyte saved = m_sba[2];
 		m_sba[2] = 0;
 		// Skips ahead by the frames left until the next multiple of 216000; when m_la[0] already
 		// sits on a multiple, a full 216000 frames are skipped. m_sba[2] is held at 0 during the
 		// call and restored after it.
 		nextFrame((int)(i-(m_la[0]%i)), 1);
-		m_sba[2] = s4;
+		m_sba[2] = saved;
 	}
 	public override void wm_MouseMove() {
 		m_bMouseMove = 1;
@@ -65,16 +65,13 @@ internal partial class MainCanvas : CanvasEx {
 
 
 	public unsafe uint m_GetFileSize(sbyte* fn) {
-		uint ui;
-
-		void* p1 = Module1.CreateFileA(fn,0x80000000U,0U,0,3U,128U,0);
+		void* h = Module1.CreateFileA(fn,0x80000000U,0U,0,3U,128U,0);
 		// A file that cannot be opened (INVALID_HANDLE_VALUE) has size 0.
-		if (p1 == (void*)-1) {
+		if (h == (void*)-1) {
 			return 0;
 		}
-		uint ui2 = Module1.GetFileSize(p1,0);
-		Module1.CloseHandle(p1);
-		ui = ui2;
+		uint ui = Module1.GetFileSize(h,0);
+		Module1.CloseHandle(h);
 		return ui;
 	}
 

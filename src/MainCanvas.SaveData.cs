@@ -801,48 +801,48 @@ internal partial class MainCanvas : CanvasEx
 			}
 		}
 		// Boarded counts go to the station of the train's current form.
-		int s2 = Form.m_st[Train.m_NF[n]];
-		Station.m_PTM[s2] = Station.m_PTM[s2] + s[0];
-		Station.m_PDH[s2] = Station.m_PDH[s2] + s[1];
-		Station.m_PDO[s2] = Station.m_PDO[s2] + s[2];
+		int st = Form.m_st[Train.m_NF[n]];
+		Station.m_PTM[st] = Station.m_PTM[st] + s[0];
+		Station.m_PDH[st] = Station.m_PDH[st] + s[1];
+		Station.m_PDO[st] = Station.m_PDO[st] + s[2];
 		// A take rate above 200 overwrites both counters. Rate 250 gives PDH -500 and PDO -250.
 		// From 129 to 200, PDH becomes 128 - rate and PDO drops by the same amount, floored at 0:
 		// rate 150 gives PDH -22. At 128 or below, both are only clamped to be non-negative.
 		if (Train.getTakeRate(n) > 200)
 		{
-			Station.m_PDH[s2] = ((-Train.getTakeRate(n)) * 2);
-			Station.m_PDO[s2] = (-Train.getTakeRate(n));
+			Station.m_PDH[st] = ((-Train.getTakeRate(n)) * 2);
+			Station.m_PDO[st] = (-Train.getTakeRate(n));
 		}
 		else if (Train.getTakeRate(n) > 128)
 		{
-			Station.m_PDH[s2] = 128 - Train.getTakeRate(n);
-			Station.m_PDO[s2] = Station.m_PDO[s2] + (128 - Train.getTakeRate(n));
-			if (0 > Station.m_PDO[s2])
+			Station.m_PDH[st] = 128 - Train.getTakeRate(n);
+			Station.m_PDO[st] = Station.m_PDO[st] + (128 - Train.getTakeRate(n));
+			if (0 > Station.m_PDO[st])
 			{
-				Station.m_PDO[s2] = 0;
+				Station.m_PDO[st] = 0;
 			}
 			else
 			{
-				Station.m_PDO[s2] = Station.m_PDO[s2];
+				Station.m_PDO[st] = Station.m_PDO[st];
 			}
 		}
 		else
 		{
-			if (Station.m_PDH[s2] > 0)
+			if (Station.m_PDH[st] > 0)
 			{
-				Station.m_PDH[s2] = Station.m_PDH[s2];
+				Station.m_PDH[st] = Station.m_PDH[st];
 			}
 			else
 			{
-				Station.m_PDH[s2] = 0;
+				Station.m_PDH[st] = 0;
 			}
-			if (Station.m_PDO[s2] > 0)
+			if (Station.m_PDO[st] > 0)
 			{
-				Station.m_PDO[s2] = Station.m_PDO[s2];
+				Station.m_PDO[st] = Station.m_PDO[st];
 			}
 			else
 			{
-				Station.m_PDO[s2] = 0;
+				Station.m_PDO[st] = 0;
 			}
 		}
 		setTakeTrainInf();

@@ -313,50 +313,47 @@ internal class TU3DBase : JObject
 	public int[] getColorArray(int ty, byte no)
 	{
 		int[] a = null;
-		int[] a1;
+		int[] ret;
 		if (m_cl == null)
-			a1 = null;
+			ret = null;
 		else
 		{
-			a = null;
 			for (int i = 0; i < m_cl.Length; i++)
 				a = addColorArray(a, i, ty, no);
-			a1 = a;
+			ret = a;
 		}
-		return a1;
+		return ret;
 	}
 
 	public int[] getColorArray(int ty, int no)
 	{
 		int[] a = null;
-		int[] a1;
+		int[] ret;
 		if (m_cl == null)
-			a1 = null;
+			ret = null;
 		else
 		{
-			a = null;
 			for (int i = 0; i < m_cl.Length; i++)
 				a = addColorArray(a, i, ty, no);
-			a1 = a;
+			ret = a;
 		}
-		return a1;
+		return ret;
 	}
 
 	public int[] getTexCoordArray(int ty, int no)
 	{
 		int[] a = null;
-		int[] a1;
+		int[] ret;
 		if (m_tc == null)
-			a1 = null;
+			ret = null;
 		else
 		{
-			a = null;
 			// Iterates over vertex rows, so m_tc needs at least as many rows as m_ve.
 			for (int i = 0; i < m_ve.Length; i++)
 				a = addTexCoordArray(a, i, ty, no);
-			a1 = a;
+			ret = a;
 		}
-		return a1;
+		return ret;
 	}
 
 	public float[] getVertexArrayf(int ty, int no)
