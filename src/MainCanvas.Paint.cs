@@ -22,38 +22,37 @@ internal partial class MainCanvas
 		}
 		else
 		{
-			int num = this.getHeight() - TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
+			int dh = this.getHeight() - TUWnd.m_iaY[this.m_iWndDiaM] - this.getFontSizeSmall();
 			// Never fewer than 7 pixels per dia row, even when the window is too short for
 			// m_sba[25] rows.
-			if (7 > num / this.m_sba[25])
+			if (7 > dh / this.m_sba[25])
 			{
 				this.m_iDiaSizeY = 7;
 			}
 			else
 			{
-				this.m_iDiaSizeY = num / this.m_sba[25];
+				this.m_iDiaSizeY = dh / this.m_sba[25];
 			}
-			int num2 = this.getWidth() - this.getFontSizeSmall() * 3;
-			if (2 > num2 / Sub.getDiaColumn())
+			int dw = this.getWidth() - this.getFontSizeSmall() * 3;
+			if (2 > dw / Sub.getDiaColumn())
 			{
 				this.m_iDiaSizeX = 2;
 			}
 			else
 			{
-				this.m_iDiaSizeX = num2 / Sub.getDiaColumn();
+				this.m_iDiaSizeX = dw / Sub.getDiaColumn();
 			}
-			int num3;
+			int minside;
 			if (this.getHeight() < this.getWidth())
 			{
-				num3 = this.getHeight();
+				minside = this.getHeight();
 			}
 			else
 			{
-				num3 = this.getWidth();
+				minside = this.getWidth();
 			}
-			int num4 = num3;
 			// A zero-sized canvas leaves zoom and view untouched.
-			if (num4 == 0)
+			if (minside == 0)
 			{
 				result = 0;
 			}
@@ -71,32 +70,31 @@ internal partial class MainCanvas
 				{
 					this.m_swa[2] = 116;
 				}
-				int num5;
-				if (1 > num4 / this.m_swa[0])
+				int minbs;
+				if (1 > minside / this.m_swa[0])
 				{
-					num5 = 1;
+					minbs = 1;
 				}
 				else
 				{
-					num5 = num4 / this.m_swa[0];
+					minbs = minside / this.m_swa[0];
 				}
-				int num6 = num5;
 				// The screen position of the cursor point is read before the size changes so the
 				// view centre can be shifted by the difference.
 				int mY = this.getSYfromRY(this.m_sdwa[13]);
 				int mX = this.getSXfromRX(this.m_sdwa[14]);
-				int num7;
+				int bs;
 				// Block size is the larger of minside*8/zoom/10 and minside/m_swa[0]. For example,
 				// minside 240 and zoom 16 give 240*8/16/10 = 12.
-				if (num4 * 8 / this.m_swa[2] / 10 > num6)
+				if (minside * 8 / this.m_swa[2] / 10 > minbs)
 				{
-					num7 = num4 * 8 / this.m_swa[2] / 10;
+					bs = minside * 8 / this.m_swa[2] / 10;
 				}
 				else
 				{
-					num7 = num6;
+					bs = minbs;
 				}
-				this.m_iBlockSize = num7;
+				this.m_iBlockSize = bs;
 				// The pixel drift of the cursor point, turned back into sub-units (m_swa[6] per
 				// cell), moves the view centre so the cursor point stays put on screen.
 				this.m_sdwa[15] += (this.getSYfromRY(this.m_sdwa[13]) - mY) * this.m_swa[6] / this.m_iBlockSize;
@@ -109,7 +107,7 @@ internal partial class MainCanvas
 				{
 					this.clearGroundID();
 				}
-				if (iBlockSize == this.m_iBlockSize && (this.m_iBlockSize != num6 || a <= 0) && (this.m_swa[2] != 116 || this.m_sba[5] <= 1))
+				if (iBlockSize == this.m_iBlockSize && (this.m_iBlockSize != minbs || a <= 0) && (this.m_swa[2] != 116 || this.m_sba[5] <= 1))
 				{
 					result = 0;
 				}
@@ -145,25 +143,25 @@ internal partial class MainCanvas
 	/// </summary>
 	public byte renewDestination_main()
 	{
-		int num = Sub.m_iBY * Sub.m_iBX;
-		int num2 = this.RND_get(num);
-		this.checkMapVal(num2);
-		int num3 = Block.getDestination(num2, this.RND_get(2));
+		int n = Sub.m_iBY * Sub.m_iBX;
+		int bi = this.RND_get(n);
+		this.checkMapVal(bi);
+		int di = Block.getDestination(bi, this.RND_get(2));
 		byte result;
-		if (num3 < 0)
+		if (di < 0)
 		{
 			result = 0;
 		}
 		else
 		{
-			if (Traveler.isUseDestination(num3) != 0 || Car.isUseDestination(num3) != 0)
+			if (Traveler.isUseDestination(di) != 0 || Car.isUseDestination(di) != 0)
 			{
 				result = 0;
 			}
 			else
 			{
-				Destination.del(num3);
-				Block.delDestination(num3);
+				Destination.del(di);
+				Block.delDestination(di);
 				result = 1;
 			}
 		}
@@ -191,47 +189,47 @@ internal partial class MainCanvas
 	/// </summary>
 	public void departH(int i, int p)
 	{
-		int num2;
-		for (int i2 = 0; i2 < 4; ++i2)
+		int idx;
+		for (int round = 0; round < 4; ++round)
 		{
 			if (p <= 0)
 			{
 				break;
 			}
-			int num = Block.getDestinationH(i);
+			int di = Block.getDestinationH(i);
 			// Values below -1 are a cooldown that counts up by one per call; the block sends
 			// nobody until it reaches -1, meaning no destination.
-			if (num < -1)
+			if (di < -1)
 			{
-				Block.setDestinationH(i, num + 1);
+				Block.setDestinationH(i, di + 1);
 				break;
 			}
 			else
 			{
-				if (num < 0)
+				if (di < 0)
 				{
-					num2 = Block.getDestinationIdxH(i);
+					idx = Block.getDestinationIdxH(i);
 					// Kinds above 2 are only started in the first round.
-					if (i2 > 0 && num2 > 2)
+					if (round > 0 && idx > 2)
 					{
 						break;
 					}
-					int num3;
-					if (num2 == 3)
+					int bu;
+					if (idx == 3)
 					{
-						num3 = this.rndHouse();
+						bu = this.rndHouse();
 						// House-to-house trips send about half: p=10 becomes 6.
 						p = p / 2 + 1;
 					}
 					else
 					{
-						num3 = this.rndOffice();
+						bu = this.rndOffice();
 					}
-					num = this.searchDestinationH(i, this.toBl_Bu(num3));
-					if (num < 0)
+					di = this.searchDestinationH(i, this.toBl_Bu(bu));
+					if (di < 0)
 					{
 						byte isPark;
-						if (num2 == 0 && Block.isHouse(i) != 0)
+						if (idx == 0 && Block.isHouse(i) != 0)
 						{
 							isPark = 1;
 						}
@@ -240,7 +238,7 @@ internal partial class MainCanvas
 							isPark = 0;
 						}
 						byte isFoodstore;
-						if (num2 == 1)
+						if (idx == 1)
 						{
 							isFoodstore = 1;
 						}
@@ -248,32 +246,32 @@ internal partial class MainCanvas
 						{
 							isFoodstore = 0;
 						}
-						num = this.createDestination(this.rndHouse(i), num3, isFoodstore, isPark);
-						if (num < 0)
+						di = this.createDestination(this.rndHouse(i), bu, isFoodstore, isPark);
+						if (di < 0)
 						{
 							// On failure the negative result times 8 is stored as cooldown. For
 							// example, -1 becomes -8, which takes 7 calls to climb back to -1.
-							Block.setDestinationH(i, num * 8);
+							Block.setDestinationH(i, di * 8);
 							break;
 						}
-						Block.setDestinationH(i, num);
+						Block.setDestinationH(i, di);
 					}
 				}
 				else
 				{
-					if (Destination.isValid(num) == 0)
+					if (Destination.isValid(di) == 0)
 					{
-						Block.delDestination(i, num);
+						Block.delDestination(i, di);
 						break;
 					}
 				}
 				// Trips not by train also send about half: p/2 + 1.
-				if (Destination.isTrain(num) == 0)
+				if (Destination.isTrain(di) == 0)
 				{
 					p = p / 2 + 1;
 				}
 				// createTraveler returns how many left; the remainder carries into the next round.
-				p -= this.createTraveler(num, p);
+				p -= this.createTraveler(di, p);
 			}
 		}
 	}
@@ -283,30 +281,30 @@ internal partial class MainCanvas
 	/// </summary>
 	public void departO(int i, int p)
 	{
-		int num2;
-		for (int i2 = 0; i2 < 8; ++i2)
+		int idx;
+		for (int round = 0; round < 8; ++round)
 		{
 			if (p <= 0)
 			{
 				break;
 			}
-			int num = Block.getDestinationO(i);
-			if (num < -1)
+			int di = Block.getDestinationO(i);
+			if (di < -1)
 			{
-				Block.setDestinationO(i, num + 1);
+				Block.setDestinationO(i, di + 1);
 				break;
 			}
 			else
 			{
-				if (num < 0)
+				if (di < 0)
 				{
-					num2 = Block.getDestinationIdxO(i);
-					if (i2 > 0 && num2 > 2)
+					idx = Block.getDestinationIdxO(i);
+					if (round > 0 && idx > 2)
 					{
 						break;
 					}
 					int bi;
-					if (num2 == 3)
+					if (idx == 3)
 					{
 						bi = this.rndOffice();
 						p = p / 2 + 1;
@@ -315,11 +313,11 @@ internal partial class MainCanvas
 					{
 						bi = this.rndHouse();
 					}
-					num = this.searchDestinationO(i, this.toBl_Bu(bi));
-					if (num < 0)
+					di = this.searchDestinationO(i, this.toBl_Bu(bi));
+					if (di < 0)
 					{
 						byte isPark;
-						if (num2 == 0 && Block.isHouse(i) == 0)
+						if (idx == 0 && Block.isHouse(i) == 0)
 						{
 							isPark = 1;
 						}
@@ -328,7 +326,7 @@ internal partial class MainCanvas
 							isPark = 0;
 						}
 						byte isFoodstore;
-						if (num2 == 1)
+						if (idx == 1)
 						{
 							isFoodstore = 1;
 						}
@@ -336,28 +334,28 @@ internal partial class MainCanvas
 						{
 							isFoodstore = 0;
 						}
-						num = this.createDestination(this.rndOffice(i), bi, isFoodstore, isPark);
-						if (num < 0)
+						di = this.createDestination(this.rndOffice(i), bi, isFoodstore, isPark);
+						if (di < 0)
 						{
-							Block.setDestinationO(i, num * 8);
+							Block.setDestinationO(i, di * 8);
 							break;
 						}
-						Block.setDestinationO(i, num);
+						Block.setDestinationO(i, di);
 					}
 				}
 				else
 				{
-					if (Destination.isValid(num) == 0)
+					if (Destination.isValid(di) == 0)
 					{
-						Block.delDestination(i, num);
+						Block.delDestination(i, di);
 						break;
 					}
 				}
-				if (Destination.isTrain(num) == 0)
+				if (Destination.isTrain(di) == 0)
 				{
 					p = p / 2 + 1;
 				}
-				p -= this.createTraveler(num, p);
+				p -= this.createTraveler(di, p);
 			}
 		}
 	}
