@@ -365,16 +365,16 @@ internal partial class MainCanvas
 	/// </summary>
 	public int rndHouse(int bi)
 	{
-		int[] array = null;
+		int[] ord = null;
 		int bms = Map.m_bms;
-		array = Sub.RND_getAry(bms * bms);
+		ord = Sub.RND_getAry(bms * bms);
 		int bu = -1;
 		for (int i = 0; i < Map.m_bms * Map.m_bms; i++)
 		{
-			// Block row and column times m_bms give the block's top-left map cell; the array entry
+			// Block row and column times m_bms give the block's top-left map cell; the ord entry
 			// adds the offset inside the block.
-			int my = bi / Sub.m_iBX * Map.m_bms + array[i] / Map.m_bms;
-			int mx = bi % Sub.m_iBX * Map.m_bms + array[i] % Map.m_bms;
+			int my = bi / Sub.m_iBX * Map.m_bms + ord[i] / Map.m_bms;
+			int mx = bi % Sub.m_iBX * Map.m_bms + ord[i] % Map.m_bms;
 			if (Map.isHouse(my, mx) != 0)
 			{
 				bu = Building.searchIndex_myx(my, mx);
@@ -385,19 +385,18 @@ internal partial class MainCanvas
 	}
 	public int rndHouse()
 	{
-		int bu = Building.nextHouse();
-		return bu;
+		return Building.nextHouse();
 	}
 	public int rndOffice(int bi)
 	{
-		int[] array = null;
+		int[] ord = null;
 		int bms = Map.m_bms;
-		array = Sub.RND_getAry(bms * bms);
+		ord = Sub.RND_getAry(bms * bms);
 		int bu = -1;
 		for (int i = 0; i < Map.m_bms * Map.m_bms; i++)
 		{
-			int my = bi / Sub.m_iBX * Map.m_bms + array[i] / Map.m_bms;
-			int mx = bi % Sub.m_iBX * Map.m_bms + array[i] % Map.m_bms;
+			int my = bi / Sub.m_iBX * Map.m_bms + ord[i] / Map.m_bms;
+			int mx = bi % Sub.m_iBX * Map.m_bms + ord[i] % Map.m_bms;
 			if (Map.isOffice(my, mx) != 0)
 			{
 				bu = Building.searchIndex_myx(my, mx);
@@ -408,8 +407,7 @@ internal partial class MainCanvas
 	}
 	public int rndOffice()
 	{
-		int bu = Building.nextOffice();
-		return bu;
+		return Building.nextOffice();
 	}
 	/// <summary>
 	/// Types 28-39 are houses; getConstructionCost uses the same range.
@@ -445,13 +443,11 @@ internal partial class MainCanvas
 	/// </summary>
 	public long getMS(long c)
 	{
-		long result = c * 1000L / 60L;
-		return result;
+		return c * 1000L / 60L;
 	}
 	public long getMS()
 	{
-		long result = this.getMS(this.m_la[0]);
-		return result;
+		return this.getMS(this.m_la[0]);
 	}
 	public Calendar getCalendar()
 	{
@@ -459,8 +455,7 @@ internal partial class MainCanvas
 		{
 			this.g_calendar = Calendar.getInstance();
 		}
-		Calendar result = this.g_calendar;
-		return result;
+		return this.g_calendar;
 	}
 	/// <summary>
 	/// Writes the clock and date windows and closes the day, month and business year when they roll
@@ -512,18 +507,18 @@ internal partial class MainCanvas
 				{
 					// Monthly depreciation is the drop in value between this month and the next.
 					// It leaves the asset total and is added to m_la[12].
-					long num2 = Train.getValue(i, this.getYM()) - Train.getValue(i, this.getYM() + 1);
-					this.m_lAssetsT -= num2;
-					this.m_la[12] += num2;
+					long dep = Train.getValue(i, this.getYM()) - Train.getValue(i, this.getYM() + 1);
+					this.m_lAssetsT -= dep;
+					this.m_la[12] += dep;
 				}
 			}
 			for (int i = 0; i < Station.size(); i++)
 			{
 				if (Station.isValid(i) != 0)
 				{
-					long num5 = Station.getValue(i, this.getYM()) - Station.getValue(i, this.getYM() + 1);
-					this.m_la[5] -= num5;
-					this.m_la[12] += num5;
+					long dep = Station.getValue(i, this.getYM()) - Station.getValue(i, this.getYM() + 1);
+					this.m_la[5] -= dep;
+					this.m_la[12] += dep;
 				}
 			}
 			this.m_la[4] = this.m_lAssetsT;
@@ -569,7 +564,7 @@ internal partial class MainCanvas
 				}
 				// Status and accounts are produced before m_la[11] and m_la[12] are cleared, so
 				// they see the whole year's totals.
-				long num6 = this.putStatus();
+				long r = this.putStatus();
 				this.putAccount();
 				this.m_la[11] = 0L;
 				this.m_la[12] = 0L;
@@ -577,7 +572,7 @@ internal partial class MainCanvas
 				this.m_bCStatus = 1;
 				result = 1;
 				// Capital state 4 moves to 5 only when the year's status result is negative.
-				if (this.m_iCapitalState == 4 && num6 < 0L)
+				if (this.m_iCapitalState == 4 && r < 0L)
 				{
 					this.m_iCapitalState = 5;
 				}
@@ -653,23 +648,23 @@ internal partial class MainCanvas
 	}
 	public void createTimeString(ref J_String a, int h, int m, int s, int ms)
 	{
-		J_String j_String = null;
-		this.createTimeString(ref j_String, h, m, s);
-		j_String += ".";
-		J_String s2 = default(J_String);
-		this.IntToJString(ref s2, ms / 100, 1, (sbyte)'0');
-		j_String += s2;
-		a = new J_String(j_String);
+		J_String ts = null;
+		this.createTimeString(ref ts, h, m, s);
+		ts += ".";
+		J_String tenth = default(J_String);
+		this.IntToJString(ref tenth, ms / 100, 1, (sbyte)'0');
+		ts += tenth;
+		a = new J_String(ts);
 	}
 	public void createTimeString(ref J_String a, int h, int m, int s)
 	{
-		J_String j_String = null;
-		this.createTimeString(ref j_String, h, m);
-		j_String += ":";
-		J_String s2 = default(J_String);
-		this.IntToJString(ref s2, s, 2, (sbyte)'0');
-		j_String += s2;
-		a = new J_String(j_String);
+		J_String ts = null;
+		this.createTimeString(ref ts, h, m);
+		ts += ":";
+		J_String sec = default(J_String);
+		this.IntToJString(ref sec, s, 2, (sbyte)'0');
+		ts += sec;
+		a = new J_String(ts);
 	}
 	public void createTimeString(ref J_String a, int h, int m)
 	{
@@ -688,8 +683,7 @@ internal partial class MainCanvas
 		this.IntToJString(this.g_wca10, 6, s, 2, '0');
 		this.g_wca10[8] = '.';
 		this.IntToJString(this.g_wca10, 9, ms / 100, 1, '0');
-		char[] result = this.g_wca10;
-		return result;
+		return this.g_wca10;
 	}
 	public char[] createTimeChars(int h, int m, int s)
 	{
@@ -698,16 +692,14 @@ internal partial class MainCanvas
 		this.IntToJString(this.g_wca8, 3, m, 2, '0');
 		this.g_wca8[5] = ':';
 		this.IntToJString(this.g_wca8, 6, s, 2, '0');
-		char[] result = this.g_wca8;
-		return result;
+		return this.g_wca8;
 	}
 	public char[] createTimeChars(int h, int m)
 	{
 		this.IntToJString(this.g_wca5, 0, h, 2, '0');
 		this.g_wca5[2] = ':';
 		this.IntToJString(this.g_wca5, 3, m, 2, '0');
-		char[] result = this.g_wca5;
-		return result;
+		return this.g_wca5;
 	}
 	public void callPaint()
 	{
