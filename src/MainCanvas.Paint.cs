@@ -745,68 +745,68 @@ internal partial class MainCanvas
 		}
 		// The zoom times 90 is stretched along the longer screen side. For example, zoom 10 on a
 		// 240x320 screen gives 900*320/240 = 1200.
-		int num = this.m_swa[2] * 90;
-		int num2 = this.m_swa[2] * 90;
+		int ry = this.m_swa[2] * 90;
+		int rx = this.m_swa[2] * 90;
 		if (this.getWidth() < this.getHeight())
 		{
-			num = num * this.getHeight() / this.getWidth();
+			ry = ry * this.getHeight() / this.getWidth();
 		}
 		else
 		{
-			num2 = num2 * this.getWidth() / this.getHeight();
+			rx = rx * this.getWidth() / this.getHeight();
 		}
-		int num3;
-		if (num > num2)
+		int r;
+		if (ry > rx)
 		{
-			num3 = num;
+			r = ry;
 		}
 		else
 		{
-			num3 = num2;
+			r = rx;
 		}
 		// Radius in cells, widened by half when m_sba[5] is 4, narrowed by a quarter below 2, and
 		// never less than 8.
-		int num4 = num3 / this.m_swa[6] + 1;
+		int rad = r / this.m_swa[6] + 1;
 		if (this.m_sba[5] == 4)
 		{
-			num4 = num4 * 3 / 2;
+			rad = rad * 3 / 2;
 		}
 		else
 		{
 			if (this.m_sba[5] < 2)
 			{
-				num4 = num4 * 3 / 4;
+				rad = rad * 3 / 4;
 			}
 		}
-		int num5;
-		if (num4 > 8)
+		int rad8;
+		if (rad > 8)
 		{
-			num5 = num4;
+			rad8 = rad;
 		}
 		else
 		{
-			num5 = 8;
+			rad8 = 8;
 		}
-		num4 = num5;
-		int num6;
-		int num7;
+		rad = rad8;
+		int cy;
+		int cx;
 		if (this.m_sba[5] < 2)
 		{
-			num6 = this.m_sdwa[15];
-			num7 = this.m_sdwa[16];
+			cy = this.m_sdwa[15];
+			cx = this.m_sdwa[16];
 		}
 		else
 		{
-			num6 = (int)(this.m_la[15] / 1000L);
-			num7 = (int)(this.m_la[16] / 1000L);
+			cy = (int)(this.m_la[15] / 1000L);
+			cx = (int)(this.m_la[16] / 1000L);
 		}
-		Put3D.setCYX(num6, num7);
-		int num8 = (num6 / this.m_swa[6] - num4) / 8;
-		int num9 = (num7 / this.m_swa[6] - num4) / 8;
-		int num10 = (num6 / this.m_swa[6] + num4) / 8;
-		int num11 = (num7 / this.m_swa[6] + num4) / 8;
+		Put3D.setCYX(cy, cx);
+		int fy = (cy / this.m_swa[6] - rad) / 8;
+		int fx = (cx / this.m_swa[6] - rad) / 8;
+		int ty = (cy / this.m_swa[6] + rad) / 8;
+		int tx = (cx / this.m_swa[6] + rad) / 8;
 		byte result;
-		if (this.m_iPFY == num8 && this.m_iPFX == num9 && this.m_iPTY == num10 && this.m_iPTX == num11)
+		if (this.m_iPFY == fy && this.m_iPFX == fx && this.m_iPTY == ty && this.m_iPTX == tx)
 		{
 			result = 0;
 		}
@@ -814,16 +814,16 @@ internal partial class MainCanvas
 		{
 			result = 1;
 		}
-		this.m_iPFY = num8;
-		this.m_iPFX = num9;
-		this.m_iPTY = num10;
-		this.m_iPTX = num11;
+		this.m_iPFY = fy;
+		this.m_iPFX = fx;
+		this.m_iPTY = ty;
+		this.m_iPTX = tx;
 		Map.m_rfy = this.getRYfromMY(this.m_iPFY * 8);
 		Map.m_rfx = this.getRXfromMX(this.m_iPFX * 8);
 		Map.m_rty = this.getRYfromMY(this.m_iPTY * 8 + 8) - 1;
 		Map.m_rtx = this.getRXfromMX(this.m_iPTX * 8 + 8) - 1;
 		// Radius in whole chunks, rounded up: 12 cells -> 2.
-		Put3D.setScope((num4 + 7) / 8);
+		Put3D.setScope((rad + 7) / 8);
 		return result;
 	}
 	/// <summary>
@@ -896,13 +896,11 @@ internal partial class MainCanvas
 	/// </summary>
 	public int getCursorY(int y)
 	{
-		int result = (y - this.m_sdwa[15] / this.m_swa[6]) * this.m_iBlockSize + this.getHeight() / 2;
-		return result;
+		return (y - this.m_sdwa[15] / this.m_swa[6]) * this.m_iBlockSize + this.getHeight() / 2;
 	}
 	public int getCursorX(int x)
 	{
-		int result = (x - this.m_sdwa[16] / this.m_swa[6]) * this.m_iBlockSize + this.getWidth() / 2;
-		return result;
+		return (x - this.m_sdwa[16] / this.m_swa[6]) * this.m_iBlockSize + this.getWidth() / 2;
 	}
 	public void putCursorM(Graphics g)
 	{
@@ -920,19 +918,19 @@ internal partial class MainCanvas
 		{
 			this.g_putCursorM = new char[16];
 		}
-		int num = 0;
-		this.g_putCursorM[num] = '(';
-		num++;
-		num = this.IntToJString(this.g_putCursorM, num, this.m_swa[5], 1, '0');
-		this.g_putCursorM[num] = ',';
-		num++;
-		num = this.IntToJString(this.g_putCursorM, num, this.m_swa[4], 1, '0');
-		this.g_putCursorM[num] = ')';
-		num++;
+		int len = 0;
+		this.g_putCursorM[len] = '(';
+		len++;
+		len = this.IntToJString(this.g_putCursorM, len, this.m_swa[5], 1, '0');
+		this.g_putCursorM[len] = ',';
+		len++;
+		len = this.IntToJString(this.g_putCursorM, len, this.m_swa[4], 1, '0');
+		this.g_putCursorM[len] = ')';
+		len++;
 		// Right-aligns the "(x,y)" label, taking each character as half the font size wide.
-		TUWnd.m_iaX[this.m_iWndCoordinateM] = this.getWidth() - this.getFontSize() * num / 2;
+		TUWnd.m_iaX[this.m_iWndCoordinateM] = this.getWidth() - this.getFontSize() * len / 2;
 		TUWnd.m_iaY[this.m_iWndCoordinateM] = this.getCoordinateY();
-		TUWnd.setString(this.m_iWndCoordinateM, 0, this.g_putCursorM, 0, num);
+		TUWnd.setString(this.m_iWndCoordinateM, 0, this.g_putCursorM, 0, len);
 		TUWnd2.put(this.m_iWndCoordinateM);
 		// m_iFY == -1 means no start point has been fixed yet, so there is no selection to show.
 		if (this.m_iFY == -1)
@@ -1022,16 +1020,16 @@ internal partial class MainCanvas
 		}
 		if (this.m_iFT == 50 || this.m_iFT == 60)
 		{
-			byte num;
+			byte el;
 			if (this.m_iFZ <= 0 && this.m_sdwa[12] <= 0)
 			{
-				num = 0;
+				el = 0;
 			}
 			else
 			{
-				num = 1;
+				el = 1;
 			}
-			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], 255, num);
+			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], 255, el);
 		}
 		if (this.m_iFT == 100)
 		{
@@ -1047,22 +1045,22 @@ internal partial class MainCanvas
 		}
 		if (this.m_iFT == 300)
 		{
-			int num2 = 16776960;
+			int c = 16776960;
 			// A cost of -1 draws the preview in red.
 			if (this.m_sqwCost == -1L)
 			{
-				num2 = 16711680;
+				c = 16711680;
 			}
-			this.putRail(this.m_iFZ + 1, this.m_iFY, this.m_iFX, this.m_sdwa[12] + 1, this.m_sdwa[13], this.m_sdwa[14], num2, 0);
+			this.putRail(this.m_iFZ + 1, this.m_iFY, this.m_iFX, this.m_sdwa[12] + 1, this.m_sdwa[13], this.m_sdwa[14], c, 0);
 		}
 		if (this.m_iFT == 301)
 		{
-			int num3 = 255;
+			int c = 255;
 			if (this.m_sqwCost == -1L)
 			{
-				num3 = 16711680;
+				c = 16711680;
 			}
-			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], num3, 0);
+			this.putRail(this.m_iFZ, this.m_iFY, this.m_iFX, this.m_sdwa[12], this.m_sdwa[13], this.m_sdwa[14], c, 0);
 		}
 		this.putCoordinateR();
 	}
@@ -1072,13 +1070,12 @@ internal partial class MainCanvas
 	/// </summary>
 	public int getCoordinateY()
 	{
-		int num = 6;
+		int sixths = 6;
 		if (this.getWidth() / this.getFontSize() < 18)
 		{
-			num += (this.m_sba[4] & 3) * 13;
+			sixths += (this.m_sba[4] & 3) * 13;
 		}
-		int result = this.getMapHeight() - this.getFontSize() * num / 6;
-		return result;
+		return this.getMapHeight() - this.getFontSize() * sixths / 6;
 	}
 	/// <summary>
 	/// Cells of type 2 and train cells cost nothing. Types 5 and 6 add 50 and 100 to the land
@@ -1174,7 +1171,7 @@ internal partial class MainCanvas
 			this.m_iaUseMesh = null;
 		}
 		this.m_sqwCost = 0L;
-		long num = 0L;
+		long lv = 0L;
 		this.s_tug.setColor(6710886);
 		for (int i = y; ; i += this.getSign(w - y))
 		{
@@ -1194,7 +1191,7 @@ internal partial class MainCanvas
 							this.s_tug.m_g.drawRect(this.getSXfromMX(j), this.getPYfromMY(i) - this.m_iBlockSize, this.m_iBlockSize, this.m_iBlockSize);
 						}
 						this.m_sqwCost += this.getPrice(i, j);
-						num += this.getLandValue_myx(i, j);
+						lv += this.getLandValue_myx(i, j);
 						if (s >= 0)
 						{
 							this.setMapTyp(i, j, s, 1);
@@ -1277,7 +1274,7 @@ internal partial class MainCanvas
 			}
 		}
 		this.m_bRepaint = 1;
-		return num;
+		return lv;
 	}
 	public void selectLine(int y, int x, int w, int v, int s)
 	{
@@ -1344,19 +1341,19 @@ internal partial class MainCanvas
 			tx = this.getSXfromRX(tx);
 			// Swaps the corner when the drag runs up or left, so drawRect gets a non-negative
 			// width and height.
-			int w = ty - fy;
-			int w2 = tx - fx;
+			int h = ty - fy;
+			int w = tx - fx;
+			if (h < 0)
+			{
+				h = -h;
+				fy = ty;
+			}
 			if (w < 0)
 			{
 				w = -w;
-				fy = ty;
-			}
-			if (w2 < 0)
-			{
-				w2 = -w2;
 				fx = tx;
 			}
-			this.s_tug.m_g.drawRect(fx, fy, w2, w);
+			this.s_tug.m_g.drawRect(fx, fy, w, h);
 		}
 	}
 	public byte isBuyLand(int y, int x)
