@@ -1,9 +1,5 @@
 using System;
 
-
-
-#pragma warning disable 109
-
 internal partial class MainCanvas
 {
 	/// <summary>
@@ -1598,4 +1594,3 @@ internal partial class MainCanvas
 		TUWnd.setString(this.m_iWndAccount, 11, this.LongToFundString(this.m_la[10], 13));
 	}
 }
-#pragma warning restore 109
